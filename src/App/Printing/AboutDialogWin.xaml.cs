@@ -1,0 +1,29 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace App.Printing
+{
+    /// <summary>
+    /// Lógica de interacción para AboutDialogWin.xaml
+    /// </summary>
+#pragma warning disable
+
+    public partial class PopupWindow : Window
+    {
+        public PopupWindow()
+        {
+            InitializeComponent();
+            AppHelper.ho("After InitializeComponent Done...", this);
+        }
+        private void Button_Click(object sender, RoutedEventArgs e)
+        {
+            Console.WriteLine("CLOSE DIALOG.....");
+            ((MainWindow)Owner).OpenDetailWindow().NavigateToPage(PageKind.Register, null);
+            this.Close();
+        }
+
+    }
+
+#pragma warning restore
+}

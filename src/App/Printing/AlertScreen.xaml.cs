@@ -1,0 +1,31 @@
+using System.Windows;
+
+namespace App.Printing
+{
+#pragma warning disable
+
+    /// <summary>
+    /// Lógica de interacción para AlertDialog.xaml
+    /// </summary>
+    public partial class MessageWindow : Window
+    {
+        /// <summary>
+        /// Message is set before InitializeComponent so the binding reads it once DataContext is
+        /// assigned.
+        /// </summary>
+        public MessageWindow(string messageAlert)
+        {
+            this.Message = messageAlert;
+            InitializeComponent();
+            this.DataContext = this;
+        }
+
+        public string Message { get; set; }
+
+        private void CloseButton_Click(object sender, RoutedEventArgs e)
+        {
+            this.Close();
+        }
+    }
+#pragma warning restore
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Windows;
+
+namespace App.Printing
+{
+    /// <summary>
+    /// Lógica de interacción para App2.xaml
+    /// </summary>
+    public sealed partial class App2 : Application
+    {
+        public App2()
+        {
+            // The start window's URI comes from the localized string table, not from the XAML.
+            StartupUri = new Uri(LocalizedStrings.Get(-108799926), UriKind.Relative);
+        }
+    }
+}

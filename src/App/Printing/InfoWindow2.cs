@@ -1,0 +1,25 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace App.Printing
+{
+    /// <summary>
+    /// Lógica de interacción para InfoWindow2.xaml
+    /// </summary>
+    public sealed partial class InfoWindow2 : Window
+    {
+        public InfoWindow2()
+        {
+            InitializeComponent();
+            Analytics.LogStep(LocalizedStrings.Get(-108795099), this);
+        }
+
+        /// <summary>
+        /// OK ends the whole application, not only this dialog.
+        /// </summary>
+        private void OkButton_Click(object sender, RoutedEventArgs e)
+        {
+            Analytics.ExitApplication();
+        }
+    }
+}

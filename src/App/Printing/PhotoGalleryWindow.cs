@@ -1,0 +1,851 @@
+using IXRIVEX.Auxiliar.Controllers;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Imaging;
+
+namespace App.Printing
+{
+    /// <summary>
+    /// Lógica de interacción para PhotoGalleryWindow.xaml
+    /// </summary>
+    public sealed partial class PhotoGalleryWindow : Window, IGalleryView
+    {
+        /// <summary>
+        /// Folder whose JPEGs fill the thumbnail pane. Set only by SetFolderPath, which falls back
+        /// to My Pictures when the chosen folder does not exist.
+        /// </summary>
+        private string savedPath;
+        /// <summary>
+        /// Set by the worker in AppendPendingPhotos and read by AddPhoto on the UI thread, so while
+        /// a worker is draining imageList no second worker is started.
+        /// </summary>
+        private bool anyThreadFilling = false;
+        private string selectedImagePath;
+        private Label countLabel;
+        private CropTile selectedTile;
+        private double windowHeight;
+        private double windowWidth;
+        private double scrollHeight;
+        private string leftPaneWidth;
+        private string centerPaneWidth;
+        private string rightPaneWidth;
+        private PropertyChangedEventHandler propertyChanged;
+        private Visibility displayBorderVisibility;
+        private Visibility loadBorderVisibility;
+        /// <summary>
+        /// Flipped by every SetVisibilities call, so the two borders swap only if calls come in
+        /// pairs; LoadImgHome makes one call before loading and one after, leaving a single call
+        /// when loading throws.
+        /// </summary>
+        public bool isAlternate;
+        /// <summary>
+        /// Removed from folderObservers and cleared after the next NotifyFolderObservers broadcast,
+        /// so it receives exactly one OnOtherSelected call.
+        /// </summary>
+        public SelectableItemControl pendingTile;
+
+        /// <summary>
+        /// Photos queued by AddPhoto and drained by AppendPendingPhotos on a worker thread; read
+        /// and written from both threads without a lock.
+        /// </summary>
+        List<PhotoItem> imageList = new List<PhotoItem>();
+
+        LocalBBDDConnection localBBDD = new LocalBBDDConnection();
+
+        public List<IPhotoObserver> tileObservers = new List<IPhotoObserver>();
+        public List<IFolderObserver> folderObservers = new List<IFolderObserver>();
+
+        /// <summary>
+        /// Window size fields are still zero here, so the three pane widths come out as "0px"
+        /// unless they are set before construction.
+        /// </summary>
+        public PhotoGalleryWindow(MainWindow Home)
+        {
+            p_Home = Home;
+            // A new repository replaces any earlier one, so stored photos from a previous gallery
+            // are not carried into this window.
+            Analytics.Repository = new PhotoRepository(App.Printing.CacheMode.Instantanea);
+
+            // Pane widths split the window 30%, 2% and 68%; with a width of 1000 the panes get
+            // "300px", "20px" and "680px".
+            Scroll_Height = GetWindowHeight() * 0.7;
+            SetLeftPaneWidth((GetWindowWidth() * 0.30) + "px");
+            SetCenterPaneWidth((GetWindowWidth() * 0.02) + "px");
+            SetRightPaneWidth((GetWindowWidth() * 0.68) + "px");
+
+            // The size values are set before InitializeComponent so the XAML bindings read them on
+            // first load.
+            InitializeComponent();
+
+            // Binding to itself lets the XAML read Scroll_Height, the pane widths and the two
+            // border visibilities.
+            this.DataContext = this;
+            // Starts the background thumbnail load, which uses thumbnailGrid and both borders, so
+            // it has to run after InitializeComponent.
+            LoadSavedFolder();
+            GetWindow(this).Title = LocalizedStrings.Get(-108793792) + MainWindow.FullVersion + LocalizedStrings.Get(-108790640) + LanguageContext.GetInstance().Translate(LocalizedStrings.Get(-108794199));
+            SetLabelContentValue(statusLabel, string.Format(LanguageContext.GetInstance().Translate(LocalizedStrings.Get(-108794183)), string.Empty));
+            DisableReloadIfEmpty();
+            Analytics.LogStep(LocalizedStrings.Get(-108794285), this);
+        }
+
+        public string GetSelectedPath()
+        {
+            return selectedImagePath;
+        }
+
+        public void SetSelectedPath(string path)
+        {
+            selectedImagePath = path;
+        }
+
+        public Label GetCountLabel()
+        {
+            return countLabel;
+        }
+
+        public void SetCountLabel(Label label)
+        {
+            countLabel = label;
+        }
+
+        public CropTile GetSelectedTile()
+        {
+            return selectedTile;
+        }
+
+        public void SetSelectedTile(CropTile tile)
+        {
+            selectedTile = tile;
+        }
+
+        public double GetWindowHeight()
+        {
+            return windowHeight;
+        }
+
+        public void SetWindowHeight(double height)
+        {
+            windowHeight = height;
+        }
+
+        public double GetWindowWidth()
+        {
+            return windowWidth;
+        }
+
+        public void SetWindowWidth(double width)
+        {
+            windowWidth = width;
+        }
+
+        public double Scroll_Height { get => scrollHeight; set => scrollHeight = value; }
+
+        public string GetLeftPaneWidth()
+        {
+            return leftPaneWidth;
+        }
+
+        public void SetLeftPaneWidth(string width)
+        {
+            leftPaneWidth = width;
+        }
+
+        public string GetCenterPaneWidth()
+        {
+            return centerPaneWidth;
+        }
+
+        public void SetCenterPaneWidth(string width)
+        {
+            centerPaneWidth = width;
+        }
+
+        public string GetRightPaneWidth()
+        {
+            return rightPaneWidth;
+        }
+
+        public void SetRightPaneWidth(string width)
+        {
+            rightPaneWidth = width;
+        }
+
+        public void AddPropertyChanged(PropertyChangedEventHandler handler)
+        {
+            propertyChanged += handler;
+        }
+
+        public void RemovePropertyChanged(PropertyChangedEventHandler handler)
+        {
+            propertyChanged -= handler;
+        }
+
+        public Visibility _displayBorder
+        {
+            get => displayBorderVisibility;
+            set
+            {
+                displayBorderVisibility = value;
+
+                if (propertyChanged != null)
+                {
+                    propertyChanged(this, new PropertyChangedEventArgs(LocalizedStrings.Get(-108794365)));
+                }
+
+            }
+        }
+        public Visibility _loadBorder
+        {
+            get => loadBorderVisibility;
+            set
+            {
+                loadBorderVisibility = value;
+
+                if (propertyChanged != null)
+                {
+                    propertyChanged(this, new PropertyChangedEventArgs(LocalizedStrings.Get(-108794337)));
+                }
+
+            }
+        }
+
+        #region TopBar Events
+        private MainWindow p_Home;
+        private void selectFolder_Click(object sender, RoutedEventArgs e)
+        {
+            System.Windows.Forms.FolderBrowserDialog folderDlg = new System.Windows.Forms.FolderBrowserDialog();
+            folderDlg.SelectedPath = savedPath;
+            System.Windows.Forms.DialogResult result = folderDlg.ShowDialog();
+            var selectedPath = folderDlg.SelectedPath;
+            // ShowDialog never returns a value whose text is empty, so only an empty path blocks
+            // the reload; a cancel with a non-empty start path still reloads that folder.
+            if (result.ToString() != string.Empty && selectedPath != string.Empty)
+            {
+                SetFolderPath(selectedPath);
+            }
+            Analytics.LogStep(LocalizedStrings.Get(-108794324), this);
+        }
+
+        private void advancedSettings_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                // ToDisplayPath turns the selected key into a file path; with nothing selected the
+                // lookup fails and the catch shows dialog 13.
+                string currentImage = ToDisplayPath(GetSelectedPath());
+
+                // The file is read into a Bitmap before the viewer opens; a missing or unreadable
+                // image throws and ends up in the catch below.
+                ImageViewerWindow editPicture = new ImageViewerWindow(this, App.Printing.CacheMode.Instantanea, currentImage, Guid.Empty, this)
+                {
+                    SourceBitmap = new System.Drawing.Bitmap(System.Drawing.Image.FromFile(currentImage)),
+                    Owner = GetWindow(this)
+                };
+                editPicture.UpdateImageSource();
+                editPicture.ShowDialog();
+                Analytics.LogStep(LocalizedStrings.Get(-108793897), this);
+            }
+            catch (Exception eW)
+            {
+                Analytics.LogError(LocalizedStrings.Get(-108793971), this, eW);
+                Dialogs.ShowNumberedDialog(13);
+            }
+        }
+        #endregion
+
+        public string ToDisplayPath(string key)
+        {
+            // A key with no stored item gives null, and the call on item then throws.
+            PhotoItem item = Analytics.Repository.FindResource(key);
+            string path = item.GetPath().Replace(PhotoRepository.RelativeMarker, PhotoRepository.RootMarker);
+            // Drops the extra prefix in front of the key so the rest of the path stays the same.
+            if (path.Contains(LocalizedStrings.Get(-108799141) + item.GetKey()))
+            {
+                path = path.Replace(LocalizedStrings.Get(-108799141) + item.GetKey(), item.GetKey());
+            }
+            return path;
+        }
+
+        private void LoadSavedFolder()
+        {
+            string folder = AppSettings.GetInstance().GetValue(LocalizedStrings.Get(-108799742));
+            // An unset or empty setting falls back to the database default folder.
+            folder = folder != null && folder != string.Empty ? folder : LocalBBDDConnection.VALUE_DEFAULT_FOLDER_PATH;
+            SetFolderPath(folder);
+        }
+
+        #region UI update events
+        private void SetFolderPath(string newPath)
+        {
+            // A missing folder shows dialog 32 and falls back to My Pictures, so a load always
+            // starts.
+            if (Directory.Exists(newPath))
+            {
+                savedPath = newPath;
+            }
+            else
+            {
+                Dialogs.ShowNumberedDialog(32);
+                savedPath = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
+            }
+
+            // Each call starts a new loader thread; earlier loads are not stopped, so quick
+            // repeated picks can run side by side.
+            Thread thread = new Thread(new ThreadStart(LoadImgHome));
+            thread.Start();
+        }
+
+        private void LoadImgHome()
+        {
+            // A background thread does not keep the process alive after the last window closes.
+            Thread.CurrentThread.IsBackground = true;
+            // First of two border toggles; the second is queued after the tiles so the loading
+            // border shows in between.
+            Dispatcher.BeginInvoke(new ToggleBordersDelegate(SetVisibilities), secondBorder, firstBorder);
+            ShowFolderStatus(savedPath);
+            // Gives the queued border and status updates time to run before the file scan starts.
+            Thread.Sleep(500);
+            try {
+                // The pattern picks only .jpg, and the filter then keeps names ending in .jpg or
+                // .jpeg in any case, so .jpeg files can pass only if the pattern also matched
+                // them.
+                IEnumerable<string> files = Directory.EnumerateFiles(savedPath, "*.jpg", System.IO.SearchOption.TopDirectoryOnly).Where(file => file.EndsWith(".jpg", StringComparison.CurrentCultureIgnoreCase) ||file.EndsWith(".jpeg", StringComparison.CurrentCultureIgnoreCase));
+                int columns = GridLayout.MaxRetries;
+                int column = 0;
+                int row = 0;
+                List<SelectableItemControl> thumbnails = new List<SelectableItemControl>();
+                foreach (var file in files)
+                {
+                    BitmapImage currentImg = new BitmapImage();
+                    currentImg.BeginInit();
+                    // OnLoad reads the whole file at EndInit, so the file is not held open
+                    // afterwards.
+                    currentImg.CacheOption = BitmapCacheOption.OnLoad;
+                    currentImg.CreateOptions = BitmapCreateOptions.IgnoreImageCache;//Pay attention to this property. It is important.
+                    // Decoding at 200 px wide keeps memory use low for large photos.
+                    currentImg.DecodePixelWidth = 200;
+                    currentImg.UriSource = new Uri(file);
+                    currentImg.EndInit();
+                    // Frozen so the bitmap built on this thread can be used by UI elements on the
+                    // dispatcher thread.
+                    currentImg.Freeze();
+
+                    // Invoke waits for the UI thread, so each tile is built before the row and
+                    // column move on.
+                    Dispatcher.Invoke(new System.Windows.Forms.MethodInvoker(() => LoadOriginalPicInGrid(file, currentImg, row, column, thumbnails)));
+                    column++;
+                    // Fills across first; with 6 columns the 7th file goes to row 1, column 0.
+                    if (column == columns)
+                    {
+                        column = 0;
+                        row++;
+                    }
+                }
+                // Queued after all the Invoke calls, so the list is complete when the grid is
+                // rebuilt.
+                Dispatcher.BeginInvoke(new AddTilesDelegate(SetPicturesInGrid), thumbnailGrid, thumbnails);
+                Dispatcher.BeginInvoke(new ToggleBordersDelegate(SetVisibilities), secondBorder, firstBorder);
+            }
+            catch (Exception ex)
+            {
+                Analytics.LogError(LocalizedStrings.Get(-108794041), this, ex);
+            }
+        }
+        private void SetPicturesInGrid(Grid imageUI, List<SelectableItemControl> list)
+        {
+            imageUI.Children.Clear();
+            imageUI.RowDefinitions.Clear();
+            imageUI.ColumnDefinitions.Clear();
+
+            int imageCellXRow = GridLayout.MaxRetries;
+            // Always one more row than full rows, with at least 4; 12 items in 6 columns give 3,
+            // raised to 4.
+            int rows = (list.Count() / imageCellXRow) + 1;
+            rows = rows < 4 ? 4 : rows;
+
+            for (int i = 0; i < imageCellXRow; i++)// Columns definitions (vertical lines)
+            {
+                ColumnDefinition column = new ColumnDefinition();
+                imageUI.ColumnDefinitions.Add(column);
+            }
+
+            for (int i = 0; i < rows; i++)// Rows definitions (horizontal lines)
+            {
+                RowDefinition row = new RowDefinition();
+                imageUI.RowDefinitions.Add(row);
+            }
+
+            foreach (UIElement element in list)
+            {
+                imageUI.Children.Add(element);
+            }
+        }
+
+        /// <summary>
+        /// Refresh the Label's text which indicates the number of images shown
+        /// </summary>
+        /// <param name="destinationLabel">Destination label (not a null label)</param>
+        /// <param name="labelContent">Content to show</param>
+        private void SetLabelContentValue(Label destinationLabel, string labelContent)
+        {
+            destinationLabel.Content = labelContent;
+        }
+
+        /// <summary>
+        /// Swaps which of the two borders shows; the argument order matters only together with
+        /// isAlternate.
+        /// </summary>
+        private void SetVisibilities(Border destinationBorder, Border shownBorder)
+        {
+            if (!isAlternate)
+            {
+                shownBorder.Visibility = Visibility.Hidden;
+                destinationBorder.Visibility = Visibility.Visible;
+            }
+            else
+            {
+                destinationBorder.Visibility = Visibility.Hidden;
+                shownBorder.Visibility = Visibility.Visible;
+            }
+            isAlternate = !isAlternate;
+        }
+
+        /// <summary>
+        /// Called from worker threads, so the change is sent to the dispatcher.
+        /// </summary>
+        private void ShowFolderStatus(string folder)
+        {
+            Dispatcher.BeginInvoke(new Action(() => ApplyFolderStatus(folder)));
+        }
+
+        internal void ResetTileBorders()
+        {
+            foreach (SelectableItemControl UI in thumbnailGrid.Children)
+            {
+                UI.SetSelected(false);
+                UI.borderFrame.BorderBrush = Analytics.NormalBorderBrush;
+                UI.borderFrame.BorderThickness = new Thickness(1);
+            }
+        }
+
+        public CropTile FindTile(string id)
+        {
+            foreach (CropTile ui in tileGrid.Children)
+            {
+                // Compares the image source text with the prefix removed against id; the first
+                // match wins, and null means no tile matched.
+                if (ui.tileImage.Source.ToString().Replace(LocalizedStrings.Get(-108804552), string.Empty) == id)
+                {
+                    return ui;
+                }
+            }
+            return null;
+        }
+
+        private void reloadButton_Click(object sender, RoutedEventArgs e)
+        {
+            if (Dialogs.ConfirmWithYesNo(GetWindow(this), LanguageContext.GetInstance().Translate(LocalizedStrings.Get(-108794008))))
+            {
+                // Runs before the tiles are cleared, so the button is still on at that point; the
+                // count shown afterwards uses tileGrid.Children.
+                DisableReloadIfEmpty();
+                RefreshTiles();
+                Analytics.Repository.ClearResources();
+                statusLabel.Content = string.Format(LanguageContext.GetInstance().Translate(LocalizedStrings.Get(-108794183)), tileGrid.Children.Count);
+            }
+        }
+
+        public void RefreshTiles()
+        {
+            ClearTiles(tileGrid.Children);
+            ResetTileBorders();
+            StartLayoutThread();
+        }
+
+        /// <summary>
+        /// Works by recursion on the first child; it stops at the first child that is not a
+        /// CropTile, and an empty collection throws on the index and is logged.
+        /// </summary>
+        private void ClearTiles(UIElementCollection children)
+        {
+            try
+            {
+                UIElement orderedChildren = children[0];
+                if (typeof(CropTile).Equals(orderedChildren.GetType()))
+                {
+                    // Notifies folder observers for the tile's key before the tile removes itself.
+                    loadImageOrder(((CropTile)orderedChildren).GetSnapshotItem().GetKey());
+                    ((CropTile)orderedChildren).RemoveTile();
+                    if (children.Count > 0)
+                    {
+                        ClearTiles(children);
+                    }
+                }
+            }
+            catch (Exception exW)
+            {
+                Analytics.LogError(this, LocalizedStrings.Get(-108794109), exW);
+            }
+        }
+
+        public void StartLayoutThread()
+        {
+            new Thread(new ThreadStart(() => FillTileGrid(tileGrid))).Start();
+        }
+
+        private void FillTileGrid(Grid grid)
+        {
+            try
+            {
+                Thread.CurrentThread.IsBackground = true;
+                Dispatcher.BeginInvoke(new SetSpinnerDelegate(ToggleSpinner), loadingPanel);
+                // A snapshot read once; photos added later are shown by AppendPendingPhotos.
+                Hashtable resources = Analytics.Repository.Resources2();
+                Dispatcher.BeginInvoke(new ClearGridDelegate(ClearGrid), grid);
+                // -1 means the column count comes from the item count: 20 items give 20/4+1 = 6
+                // columns.
+                int columns = GridLayout.TimeoutSeconds;
+                int minRows = 4;
+                // A column count of 0 would make the row division below throw.
+                if (columns == -1)
+                {
+                    columns = resources.Count / minRows + 1;
+                }
+                // 13 items in 6 columns give 3 rows, raised to the minimum of 4.
+                int rows = resources.Count / columns + 1;
+                rows = rows < minRows ? minRows : rows;
+                for (int i = 0; i < columns; i++)
+                {
+                    Dispatcher.BeginInvoke(new AddDefinitionDelegate(AddDefinition), grid, GridAxis.Column);
+                }
+                // Queued work runs in order on the dispatcher, so the pause is not needed for the
+                // order of columns, rows and tiles.
+                Thread.Sleep(1000);
+                for (int i = 0; i < rows; i++)
+                {
+                    Dispatcher.BeginInvoke(new AddDefinitionDelegate(AddDefinition), grid, GridAxis.Row);
+                }
+                int column = 0;
+                int row = 0;
+                int index = -1;
+                foreach (PhotoItem item in resources.Values)
+                {
+                    index++;
+                    // Index reaches count only if the two are equal, so no tile here is flagged as
+                    // last; AppendPendingPhotos passes index equal to count.
+                    Dispatcher.BeginInvoke(new AddTileDelegate(AddTile), grid, CellKind.JobPicture, item, index, resources.Count, row, column);
+                    column++;
+                    if (column == columns)
+                    {
+                        column = 0;
+                        row++;
+                    }
+                }
+                Dispatcher.BeginInvoke(new SetLabelDelegate(SetLabelContentValue), statusLabel, string.Format(LanguageContext.GetInstance().Translate(LocalizedStrings.Get(-108794183)), resources.Count));
+                // Second toggle hides the spinner shown at the start; an exception skips it and
+                // the spinner stays visible.
+                Dispatcher.BeginInvoke(new SetSpinnerDelegate(ToggleSpinner), loadingPanel);
+            }
+            catch (Exception ex)
+            {
+                Analytics.LogError(LocalizedStrings.Get(-108794065), this, ex);
+            }
+        }
+
+        public void AddPhoto(PhotoItem photo)
+        {
+            EnableReloadButton();
+            imageList.Add(photo);
+            // Row and column counts are taken on the UI thread so the worker does not read the
+            // grid itself.
+            int rows = tileGrid.RowDefinitions.Count;
+            int columns = tileGrid.ColumnDefinitions.Count;
+            if (!anyThreadFilling)
+            {
+                Thread thread = new Thread(new ThreadStart(() => AppendPendingPhotos(tileGrid, rows, columns)));
+                thread.Start();
+            }
+        }
+
+        /// <summary>
+        /// Reads Resources2 once, so resources.Count, and with it the row and column for each
+        /// queued photo, does not change within the loop.
+        /// </summary>
+        private void AppendPendingPhotos(Grid grid, int rowCount, int columnCount)
+        {
+            Hashtable resources;
+            int column, row;
+            PhotoItem pending = null;
+            try
+            {
+                Thread.CurrentThread.IsBackground = true;
+                anyThreadFilling = true;
+                Dispatcher.BeginInvoke(new SetSpinnerDelegate(ToggleSpinner), loadingPanel);
+                resources = Analytics.Repository.Resources2();
+                while (imageList.Count > 0)
+                {
+                    pending = imageList.First();
+                    int lastRow = rowCount;
+                    // Cell of the newest item, counting from 1: with 6 columns, 7 items give row
+                    // 1, column 0.
+                    row = resources.Count / columnCount;
+                    if (resources.Count % columnCount == 0)
+                    {
+                        row--;
+                    }
+                    if (row >= lastRow)
+                    {
+                        Dispatcher.BeginInvoke(new AddDefinitionDelegate(AddDefinition), grid, GridAxis.Row);
+                    }
+                    column = resources.Count % columnCount;
+                    if (column == 0)
+                    {
+                        // A full last row puts the item in column 5, which assumes six columns.
+                        column = 5;
+                    }
+                    else
+                    {
+                        column--;
+                    }
+                    Dispatcher.BeginInvoke(new AddTileDelegate(AddTile), grid, CellKind.JobPicture, pending, resources.Count, resources.Count, row, column);
+                    Dispatcher.BeginInvoke(new SetLabelDelegate(SetLabelContentValue), statusLabel, string.Format(LanguageContext.GetInstance().Translate(LocalizedStrings.Get(-108794183)), resources.Count));
+                    // Toggled once per photo, so the spinner alternates instead of simply hiding
+                    // when the queue is empty.
+                    Dispatcher.BeginInvoke(new SetSpinnerDelegate(ToggleSpinner), loadingPanel);
+                    imageList.Remove(pending);
+                }
+            }
+            catch (Exception ex)
+            {
+                Analytics.LogError(LocalizedStrings.Get(-108794065), this, ex);
+            }
+            // Runs also after an exception, so a failed worker does not block later AddPhoto
+            // calls.
+            anyThreadFilling = false;
+        }
+
+        /// <summary>
+        /// Toggles instead of setting a value, so show and hide calls must come in matched pairs.
+        /// </summary>
+        private void ToggleSpinner(EmptyPanel panel)
+        {
+            if (panel.Visibility == Visibility.Hidden)
+            {
+                panel.Visibility = Visibility.Visible;
+                return;
+            }
+            panel.Visibility = Visibility.Hidden;
+        }
+
+        private void ClearGrid(Grid grid)
+        {
+            GridHelper.ClearGrid(grid);
+        }
+
+        private void AddDefinition(Grid grid, GridAxis axis)
+        {
+            switch (axis)
+            {
+                case GridAxis.Column:
+                    grid.ColumnDefinitions.Add(new ColumnDefinition());
+                    return;
+                case GridAxis.Row:
+                    grid.RowDefinitions.Add(new RowDefinition());
+                    return;
+            }
+        }
+
+        private void AddTile(Grid grid, CellKind kind, PhotoItem item, int index, int count, int row, int column)
+        {
+            if (item == null)
+            {
+                return;
+            }
+            if (kind == CellKind.JobPicture)
+            {
+                // Index equal to count marks the tile passed as last.
+                CropTile tile = new CropTile(index == count, item, null, this, column, row);
+                item.SetImage(tile.tileImage);
+                Grid.SetRow(tile, row);
+                Grid.SetColumn(tile, column);
+                tile.Margin = new Thickness(5);
+                grid.Children.Add(tile);
+                // Every tile added must also be removed through RemoveTile to keep this list in
+                // step with the grid.
+                tileObservers.Add(tile);
+            }
+        }
+        #endregion
+
+        private void deleteImage_Click(object sender, RoutedEventArgs e)
+        {
+            loadImageOrder(GetSelectedIDGUID());
+            StartLayoutThread();
+            statusLabel.Content = string.Format(LanguageContext.GetInstance().Translate(LocalizedStrings.Get(-108794183)), Analytics.Repository.Resources2().Count);
+        }
+
+        /// <summary>
+        /// Despite its name, this removes the selected tile from the grid as a side effect and
+        /// returns its key; null when nothing is selected.
+        /// </summary>
+        private string GetSelectedIDGUID()
+        {
+            foreach (CropTile tile in tileGrid.Children)
+            {
+                if (tile.IsTileSelected())
+                {
+                    string key = tile.GetSnapshotItem().GetKey();
+                    tile.RemoveTile();
+                    DisableReloadIfEmpty();
+                    return key;
+                }
+            }
+            Analytics.LogStep(LocalizedStrings.Get(-108797730), this);
+            return null;
+        }
+
+        private void loadImageOrder(string currentIDGUID)
+        {
+            if (currentIDGUID == null)
+            {
+                return;
+            }
+            NotifyFolderObservers(currentIDGUID);
+        }
+
+        private void backButton_Click(object sender, RoutedEventArgs e)
+        {
+            ReturnToMenu();
+        }
+
+        /// <summary>
+        /// The menu is shown before this window closes, so the application keeps an open window.
+        /// </summary>
+        public void ReturnToMenu()
+        {
+            Analytics.EndSession();
+            p_Home.Show();
+            GetWindow(this).Hide();
+            GetWindow(this).Close();
+        }
+
+        private void exportImage_Click(object sender, RoutedEventArgs e)
+        {
+            if (Analytics.Repository.Resources2().Count > 0)
+            {
+                Dialogs.ShowDialogForMode(GetWindow(this), Analytics.Repository.Mode());
+                Analytics.LogStep(LocalizedStrings.Get(-108797706), this);
+                return;
+            }
+            Dialogs.ShowNumberedDialog(26);
+        }
+
+        private void LastTrip(object sender, RoutedEventArgs e)
+        {
+            if (Analytics.Repository.Mode() == App.Printing.CacheMode.Instantanea)
+            {
+                EnableReloadButton();
+                Thread thread = new Thread(new ThreadStart(() => receiveSelectedPicByID(this, thumbnailGrid)));
+                thread.Start();
+            }
+        }
+
+        private void receiveSelectedPicByID(PhotoGalleryWindow current, Grid imageGrid)
+        {
+            System.Action blockGrid = () => ChangeVisibilityModes(imageGrid);
+            this.Dispatcher.Invoke(blockGrid);
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            // Closing while still visible counts as closing the app; ReturnToMenu hides the window
+            // first so only the gallery closes.
+            if (GetWindow(this).Visibility == Visibility.Visible)
+            {
+                Analytics.ExitApplication();
+            }
+        }
+
+        public void RemoveTile(CropTile tile)
+        {
+            tileGrid.Children.Remove(tile);
+            tileObservers.Remove(tile);
+        }
+
+        public void SetColumnCount(int flag)
+        {
+            if (tileObservers.Count > 0)
+            {
+                // Any observer that changes tileObservers while this runs would stop the foreach
+                // with an exception.
+                foreach (IPhotoObserver l in tileObservers)
+                {
+                    l.ShiftAfterRemoval(flag);
+                }
+            }
+        }
+
+        public void NotifyTileUpdated(Guid id, string fileName)
+        {
+            if (tileObservers.Count > 0)
+            {
+                foreach (IPhotoObserver l in tileObservers)
+                {
+                    l.UpdateImageForRequest(id, fileName);
+                }
+            }
+        }
+
+        public void NotifyFolderObservers(string GUID)
+        {
+            if (folderObservers.Count > 0)
+            {
+                foreach (IFolderObserver l in folderObservers)
+                {
+                    l.OnOtherSelected(GUID);
+                }
+                // The pending tile is removed only after the broadcast, so it is still notified
+                // this time.
+                if (pendingTile != null)
+                {
+                    folderObservers.Remove(pendingTile);
+                    pendingTile = null;
+                }
+            }
+        }
+
+        public void DisableReloadIfEmpty()
+        {
+            // Only turns the button off; EnableReloadButton turns it back on.
+            if (tileGrid.Children.Count == 0)
+            {
+                reloadButton.IsEnabled = false;
+            }
+        }
+
+        public void EnableReloadButton()
+        {
+            reloadButton.IsEnabled = true;
+        }
+
+        public void SetBusy(bool busy)
+        {
+        }
+
+        private delegate void AddTileDelegate(Grid grid, CellKind kind, PhotoItem item, int index, int count, int row, int column);
+        private delegate void AddDefinitionDelegate(Grid grid, GridAxis axis);
+        private delegate void ClearGridDelegate(Grid grid);
+        private delegate void SetSpinnerDelegate(EmptyPanel panel);
+        private delegate void AddTilesDelegate(Grid grid, List<SelectableItemControl> tiles);
+        private delegate void ToggleBordersDelegate(Border destinationBorder, Border shownBorder);
+        private delegate void SetLabelDelegate(Label label, string content);
+    }
+}

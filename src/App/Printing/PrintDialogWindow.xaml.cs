@@ -1,0 +1,604 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using IXRIVEX.Auxiliar.Controllers;
+using System.Drawing.Printing;
+
+namespace App.Printing {
+    /// <summary>
+    /// Lógica de interacción para PrintDialogWindow.xaml
+    /// </summary>
+    public sealed partial class PrintDialogWindow : Window {
+        //Nombre de la carpeta
+        private string FolderName { get; set; }
+        //Texto de la acción de la ventana
+        private string CurrentLabel;
+        /// <summary>
+        /// Clase que contiene la información de la tarea
+        /// </summary>
+        private PrintJobSettings JobSettings;
+        //Modos de la ventana del diálogo
+        private DialogMode DialogMode { get; set; }
+        //Panel de impresoras que se refresca al guardar
+        private PrinterPanel Panel { get; set; }
+        //Indica si hay algún cambio que provenga de la opción personalizado de tamaño
+        private bool IsFromCustomService = false;
+        //Permite indicar si el cambios de personalizado a otro en el tamaño se activa o no
+        private bool AllowCustomServiceChange = true;
+
+        /// <summary>
+        /// Constructor del Add Dialog
+        /// </summary>
+        public PrintDialogWindow(PrinterPanel Panel, DialogMode DialogMode, PrintJobSettings JobSettings) {
+            this.Panel = Panel;
+            this.DialogMode = DialogMode;
+            SetJobSettings(JobSettings);
+            this.FolderName = string.Empty;
+            this.IsFromCustomService = false;
+
+            InitializeComponent();
+            DataContext = this;
+
+            switch (this.DialogMode) {
+                case DialogMode.Add:
+                    // In add mode, changing printer refills the paper list. The handler is
+                    // attached before LoadPrinters so that selecting the first printer fills the
+                    // papers.
+                    this.PrinterComboBox.SelectionChanged += PrinterBox_SelectionChanged;
+                    SetCurrentLabel(LocalizedStrings.Get(-108791864));
+                    break;
+                case DialogMode.Edit:
+                    SetCurrentLabel(LocalizedStrings.Get(-108791835));
+                    this.PrinterComboBox.Visibility = Visibility.Hidden;
+                    // In edit mode the fields are filled and the handlers attached before the
+                    // printer list is loaded, so selecting the current printer while loading
+                    // already goes through those handlers.
+                    RefreshFromSettings();
+                    break;
+            }
+
+            LoadPrinters();
+            // From here on, ChangeContentFromCustomOption only rebuilds on a real change of mode.
+            AllowCustomServiceChange = false;
+        }
+
+        public string GetCurrentLabel() {
+            return CurrentLabel;
+        }
+
+        public void SetCurrentLabel(string Label) {
+            CurrentLabel = Label;
+        }
+
+        public PrintJobSettings GetJobSettings() {
+            return JobSettings;
+        }
+
+        public void SetJobSettings(PrintJobSettings Settings) {
+            JobSettings = Settings;
+        }
+
+        /// <summary>
+        /// Rellena los datos de la ventana con los proporcionados por la tarea
+        /// </summary>
+        public void LoadPrinters() {
+            PrinterInfo Data = null;
+            string FallbackPaperName = GetJobSettings().GetPaperName();
+
+            //Rellenar el desplegable de las impresoras
+            foreach (PrinterInfo Printer in PrinterCatalog.GetInstalledPrinters()) {
+                PrinterComboBox.Items.Add(Printer.GetPrinterName());
+                if (DialogMode == DialogMode.Edit && Printer.GetPrinterName().Equals(GetJobSettings().GetDestination())) {
+                    Data = Printer;
+                    PrinterComboBox.SelectedItem = Data.GetPrinterName();
+                }
+            }
+            if (DialogMode == DialogMode.Add) {
+                // In add mode the first installed printer is selected. With no printers installed,
+                // the following SelectedItem.ToString() throws.
+                PrinterComboBox.SelectedIndex = 0;
+            }
+            //Intentar coger los datos de la impresora a la que se quiere añadir las instrucciones
+            Data = DialogMode == DialogMode.Add ? PrinterCatalog.GetPrinter(PrinterComboBox.SelectedItem.ToString()) : Data;
+
+            // A new service starts on the printer's current paper. An edited one keeps the paper
+            // it had saved.
+            string Fallback = DialogMode == DialogMode.Add ? Data.GetPaperSize().PaperName : FallbackPaperName;
+
+            if (PaperComboBox.Items.Count <= 0) {
+                if (Data != null) {
+                    foreach (PaperSize Size in Data.GetPaperSizes()) {
+                        PaperComboBox.Items.Add(Size.PaperName);
+                        if (Size.PaperName.Equals(Fallback)) {
+                            PaperComboBox.SelectedItem = Size.PaperName;
+                        }
+                    }
+                }
+            } else {
+                // When the paper list is already filled, only the saved paper is reselected, and
+                // only if that printer offers it.
+                if (PaperComboBox.Items.Contains(FallbackPaperName ?? string.Empty)) {
+                    PaperComboBox.SelectedItem = FallbackPaperName ?? string.Empty;
+                }
+            }
+            if (FolderComboBox.Items.Count <= 0) {
+                LoadFolderSizes();
+            }
+
+            // The same-size option is chosen when the source and output size texts match. This
+            // also fills the size box for that option.
+            SetSizeOption(GetJobSettings().GetSourceSize().SizeText == GetJobSettings().GetOutputSize().SizeText);
+
+            // ComboBox de FitTo
+            PaperKindComboBox.Items.Add(LanguageContext.GetInstance().Translate("dialog_fit_page"));
+            PaperKindComboBox.Items.Add(LanguageContext.GetInstance().Translate("dialog_fit_multipage"));
+            PaperKindComboBox.Items.Add(LanguageContext.GetInstance().Translate("dialog_fit_custom"));
+            PaperKindComboBox.SelectedItem = GetFitToString(GetJobSettings().GetPaperKind());
+            // FitToBox_SelectionChanged is attached after the saved fit mode is selected, so
+            // loading does not write it back.
+            PaperKindComboBox.SelectionChanged += FitToBox_SelectionChanged;
+        }
+
+        /// <summary>
+        /// Marca la opción de tamaño igual al original o la de tamaño de salida
+        /// </summary>
+        private void SetSizeOption(bool IsSameSize) {
+            if (IsSameSize) {
+                InstantRadioButton.IsChecked = true;
+            } else {
+                BatchRadioButton.IsChecked = true;
+            }
+            ChangeContentFromCustomOption(IsSameSize);
+        }
+
+        /// <summary>
+        /// Rellena el desplegable de la carpeta con los tamaños guardados
+        /// </summary>
+        private void LoadFolderSizes() {
+            foreach (PaperConfig Size in ServicesController.Controller.GetSizes().Values) {
+                FolderComboBox.Items.Add(Size.SizeText);
+            }
+            if (GetJobSettings() == null) { return; }
+            FolderComboBox.SelectedItem = GetJobSettings().GetOutputSize().SizeText;
+        }
+
+        /// <summary>
+        /// Añade un tamaño al desplegable de tamaño y lo selecciona
+        /// </summary>
+        internal void AddSizeEntry(PaperConfig Size) {
+            SizeComboBox.Items.Add(Size.SizeText);
+            SizeComboBox.SelectedIndex = SizeComboBox.Items.IndexOf(Size.SizeText);
+        }
+
+        /// <summary>
+        /// Rellena el desplegable de tamaño con los tamaños disponibles
+        /// </summary>
+        private void PopulateSizeBox() {
+            foreach (string Size in ServicesController.Controller.GetSizeOrder()) {
+                SizeComboBox.Items.Add(Size);
+            }
+            SizeComboBox.SelectedIndex = 0;
+
+            if (GetJobSettings() == null) { return; }
+            if (GetJobSettings().GetOutputSize() != null && ServicesController.Controller.GetSizes().Contains(GetJobSettings().GetOutputSize().SizeText)) {
+                SizeComboBox.SelectedItem = GetJobSettings().GetOutputSize().SizeText;
+            }
+
+            // TargetBox_Changed is attached only after the preset selection, so filling the list
+            // does not overwrite the output size. Each call adds it once more, and UpdateSizeBox
+            // removes one copy.
+            SizeComboBox.SelectionChanged += TargetBox_Changed;
+        }
+
+        /// <summary>
+        /// Cuando se cambia el seleccionado del desplegable de tamaño se guarda el nuevo tamaño seleccionado
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void TargetBox_Changed(object sender, SelectionChangedEventArgs e) {
+            // Outside the custom mode the output size follows the selected saved size. In the
+            // custom mode it is the source size.
+            if (!IsFromCustomService) {
+                GetJobSettings().SetOutputSize(ServicesController.Controller.GetSize(GetPaperSize()));
+                return;
+            }
+            GetJobSettings().SetOutputSize(GetJobSettings().GetSourceSize());
+        }
+
+        public void RefreshFromSettings() {
+            //Rellenar el textbox del nombre
+            NameTextBox.Text = GetJobSettings().GetName();
+            FolderName = GetJobSettings().GetDestination();
+            //Rellenar el label de la carpeta de salida
+            FolderLabel.Content = GetFolderName(FolderName);
+            OutputIsPrinter(GetJobSettings().GetOutputTarget());
+        }
+
+        /// <summary>
+        /// Cambia las pestañas visibles de la interfaz según el modo de la instrucción
+        /// </summary>
+        /// <param name="Target"></param>
+        private void OutputIsPrinter(OutputTarget Target) {
+            switch (Target) {
+                case OutputTarget.Impresora:
+                    PrinterComboBox.Visibility = Visibility.Visible;
+                    PaperComboBox.Visibility = Visibility.Visible;
+                    NameTextBox.TextChanged += OutputTextBox_Changed;
+                    PrinterComboBox.SelectionChanged += PrinterBox_SelectionChanged;
+                    PaperComboBox.SelectionChanged += PaperSizeBox_SelectionChanged;
+                    break;
+                case OutputTarget.Carpeta:
+                    PrinterComboBox.Visibility = Visibility.Hidden;
+                    PaperComboBox.Visibility = Visibility.Hidden;
+                    PrinterGrid.Visibility = Visibility.Visible;
+                    FolderGrid.Visibility = Visibility.Visible;
+                    FolderComboBox.SelectionChanged += ChooseFolder;
+                    break;
+            }
+            // Handlers are added here on top of any attached earlier. Calling this twice would
+            // make each change run twice.
+            SizeComboBox.SelectionChanged += PaperBox_SelectionChanged;
+        }
+
+        private void OutputTextBox_Changed(object sender, TextChangedEventArgs e) {
+            GetJobSettings().SetName(NameTextBox.Text);
+        }
+
+        private void PrinterBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
+            PrinterSettings Data = new PrinterSettings();
+            Data.PrinterName = PrinterComboBox.SelectedItem.ToString();
+            PaperComboBox.Items.Clear();
+
+            bool first = true;
+            foreach (PaperSize Size in Data.PaperSizes) {
+                PaperComboBox.Items.Add(Size.PaperName);
+                if (first) {
+                    PaperComboBox.SelectedItem = Size.PaperName;
+                    first = false;
+                }
+            }
+
+            if (DialogMode == DialogMode.Edit) {
+                GetJobSettings().SetDestination(PrinterComboBox.SelectedItem.ToString());
+                GetJobSettings().SetPaperName(PaperComboBox.SelectedItem.ToString());
+            }
+        }
+
+        private void ChooseFolder(object sender, SelectionChangedEventArgs e) {
+            GetJobSettings().SetPaperName(FolderComboBox.SelectedItem.ToString());
+            GetJobSettings().SetSourceSize(ServicesController.Controller.GetSize(GetJobSettings().GetPaperName()));
+            UpdateSizeBox();
+        }
+
+        private void PaperSizeBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
+            try {
+                GetJobSettings().SetPaperName(PaperComboBox.SelectedItem.ToString());
+                // The source size is measured in millimetres on the destination printer. If the
+                // lookup fails, the exception is swallowed and the earlier source size stays.
+                GetJobSettings().SetSourceSize(new PaperConfig(PrinterCatalog.GetPrinter(GetJobSettings().GetDestination()).GetPaperDimensionsMm(GetJobSettings().GetPaperName())));
+
+                if (IsFromCustomService) {
+                    UpdateSizeBox();
+                }
+            } catch (Exception) { }
+        }
+
+        private void PaperBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
+            try {
+                if (IsFromCustomService) {
+                    GetJobSettings().SetOutputPaperName(PaperComboBox.SelectedItem.ToString());
+                    // A new service takes its output size from the saved sizes. An edited one
+                    // measures the paper on its printer.
+                    GetJobSettings().SetOutputSize(DialogMode == DialogMode.Add ? ServicesController.Controller.GetSize(GetJobSettings().GetOutputPaperName()) : new PaperConfig(PrinterCatalog.GetPrinter(GetJobSettings().GetDestination()).GetPaperDimensionsMm(GetJobSettings().GetOutputPaperName())));
+                }
+            } catch (Exception) {
+            }
+        }
+
+        private void FitToBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
+            GetJobSettings().SetPaperKind(GetPaperKind((string)PaperKindComboBox.SelectedItem));
+        }
+
+        private void Cancel_Clicked(object sender, RoutedEventArgs e) {
+            Window.GetWindow(this).Close();
+        }
+
+        /// <summary>
+        /// Obtenemos la carpeta de entrada y si se ha seleccionado alguna, rellena los datos necesarios
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void BrowseInput_Clicked(object sender, RoutedEventArgs e) {
+            System.Windows.Forms.FolderBrowserDialog dialog = new System.Windows.Forms.FolderBrowserDialog();
+            // The path is used only when one was actually chosen. An empty SelectedPath leaves the
+            // destination as it was.
+            if (dialog.ShowDialog().ToString() != string.Empty && dialog.SelectedPath != string.Empty) {
+                FolderName = dialog.SelectedPath;
+                FolderLabel.Content = GetFolderName(dialog.SelectedPath);
+                GetJobSettings().SetDestination(FolderName);
+            }
+        }
+
+        private void FolderBrowserBtn_Clicked(object sender, RoutedEventArgs e) {
+            new SizeEditorWindow(this) { Owner = Window.GetWindow(this) }.ShowDialog();
+        }
+
+        //Escoge entre usar el tamaño original o el tamaño de salida
+        private void FType_Changed(object sender, RoutedEventArgs e) {
+            if (sender.GetType() != typeof(RadioButton)) {
+                return;
+            }
+            RadioButton GoButton = (RadioButton)sender;
+            // Only the buttons with these names switch the mode. Any other sender is ignored.
+            switch (GoButton.Name) {
+                case "isFixedSize":
+                    ChangeContentFromCustomOption(true);
+                    break;
+                case "isSerialOption":
+                    ChangeContentFromCustomOption(false);
+                    break;
+            }
+        }
+
+        //Traducir la ruta a algo útil para el usuario
+        private string GetFolderName(string folderPath) {
+            // Paths are shortened for the label. "C:\a\b\c" becomes "/ ... /b/c". If that is
+            // longer than 31 characters, only the last folder is kept. A path with two parts or
+            // fewer shows only its first part.
+            string[] Temp = folderPath.Replace('\\', '/').Split(new char[] { '/' });
+            string FolderText = Temp.Length > 2 ? "/ ... /" + Temp[Temp.Length - 2] + '/' + Temp[Temp.Length - 1] : Temp[0];
+            if (FolderText.Length <= 31) {
+                return FolderText;
+            }
+            return "/ ... /" + Temp[Temp.Length - 1];
+        }
+
+        //Genera una nueva tarea con los datos de la ventana
+        public PrintJobSettings BuildJobSettings() {
+            string Name = NameTextBox.Text;
+            string Printer = SaveInput(OutputTarget.Impresora);
+            string Paper = GetSelectedInSizeBox(OutputTarget.Impresora);
+            string Size = GetPaperSize();
+            PaperConfig SourceSize = new PaperConfig(PrinterCatalog.GetPrinter(Printer).GetPaperDimensionsMm(Paper));
+            PaperConfig OutputSize = ServicesController.Controller.GetSize(Size);
+            // A new service always targets a printer, uses both cache modes and uses multipage
+            // fit, whatever the fit box shows. The name is passed twice.
+            PrintJobSettings Settings = new PrintJobSettings(Name, Name, App.Printing.CacheMode.Ambos, OutputTarget.Impresora, Printer, Paper, Size, SourceSize, OutputSize, PaperKind.MultiPage);
+            Settings.SetInstantTemplates(JobFactory.LoadDefaultTemplates(App.Printing.CacheMode.Instantanea));
+            Settings.SetBatchTemplates(JobFactory.LoadDefaultTemplates(App.Printing.CacheMode.Lote));
+            return Settings;
+        }
+
+        /// <summary>
+        /// Devolvemos el seleccionado del desplegable de impresora si el modo es impresora, o la carpeta si el modo es carpeta
+        /// </summary>
+        /// <param name="v"></param>
+        /// <returns></returns>
+        private string SaveInput(OutputTarget v) {
+            switch (v) {
+                case OutputTarget.Impresora:
+                    return PrinterComboBox.SelectedValue.ToString();
+                case OutputTarget.Carpeta:
+                    return FolderName;
+            }
+            return string.Empty;
+        }
+
+        /// <summary>
+        /// Segun el modo de salida
+        /// -Si el modo es impresora retornamos el seleccionado del desplegable de papel
+        /// -Si es carpeta retornamos el seleccionado del desplegable de la carpeta
+        /// </summary>
+        /// <param name="v"></param>
+        /// <returns></returns>
+        private string GetSelectedInSizeBox(OutputTarget v) {
+            switch (v) {
+                case OutputTarget.Impresora:
+                    return PaperComboBox.SelectedValue.ToString();
+                case OutputTarget.Carpeta:
+                    return FolderComboBox.SelectedValue.ToString();
+            }
+            return string.Empty;
+        }
+
+        private string GetPaperSize() {
+            return SizeComboBox.SelectedValue.ToString();
+        }
+
+        /// <summary>
+        /// Cambia el contenido del desplegable de la ventana hacia la opción personalizada o hacia otra según el parámetro esCustom
+        /// </summary>
+        /// <param name="EsCustom"></param>
+        private void ChangeContentFromCustomOption(bool EsCustom) {
+            try {
+                // During construction every call goes through so the controls get their first
+                // state. After the constructor clears AllowCustomServiceChange, the box is rebuilt
+                // only when the mode really changes.
+                if (AllowCustomServiceChange || IsFromCustomService != EsCustom) {
+                    IsFromCustomService = EsCustom;
+                    if (EsCustom) {
+                        UpdateSizeBox();
+                        ManageSizesButton.IsEnabled = false;
+                        SizeComboBox.IsEnabled = false;
+                        PaperKindComboBox.IsEnabled = false;
+                    } else {
+                        // The size list is cleared first because PopulateSizeBox only appends.
+                        // Without the clear, every switch back from the custom mode would add the
+                        // sizes again.
+                        SizeComboBox.Items.Clear();
+                        PopulateSizeBox();
+                        ManageSizesButton.IsEnabled = true;
+                        SizeComboBox.IsEnabled = true;
+                        PaperKindComboBox.IsEnabled = true;
+                    }
+                }
+            } catch (Exception exception) {
+                Analytics.LogException(typeof(PrintDialogWindow), string.Empty, exception);
+            }
+        }
+
+        /// <summary>
+        /// Actualiza el desplegable de tamaño para mostrar solo el tamaño del papel de origen
+        /// </summary>
+        private void UpdateSizeBox() {
+            try {
+                SizeComboBox.Items.Clear();
+                OutputTarget Type = GetJobSettings() != null ? GetJobSettings().GetOutputTarget() : OutputTarget.Impresora;
+                string Fallback = GetSelectedInSizeBox(Type);
+                SizeComboBox.Items.Add(Fallback);
+                SizeComboBox.SelectedIndex = 0;
+                // Here the size box holds only the source paper, so its selection must not write
+                // an output size from the saved sizes.
+                SizeComboBox.SelectionChanged -= TargetBox_Changed;
+            } catch (Exception exception) {
+                Analytics.LogException(typeof(PrintDialogWindow), string.Empty, exception);
+            }
+        }
+
+        private void ChooseFolder_Clicked(object sender, RoutedEventArgs e) {
+            // The fit check runs first, and it may switch the output to its turned form before the
+            // service is saved.
+            if (SizeExceedsPaper()) {
+                Dialogs.ShowNumberedDialog(21);
+                return;
+            }
+            switch (DialogMode) {
+                //Si estamos añadiendo una nueva instrucción
+                case DialogMode.Add:
+                    PrintJobSettings newSettings = BuildJobSettings();
+                    //Si la instrucción ya estaba añadida anteriormente devolvemos un mensaje de error
+                    if (ServicesController.Controller.GetService(newSettings.GetName()) != null) {
+                        Dialogs.ShowNumberedDialog(11);
+                        return;
+                    }
+                    ServicesController.Controller.AddService(newSettings);
+                    Panel.Reload();
+                    break;
+                case DialogMode.Edit:
+                    ServicesController.Controller.UpdateService(GetJobSettings());
+                    Panel.NotifyStatus(GetJobSettings().GetIdentifier());
+                    break;
+            }
+            Analytics.LogAction(LocalizedStrings.Get(-108791965) + NameTextBox.Text, this);
+            Window.GetWindow(this).Close();
+        }
+
+        private void DeleteService_Clicked(object sender, RoutedEventArgs e) {
+            if (DialogMode == DialogMode.Add) {
+                return;
+            }
+            // For a default service a notice is shown, but deletion still goes on to the
+            // confirmation.
+            if (DefaultPrintSize()) {
+                Dialogs.ShowNumberedDialog(12);
+            }
+            if (MessageBox.Show(LocalizedStrings.Get(-108792057) + GetJobSettings().GetName() + LocalizedStrings.Get(-108802824), LocalizedStrings.Get(-108792030), MessageBoxButton.YesNo)
+                == MessageBoxResult.Yes) {
+                ServicesController.Controller.RemoveService(GetJobSettings());
+                Panel.Reload();
+                Window.GetWindow(this).Close();
+            }
+        }
+
+        /// <summary>
+        /// Indica si la tarea es uno de los servicios por defecto
+        /// </summary>
+        /// <returns></returns>
+        private bool DefaultPrintSize() {
+            LocalBBDDConnection c = new LocalBBDDConnection();
+            string DefaultSize = AppSettings.GetInstance().GetValue("DEFAULT_PRINT_SIZE_NAME");
+            string DefaultService = AppSettings.GetInstance().GetValue("DEFAULT_SERVICE_NAME");
+            // A service counts as default when its name equals either configured name, compared by
+            // exact text.
+            return GetJobSettings().GetName().Equals(DefaultSize) || GetJobSettings().GetName().Equals(DefaultService);
+        }
+
+        /// <summary>
+        /// Comprueba si el tamaño de salida cabe en el papel, girándolo si solo cabe girado
+        /// </summary>
+        /// <returns></returns>
+        private bool SizeExceedsPaper() {
+            PaperConfig OutputSize, SourceSize;
+            bool Exceeds = false;
+            PaperConfig RotatedSize;
+            string SourcePaper = GetSelectedInSizeBox(GetJobSettings() != null ? GetJobSettings().GetOutputTarget() : OutputTarget.Impresora);
+            string NewSize = GetPaperSize();
+            // When the chosen size has the same text as the source paper, nothing is measured and
+            // the size counts as fitting.
+            if (SourcePaper == NewSize) {
+                return Exceeds;
+            }
+            SourceSize = new PaperConfig(PrinterCatalog.GetPrinter(SaveInput(OutputTarget.Impresora)).GetPaperDimensionsInUnit(SourcePaper, GetJobSettings().GetPaperKind()));
+            OutputSize = ServicesController.Controller.GetSize(NewSize);
+            // The output fits as is when both sides are within the paper. If not, it is tried
+            // turned a quarter: its width against the paper height and its height against the
+            // paper width. Only when neither way fits is the size refused.
+            if (OutputSize.Width > SourceSize.Width || OutputSize.Height > SourceSize.Height) {
+                if (OutputSize.Width <= SourceSize.Height && OutputSize.Height <= SourceSize.Width) {
+                    // The turned size swaps width and height and is named from them divided by 10.
+                    // For a 100 by 150 output this gives the text "15 x 10", with width 150 and
+                    // height 100.
+                    RotatedSize = new PaperConfig((OutputSize.Height / 10d).ToString() + " x " + (OutputSize.Width / 10d).ToString(), OutputSize.Height, OutputSize.Width);
+                    // Names are compared by size text, so a turned size already saved is reused
+                    // instead of being added twice. After an add, the saved sizes are re-sorted.
+                    if (!Exists(RotatedSize)) {
+                        ServicesController.Controller.AddSize(RotatedSize);
+                        ServicesController.Controller.OrderSizes();
+                    }
+                    // Here the check writes to the settings: the turned size replaces the output
+                    // size before saving.
+                    GetJobSettings().SetOutputSize(RotatedSize);
+                } else {
+                    Exceeds = true;
+                }
+            }
+            return Exceeds;
+        }
+
+        //Retorna el texto para el tipo de ajuste
+        static string GetFitToString(PaperKind fitType) {
+            switch (fitType) {
+                case PaperKind.False:
+                    return LanguageContext.GetInstance().Translate("dialog_fit_custom");
+                case PaperKind.Page:
+                    return LanguageContext.GetInstance().Translate("dialog_fit_page");
+            }
+            return LanguageContext.GetInstance().Translate("dialog_fit_multipage");
+        }
+
+        //Convierte una cadena en el tipo de ajuste
+        private PaperKind GetPaperKind(string src) {
+            if (src == LanguageContext.GetInstance().Translate("dialog_fit_custom")) {
+                return PaperKind.False;
+            }
+            if (src == LanguageContext.GetInstance().Translate("dialog_fit_page")) {
+                return PaperKind.Page;
+            }
+            return PaperKind.MultiPage;
+        }
+
+        private void PaperKindComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
+        }
+
+        private void SizeComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
+        }
+
+        private bool Exists(PaperConfig Size) {
+            foreach (object iterator in ServicesController.Controller.GetSizes().Values) {
+                // Sizes are matched by their text alone. Width and height are not compared.
+                if (((PaperConfig)iterator).SizeText == Size.SizeText) {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        private void NameTextBox_TextChanged(object sender, TextChangedEventArgs e) {
+        }
+
+        private void BatchRadioButton_Checked(object sender, RoutedEventArgs e) {
+        }
+    }
+}

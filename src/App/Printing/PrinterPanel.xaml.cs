@@ -1,0 +1,300 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing.Printing;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using IXRIVEX.Auxiliar.Controllers;
+
+namespace App.Printing
+{
+	/// <summary>
+	/// Lógica de interacción para PrinterPanel.xaml
+	/// </summary>
+	public sealed partial class PrinterPanel : UserControl
+	{
+		public List<IServiceItem> serviceItems = new List<IServiceItem>();
+
+		public PrinterPanel()
+		{
+			InitializeComponent();
+			LoadPrinters();
+			LoadServices();
+			printerComboBox.SelectionChanged += OnPrinterChanged;
+		}
+
+		private void LoadServices()
+		{
+			UiHelper.ClearGrid(serviceGrid);
+			Hashtable allServices = ServicesController.Controller.GetAllServices();
+			if (allServices == null)
+			{
+				return;
+			}
+			// Same layout rule as the selection window: the returned column count decides when a
+			// row wraps.
+			int num2 = UiHelper.BuildGridDefinitions(allServices.Count, serviceGrid, NumericDefaults.LevelStep, 2);
+			int num3 = 0;
+			int num4 = 0;
+			foreach (PrintJob value in allServices.Values)
+			{
+				PrinterItemControl item = new PrinterItemControl(this, value, num3, num4);
+				Grid.SetRow(item, num4);
+				Grid.SetColumn(item, num3);
+				item.Margin = new Thickness(10.0);
+				serviceGrid.Children.Add(item);
+				serviceItems.Add(item);
+				num3++;
+				if (num3 == num2)
+				{
+					num3 = 0;
+					num4++;
+				}
+			}
+		}
+
+		private void OnAddServiceClick(object sender, RoutedEventArgs e)
+		{
+			new PrintDialogWindow(this, DialogMode.New, new PrintJob())
+			{
+				Owner = Window.GetWindow(this)
+			}.ShowDialog();
+		}
+
+		public void Refresh()
+		{
+		}
+
+		public void Reload()
+		{
+			LoadServices();
+		}
+
+		private void LoadPrinters()
+		{
+			foreach (PaperSizeInfo item in PaperCatalog.GetAll())
+			{
+				printerComboBox.Items.Add(item.GetPrinterName());
+			}
+		}
+
+		/// <summary>
+		/// Paper names are read from the installed printer's own settings, not from the catalogue
+		/// used to fill the printer list.
+		/// </summary>
+		private void OnPrinterChanged(object sender, SelectionChangedEventArgs e)
+		{
+			PrinterSettings printerSettings = new PrinterSettings();
+			printerSettings.PrinterName = printerComboBox.SelectedItem.ToString();
+			paperSizeList.Items.Clear();
+			foreach (System.Drawing.Printing.PaperSize paperSize in printerSettings.PaperSizes)
+			{
+				paperSizeList.Items.Add(paperSize.PaperName);
+			}
+		}
+
+		private void OnPrintClick(object sender, RoutedEventArgs e)
+		{
+			PrintContext context = new PrintContext();
+			context.owner = this;
+			context.settings = new PrinterSettings();
+			context.settings.PrinterName = printerComboBox.SelectedItem.ToString();
+			// Grid size and item count are captured here on the UI thread because the worker
+			// thread must not read the grid itself.
+			context.itemCount = serviceGrid.Children.Count;
+			context.rowCount = serviceGrid.RowDefinitions.Count;
+			context.columnCount = serviceGrid.ColumnDefinitions.Count;
+			context.names = GetSelectedPaperNames();
+			Thread thread = new Thread(new ThreadStart(context.Run));
+			thread.Start();
+			AppHelper.LogInfo(StringResources.Get(-108795819), this);
+			OnPrintStarted();
+		}
+
+		private void CreatePrinterServices(Grid grid, PrinterSettings printerSettings, List<string> paperNames, int itemCount, int rowCount, int columnCount)
+		{
+			try
+			{
+				// Marking the thread as background lets the application exit without waiting for
+				// service creation.
+				Thread.CurrentThread.IsBackground = true;
+				// The overlay is toggled, not set, so the toggle at the end or in the catch must
+				// run exactly once to hide it again.
+				Dispatcher.BeginInvoke(new ToggleBusyHandler(ToggleOverlay), new object[1] { busyOverlay });
+				int value = 0;
+				foreach (System.Drawing.Printing.PaperSize paperSize in printerSettings.PaperSizes)
+				{
+					if (!paperNames.Contains(paperSize.PaperName))
+					{
+						continue;
+					}
+					value++;
+					// A timestamp is added to the name so repeated runs for the same printer and
+					// paper create distinct services.
+					string text = DateTime.Now.ToString(StringResources.Get(-108795795));
+					PrintJob printJob = new PrintJob(printerSettings.PrinterName + StringResources.Get(-108799485) + paperSize.PaperName + StringResources.Get(-108799485) + text, printerSettings.PrinterName + StringResources.Get(-108799485) + paperSize.PaperName, PrintMode.Instantanea, DeviceKind.Impresora, printerSettings.PrinterName, paperSize.PaperName, paperSize.PaperName, new PaperSize2(PaperCatalog.Get(printerSettings.PrinterName).GetPaperDimensionsMm(paperSize.PaperName)), new PaperSize2(PaperCatalog.Get(printerSettings.PrinterName).GetPaperDimensionsMm(paperSize.PaperName)));
+					ServicesController.Controller.AddService(printJob);
+					// Cells are numbered from 1 after the existing items. With 6 columns and 4
+					// existing items, the second new service is cell 6: row 6/6 = 1, minus 1
+					// because it divides evenly, so row 0.
+					int num = itemCount + value;
+					int row = num / columnCount;
+					if (num % columnCount == 0)
+					{
+						row--;
+					}
+					// When the computed row is past the grid, a row is added on the UI thread and
+					// counted locally so later items see it.
+					if (row >= rowCount)
+					{
+						Dispatcher.BeginInvoke(new AddGridTrackHandler(AddGridTrack), new object[2] { grid, GridAxis.Row });
+						rowCount++;
+					}
+					// The column is the cell number's position in its row, counted from 0; a
+					// remainder of 0 means the last column, written here as 5, which assumes a
+					// six-column grid.
+					int column = num % columnCount;
+					if (column == 0)
+					{
+						column = 5;
+					}
+					else
+					{
+						column--;
+					}
+					// All grid changes go through the Dispatcher because only the UI thread can
+					// touch the controls.
+					Dispatcher.BeginInvoke(new AddServiceCellHandler(AddServiceCell), new object[5] { grid, CellKind.ServiceDisplayer, printJob, row, column });
+				}
+				Dispatcher.BeginInvoke(new ToggleBusyHandler(ToggleOverlay), new object[1] { busyOverlay });
+			}
+			catch (Exception e)
+			{
+				AppHelper.LogError(typeof(PrinterPanel), StringResources.Get(-108795897) + printerSettings.PrinterName, e);
+				Dispatcher.BeginInvoke(new ToggleBusyHandler(ToggleOverlay), new object[1] { busyOverlay });
+			}
+		}
+
+		private void ToggleOverlay(EmptyPanel overlay)
+		{
+			if (overlay.Visibility == Visibility.Hidden)
+			{
+				overlay.Visibility = Visibility.Visible;
+			}
+			else
+			{
+				overlay.Visibility = Visibility.Hidden;
+			}
+		}
+
+		private void AddServiceCell(Grid grid, CellKind kind, PrintJob printJob, int row, int column)
+		{
+			if (kind == CellKind.ServiceDisplayer)
+			{
+				PrinterItemControl item = new PrinterItemControl(this, printJob, column, row);
+				Grid.SetRow(item, row);
+				Grid.SetColumn(item, column);
+				item.Margin = new Thickness(10.0);
+				serviceGrid.Children.Add(item);
+				serviceItems.Add(item);
+			}
+		}
+
+		private void AddGridTrack(Grid grid, GridAxis axis)
+		{
+			switch (axis)
+			{
+			case GridAxis.Column:
+				grid.ColumnDefinitions.Add(new ColumnDefinition());
+				break;
+			case GridAxis.Row:
+				grid.RowDefinitions.Add(new RowDefinition());
+				break;
+			}
+		}
+
+		/// <summary>
+		/// Removes the card from the grid, the notification list and the stored services, in that
+		/// order.
+		/// </summary>
+		internal void RemoveServiceItem(PrinterItemControl item)
+		{
+			serviceGrid.Children.Remove(item);
+			serviceItems.Remove(item);
+			ServicesController.Controller.RemoveService(item.GetPrintJob().GetId());
+		}
+
+		/// <summary>
+		/// These notifications broadcast to every service item; each item decides whether the id or
+		/// value concerns it.
+		/// </summary>
+		internal void NotifyServiceSelected(string id)
+		{
+			if (serviceItems.Count > 0)
+			{
+				foreach (IServiceItem item in serviceItems)
+				{
+					item.OnServiceSelected(id);
+				}
+				AppHelper.LogInfo(StringResources.Get(-108795858), this);
+			}
+		}
+
+		internal void NotifyServiceRemoved(string id)
+		{
+			if (serviceItems.Count > 0)
+			{
+				foreach (IServiceItem item in serviceItems)
+				{
+					item.OnServiceRemoved(id);
+				}
+				AppHelper.LogInfo(StringResources.Get(-108795428), this);
+			}
+		}
+
+		internal void NotifyProgress(int progress)
+		{
+			if (serviceItems.Count > 0)
+			{
+				foreach (IServiceItem item in serviceItems)
+				{
+					item.OnProgress(progress);
+				}
+				AppHelper.LogInfo(StringResources.Get(-108795506), this);
+			}
+		}
+
+		internal void NotifyStatus(string status)
+		{
+			if (serviceItems.Count > 0)
+			{
+				foreach (IServiceItem item in serviceItems)
+				{
+					item.OnStatus(status);
+				}
+			}
+		}
+
+		private sealed partial class PrintContext
+		{
+			public PrinterPanel owner;
+
+			public PrinterSettings settings;
+
+			public List<string> names;
+
+			public int itemCount;
+
+			public int rowCount;
+
+			public int columnCount;
+		}
+
+		private delegate void AddServiceCellHandler(Grid grid, CellKind kind, PrintJob printJob, int row, int column);
+
+		private delegate void AddGridTrackHandler(Grid grid, GridAxis axis);
+
+		private delegate void ToggleBusyHandler(EmptyPanel overlay);
+	}
+}

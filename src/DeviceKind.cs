@@ -1,0 +1,6 @@
+/// <summary>
+/// Members number from zero by position; append new kinds at end.
+/// </summary>
+public enum DeviceKind {
+    Impresora, Carpeta
+}

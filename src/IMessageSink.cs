@@ -1,0 +1,8 @@
+using IXRIVEX.Auxiliar.Controllers;
+
+/// <summary>
+/// Single-method sink taking one text message, returning nothing.
+/// </summary>
+public interface IMessageSink {
+    void Write(string message);
+}

@@ -1,0 +1,866 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using System.Xml;
+using IXRIVEX.Auxiliar.Controllers;
+
+sealed class LayoutStore
+{
+    private string rootName = StringResources.la(-108802303);
+    private string baseFolder = StringResources.la(-108802283);
+    private string currentDirectory = Environment.CurrentDirectory;
+    private string pagesFilePath, templatesFilePath, sizesFilePath;
+    private string templatesFileName = StringResources.la(-108802269);
+    private string pagesFileName = StringResources.la(-108805946);
+    private string sizesFileName = StringResources.la(-108805914);
+    private string defaultConfigFile = StringResources.la(-108805902);
+    private string settingsFile = StringResources.la(-108806002);
+    private Hashtable pagesCache, sizesCache;
+    private XmlDocument document;
+
+    private LayoutStore()
+    {
+        AppHelper.ho(StringResources.la(-108805986), this);
+        baseFolder = AppHelper.hb;
+        SetPagesFilePath(baseFolder + pagesFileName);
+        SetTemplatesFilePath(baseFolder + templatesFileName);
+        SetSizesFilePath(baseFolder + sizesFileName);
+        defaultConfigFile = baseFolder + defaultConfigFile;
+        settingsFile = baseFolder + settingsFile;
+        // Missing store files are created with default content on first construction. Failures are
+        // only logged, so later loads may meet absent files.
+        EnsureFiles();
+    } private static readonly LayoutStore instance = new();
+    public static LayoutStore GetInstance() { return instance; }
+    private string GetPagesFilePath() { return pagesFilePath; }
+    private void SetPagesFilePath(string path) { pagesFilePath = path; }
+    private string GetTemplatesFilePath() { return templatesFilePath; }
+    private void SetTemplatesFilePath(string path) { templatesFilePath = path; }
+    private string GetSizesFilePath() { return sizesFilePath; }
+    private void SetSizesFilePath(string path) { sizesFilePath = path; }
+    private XmlDocument GetDocument() { return document; }
+    private void SetDocument(XmlDocument value) { document = value; }
+
+    private void EnsureFiles()
+    {
+        AppHelper.ho(StringResources.la(-108805966), this);
+        try
+        {
+            if (!File.Exists(GetPagesFilePath()))
+            {
+                AppHelper.ho(StringResources.la(-108806079) + GetPagesFilePath(), this);
+                File.WriteAllText(GetPagesFilePath(), LocalizedResources.GetStringResource8());
+            }
+            if (!File.Exists(GetTemplatesFilePath()))
+            {
+                AppHelper.ho(StringResources.la(-108806079) + GetTemplatesFilePath(), this);
+                File.WriteAllText(GetTemplatesFilePath(), LocalizedResources.GetStringResource1());
+            }
+
+            if (!File.Exists(GetSizesFilePath()))
+            {
+                AppHelper.ho(StringResources.la(-108806079) + GetSizesFilePath(), this);
+                File.WriteAllText(GetSizesFilePath(), LocalizedResources.GetStringResource9());
+            }
+        }
+        catch (Exception ex)
+        {
+            AppHelper.ho(StringResources.la(-108806056) + ex.Message, this);
+            AppHelper.hn(this, StringResources.la(-108806134), ex);
+        }
+    }
+
+    internal void WriteLayoutFile(PresentationSession session)
+    {
+        // The report file is written only once per session. An existing file is never overwritten.
+        if (!File.Exists(session.ReportFolder()))
+        {
+            XmlDocument doc = new();
+            XmlNode declaration = doc.CreateXmlDeclaration(StringResources.la(-108806103), StringResources.la(-108806081), null), entry, root, container;
+            XmlAttribute countAttribute, typeAttribute, numberAttribute, positionAttribute, startAttribute, pathAttribute, pageAttribute, savedAttribute, serviceAttribute;
+
+            root = doc.CreateElement(StringResources.la(-108805693));
+            doc.AppendChild(declaration);
+            positionAttribute = doc.CreateAttribute(StringResources.la(-108805675));
+            startAttribute = doc.CreateAttribute(StringResources.la(-108805670));
+            positionAttribute.Value = session.Position().ToString();
+            startAttribute.Value = session.StartTime().ToString();
+            root.Attributes.Append(positionAttribute);
+            root.Attributes.Append(startAttribute);
+
+            countAttribute = doc.CreateAttribute(StringResources.la(-108805650));
+            typeAttribute = doc.CreateAttribute(StringResources.la(-108801274));
+            if (session.Mode() == PrintMode.Lote)
+            {
+                countAttribute.Value = session.ActiveCount().ToString();
+                typeAttribute.Value = StringResources.la(-108805647);
+            }
+            else
+            {
+                countAttribute.Value = session.Resources2().Count.ToString();
+                typeAttribute.Value = StringResources.la(-108805756);
+            }
+            root.Attributes.Append(typeAttribute);
+            root.Attributes.Append(countAttribute);
+
+            container = null;
+            if (session.Mode() == PrintMode.Lote)
+            {
+                container = doc.CreateElement(StringResources.la(-108805742));
+                foreach (ScanBatch batch in session.Pages2().Values)
+                {
+                    // Unsaved batches are left out, while the count attribute uses the session's
+                    // active count instead of the number written.
+                    if (batch.GetIsSaved())
+                    {
+                        entry = doc.CreateElement(StringResources.la(-108805647));
+                        numberAttribute = doc.CreateAttribute(StringResources.la(-108798198));
+                        numberAttribute.Value = batch.GetNumber().ToString();
+                        entry.Attributes.Append(numberAttribute);
+                        pathAttribute = doc.CreateAttribute(StringResources.la(-108805722));
+                        pathAttribute.Value = batch.GetFilePath();
+                        entry.Attributes.Append(pathAttribute);
+                        pageAttribute = doc.CreateAttribute(StringResources.la(-108805715));
+                        pageAttribute.Value = batch.GetPageNumber().ToString();
+                        entry.Attributes.Append(pageAttribute);
+                        savedAttribute = doc.CreateAttribute(StringResources.la(-108805698));
+                        savedAttribute.Value = batch.GetIsSaved().ToString();
+                        entry.Attributes.Append(savedAttribute);
+                        serviceAttribute = doc.CreateAttribute(StringResources.la(-108805821));
+                        serviceAttribute.Value = batch.GetServiceInfo().ot();
+                        entry.Attributes.Append(serviceAttribute);
+
+                        foreach (LayoutItem item in batch.GetPages().Values)
+                        {
+                            XmlNode itemNode = doc.CreateElement(StringResources.la(-108805806));
+                            // A null item in a batch becomes an empty element, so positions within
+                            // the batch are kept.
+                            itemNode.InnerText = item == null ? string.Empty : item.axf();
+                            entry.AppendChild(itemNode);
+                        }
+                        container.AppendChild(entry);
+                    }
+                }
+            }
+            else
+            {
+                container = doc.CreateElement(StringResources.la(-108805799));
+                foreach (LayoutItem item in session.Resources2().Values)
+                {
+                    entry = doc.CreateElement(StringResources.la(-108805806));
+                    entry.InnerText = item.axf();
+                    XmlAttribute indexAttribute = doc.CreateAttribute(StringResources.la(-108805772));
+                    indexAttribute.Value = item.gu().ToString();
+                    entry.Attributes.Append(indexAttribute);
+                    XmlAttribute itemServiceAttribute = doc.CreateAttribute(StringResources.la(-108805821));
+                    itemServiceAttribute.Value = item.axh().ot();
+                    entry.Attributes.Append(itemServiceAttribute);
+                    container.AppendChild(entry);
+                }
+            }
+
+            root.AppendChild(container);
+            doc.AppendChild(root);
+
+            doc.Save(session.ReportFolder());
+        }
+    }
+
+    public void SaveLayoutAsync(PresentationSession session)
+    {
+        new Thread(new ThreadStart(delegate
+        {
+            // A random delay of 0 to 2.9 seconds in 100 ms steps before writing. Each call runs on
+            // its own thread, and no lock is shared with the other file writers.
+            Thread.Sleep(new Random().Next(0, 30) * 100);
+            WriteLayoutFile(session);
+        })).Start();
+    }
+
+    public bool PagesFileExists()
+    {
+        return File.Exists(GetPagesFilePath());
+    }
+
+    internal PrintJob SavePage(PrintJob job)
+    {
+        // The order matters: the file must exist before AppendPageEntry loads it, and LoadShots
+        // reads the document that the append left in memory.
+        CreatePagesFileIfMissing();
+        AppendPageEntry(job);
+        return LoadShots(job);
+    }
+
+    internal PrintJob UpdatePage(PrintJob job)
+    {
+        // An update is a remove followed by a fresh append. Only the first page node with a
+        // matching id is removed.
+        RemovePageEntry(job);
+        return SavePage(job);
+    }
+
+    internal void RemovePageEntry(PrintJob job)
+    {
+        SetDocument(new XmlDocument());
+        try { GetDocument().Load(GetPagesFilePath()); } catch (Exception e) { AppHelper.hn(this, StringResources.la(-108805767) + GetPagesFilePath(), e); }
+
+        XmlNode root = GetDocument().SelectSingleNode(StringResources.la(-108805869));
+        foreach (XmlNode node in GetDocument().SelectNodes(StringResources.la(-108805854)))
+        {
+            if (node.Attributes[StringResources.la(-108805675)].Value.Equals(job.os().ToString()))
+            {
+                // Break after the first match. Removing inside a foreach over the node list is
+                // safe only because iteration stops here.
+                root.RemoveChild(node);
+                break;
+            }
+        }
+
+        GetDocument().Save(GetPagesFilePath());
+    }
+
+    public Hashtable LoadPagesCache()
+    {
+        // Once built, the cache is returned without rereading the file. A null result occurs only
+        // while the pages file is missing.
+        if (pagesCache != null) return pagesCache;
+
+        if (File.Exists(GetPagesFilePath()))
+        {
+            SetDocument(new XmlDocument());
+            try { GetDocument().Load(GetPagesFilePath()); } catch (Exception e)
+            {
+                AppHelper.hn(this, StringResources.la(-108805767) + GetPagesFilePath(), e);
+                // A corrupt pages file is overwritten with the default content. ReadPages still
+                // runs on the empty document that failed to load, so it returns an empty table for
+                // this call.
+                File.WriteAllText(GetPagesFilePath(), LocalizedResources.GetStringResource8());
+            }
+            pagesCache = ReadPages();
+            return pagesCache;
+        }
+        return default;
+    }
+
+    public Hashtable GetPagesByMode(PrintMode mode)
+    {
+        Hashtable result = new();
+        Hashtable pages = LoadPagesCache();
+        if (pages != null)
+            foreach (PrintJob job in pages.Values)
+                if (job.bab() == mode) result.Add(job.ot(), job);
+        return result;
+    }
+
+    public void CreatePagesFileIfMissing()
+    {
+        if (PagesFileExists()) return;
+        XmlDocument doc = new();
+        XmlNode declaration = doc.CreateXmlDeclaration(StringResources.la(-108806103), StringResources.la(-108806081), null), root = doc.CreateElement(StringResources.la(-108805869));
+        doc.AppendChild(declaration);
+        doc.AppendChild(root);
+        doc.Save(GetPagesFilePath());
+    }
+
+    public void AppendPageEntry(PrintJob job)
+    {
+        SetDocument(new XmlDocument());
+        try { GetDocument().Load(GetPagesFilePath()); } catch (Exception e) { AppHelper.hn(this, StringResources.la(-108805767) + GetPagesFilePath(), e); }
+
+        XmlNode root = GetDocument().SelectSingleNode(StringResources.la(-108805869)),
+        page = GetDocument().CreateElement(StringResources.la(-108805838));
+        XmlAttribute idAttribute = GetDocument().CreateAttribute(StringResources.la(-108805675)), nameAttribute, deviceAttribute, modeAttribute, codeAttribute, sizeAttribute, productAttribute, printSizeAttribute, optionsAttribute;
+        idAttribute.Value = job.os().ToString();
+        page.Attributes.Append(idAttribute);
+        nameAttribute = GetDocument().CreateAttribute(StringResources.la(-108805436));
+        nameAttribute.Value = job.ot().ToString();
+        page.Attributes.Append(nameAttribute);
+        deviceAttribute = GetDocument().CreateAttribute(StringResources.la(-108805429));
+        deviceAttribute.Value = job.bac().ToString();
+        page.Attributes.Append(deviceAttribute);
+        modeAttribute = GetDocument().CreateAttribute(StringResources.la(-108805410));
+        modeAttribute.Value = job.bab().ToString();
+        page.Attributes.Append(modeAttribute);
+        codeAttribute = GetDocument().CreateAttribute(StringResources.la(-108805403));
+        codeAttribute.Value = job.ou().ToString();
+        page.Attributes.Append(codeAttribute);
+        sizeAttribute = GetDocument().CreateAttribute(StringResources.la(-108805400));
+        sizeAttribute.Value = job.bad().ToString();
+        page.Attributes.Append(sizeAttribute);
+        productAttribute = GetDocument().CreateAttribute(StringResources.la(-108805377));
+        productAttribute.Value = job.ov().ToString();
+        page.Attributes.Append(productAttribute);
+        printSizeAttribute = GetDocument().CreateAttribute(StringResources.la(-108805501));
+        // When the print size text equals the paper size text, the product value is stored
+        // instead. On load, ResolveSize treats a print size equal to the product as "no override"
+        // and falls back to the size.
+        printSizeAttribute.Value = job.baj().SizeText() == job.bad().SizeText() ? job.ov().ToString() : job.baj().SizeText();
+        page.Attributes.Append(printSizeAttribute);
+        optionsAttribute = GetDocument().CreateAttribute(StringResources.la(-108805485));
+        optionsAttribute.Value = AppHelper.hn(job.bah());
+        page.Attributes.Append(optionsAttribute);
+
+        AppendRectangles(job, page);
+
+        root.AppendChild(page);
+
+        GetDocument().Save(GetPagesFilePath());
+    }
+
+    private void AppendRectangles(PrintJob job, XmlNode page)
+    {
+        AppendInstantRectangles(job, page);
+        string service = ServicesController.SearchSize(job);
+        if (service != null) AppendBatchRectangles(job, page, service);
+    }
+
+    public void ImportSettingsToDatabase()
+    {
+        LocalBBDDConnection connection = new();
+        XmlDocument templates = new();
+        templates.Load(GetTemplatesFilePath());
+
+        // The instant and batch sections are imported alike, differing only in the section node
+        // and the mode passed in.
+        foreach (XmlNode template in templates.SelectSingleNode(StringResources.la(-108805465)).SelectNodes(StringResources.la(-108805453)))
+        {
+            string name, x, y, width, height, orientation;
+
+            name = template.Attributes[StringResources.la(-108805675)].Value;
+            x = template.Attributes[StringResources.la(-108805566)].Value;
+            y = template.Attributes[StringResources.la(-108805558)].Value;
+            width = template.Attributes[StringResources.la(-108805550)].Value;
+            height = template.Attributes[StringResources.la(-108805530)].Value;
+            // One orientation value maps to the secondary key and every other value to the primary
+            // key. LoadShots uses the same mapping for landscape.
+            orientation = template.Attributes[StringResources.la(-108805525)].Value.Equals(StringResources.la(-108803269)) ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
+            connection.InsertTemplateRectangle(name, x, y, width, height, orientation, PrintMode.Instantanea);
+
+            foreach (XmlNode area in template.SelectNodes(StringResources.la(-108805509)))
+            {
+                string areaName, areaX, areaY, areaWidth, areaHeight;
+
+                areaName = area.Attributes[StringResources.la(-108805675)].Value;
+                areaX = area.Attributes[StringResources.la(-108805566)].Value;
+                areaY = area.Attributes[StringResources.la(-108805558)].Value;
+                areaWidth = area.Attributes[StringResources.la(-108805550)].Value;
+                areaHeight = area.Attributes[StringResources.la(-108805530)].Value;
+                // The area names are prefixed with the template name and the separator, the same
+                // pattern used when rectangles are appended to pages.
+                connection.InsertRectangleIfMissing(name + StringResources.la(-108802337) + areaName, areaX, areaY, areaWidth, areaHeight, name);
+            }
+        }
+
+        foreach (XmlNode template in templates.SelectSingleNode(StringResources.la(-108805621)).SelectNodes(StringResources.la(-108805453)))
+        {
+            string name, x, y, width, height, orientation;
+
+            name = template.Attributes[StringResources.la(-108805675)].Value;
+            x = template.Attributes[StringResources.la(-108805566)].Value;
+            y = template.Attributes[StringResources.la(-108805558)].Value;
+            width = template.Attributes[StringResources.la(-108805550)].Value;
+            height = template.Attributes[StringResources.la(-108805530)].Value;
+            orientation = template.Attributes[StringResources.la(-108805525)].Value.Equals(StringResources.la(-108803269)) ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
+            connection.InsertTemplateRectangle(name, x, y, width, height, orientation, PrintMode.Lote);
+
+            foreach (XmlNode area in template.SelectNodes(StringResources.la(-108805509)))
+            {
+                string areaName, areaX, areaY, areaWidth, areaHeight;
+
+                areaName = area.Attributes[StringResources.la(-108805675)].Value;
+                areaX = area.Attributes[StringResources.la(-108805566)].Value;
+                areaY = area.Attributes[StringResources.la(-108805558)].Value;
+                areaWidth = area.Attributes[StringResources.la(-108805550)].Value;
+                areaHeight = area.Attributes[StringResources.la(-108805530)].Value;
+                connection.InsertRectangleIfMissing(name + StringResources.la(-108802337) + areaName, areaX, areaY, areaWidth, areaHeight, name);
+            }
+        }
+    }
+
+    public void SaveDefaultSizesToDatabase()
+    {
+        var local = new LocalBBDDConnection();
+        foreach (PaperSize2 size in GetSizes().Values)
+            local.SaveDefaultSize(size);
+    }
+
+    private void AppendInstantRectangles(PrintJob job, XmlNode page)
+    {
+        XmlDocument templates = new();
+        templates.Load(GetTemplatesFilePath());
+
+        foreach (XmlNode template in templates.SelectSingleNode(StringResources.la(-108805465)).SelectNodes(StringResources.la(-108805453)))
+        {
+            PaperSizeInfo paperInfo = job.bac().Equals(DeviceKind.Impresora) ? PaperCatalog.gj(job.ou()) : null;
+            string name = job.ot() + StringResources.la(-108802337) + template.Attributes[StringResources.la(-108805675)].Value;
+            int x = 0, y = 0;
+            double width = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.ov()).Width) : job.bad().Width();
+            double height = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.ov()).Height) : job.bad().Height();
+            // Instant rectangles are forced to landscape (width ≥ height) before the area is
+            // computed. The rotated copy below provides the portrait variant.
+            if (width < height)
+            {
+                double swap = height;
+                height = width;
+                width = swap;
+            }
+            // The print size overrides the paper size only when their size texts differ. Otherwise
+            // the area is fitted to the full paper.
+            double printWidth = job.bad().SizeText() != job.baj().SizeText() ? job.baj().Width() : width, printHeight = job.bad().SizeText() != job.baj().SizeText() ? job.baj().Height() : height;
+            double[] area = ServicesController.avx(width, height, printWidth, printHeight);
+            List<double[]> areas = new();
+            areas.Add(area);
+
+            AppendRectangle(page, name, x, y, width, height, PrintMode.Instantanea, areas);
+
+            List<double[]> rotated = new();
+            // The portrait copy swaps x with y and width with height, matching the swapped
+            // rectangle dimensions passed next.
+            rotated.Add(new double[] { area[1], area[0], area[3], area[2] });
+            AppendRectangle(page, name, x, y, height, width, PrintMode.Instantanea, rotated);
+        }
+    }
+
+    private void AppendBatchRectangles(PrintJob job, XmlNode page, string service)
+    {
+        XmlDocument templates = new();
+        templates.Load(GetTemplatesFilePath());
+
+        // A service with no matching node gives null here, and the loop below then throws.
+        XmlNode serviceNode = templates.SelectSingleNode(StringResources.la(-108805604) + service + StringResources.la(-108805592));
+        double width, height;
+        List<double[]> areas;
+        int index;
+
+        PaperSizeInfo paperInfo = job.bac().Equals(DeviceKind.Impresora) ? PaperCatalog.gj(job.ou()) : null;
+        foreach (XmlNode template in serviceNode.SelectNodes(StringResources.la(-108805453)))
+        {
+            string name;
+            int x, y, count;
+            bool isPortrait, templatePortrait;
+            XmlNodeList children;
+            double templateWidth, templateHeight;
+            double[] area;
+
+            name = job.ot() + StringResources.la(-108802337) + template.Attributes[StringResources.la(-108805675)].Value;
+            // The template x and y must be integers; a decimal value makes int.Parse throw.
+            x = int.Parse(template.Attributes[StringResources.la(-108805566)].Value);
+            y = int.Parse(template.Attributes[StringResources.la(-108805558)].Value);
+            width = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.ov()).Width) : job.bad().Width();
+            height = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.ov()).Height) : job.bad().Height();
+            // Batch rectangles are normalised to portrait (width ≤ height). Instant rectangles are
+            // normalised to landscape instead. Both orientations are then written by the second
+            // AppendRectangle call, so each template produces two rectangles.
+            if (width > height)
+            {
+                double swap = height;
+                height = width;
+                width = swap;
+            }
+            children = template.ChildNodes;
+            count = children.Count;
+            areas = new();
+            templateWidth = double.Parse(template.Attributes[StringResources.la(-108805550)].Value);
+            templateHeight = double.Parse(template.Attributes[StringResources.la(-108805530)].Value);
+            isPortrait = height > width;
+            templatePortrait = templateHeight > templateWidth;
+            bool sameOrientation = isPortrait == templatePortrait;
+            for (index = 0; index < count; index++)
+            {
+                // When the paper and the template disagree in orientation, the template dimensions
+                // are passed swapped. This keeps the scale ratios pairing like sides with like
+                // sides.
+                area = sameOrientation
+                    ? ReadArea(isPortrait, children.Item(index), width, height, templateWidth, templateHeight)
+                    : ReadArea(isPortrait, children.Item(index), width, height, templateHeight, templateWidth);
+                areas.Add(area);
+            }
+
+            AppendRectangle(page, name, x, y, width, height, PrintMode.Lote, areas);
+
+            areas = RotateAreas(areas);
+
+            AppendRectangle(page, name, x, y, height, width, PrintMode.Lote, areas);
+        }
+    }
+
+    private void AppendRectangle(XmlNode parent, string name, int x, int y, double width, double height, PrintMode mode, List<double[]> areas)
+    {
+        XmlNode rectangle = GetDocument().CreateElement(StringResources.la(-108805453)), areaNode;
+        XmlAttribute nameAttribute = GetDocument().CreateAttribute(StringResources.la(-108805675));
+        nameAttribute.Value = name;
+        rectangle.Attributes.Append(nameAttribute);
+        XmlAttribute landscapeAttribute = GetDocument().CreateAttribute(StringResources.la(-108805525));
+        // The landscape flag is derived from the dimensions passed in, so the swapped call records
+        // the opposite orientation.
+        landscapeAttribute.Value = (width > height).ToString();
+        rectangle.Attributes.Append(landscapeAttribute);
+        XmlAttribute xAttribute = GetDocument().CreateAttribute(StringResources.la(-108805566));
+        xAttribute.Value = x.ToString();
+        rectangle.Attributes.Append(xAttribute);
+        XmlAttribute yAttribute = GetDocument().CreateAttribute(StringResources.la(-108805558));
+        yAttribute.Value = y.ToString();
+        rectangle.Attributes.Append(yAttribute);
+        XmlAttribute widthAttribute = GetDocument().CreateAttribute(StringResources.la(-108805550));
+        widthAttribute.Value = width.ToString();
+        rectangle.Attributes.Append(widthAttribute);
+        XmlAttribute heightAttribute = GetDocument().CreateAttribute(StringResources.la(-108805530));
+        heightAttribute.Value = height.ToString();
+        rectangle.Attributes.Append(heightAttribute);
+        XmlAttribute modeAttribute = GetDocument().CreateAttribute(StringResources.la(-108805410));
+        modeAttribute.Value = AppHelper.hn(mode);
+        rectangle.Attributes.Append(modeAttribute);
+
+        foreach (var area in areas)
+        {
+            areaNode = GetDocument().CreateElement(StringResources.la(-108805509));
+            XmlAttribute areaNameAttribute = GetDocument().CreateAttribute(StringResources.la(-108805675));
+            // IndexOf finds the first element by reference. Each area array is a distinct
+            // instance, so this gives 1-based positions.
+            areaNameAttribute.Value = (areas.IndexOf(area) + 1).ToString();
+            areaNode.Attributes.Append(areaNameAttribute);
+            XmlAttribute areaXAttribute = GetDocument().CreateAttribute(StringResources.la(-108805566));
+            areaXAttribute.Value = area[0].ToString();
+            areaNode.Attributes.Append(areaXAttribute);
+            XmlAttribute areaYAttribute = GetDocument().CreateAttribute(StringResources.la(-108805558));
+            areaYAttribute.Value = area[1].ToString();
+            areaNode.Attributes.Append(areaYAttribute);
+            XmlAttribute areaWidthAttribute = GetDocument().CreateAttribute(StringResources.la(-108805550));
+            areaWidthAttribute.Value = area[2].ToString();
+            areaNode.Attributes.Append(areaWidthAttribute);
+            XmlAttribute areaHeightAttribute = GetDocument().CreateAttribute(StringResources.la(-108805530));
+            areaHeightAttribute.Value = area[3].ToString();
+            areaNode.Attributes.Append(areaHeightAttribute);
+
+            rectangle.AppendChild(areaNode);
+        }
+
+        parent.AppendChild(rectangle);
+    }
+
+    private List<double[]> RotateAreas(List<double[]> areas)
+    {
+        List<double[]> rotated = new();
+        // Swapping x/y and width/height transposes each area for the rotated rectangle. It does
+        // not rotate the areas about the page centre.
+        foreach (double[] area in areas) rotated.Add(new double[] { area[1], area[0], area[3], area[2] });
+        return rotated;
+    }
+
+    private Hashtable ReadPages()
+    {
+        Hashtable pages = new();
+
+        foreach (XmlNode node in GetDocument().SelectNodes(StringResources.la(-108805854)))
+        {
+            PrintJob job;
+            PrintMode mode = node.Attributes[StringResources.la(-108805410)].Value.ToLower().Equals(StringResources.la(-108801165)) ? PrintMode.Lote : PrintMode.Instantanea;
+            DeviceKind device = node.Attributes[StringResources.la(-108805429)].Value.ToLower().Equals(StringResources.la(-108801267)) ? DeviceKind.Plantilla : DeviceKind.Impresora;
+            string printSize = ResolveSize(node.Attributes[StringResources.la(-108805400)].Value, node.Attributes[StringResources.la(-108805377)].Value, node.Attributes[StringResources.la(-108805501)] != null ? node.Attributes[StringResources.la(-108805501)].Value : null);
+            job = new(node.Attributes[StringResources.la(-108805675)].Value, node.Attributes[StringResources.la(-108805436)].Value, mode, device, node.Attributes[StringResources.la(-108805403)].Value, node.Attributes[StringResources.la(-108805377)].Value, printSize, new(node.Attributes[StringResources.la(-108805400)].Value), new(printSize), AppHelper.ayd(node.Attributes[StringResources.la(-108805485)].Value));
+            job = LoadShots(job);
+            // A duplicate id replaces the earlier entry, so the last matching node in the file
+            // wins.
+            if (pages.ContainsKey(job.os())) pages[job.os()] = job; else pages.Add(job.os(), job);
+        }
+
+        return pages;
+    }
+
+    private string ResolveSize(string size, string product, string printSize)
+    {
+        string result = size;
+        // A null, empty, or product-equal print size means the job prints at its own size. Only a
+        // different value replaces it.
+        if (printSize != null && printSize != string.Empty && printSize != product) result = printSize;
+        return result;
+    }
+
+    private PrintJob LoadShots(PrintJob job)
+    {
+        try
+        {
+            // This reads from whatever document was last loaded into the shared field. SavePage
+            // relies on AppendPageEntry having just loaded and saved the pages file.
+            XmlNodeList rectangles = GetDocument()
+                .SelectSingleNode(StringResources.la(-108805583) + job.os() + StringResources.la(-108805592))
+                .ChildNodes;
+
+            PhotoPage shot = null;
+            foreach (XmlNode rectangle in rectangles)
+            {
+                List<ProductSpec> areas;
+                int number;
+
+                string name, label;
+                double width, height, x, y;
+                bool landscape;
+                PrintMode mode;
+                name = rectangle.Attributes[StringResources.la(-108805675)].Value;
+                width = double.Parse(rectangle.Attributes[StringResources.la(-108805550)].Value);
+                height = double.Parse(rectangle.Attributes[StringResources.la(-108805530)].Value);
+                landscape = bool.Parse(rectangle.Attributes[StringResources.la(-108805525)].Value);
+                mode = AppHelper.aya(rectangle.Attributes[StringResources.la(-108805410)].Value);
+
+                areas = new();
+
+                foreach (XmlNode areaNode in rectangle.ChildNodes)
+                {
+                    number = int.Parse(areaNode.Attributes[StringResources.la(-108805675)].Value);
+                    label = string.Empty;
+                    double areaHeight = double.Parse(areaNode.Attributes[StringResources.la(-108805530)].Value);
+                    double areaWidth = double.Parse(areaNode.Attributes[StringResources.la(-108805550)].Value);
+                    x = double.Parse(areaNode.Attributes[StringResources.la(-108805566)].Value);
+                    y = double.Parse(areaNode.Attributes[StringResources.la(-108805558)].Value);
+
+                    ProductSpec spec = new(number, label, false, number, areaHeight, areaWidth, x, y);
+                    areas.Add(spec);
+                }
+                shot = new(name, width, height, landscape ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey, areas, mode);
+
+                job.AddShot(shot);
+            }
+            job.SortInstant();
+            job.SortBatch();
+
+            // This adds the job only once the cache exists and the job is not already in it. A job
+            // saved before the cache is first built is picked up when the cache is built from the
+            // file instead.
+            if (pagesCache != null && !pagesCache.Contains(job.os())) pagesCache.Add(job.os(), job);
+            return job;
+        }
+        catch (Exception e) { AppHelper.hn(this, StringResources.la(-108805173), e); }
+        // Any failure while reading shots, including a page node that is not found, is logged and
+        // yields null. Callers of SavePage and UpdatePage can therefore receive null.
+        return null;
+    }
+
+    internal Hashtable GetSizes()
+    {
+        if (sizesCache != null) return sizesCache;
+
+        SetDocument(new XmlDocument());
+        // A load failure is only logged. ReadSizes then runs on the empty document and caches an
+        // empty table.
+        try { GetDocument().Load(GetSizesFilePath()); } catch (Exception e) { AppHelper.hn(this, StringResources.la(-108805767) + GetSizesFilePath(), e); }
+
+        sizesCache = ReadSizes();
+        return sizesCache;
+    }
+
+    private Hashtable ReadSizes()
+    {
+        Hashtable sizes = new();
+
+        foreach (XmlNode node in GetDocument().SelectNodes(StringResources.la(-108805127)))
+        {
+            PaperSize2 size = new(node.Attributes[StringResources.la(-108805675)].Value, double.Parse(node.Attributes[StringResources.la(-108805550)].Value), double.Parse(node.Attributes[StringResources.la(-108805530)].Value));
+            // A duplicate size text in the file makes Add throw, and the whole sizes load then
+            // fails.
+            sizes.Add(size.SizeText(), size);
+        }
+
+        return sizes;
+    }
+
+    internal void AddSize(PaperSize2 size)
+    {
+        SetDocument(new XmlDocument());
+        try { GetDocument().Load(GetSizesFilePath()); } catch (Exception e) { AppHelper.hn(this, StringResources.la(-108805767) + GetSizesFilePath(), e); }
+
+        XmlNode root = GetDocument().SelectSingleNode(StringResources.la(-108805239)),
+        sizeNode = GetDocument().CreateElement(StringResources.la(-108805224));
+        XmlAttribute nameAttribute, widthAttribute, heightAttribute;
+        nameAttribute = GetDocument().CreateAttribute(StringResources.la(-108805675));
+        nameAttribute.Value = size.SizeText().ToString();
+        sizeNode.Attributes.Append(nameAttribute);
+        widthAttribute = GetDocument().CreateAttribute(StringResources.la(-108805550));
+        widthAttribute.Value = size.Width().ToString();
+        sizeNode.Attributes.Append(widthAttribute);
+        heightAttribute = GetDocument().CreateAttribute(StringResources.la(-108805530));
+        heightAttribute.Value = size.Height().ToString();
+        sizeNode.Attributes.Append(heightAttribute);
+        root.AppendChild(sizeNode);
+
+        GetDocument().Save(GetSizesFilePath());
+        // This assumes GetSizes has already filled the cache; otherwise sizesCache is null here.
+        // The size is added after the file save, and a size text already present makes Add throw
+        // once the file has already been written.
+        sizesCache.Add(size.SizeText(), size);
+    }
+
+    internal void SaveSettings(Hashtable settings)
+    {
+        XmlDocument doc = new();
+        doc.CreateXmlDeclaration(StringResources.la(-108806103), StringResources.la(-108806081), null);
+        XmlNode root = doc.CreateElement(StringResources.la(-108805206));
+        doc.AppendChild(root);
+        // Only keys in this list are saved. Anything else in the table is dropped, and the list
+        // order sets the element order in the file.
+        foreach (string key in new List<string> { StringResources.la(-108799520), StringResources.la(-108799490), StringResources.la(-108799605), StringResources.la(-108799586), StringResources.la(-108799576), StringResources.la(-108799673), StringResources.la(-108799670), StringResources.la(-108799530), StringResources.la(-108799655), StringResources.la(-108799960), StringResources.la(-108799628), StringResources.la(-108799742), StringResources.la(-108799720), StringResources.la(-108799691), StringResources.la(-108799282), StringResources.la(-108799977), StringResources.la(-108802496), StringResources.la(-108802544) })
+        {
+            if (settings.ContainsKey(key))
+            {
+                if (StringResources.la(-108799977).Equals(key))
+                {
+                    XmlNode xmlNode = doc.CreateElement(StringResources.la(-108805301));
+                    // This setting key is written as a marker element encoding the key name
+                    // itself, not the stored value. LoadSettings maps the marker back to a fixed
+                    // value and never restores the original.
+                    xmlNode.InnerText = UrlEncoder.gf(StringResources.la(-108799977), StringResources.la(-108805296));
+                    root.AppendChild(xmlNode);
+                }
+                else
+                {
+                    XmlNode xmlNode = doc.CreateElement(key);
+                    // These three settings are encoded with UrlEncoder.gf and decoded with gg on
+                    // load. The same key list must stay in step between SaveSettings and
+                    // LoadSettings.
+                    if (StringResources.la(-108799520).Equals(key) || StringResources.la(-108799490).Equals(key) || StringResources.la(-108799282).Equals(key)) xmlNode.InnerText = UrlEncoder.gf(settings[key].ToString(), StringResources.la(-108805296));
+                    else
+                    {
+                        try
+                        {
+                            xmlNode.InnerText = settings[key].ToString();
+                        }
+                        catch (Exception e) { AppHelper.ho(StringResources.la(-108805261) + key + StringResources.la(-108805366) + e.ToString(), this); }
+                    }
+                    root.AppendChild(xmlNode);
+                }
+                
+            }
+        }
+        doc.AppendChild(root);
+        doc.Save(settingsFile);
+    }
+
+    internal Hashtable LoadSettings()
+    {
+        Hashtable settings = new();
+        if (File.Exists(settingsFile))
+        {
+            XmlDocument doc = new();
+            doc.Load(settingsFile);
+            foreach (XmlNode node in doc.SelectSingleNode(StringResources.la(-108805357)).ChildNodes)
+            {
+                if (node.Name.Equals(StringResources.la(-108799490))
+                || node.Name.Equals(StringResources.la(-108799520))
+                || node.Name.Equals(StringResources.la(-108799282))
+                )
+                    settings.Add(node.Name, UrlEncoder.gg(node.InnerText, StringResources.la(-108805296)));
+                else if (node.Name.Equals(StringResources.la(-108805301)))
+                    settings.Add(StringResources.la(-108799977), StringResources.la(-108799968));
+                else
+                    settings.Add(node.Name, node.InnerText);
+            }
+        }
+
+        // Guarantees that this key is always present, as empty when it is missing from the file or
+        // when there is no file.
+        if (!settings.ContainsKey(StringResources.la(-108799490))) settings.Add(StringResources.la(-108799490), string.Empty);
+
+        return settings;
+    }
+
+    internal void SaveDefaultConfig(LocalBBDDConnection connection)
+    {
+        // The default configuration is captured only once. DeleteDefaultConfig must run first for
+        // a new snapshot to replace it.
+        if (!File.Exists(defaultConfigFile))
+        {
+            XmlDocument doc = new();
+            doc.CreateXmlDeclaration(StringResources.la(-108806103), StringResources.la(-108806081), null);
+            XmlNode root = doc.CreateElement(StringResources.la(-108805206));
+            doc.AppendChild(root);
+            foreach (string key in new List<string> { StringResources.la(-108799520), StringResources.la(-108799490), StringResources.la(-108799605), StringResources.la(-108799586), StringResources.la(-108799576), StringResources.la(-108799673), StringResources.la(-108799670), StringResources.la(-108799530), StringResources.la(-108799655), StringResources.la(-108799960), StringResources.la(-108799628), StringResources.la(-108799742), StringResources.la(-108799720), StringResources.la(-108799691) })
+            {
+                XmlNode node = doc.CreateElement(key);
+                node.InnerText = connection.SelectConfigurationData(key);
+                root.AppendChild(node);
+            }
+            doc.AppendChild(root);
+            doc.Save(defaultConfigFile);
+        }
+    }
+
+    internal Hashtable LoadDefaultConfig()
+    {
+        Hashtable settings = new();
+        if (File.Exists(defaultConfigFile))
+        {
+            XmlDocument doc = new();
+            doc.Load(defaultConfigFile);
+            foreach (XmlNode node in doc.SelectSingleNode(StringResources.la(-108805357)).ChildNodes)
+            {
+                // A repeated element name in the file makes Add throw.
+                settings.Add(node.Name, node.InnerText);
+            }
+        }
+        return settings;
+    }
+
+    internal void DeleteDefaultConfig()
+    {
+        if (File.Exists(defaultConfigFile)) File.Delete(defaultConfigFile);
+    }
+
+    private int ToMillimetersRounded(double value)
+    {
+        // Converts hundredths of an inch to millimetres, then rounds to two places before rounding
+        // to an int. For example, 827 becomes 827 × 0.01 × 2.54 × 10 = 210.058, which rounds to
+        // 210.06 and then to 210.
+        return (int)Math.Round(Math.Round((value * 0.01 * 2.54) * 10, 2));
+    }
+
+    private double ToMillimeters(double value)
+    {
+        // Converts hundredths of an inch to millimetres at two decimal places. For example, 1169
+        // becomes 296.926, which rounds to 296.93. The printer paper sizes read in the rectangle
+        // methods go through this, so values written for the printer device kind are in
+        // millimetres.
+        return Math.Round((value * 0.01 * 2.54) * 10, 2);
+    }
+
+    private double[] ReadArea(bool portrait, XmlNode node, double width, double height, double templateWidth, double templateHeight)
+    {
+        double[] area;
+        // In landscape, x and y are read from each other's attributes, and so are width and
+        // height. This transposes the template area so it matches the portrait-first layout of its
+        // parent.
+        double
+            x = double.Parse(node.Attributes[portrait ? StringResources.la(-108805566) : StringResources.la(-108805558)].Value),
+            y = double.Parse(node.Attributes[portrait ? StringResources.la(-108805558) : StringResources.la(-108805566)].Value),
+            areaWidth = double.Parse(node.Attributes[portrait ? StringResources.la(-108805550) : StringResources.la(-108805530)].Value),
+            areaHeight = double.Parse(node.Attributes[portrait ? StringResources.la(-108805530) : StringResources.la(-108805550)].Value);
+
+        area = new double[] { x, y, areaWidth, areaHeight };
+
+        // Scaling happens only when both dimensions differ from the template. If just one matches,
+        // the area is kept unscaled on both axes, even though the other axis does differ.
+        if (templateWidth != width && templateHeight != height)
+            area = new double[]
+            {
+                Scale(area[0], width, templateWidth),
+                Scale(area[1], height, templateHeight),
+                Scale(area[2], width, templateWidth),
+                Scale(area[3], height, templateHeight),
+            };
+
+        return area;
+    }
+
+    private int RoundToInt(double value)
+    {
+        return (int)Math.Round(Math.Round(value, 2));
+    }
+
+    private double Scale(double value, double target, double source)
+    {
+        // Maps a template coordinate onto the real paper by the ratio target/source, rounded to
+        // two places. For example, a value of 50 on a 100-wide template mapped to 150-wide paper
+        // gives 75. A source of zero gives infinity or NaN instead of throwing.
+        return Math.Round((value * target) / source, 2);
+    }
+}

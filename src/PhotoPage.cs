@@ -1,0 +1,411 @@
+using System.Collections.Generic;
+using System.Collections;
+using System.Linq;
+
+/// <summary>
+/// Page layout for one print job: a set of ProductSpec cells placed inside a cellWidth x cellHeight
+/// area, plus the flags used to route it into a queue.
+/// </summary>
+public sealed class PhotoPage
+{
+    private static readonly int Margin = 20;
+    private static readonly int ResizeOffset = 7;
+    private static readonly int OuterMargin = 30;
+    private static readonly float ScaleFactor = 1f;
+
+    private int scale = 1;
+    private double photoCount = 1;
+
+    private string caption;
+    private string subtitle;
+    private System.Drawing.Bitmap bitmap;
+    private string reference;
+    private string footer;
+    private double cellWidth;
+    private double cellHeight;
+    private bool isLocked;
+
+    private long timestamp;
+    private List<ProductSpec> photos;
+    private List<ProductSpec> thumbnails;
+    private List<ProductSpec> selected;
+    private bool isFixed;
+
+    private PrintMode mode;
+
+    //construct banco single
+    public PhotoPage(string caption, string subtitle, string footer, string reference, double cellWidth, double cellHeight, bool isLocked, List<ProductSpec> photos, long timestamp, bool isFixed, PrintMode mode)
+    {
+        SetCaption(caption);
+        SetSubtitle(subtitle);
+        SetFooter(footer);
+        SetReference(reference);
+        SetCellWidth(cellWidth);
+        SetCellHeight(cellHeight);
+        SetIsLocked(isLocked);
+        SetPhotos(photos);
+        // photoCount is taken once here; replacing the list later through SetPhotos does not
+        // update it.
+        this.photoCount = GetPhotos().Count;
+        SetTimestamp(timestamp);
+        SetIsFixed(isFixed);
+        SetMode(mode);
+        // Scale ends as the largest Quantity() among the photos, never below its starting value of
+        // 1; an empty list leaves it at 1.
+        foreach (ProductSpec spec in GetPhotos())
+        {
+            if (spec.Quantity() > GetScale())
+                SetScale(spec.Quantity());
+        }
+    }
+
+    //construct marketplace
+    public PhotoPage(string caption, double cellWidth, double cellHeight, string cutting, List<ProductSpec> photos, PrintMode mode)
+    {
+        SetCaption(caption);
+        // Subtitle is the text after the last '_' in the caption, e.g. "promo_10x15" gives
+        // "10x15"; with no '_' it is the whole caption. A null caption throws here.
+        SetSubtitle(caption.Split(new char[] { '_' }).Last());
+        SetFooter(string.Empty);
+        SetReference(string.Empty);
+        SetCellWidth(cellWidth);
+        SetCellHeight(cellHeight);
+        SetIsLocked(false);
+        SetPhotos(photos);
+        this.photoCount = GetPhotos().Count;
+        SetTimestamp(0);
+        // Only the cutting value equal to SettingKeys.SecondaryKey marks the page as fixed; a null
+        // cutting throws.
+        SetIsFixed(cutting.Equals(SettingKeys.SecondaryKey));
+        SetMode(mode);
+        foreach (ProductSpec spec in GetPhotos())
+        {
+            if (spec.Quantity() > GetScale())
+                SetScale(spec.Quantity());
+        }
+    }
+
+    public int GetScale()
+    {
+        return scale;
+    }
+
+    public void SetScale(int value)
+    {
+        this.scale = value;
+    }
+
+    public string GetCaption()
+    {
+        return this.caption;
+    }
+
+    public void SetCaption(string value)
+    {
+        this.caption = value;
+    }
+
+    public string GetSubtitle()
+    {
+        return subtitle;
+    }
+
+    public void SetSubtitle(string value)
+    {
+        subtitle = value;
+    }
+
+    private string GetReference()
+    {
+        return reference;
+    }
+
+    private void SetReference(string value)
+    {
+        reference = value;
+    }
+
+    public string GetFooter()
+    {
+        return footer;
+    }
+
+    public void SetFooter(string value)
+    {
+        footer = value;
+    }
+
+    public double GetCellWidth()
+    {
+        return cellWidth;
+    }
+    public void SetCellWidth(double value)
+    {
+        cellWidth = value;
+    }
+
+    public double GetCellHeight()
+    {
+        return cellHeight;
+    }
+
+    public void SetCellHeight(double value)
+    {
+        cellHeight = value;
+    }
+
+    public bool GetIsLocked()
+    {
+        return isLocked;
+    }
+
+    public void SetIsLocked(bool value)
+    {
+        isLocked = value;
+    }
+
+    public long GetTimestamp()
+    {
+        return timestamp;
+    }
+
+    public void SetTimestamp(long value)
+    {
+        timestamp = value;
+    }
+
+    public List<ProductSpec> GetPhotos()
+    {
+        return photos;
+    }
+
+    public void SetPhotos(List<ProductSpec> value)
+    {
+        photos = value;
+    }
+
+    public List<ProductSpec> GetThumbnails()
+    {
+        return thumbnails;
+    }
+
+    public void SetThumbnails(List<ProductSpec> value)
+    {
+        thumbnails = value;
+    }
+
+    public List<ProductSpec> GetSelected()
+    {
+        return selected;
+    }
+
+    public void SetSelected(List<ProductSpec> value)
+    {
+        selected = value;
+    }
+
+    public bool GetIsFixed()
+    {
+        return isFixed;
+    }
+
+    public void SetIsFixed(bool value)
+    {
+        isFixed = value;
+    }
+
+    public PrintMode GetMode()
+    {
+        return mode;
+    }
+
+    public void SetMode(PrintMode value)
+    {
+        mode = value;
+    }
+
+    /// <summary>
+    /// Draws one image per ProductSpec into its scaled cell, using the same LayoutItem for every
+    /// cell. A failure on one cell is logged and the loop moves on to the next cell.
+    /// </summary>
+    public void DrawPhotos(System.Drawing.Graphics graphics, int width, int height, LayoutItem item)
+    {
+        System.Drawing.Rectangle area = MeasureConverter.FitRectangleCentered(width, height, GetCellWidth(), GetCellHeight());
+        foreach (ProductSpec spec in GetPhotos())
+        {
+            try
+            {
+                item.axl();
+                System.Drawing.Image image = item.axg();
+
+                System.Drawing.Rectangle target = MeasureConverter.ComputeScaledRectangle(this, spec, area);
+                
+                // Instant mode draws the item's own source rectangle into the cell. Other modes
+                // letterbox the whole image inside the cell, keeping its aspect ratio.
+                if (item.axj() == PrintMode.Instantanea)
+                {
+                    MeasureConverter.ScaleRectangle(item.axo(), target);
+                    graphics.DrawImage(image, target, item.axo(), System.Drawing.GraphicsUnit.Pixel);
+                }
+                else
+                {
+                    // Example: a 200x100 target with an 800x400 image gives h = min(100,
+                    // 200*400/800) = 100 and w = 200, so there is no offset. Integer division
+                    // truncates before Math.Min is applied.
+                    double h = System.Math.Min(target.Height, (target.Width * image.Height) / image.Width);
+
+                    double w = System.Math.Min(target.Width, (target.Height * image.Width) / image.Height);
+
+                    // These offsets centre the fitted image inside the target cell.
+                    double x = (target.Width - w) / 2;
+                    double y = (target.Height - h) / 2;
+
+                    MeasureConverter.ScaleRectangle(item.axo(), target);
+                    graphics.DrawImage(image, new System.Drawing.Rectangle((int)(target.X + x),
+                                                                (int)(target.Y + y), (int)w, (int)h)
+                        , new System.Drawing.Rectangle(0, 0, image.Width, image.Height), System.Drawing.GraphicsUnit.Pixel);
+                }
+                // The image from axg() is disposed after each cell, so axg() has to give a fresh
+                // image on every call.
+                image.Dispose();
+            }
+            catch (System.Exception e)
+            {
+                AppHelper.hn("Problema no pipPicture ao tentar desenhar a imagem: " + item.gv(), this, e);
+            }
+        }
+        
+    }
+
+    /// <summary>
+    /// Pairs hashtable values with photo cells from the last cell down to the first. The pairing
+    /// order follows Hashtable enumeration, not insertion order. Null items use up no cell.
+    /// </summary>
+    public void DrawBatch(System.Drawing.Graphics graphics, int width, int height, System.Collections.Hashtable items)
+    {
+        System.Drawing.Rectangle area = MeasureConverter.FitRectangleCentered(width, height, GetCellWidth(), GetCellHeight());
+
+        FillBackground(graphics, area);
+
+        int index = GetPhotos().Count - 1;
+        foreach (LayoutItem item in items.Values)
+        {
+            // Once every cell is filled, any remaining items are skipped.
+            if (index < 0)
+                return;
+            if (item != null)
+            {
+                try
+                {
+                    ProductSpec spec = GetPhotos()[index];
+                    item.axl();
+                    System.Drawing.Image image = item.axg();
+                    // Turns the image a quarter turn when its orientation is the opposite of the
+                    // cell's, so portrait photos go into portrait cells. Square images are never
+                    // rotated.
+                    if ((image.Width < image.Height && spec.Height() > spec.Width()) || (image.Width > image.Height && spec.Height() < spec.Width()))
+                    {
+                        image.RotateFlip(System.Drawing.RotateFlipType.Rotate90FlipNone);
+                    }
+
+                    System.Drawing.Rectangle pic_destino = MeasureConverter.ComputeScaledRectangle(this, spec, area);
+                    System.Drawing.Rectangle retangulo = MeasureConverter.FitRectangleCentered(image.Width, image.Height, pic_destino.Width, pic_destino.Height);
+                    graphics.DrawImage(image, pic_destino, retangulo, System.Drawing.GraphicsUnit.Pixel);
+                    
+                    image.Dispose();
+
+                    // The index only moves on after a successful draw, so after a failure the next
+                    // item tries the same cell again.
+                    index--;
+                    item.gq = false;
+                    
+                }
+                catch (System.Exception e)
+                {
+                    item.gq = false;
+                    AppHelper.hn("Problema no pipPicture ao tentar desenhar a imagem: " + item.gv() + " com a imagem da PON!", this, e);
+                }
+            }                               
+        }
+    }
+
+    /// <summary>
+    /// Builds a WPF preview that shows only the cell frames, with no photos, on a canvas sized to
+    /// the centred fit area.
+    /// </summary>
+    public void RenderTo(System.Windows.Controls.Image target)
+    {
+        try
+        {
+            System.Drawing.Bitmap canvas;
+            System.Drawing.Graphics graphics;
+            System.Drawing.Rectangle area = MeasureConverter.FitRectangleCentered(target.Width, target.Height, GetCellWidth(), GetCellHeight());
+            canvas = new System.Drawing.Bitmap(area.Width, area.Height);
+            graphics = System.Drawing.Graphics.FromImage(canvas);
+            FillBackground(graphics, new System.Drawing.Rectangle(0, 0, area.Width, area.Height));
+
+            System.Drawing.Rectangle retangulo;
+            foreach (ProductSpec spec in GetPhotos())
+            {
+                retangulo = MeasureConverter.ComputeScaledRectangle(this, spec, area);
+                DrawCellFrame(graphics, retangulo);
+            }
+
+            // The HBITMAP from GetHbitmap is handed to WPF here and is not freed with DeleteObject
+            // in this method.
+            target.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(canvas.GetHbitmap(), System.IntPtr.Zero,
+               System.Windows.Int32Rect.Empty,
+               System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+
+            graphics.Dispose();
+            canvas.Dispose();
+        }
+        catch (System.Exception e)
+        {
+            AppHelper.hn("Problema no pipName ao tentar desenhar a imagem: " + GetSubtitle(), this, e);
+        }
+    }
+
+    /// <summary>
+    /// Fills from the origin using only the width and height of area; its X and Y are ignored.
+    /// </summary>
+    private void FillBackground(System.Drawing.Graphics graphics, System.Drawing.Rectangle area)
+    {
+        //area total da impressao
+        System.Drawing.Brush brush = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(100, 255, 255, 255));
+        graphics.FillRectangle(brush, new System.Drawing.Rectangle(0, 0, area.Width, area.Height));
+        brush.Dispose();
+    }
+
+    private void FillShadedArea(System.Drawing.Graphics graphics, System.Drawing.Rectangle area)
+    {
+        System.Drawing.Brush brush = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(100, 50, 50, 50));
+        graphics.FillRectangle(brush, area);
+        brush.Dispose();
+    }
+
+    private void FillPrintableArea(System.Drawing.Graphics graphics, System.Drawing.Rectangle area)
+    {
+        System.Drawing.Brush brush = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(255, 232, 102, 255));
+        graphics.FillRectangle(brush, area);
+        brush.Dispose();
+    }
+
+    private void DrawCellFrame(System.Drawing.Graphics a, System.Drawing.Rectangle b)
+    {
+        System.Drawing.Brush c = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(255, 232, 102, 255));
+        System.Drawing.Pen d = new System.Drawing.Pen(c, 3);
+        a.DrawRectangle(d, b);
+
+        // The mask resource is scaled to fit the cell and then padded inside it before it is drawn
+        // over the frame.
+        System.Drawing.Bitmap resizedMask = LocalizedResources.GetBitmapResource3();
+        System.Console.Write(b.X.ToString() + "," + b.Y.ToString() + "," + b.Width.ToString() + "," + b.Height.ToString() + ":");
+        System.Drawing.Rectangle r;
+        r = MeasureConverter.PadRectangle(b, MeasureConverter.ScaleRectangle(b, new System.Drawing.Rectangle(0, 0, resizedMask.Width, resizedMask.Height)));
+        System.Console.WriteLine(r.X.ToString() + "," + r.Y.ToString() + "," + r.Width.ToString() + "," + r.Height.ToString());
+        a.DrawImage(resizedMask, r);
+        d.Dispose();
+        c.Dispose();
+    }
+}
