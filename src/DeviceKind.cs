@@ -2,5 +2,6 @@
 /// Members number from zero by position; append new kinds at end.
 /// </summary>
 public enum DeviceKind {
-    Impresora, Carpeta
+    Impresora, Carpeta,
+    Plantilla = Carpeta, Registrada = Carpeta, Autoalimentador = Impresora
 }

@@ -1,8 +1,8 @@
 using IXRIVEX.Auxiliar.Controllers;
 
 /// <summary>
-/// Single-method sink taking one text message, returning nothing.
+/// Told, with its key, that another item was selected.
 /// </summary>
 public interface IMessageSink {
-    void Write(string message);
+    void OnOtherSelected(string message);
 }

@@ -3,9 +3,9 @@ using IXRIVEX.Auxiliar.Utils;
 using System;
 
 /// <summary>
-/// Two Update overloads: one integer, or an id with name.
+/// A tile told of a removal by index, or of a new file for a request id.
 /// </summary>
 public interface ISelectableTile {
-    void Update(int value);
-    void Update(Guid id, string name);
+    void ShiftAfterRemoval(int value);
+    void UpdateImageForRequest(Guid id, string name);
 }

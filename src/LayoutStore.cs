@@ -393,7 +393,7 @@ sealed class LayoutStore
 
         foreach (XmlNode template in templates.SelectSingleNode(StringResources.la(-108805465)).SelectNodes(StringResources.la(-108805453)))
         {
-            PaperSizeInfo paperInfo = job.bac().Equals(DeviceKind.Impresora) ? PaperCatalog.gj(job.ou()) : null;
+            PaperSizeInfo paperInfo = job.bac().Equals(DeviceKind.Impresora) ? PaperCatalog.GetPrinter(job.ou()) : null;
             string name = job.ot() + StringResources.la(-108802337) + template.Attributes[StringResources.la(-108805675)].Value;
             int x = 0, y = 0;
             double width = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.ov()).Width) : job.bad().Width();
@@ -434,7 +434,7 @@ sealed class LayoutStore
         List<double[]> areas;
         int index;
 
-        PaperSizeInfo paperInfo = job.bac().Equals(DeviceKind.Impresora) ? PaperCatalog.gj(job.ou()) : null;
+        PaperSizeInfo paperInfo = job.bac().Equals(DeviceKind.Impresora) ? PaperCatalog.GetPrinter(job.ou()) : null;
         foreach (XmlNode template in serviceNode.SelectNodes(StringResources.la(-108805453)))
         {
             string name;

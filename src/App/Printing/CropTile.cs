@@ -567,7 +567,7 @@ namespace App.Printing
             }
         }
 
-        public void SetHighlighted(bool highlighted)
+        public void SetPreviewVisible(bool highlighted)
         {
         }
 

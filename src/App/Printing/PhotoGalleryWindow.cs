@@ -1,4 +1,10 @@
 using IXRIVEX.Auxiliar.Controllers;
+using CellKind = ViewMode;
+using GridAxis = ListOrientation;
+using IFolderObserver = IMessageSink;
+using IGalleryView = IPreviewHost;
+using IPhotoObserver = ISelectableTile;
+using PhotoItem = LayoutItem;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -836,7 +842,7 @@ namespace App.Printing
             reloadButton.IsEnabled = true;
         }
 
-        public void SetBusy(bool busy)
+        public void SetPreviewVisible(bool busy)
         {
         }
 

@@ -5,6 +5,12 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using IXRIVEX.Auxiliar.Controllers;
 using System.Drawing.Printing;
+using OutputTarget = DeviceKind;
+using PaperConfig = PaperSize2;
+using PaperKind = MeasureUnit;
+using PrinterCatalog = PaperCatalog;
+using PrinterInfo = PaperSizeInfo;
+using PrintJobSettings = PrintJob;
 
 namespace App.Printing {
     /// <summary>

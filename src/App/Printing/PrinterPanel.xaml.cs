@@ -6,6 +6,8 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using IXRIVEX.Auxiliar.Controllers;
+using CellKind = ViewMode;
+using GridAxis = ListOrientation;
 
 namespace App.Printing
 {
@@ -73,7 +75,7 @@ namespace App.Printing
 
 		private void LoadPrinters()
 		{
-			foreach (PaperSizeInfo item in PaperCatalog.GetAll())
+			foreach (PaperSizeInfo item in PaperCatalog.GetInstalledPrinters())
 			{
 				printerComboBox.Items.Add(item.GetPrinterName());
 			}
@@ -133,7 +135,7 @@ namespace App.Printing
 					// A timestamp is added to the name so repeated runs for the same printer and
 					// paper create distinct services.
 					string text = DateTime.Now.ToString(StringResources.Get(-108795795));
-					PrintJob printJob = new PrintJob(printerSettings.PrinterName + StringResources.Get(-108799485) + paperSize.PaperName + StringResources.Get(-108799485) + text, printerSettings.PrinterName + StringResources.Get(-108799485) + paperSize.PaperName, PrintMode.Instantanea, DeviceKind.Impresora, printerSettings.PrinterName, paperSize.PaperName, paperSize.PaperName, new PaperSize2(PaperCatalog.Get(printerSettings.PrinterName).GetPaperDimensionsMm(paperSize.PaperName)), new PaperSize2(PaperCatalog.Get(printerSettings.PrinterName).GetPaperDimensionsMm(paperSize.PaperName)));
+					PrintJob printJob = new PrintJob(printerSettings.PrinterName + StringResources.Get(-108799485) + paperSize.PaperName + StringResources.Get(-108799485) + text, printerSettings.PrinterName + StringResources.Get(-108799485) + paperSize.PaperName, PrintMode.Instantanea, DeviceKind.Impresora, printerSettings.PrinterName, paperSize.PaperName, paperSize.PaperName, new PaperSize2(PaperCatalog.GetPrinter(printerSettings.PrinterName).GetPaperDimensionsMm(paperSize.PaperName)), new PaperSize2(PaperCatalog.GetPrinter(printerSettings.PrinterName).GetPaperDimensionsMm(paperSize.PaperName)));
 					ServicesController.Controller.AddService(printJob);
 					// Cells are numbered from 1 after the existing items. With 6 columns and 4
 					// existing items, the second new service is cell 6: row 6/6 = 1, minus 1

@@ -1,4 +1,3 @@
-using IXRIVEX.Auxiliar.Models;
 using System.Diagnostics;
 using System.Threading;
 using System.Windows;

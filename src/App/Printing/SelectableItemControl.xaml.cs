@@ -9,7 +9,7 @@ namespace App.Printing
 	/// <summary>
 	/// Lógica de interacción para SelectableItemControl.xaml
 	/// </summary>
-	public sealed partial class SelectableItemControl : UserControl, IFolderObserver
+	public sealed partial class SelectableItemControl : UserControl, IMessageSink
 	{
 		private BitmapImage thumbnail;
 

@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using BatchRunner = App.Printing.BatchWindow;
 using System.Windows.Input;
 using System.Windows.Media;
 

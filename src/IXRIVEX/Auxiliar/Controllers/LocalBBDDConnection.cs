@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
+using PrintMode2 = DialogMode;
 
 namespace IXRIVEX.Auxiliar.Controllers
 {
@@ -204,7 +205,7 @@ namespace IXRIVEX.Auxiliar.Controllers
         {
             string templateInsert = StringResources.GetString(-108798394);
             string rectangleInsert = StringResources.GetString(-108798439);
-            PaperSizeInfo printerPaper = service.GetDeviceKind().Equals(DeviceKind.Impresora) ? PaperCatalog.GetPrintByName(service.GetTargetDestination()) : null;
+            PaperSizeInfo printerPaper = service.GetDeviceKind().Equals(DeviceKind.Impresora) ? PaperCatalog.GetPrinter(service.GetTargetDestination()) : null;
             // Printer paper sizes come in hundredths of an inch and are converted to millimetres,
             // e.g. 600 becomes 152.4 mm. For other devices the selected size is used as it is.
             double tamanyoId = printerPaper != null ? MeasureConverter.HundredthsInchToMm(printerPaper.GetPaperSize().Width) : service.GetSizeSelected().Width();

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace App.Printing
+{
+    public sealed partial class BatchWindow : Window
+    {
+    }
+}

@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using System.Drawing.Printing;
+
+/// <summary>
+/// The printers installed on this machine and their papers, read from System.Drawing.Printing.
+/// PrintDialogWindow calls it PrinterCatalog.
+/// </summary>
+public static class PaperCatalog
+{
+    /// <summary>Settings of the printer with this name.</summary>
+    public static PrinterSettings axe(string printerName)
+    {
+        return new PrinterSettings { PrinterName = printerName };
+    }
+
+    public static PaperSizeInfo GetPrinter(string printerName)
+    {
+        return new PaperSizeInfo(printerName, axe(printerName));
+    }
+
+    public static IEnumerable<PaperSizeInfo> GetInstalledPrinters()
+    {
+        List<PaperSizeInfo> printers = new List<PaperSizeInfo>();
+        foreach (string printerName in PrinterSettings.InstalledPrinters)
+        {
+            printers.Add(GetPrinter(printerName));
+        }
+        return printers;
+    }
+
+    /// <summary>The printer's paper of this name, or its default paper when it has none so named.</summary>
+    public static PaperSize GetPaperSize(PrinterSettings printer, string paperName)
+    {
+        foreach (PaperSize paperSize in printer.PaperSizes)
+        {
+            if (paperSize.PaperName.Equals(paperName))
+            {
+                return paperSize;
+            }
+        }
+        return printer.DefaultPageSettings.PaperSize;
+    }
+
+    /// <summary>The printer's highest resolution, or its default one when it lists none.</summary>
+    public static PrinterResolution GetPrinterResolution(PrinterSettings printer)
+    {
+        PrinterResolution best = null;
+        foreach (PrinterResolution resolution in printer.PrinterResolutions)
+        {
+            if (best == null || resolution.X * resolution.Y > best.X * best.Y)
+            {
+                best = resolution;
+            }
+        }
+        return best ?? printer.DefaultPageSettings.PrinterResolution;
+    }
+}
