@@ -13,19 +13,19 @@ public sealed class ImageCropper
     {
         // axk() elements 4 and 5 set the output size; these are the last two values that
         // ComputeCropRegion returns.
-        Bitmap bitmap = new Bitmap((int)a.axk()[4], (int)a.axk()[5]);
+        Bitmap bitmap = new Bitmap((int)a.GetCropArea()[4], (int)a.GetCropArea()[5]);
 
         Graphics rg = Graphics.FromImage(bitmap);
-        a.axl();
+        a.Load();
         rg.FillRectangle(Brushes.White, new Rectangle(0, 0, bitmap.Width, bitmap.Height));
         rg.DrawImage(a.axg(), a.axo(),
                 new Rectangle(0, 0, a.axg().Width, a.axg().Height), GraphicsUnit.Pixel);
-        a.axq();
+        a.Unload();
         // The rendered bitmap is saved under a path made by joining the folder from jz() with the
         // item name from gv(). No separator is added between them.
         bitmap.Save(
-                AppHelper.hk.jz() +
-                a.gv()
+                AppHelper.Session.ProcessedFolder() +
+                a.GetName()
                 );
         return bitmap;
     }
@@ -39,11 +39,11 @@ public sealed class ImageCropper
     {
         try
         {
-            b.axl();
+            b.Load();
 
             int height = b.axg().Height, width = b.axg().Width;
 
-            b.axq();
+            b.Unload();
             double ratio = 1;
             double pixelWidth;
             double pixelHeight;
@@ -69,10 +69,10 @@ public sealed class ImageCropper
 
                 // Example: an item 4000 wide decoded at 600 gives crop x 1000 -> 150. Width and
                 // height are clamped so they cannot exceed the decoded size.
-                x_src = (int)((b.axk()[0] * pixelWidth) / width);
-                y_src = (int)((b.axk()[1] * pixelHeight) / height);
-                w_src = (int)Math.Min(pixelWidth, (b.axk()[2] * pixelWidth) / width);
-                h_src = (int)Math.Min(pixelHeight, (b.axk()[3] * pixelHeight) / height);
+                x_src = (int)((b.GetCropArea()[0] * pixelWidth) / width);
+                y_src = (int)((b.GetCropArea()[1] * pixelHeight) / height);
+                w_src = (int)Math.Min(pixelWidth, (b.GetCropArea()[2] * pixelWidth) / width);
+                h_src = (int)Math.Min(pixelHeight, (b.GetCropArea()[3] * pixelHeight) / height);
 
                 return new CroppedBitmap(c, new System.Windows.Int32Rect(
                 x_src,
@@ -91,7 +91,7 @@ public sealed class ImageCropper
         }
         catch (System.Exception x)
         {
-            AppHelper.hn("Print(): Extract_status() failed", null, x);
+            AppHelper.LogError("Print(): Extract_status() failed", (object)null, x);
 
             return new CroppedBitmap(c, new System.Windows.Int32Rect(
                 0,
@@ -113,11 +113,11 @@ public sealed class ImageCropper
     // x,y,w1,h1
     public static double[] ComputeCropRegion(PaperSize2 a, LayoutItem b)
     {
-        b.axl();
+        b.Load();
         double imageHeight = b.axg().Height;
         double imageWidth = b.axg().Width;
 
-        b.axq();
+        b.Unload();
 
         double x_src,y_src;
         double ratio = 1;
@@ -194,11 +194,11 @@ public sealed class ImageCropper
     // x,y,w1,h1
     public static double[] ComputeFitRegion(PaperSize2 a, LayoutItem b)
     {
-        b.axl();
+        b.Load();
         double imageHeight = b.axg().Height;
         double imageWidth = b.axg().Width;
 
-        b.axq();
+        b.Unload();
 
         double x_src, y_src;
         double ratio = 1;

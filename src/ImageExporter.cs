@@ -49,7 +49,7 @@ internal sealed class ImageExporter
         }
         catch (Exception ex)
         {
-            AppHelper.Log(StringResources.Get(-108799109), (object)null, ex);
+            AppHelper.LogError(StringResources.Get(-108799109), (object)null, ex);
         }
         return null;
     }
@@ -65,7 +65,7 @@ internal sealed class ImageExporter
         }
         catch (Exception e)
         {
-            AppHelper.Log(typeof(ImageExporter), StringResources.Get(-108799216), e);
+            AppHelper.LogError(typeof(ImageExporter), StringResources.Get(-108799216), e);
         }
     }
 
@@ -105,14 +105,14 @@ internal sealed class ImageExporter
         }
         catch (Exception e)
         {
-            AppHelper.Log(typeof(ImageExporter), StringResources.Get(-108798770), e);
+            AppHelper.LogError(typeof(ImageExporter), StringResources.Get(-108798770), e);
         }
         return Dest;
     }
 
     public static void SaveWithResolution(Bitmap img, LayoutItem item)
     {
-        string Dest = AppHelper.Session.BackupFolder + item.GetName();
+        string Dest = AppHelper.Session.BackupFolder() + item.GetName();
         img.SetResolution(72f, 72f);
         SaveBitmap(Dest, img);
     }
@@ -125,7 +125,7 @@ internal sealed class ImageExporter
         if (File.Exists(path))
         {
             File.Delete(path);
-            AppHelper.Log(StringResources.Get(-108798729) + path, (object)LogCategory);
+            AppHelper.LogInfo(StringResources.Get(-108798729) + path, (object)LogCategory);
         }
     }
 
@@ -143,12 +143,12 @@ internal sealed class ImageExporter
             }
             catch (Exception e)
             {
-                AppHelper.Log(StringResources.Get(-108798841), (object)null, e);
+                AppHelper.LogError(StringResources.Get(-108798841), (object)null, e);
                 if (!Dest.Contains(PresentationSession.RelativeMarker))
                 {
                     Thread.Sleep(1000);
                     try { File.Delete(Dest); return true; }
-                    catch (Exception ex) { AppHelper.Log(StringResources.Get(-108798841), (object)null, ex); return false; }
+                    catch (Exception ex) { AppHelper.LogError(StringResources.Get(-108798841), (object)null, ex); return false; }
                 }
                 return false;
             }

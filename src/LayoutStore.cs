@@ -22,8 +22,8 @@ sealed class LayoutStore
 
     private LayoutStore()
     {
-        AppHelper.ho(StringResources.la(-108805986), this);
-        baseFolder = AppHelper.hb;
+        AppHelper.LogInfo(StringResources.la(-108805986), this);
+        baseFolder = AppHelper.ConfigFolder;
         SetPagesFilePath(baseFolder + pagesFileName);
         SetTemplatesFilePath(baseFolder + templatesFileName);
         SetSizesFilePath(baseFolder + sizesFileName);
@@ -45,30 +45,30 @@ sealed class LayoutStore
 
     private void EnsureFiles()
     {
-        AppHelper.ho(StringResources.la(-108805966), this);
+        AppHelper.LogInfo(StringResources.la(-108805966), this);
         try
         {
             if (!File.Exists(GetPagesFilePath()))
             {
-                AppHelper.ho(StringResources.la(-108806079) + GetPagesFilePath(), this);
+                AppHelper.LogInfo(StringResources.la(-108806079) + GetPagesFilePath(), this);
                 File.WriteAllText(GetPagesFilePath(), LocalizedResources.GetStringResource8());
             }
             if (!File.Exists(GetTemplatesFilePath()))
             {
-                AppHelper.ho(StringResources.la(-108806079) + GetTemplatesFilePath(), this);
+                AppHelper.LogInfo(StringResources.la(-108806079) + GetTemplatesFilePath(), this);
                 File.WriteAllText(GetTemplatesFilePath(), LocalizedResources.GetStringResource1());
             }
 
             if (!File.Exists(GetSizesFilePath()))
             {
-                AppHelper.ho(StringResources.la(-108806079) + GetSizesFilePath(), this);
+                AppHelper.LogInfo(StringResources.la(-108806079) + GetSizesFilePath(), this);
                 File.WriteAllText(GetSizesFilePath(), LocalizedResources.GetStringResource9());
             }
         }
         catch (Exception ex)
         {
-            AppHelper.ho(StringResources.la(-108806056) + ex.Message, this);
-            AppHelper.hn(this, StringResources.la(-108806134), ex);
+            AppHelper.LogInfo(StringResources.la(-108806056) + ex.Message, this);
+            AppHelper.LogError(this, StringResources.la(-108806134), ex);
         }
     }
 
@@ -129,7 +129,7 @@ sealed class LayoutStore
                         savedAttribute.Value = batch.GetIsSaved().ToString();
                         entry.Attributes.Append(savedAttribute);
                         serviceAttribute = doc.CreateAttribute(StringResources.la(-108805821));
-                        serviceAttribute.Value = batch.GetServiceInfo().ot();
+                        serviceAttribute.Value = batch.GetServiceInfo().GetDatabaseName();
                         entry.Attributes.Append(serviceAttribute);
 
                         foreach (LayoutItem item in batch.GetPages().Values)
@@ -137,7 +137,7 @@ sealed class LayoutStore
                             XmlNode itemNode = doc.CreateElement(StringResources.la(-108805806));
                             // A null item in a batch becomes an empty element, so positions within
                             // the batch are kept.
-                            itemNode.InnerText = item == null ? string.Empty : item.axf();
+                            itemNode.InnerText = item == null ? string.Empty : item.GetPath();
                             entry.AppendChild(itemNode);
                         }
                         container.AppendChild(entry);
@@ -150,12 +150,12 @@ sealed class LayoutStore
                 foreach (LayoutItem item in session.Resources2().Values)
                 {
                     entry = doc.CreateElement(StringResources.la(-108805806));
-                    entry.InnerText = item.axf();
+                    entry.InnerText = item.GetPath();
                     XmlAttribute indexAttribute = doc.CreateAttribute(StringResources.la(-108805772));
-                    indexAttribute.Value = item.gu().ToString();
+                    indexAttribute.Value = item.GetCopies().ToString();
                     entry.Attributes.Append(indexAttribute);
                     XmlAttribute itemServiceAttribute = doc.CreateAttribute(StringResources.la(-108805821));
-                    itemServiceAttribute.Value = item.axh().ot();
+                    itemServiceAttribute.Value = item.GetPrintJob().GetDatabaseName();
                     entry.Attributes.Append(itemServiceAttribute);
                     container.AppendChild(entry);
                 }
@@ -204,12 +204,12 @@ sealed class LayoutStore
     internal void RemovePageEntry(PrintJob job)
     {
         SetDocument(new XmlDocument());
-        try { GetDocument().Load(GetPagesFilePath()); } catch (Exception e) { AppHelper.hn(this, StringResources.la(-108805767) + GetPagesFilePath(), e); }
+        try { GetDocument().Load(GetPagesFilePath()); } catch (Exception e) { AppHelper.LogError(this, StringResources.la(-108805767) + GetPagesFilePath(), e); }
 
         XmlNode root = GetDocument().SelectSingleNode(StringResources.la(-108805869));
         foreach (XmlNode node in GetDocument().SelectNodes(StringResources.la(-108805854)))
         {
-            if (node.Attributes[StringResources.la(-108805675)].Value.Equals(job.os().ToString()))
+            if (node.Attributes[StringResources.la(-108805675)].Value.Equals(job.GetUserName().ToString()))
             {
                 // Break after the first match. Removing inside a foreach over the node list is
                 // safe only because iteration stops here.
@@ -232,7 +232,7 @@ sealed class LayoutStore
             SetDocument(new XmlDocument());
             try { GetDocument().Load(GetPagesFilePath()); } catch (Exception e)
             {
-                AppHelper.hn(this, StringResources.la(-108805767) + GetPagesFilePath(), e);
+                AppHelper.LogError(this, StringResources.la(-108805767) + GetPagesFilePath(), e);
                 // A corrupt pages file is overwritten with the default content. ReadPages still
                 // runs on the empty document that failed to load, so it returns an empty table for
                 // this call.
@@ -250,7 +250,7 @@ sealed class LayoutStore
         Hashtable pages = LoadPagesCache();
         if (pages != null)
             foreach (PrintJob job in pages.Values)
-                if (job.bab() == mode) result.Add(job.ot(), job);
+                if (job.GetMode() == mode) result.Add(job.GetDatabaseName(), job);
         return result;
     }
 
@@ -267,39 +267,39 @@ sealed class LayoutStore
     public void AppendPageEntry(PrintJob job)
     {
         SetDocument(new XmlDocument());
-        try { GetDocument().Load(GetPagesFilePath()); } catch (Exception e) { AppHelper.hn(this, StringResources.la(-108805767) + GetPagesFilePath(), e); }
+        try { GetDocument().Load(GetPagesFilePath()); } catch (Exception e) { AppHelper.LogError(this, StringResources.la(-108805767) + GetPagesFilePath(), e); }
 
         XmlNode root = GetDocument().SelectSingleNode(StringResources.la(-108805869)),
         page = GetDocument().CreateElement(StringResources.la(-108805838));
         XmlAttribute idAttribute = GetDocument().CreateAttribute(StringResources.la(-108805675)), nameAttribute, deviceAttribute, modeAttribute, codeAttribute, sizeAttribute, productAttribute, printSizeAttribute, optionsAttribute;
-        idAttribute.Value = job.os().ToString();
+        idAttribute.Value = job.GetUserName().ToString();
         page.Attributes.Append(idAttribute);
         nameAttribute = GetDocument().CreateAttribute(StringResources.la(-108805436));
-        nameAttribute.Value = job.ot().ToString();
+        nameAttribute.Value = job.GetDatabaseName().ToString();
         page.Attributes.Append(nameAttribute);
         deviceAttribute = GetDocument().CreateAttribute(StringResources.la(-108805429));
-        deviceAttribute.Value = job.bac().ToString();
+        deviceAttribute.Value = job.GetDeviceKind().ToString();
         page.Attributes.Append(deviceAttribute);
         modeAttribute = GetDocument().CreateAttribute(StringResources.la(-108805410));
-        modeAttribute.Value = job.bab().ToString();
+        modeAttribute.Value = job.GetMode().ToString();
         page.Attributes.Append(modeAttribute);
         codeAttribute = GetDocument().CreateAttribute(StringResources.la(-108805403));
-        codeAttribute.Value = job.ou().ToString();
+        codeAttribute.Value = job.GetPrinter().ToString();
         page.Attributes.Append(codeAttribute);
         sizeAttribute = GetDocument().CreateAttribute(StringResources.la(-108805400));
-        sizeAttribute.Value = job.bad().ToString();
+        sizeAttribute.Value = job.GetFullPhoto().ToString();
         page.Attributes.Append(sizeAttribute);
         productAttribute = GetDocument().CreateAttribute(StringResources.la(-108805377));
-        productAttribute.Value = job.ov().ToString();
+        productAttribute.Value = job.GetPrinterModel().ToString();
         page.Attributes.Append(productAttribute);
         printSizeAttribute = GetDocument().CreateAttribute(StringResources.la(-108805501));
         // When the print size text equals the paper size text, the product value is stored
         // instead. On load, ResolveSize treats a print size equal to the product as "no override"
         // and falls back to the size.
-        printSizeAttribute.Value = job.baj().SizeText() == job.bad().SizeText() ? job.ov().ToString() : job.baj().SizeText();
+        printSizeAttribute.Value = job.GetCuttingPhoto().SizeText() == job.GetFullPhoto().SizeText() ? job.GetPrinterModel().ToString() : job.GetCuttingPhoto().SizeText();
         page.Attributes.Append(printSizeAttribute);
         optionsAttribute = GetDocument().CreateAttribute(StringResources.la(-108805485));
-        optionsAttribute.Value = AppHelper.hn(job.bah());
+        optionsAttribute.Value = AppHelper.StringType(job.GetMeasureUnit());
         page.Attributes.Append(optionsAttribute);
 
         AppendRectangles(job, page);
@@ -393,11 +393,11 @@ sealed class LayoutStore
 
         foreach (XmlNode template in templates.SelectSingleNode(StringResources.la(-108805465)).SelectNodes(StringResources.la(-108805453)))
         {
-            PaperSizeInfo paperInfo = job.bac().Equals(DeviceKind.Impresora) ? PaperCatalog.GetPrinter(job.ou()) : null;
-            string name = job.ot() + StringResources.la(-108802337) + template.Attributes[StringResources.la(-108805675)].Value;
+            PaperSizeInfo paperInfo = job.GetDeviceKind().Equals(DeviceKind.Impresora) ? PaperCatalog.GetPrinter(job.GetPrinter()) : null;
+            string name = job.GetDatabaseName() + StringResources.la(-108802337) + template.Attributes[StringResources.la(-108805675)].Value;
             int x = 0, y = 0;
-            double width = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.ov()).Width) : job.bad().Width();
-            double height = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.ov()).Height) : job.bad().Height();
+            double width = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.GetPrinterModel()).Width) : job.GetFullPhoto().Width();
+            double height = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.GetPrinterModel()).Height) : job.GetFullPhoto().Height();
             // Instant rectangles are forced to landscape (width ≥ height) before the area is
             // computed. The rotated copy below provides the portrait variant.
             if (width < height)
@@ -408,8 +408,8 @@ sealed class LayoutStore
             }
             // The print size overrides the paper size only when their size texts differ. Otherwise
             // the area is fitted to the full paper.
-            double printWidth = job.bad().SizeText() != job.baj().SizeText() ? job.baj().Width() : width, printHeight = job.bad().SizeText() != job.baj().SizeText() ? job.baj().Height() : height;
-            double[] area = ServicesController.avx(width, height, printWidth, printHeight);
+            double printWidth = job.GetFullPhoto().SizeText() != job.GetCuttingPhoto().SizeText() ? job.GetCuttingPhoto().Width() : width, printHeight = job.GetFullPhoto().SizeText() != job.GetCuttingPhoto().SizeText() ? job.GetCuttingPhoto().Height() : height;
+            double[] area = ServicesController.NormalizeRange(width, height, printWidth, printHeight);
             List<double[]> areas = new();
             areas.Add(area);
 
@@ -434,7 +434,7 @@ sealed class LayoutStore
         List<double[]> areas;
         int index;
 
-        PaperSizeInfo paperInfo = job.bac().Equals(DeviceKind.Impresora) ? PaperCatalog.GetPrinter(job.ou()) : null;
+        PaperSizeInfo paperInfo = job.GetDeviceKind().Equals(DeviceKind.Impresora) ? PaperCatalog.GetPrinter(job.GetPrinter()) : null;
         foreach (XmlNode template in serviceNode.SelectNodes(StringResources.la(-108805453)))
         {
             string name;
@@ -444,12 +444,12 @@ sealed class LayoutStore
             double templateWidth, templateHeight;
             double[] area;
 
-            name = job.ot() + StringResources.la(-108802337) + template.Attributes[StringResources.la(-108805675)].Value;
+            name = job.GetDatabaseName() + StringResources.la(-108802337) + template.Attributes[StringResources.la(-108805675)].Value;
             // The template x and y must be integers; a decimal value makes int.Parse throw.
             x = int.Parse(template.Attributes[StringResources.la(-108805566)].Value);
             y = int.Parse(template.Attributes[StringResources.la(-108805558)].Value);
-            width = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.ov()).Width) : job.bad().Width();
-            height = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.ov()).Height) : job.bad().Height();
+            width = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.GetPrinterModel()).Width) : job.GetFullPhoto().Width();
+            height = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.GetPrinterModel()).Height) : job.GetFullPhoto().Height();
             // Batch rectangles are normalised to portrait (width ≤ height). Instant rectangles are
             // normalised to landscape instead. Both orientations are then written by the second
             // AppendRectangle call, so each template produces two rectangles.
@@ -510,7 +510,7 @@ sealed class LayoutStore
         heightAttribute.Value = height.ToString();
         rectangle.Attributes.Append(heightAttribute);
         XmlAttribute modeAttribute = GetDocument().CreateAttribute(StringResources.la(-108805410));
-        modeAttribute.Value = AppHelper.hn(mode);
+        modeAttribute.Value = AppHelper.StringType(mode);
         rectangle.Attributes.Append(modeAttribute);
 
         foreach (var area in areas)
@@ -559,11 +559,11 @@ sealed class LayoutStore
             PrintMode mode = node.Attributes[StringResources.la(-108805410)].Value.ToLower().Equals(StringResources.la(-108801165)) ? PrintMode.Lote : PrintMode.Instantanea;
             DeviceKind device = node.Attributes[StringResources.la(-108805429)].Value.ToLower().Equals(StringResources.la(-108801267)) ? DeviceKind.Plantilla : DeviceKind.Impresora;
             string printSize = ResolveSize(node.Attributes[StringResources.la(-108805400)].Value, node.Attributes[StringResources.la(-108805377)].Value, node.Attributes[StringResources.la(-108805501)] != null ? node.Attributes[StringResources.la(-108805501)].Value : null);
-            job = new(node.Attributes[StringResources.la(-108805675)].Value, node.Attributes[StringResources.la(-108805436)].Value, mode, device, node.Attributes[StringResources.la(-108805403)].Value, node.Attributes[StringResources.la(-108805377)].Value, printSize, new(node.Attributes[StringResources.la(-108805400)].Value), new(printSize), AppHelper.ayd(node.Attributes[StringResources.la(-108805485)].Value));
+            job = new(node.Attributes[StringResources.la(-108805675)].Value, node.Attributes[StringResources.la(-108805436)].Value, mode, device, node.Attributes[StringResources.la(-108805403)].Value, node.Attributes[StringResources.la(-108805377)].Value, printSize, new(node.Attributes[StringResources.la(-108805400)].Value), new(printSize), AppHelper.ParseMeasureUnit(node.Attributes[StringResources.la(-108805485)].Value));
             job = LoadShots(job);
             // A duplicate id replaces the earlier entry, so the last matching node in the file
             // wins.
-            if (pages.ContainsKey(job.os())) pages[job.os()] = job; else pages.Add(job.os(), job);
+            if (pages.ContainsKey(job.GetUserName())) pages[job.GetUserName()] = job; else pages.Add(job.GetUserName(), job);
         }
 
         return pages;
@@ -585,7 +585,7 @@ sealed class LayoutStore
             // This reads from whatever document was last loaded into the shared field. SavePage
             // relies on AppendPageEntry having just loaded and saved the pages file.
             XmlNodeList rectangles = GetDocument()
-                .SelectSingleNode(StringResources.la(-108805583) + job.os() + StringResources.la(-108805592))
+                .SelectSingleNode(StringResources.la(-108805583) + job.GetUserName() + StringResources.la(-108805592))
                 .ChildNodes;
 
             PhotoPage shot = null;
@@ -602,7 +602,7 @@ sealed class LayoutStore
                 width = double.Parse(rectangle.Attributes[StringResources.la(-108805550)].Value);
                 height = double.Parse(rectangle.Attributes[StringResources.la(-108805530)].Value);
                 landscape = bool.Parse(rectangle.Attributes[StringResources.la(-108805525)].Value);
-                mode = AppHelper.aya(rectangle.Attributes[StringResources.la(-108805410)].Value);
+                mode = AppHelper.ParsePrintMode(rectangle.Attributes[StringResources.la(-108805410)].Value);
 
                 areas = new();
 
@@ -628,10 +628,10 @@ sealed class LayoutStore
             // This adds the job only once the cache exists and the job is not already in it. A job
             // saved before the cache is first built is picked up when the cache is built from the
             // file instead.
-            if (pagesCache != null && !pagesCache.Contains(job.os())) pagesCache.Add(job.os(), job);
+            if (pagesCache != null && !pagesCache.Contains(job.GetUserName())) pagesCache.Add(job.GetUserName(), job);
             return job;
         }
-        catch (Exception e) { AppHelper.hn(this, StringResources.la(-108805173), e); }
+        catch (Exception e) { AppHelper.LogError(this, StringResources.la(-108805173), e); }
         // Any failure while reading shots, including a page node that is not found, is logged and
         // yields null. Callers of SavePage and UpdatePage can therefore receive null.
         return null;
@@ -644,7 +644,7 @@ sealed class LayoutStore
         SetDocument(new XmlDocument());
         // A load failure is only logged. ReadSizes then runs on the empty document and caches an
         // empty table.
-        try { GetDocument().Load(GetSizesFilePath()); } catch (Exception e) { AppHelper.hn(this, StringResources.la(-108805767) + GetSizesFilePath(), e); }
+        try { GetDocument().Load(GetSizesFilePath()); } catch (Exception e) { AppHelper.LogError(this, StringResources.la(-108805767) + GetSizesFilePath(), e); }
 
         sizesCache = ReadSizes();
         return sizesCache;
@@ -668,7 +668,7 @@ sealed class LayoutStore
     internal void AddSize(PaperSize2 size)
     {
         SetDocument(new XmlDocument());
-        try { GetDocument().Load(GetSizesFilePath()); } catch (Exception e) { AppHelper.hn(this, StringResources.la(-108805767) + GetSizesFilePath(), e); }
+        try { GetDocument().Load(GetSizesFilePath()); } catch (Exception e) { AppHelper.LogError(this, StringResources.la(-108805767) + GetSizesFilePath(), e); }
 
         XmlNode root = GetDocument().SelectSingleNode(StringResources.la(-108805239)),
         sizeNode = GetDocument().CreateElement(StringResources.la(-108805224));
@@ -725,7 +725,7 @@ sealed class LayoutStore
                         {
                             xmlNode.InnerText = settings[key].ToString();
                         }
-                        catch (Exception e) { AppHelper.ho(StringResources.la(-108805261) + key + StringResources.la(-108805366) + e.ToString(), this); }
+                        catch (Exception e) { AppHelper.LogInfo(StringResources.la(-108805261) + key + StringResources.la(-108805366) + e.ToString(), this); }
                     }
                     root.AppendChild(xmlNode);
                 }

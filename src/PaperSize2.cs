@@ -149,7 +149,7 @@ public sealed class PaperSize2
         {
             return StringResources.la(-108804884);
         }
-        AppHelper.ho(StringResources.la(-108804875) + text, this);
+        AppHelper.LogInfo(StringResources.la(-108804875) + text, this);
         return StringResources.la(-108804889);
     }
 

@@ -235,7 +235,7 @@ public sealed class PhotoPage
         {
             try
             {
-                item.axl();
+                item.Load();
                 System.Drawing.Image image = item.axg();
 
                 System.Drawing.Rectangle target = MeasureConverter.ComputeScaledRectangle(this, spec, area);
@@ -271,7 +271,7 @@ public sealed class PhotoPage
             }
             catch (System.Exception e)
             {
-                AppHelper.hn("Problema no pipPicture ao tentar desenhar a imagem: " + item.gv(), this, e);
+                AppHelper.LogError("Problema no pipPicture ao tentar desenhar a imagem: " + item.GetName(), this, e);
             }
         }
         
@@ -298,7 +298,7 @@ public sealed class PhotoPage
                 try
                 {
                     ProductSpec spec = GetPhotos()[index];
-                    item.axl();
+                    item.Load();
                     System.Drawing.Image image = item.axg();
                     // Turns the image a quarter turn when its orientation is the opposite of the
                     // cell's, so portrait photos go into portrait cells. Square images are never
@@ -323,7 +323,7 @@ public sealed class PhotoPage
                 catch (System.Exception e)
                 {
                     item.gq = false;
-                    AppHelper.hn("Problema no pipPicture ao tentar desenhar a imagem: " + item.gv() + " com a imagem da PON!", this, e);
+                    AppHelper.LogError("Problema no pipPicture ao tentar desenhar a imagem: " + item.GetName() + " com a imagem da PON!", this, e);
                 }
             }                               
         }
@@ -362,7 +362,7 @@ public sealed class PhotoPage
         }
         catch (System.Exception e)
         {
-            AppHelper.hn("Problema no pipName ao tentar desenhar a imagem: " + GetSubtitle(), this, e);
+            AppHelper.LogError("Problema no pipName ao tentar desenhar a imagem: " + GetSubtitle(), this, e);
         }
     }
 

@@ -244,7 +244,7 @@ public sealed class PrintDispatcher
     {
         try
         {
-            currentPage = currentItem.GetIsHorizontal() ? printJob.GetHorizontalPage() : printJob.GetVerticalPage();
+            currentPage = currentItem.GetIsHorizontal() ? printJob.GetInstantCutPage() : printJob.GetInstantPage();
             int width = e.PageBounds.Width;
             int height = e.PageBounds.Height;
             int dpiX = e.PageSettings.PrinterResolution.X;

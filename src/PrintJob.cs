@@ -240,6 +240,34 @@ public sealed class PrintJob
         measureUnit = value;
     }
 
+    // The same members under the names other files call them.
+    public string GetKey() => GetUserName();
+    public string GetId() => GetUserName();
+    public string GetName() => GetDatabaseName();
+    public string GetDisplayName() => GetDatabaseName();
+    public string GetDestination() => GetPrinter();
+    public void SetDestination(string value) => SetPrinter(value);
+    public string GetTargetDestination() => GetPrinter();
+    public string GetPaperName() => GetPrinterModel();
+    public void SetPaperName(string value) => SetPrinterModel(value);
+    public string GetOrientation() => GetPrinterModel();
+    public PrintMode GetServiceType() => GetMode();
+    public DeviceKind GetOutputTarget() => GetDeviceKind();
+    public PaperSize2 GetSourceSize() => GetFullPhoto();
+    public void SetSourceSize(PaperSize2 value) => SetFullPhoto(value);
+    public PaperSize2 GetSizeSelected() => GetFullPhoto();
+    public PaperSize2 GetPaperSize() => GetFullPhoto();
+    public PaperSize2 GetOutputSize() => GetCuttingPhoto();
+    public void SetOutputSize(PaperSize2 value) => SetCuttingPhoto(value);
+    public MeasureUnit GetPaperKind() => GetMeasureUnit();
+    public Hashtable GetInstantaneaTemplates() => GetInstantShots();
+    public void SetInstantaneaTemplates(Hashtable value) => SetInstantShots(value);
+    public Hashtable GetLoteTemplates() => GetBatchShots();
+    public void SetLoteTemplates(Hashtable value) => SetBatchShots(value);
+
+    /// <summary>Report text of the service: its destination and paper size.</summary>
+    public string GetDescription() => GetPrinter() + " " + GetFullPhoto().SizeText();
+
     /// <summary>
     /// The key is caption plus the fixed flag, so a caption can have one fixed and one non-fixed
     /// page per mode. A repeat key replaces the earlier page. Modes other than these two are

@@ -22,13 +22,13 @@ public sealed class ScanBatch
         SetDocument(document);
         SetNumber(number);
         SetName(name);
-        SetFilePath(AppHelper.Session.TemplateFolder + name + StringResources.Get(-108802423));
+        SetFilePath(AppHelper.Session.TemplateFolder() + name + StringResources.Get(-108802423));
         SetTemplate(GetDocument().GetPhotos().First());
         SetServiceInfo(serviceInfo);
         SetPages(new Hashtable());
         foreach (ProductSpec spec in GetDocument().GetPhotos())
         {
-            GetPages().Add(spec.Index, null);
+            GetPages().Add(spec.Index(), null);
         }
         SetPageNumber(1);
     }

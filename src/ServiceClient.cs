@@ -139,7 +139,7 @@ public sealed class ServiceClient
         }
         catch (Exception e)
         {
-            AppHelper.hn(this, "Error en SqlConnection!", e);
+            AppHelper.LogError(this, "Error en SqlConnection!", e);
             return false;
         }
     }
@@ -157,7 +157,7 @@ public sealed class ServiceClient
         }
         catch (Exception e)
         {
-            AppHelper.hn(this, "Error en Sql Desconnection!", e);
+            AppHelper.LogError(this, "Error en Sql Desconnection!", e);
         }
     }
 
@@ -171,7 +171,7 @@ public sealed class ServiceClient
         }
         catch (Exception e)
         {
-            AppHelper.hn(this, "Algo ha pasado cuando he ejecutado la query!", e);
+            AppHelper.LogError(this, "Algo ha pasado cuando he ejecutado la query!", e);
             CloseDatabaseSelectCommandSync();
             if (retry)
             {
@@ -213,7 +213,7 @@ public sealed class ServiceClient
         }
         catch (Exception e)
         {
-            AppHelper.hn(this, "Error en la query " + commandQuery, e);
+            AppHelper.LogError(this, "Error en la query " + commandQuery, e);
         }
 
         return value;
@@ -238,9 +238,9 @@ public sealed class ServiceClient
                     var titleNotificacion = _reader[5].ToString();
 
                     var Max = int.Parse(_reader[1].ToString());
-                    var DateStart = AppHelper.axz(_reader[2].ToString());
-                    var DateEnd = AppHelper.axz(_reader[3].ToString());
-                    var DateSend = AppHelper.axz(_reader[4].ToString());
+                    var DateStart = AppHelper.ParseDbDate(_reader[2].ToString());
+                    var DateEnd = AppHelper.ParseDbDate(_reader[3].ToString());
+                    var DateSend = AppHelper.ParseDbDate(_reader[4].ToString());
 
                     var cSendingList = new TimeSlot(date, Max, DateStart, DateEnd, DateSend, titleNotificacion);
                     listado.Add(cSendingList);
@@ -250,7 +250,7 @@ public sealed class ServiceClient
             }
             catch (Exception e)
             {
-                AppHelper.hn(this, RecordsError, e);
+                AppHelper.LogError(this, RecordsError, e);
             }
 
             return listado;
@@ -274,7 +274,7 @@ public sealed class ServiceClient
             }
             catch (Exception e)
             {
-                AppHelper.hn(this, "Error en la query ", e);
+                AppHelper.LogError(this, "Error en la query ", e);
             }
 
             return listado;
@@ -465,7 +465,7 @@ public sealed class ServiceClient
             }
             catch (Exception ex)
             {
-                AppHelper.ho(RequestFailed + ex?.ToString(), this);
+                AppHelper.LogInfo(RequestFailed + ex?.ToString(), this);
             }
         }
 

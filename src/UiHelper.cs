@@ -69,7 +69,7 @@ internal sealed class UiHelper
         }
         catch (System.Exception e)
         {
-            AppHelper.hn(typeof(UiHelper), "Problema no Resize_Image ao tentar carregar imagem", e);
+            AppHelper.LogError(typeof(UiHelper), "Problema no Resize_Image ao tentar carregar imagem", e);
             return null;
         }
     }
@@ -113,7 +113,7 @@ internal sealed class UiHelper
         }
         catch (System.Exception f)
         {
-            AppHelper.hn(typeof(UiHelper), "Erro ao trocar a cor do botão", f);
+            AppHelper.LogError(typeof(UiHelper), "Erro ao trocar a cor do botão", f);
         }
     }
 }

@@ -301,7 +301,7 @@ public sealed class PresentationSession
 		PhotoPage bh2 = TemplateLookup.FindTemplateBackup(CurrentPage().GetDocument(), f);
 		if (bh2 == null)
 		{
-			bh2 = f.GetDefaultPage();
+			bh2 = f.GetBatchPage();
 		}
 		CurrentPage().SetServiceInfo(f);
 		CurrentPage().SetDocument(bh2);
@@ -1155,9 +1155,9 @@ internal sealed class TemplateLookup
 		switch (f.GetMode())
 		{
 		case PrintMode.Instantanea:
-			return (PhotoPage)g.GetInstantPages()[f.GetCaption() + f.GetIsFixed()];
+			return (PhotoPage)g.GetInstantShots()[f.GetCaption() + f.GetIsFixed()];
 		case PrintMode.Lote:
-			return (PhotoPage)g.GetBatchPages()[g.GetCode() + StringResources.Get(-108802337) + f.GetSubtitle() + f.GetIsFixed()];
+			return (PhotoPage)g.GetBatchShots()[g.GetDatabaseName() + StringResources.Get(-108802337) + f.GetSubtitle() + f.GetIsFixed()];
 		default:
 			return null;
 		}

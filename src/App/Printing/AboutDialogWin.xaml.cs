@@ -14,7 +14,7 @@ namespace App.Printing
         public PopupWindow()
         {
             InitializeComponent();
-            AppHelper.ho("After InitializeComponent Done...", this);
+            AppHelper.LogInfo("After InitializeComponent Done...", this);
         }
         private void Button_Click(object sender, RoutedEventArgs e)
         {

@@ -29,39 +29,39 @@ namespace App.Printing {
 		private void OnInfoLinkClick(object sender, System.Windows.RoutedEventArgs e) {
 			string page = StringResources.Get(-108795631);
 			switch (LocalizationManager.GetInstance().CurrentLanguage) {
-				case global::App.Printing.Language.Catalan: {
+				case global::Language.Catalan: {
 					page = StringResources.Get(-108795610);
 					break;
 				}
-				case global::App.Printing.Language.Euskara: {
+				case global::Language.Euskara: {
 					page = StringResources.Get(-108795601);
 					break;
 				}
-				case global::App.Printing.Language.English: {
+				case global::Language.English: {
 					page = StringResources.Get(-108795596);
 					break;
 				}
-				case global::App.Printing.Language.Deutsch: {
+				case global::Language.Deutsch: {
 					page = StringResources.Get(-108795587);
 					break;
 				}
-				case global::App.Printing.Language.Polski: {
+				case global::Language.Polski: {
 					page = StringResources.Get(-108795198);
 					break;
 				}
-				case global::App.Printing.Language.Nederlands: {
+				case global::Language.Nederlands: {
 					page = StringResources.Get(-108795189);
 					break;
 				}
-				case global::App.Printing.Language.Italiano: {
+				case global::Language.Italiano: {
 					page = StringResources.Get(-108795184);
 					break;
 				}
-				case global::App.Printing.Language.Frances: {
+				case global::Language.Frances: {
 					page = StringResources.Get(-108795175);
 					break;
 				}
-				case global::App.Printing.Language.Espanyol: {
+				case global::Language.Espanyol: {
 					break;
 				}
 			}
@@ -77,7 +77,7 @@ namespace App.Printing {
 			} else {
 				DialogService.ShowNumberedDialog(9);
 			}
-			AppHelper.TrackEvent(StringResources.Get(-108795154), this);
+			AppHelper.LogInfo(StringResources.Get(-108795154), this);
 			this.linkRecentlyOpened = true;
 			// Every click starts a new reset thread and restarts nothing else, so the flag clears
 			// five seconds after the earliest pending click.
@@ -90,7 +90,7 @@ namespace App.Printing {
 			} else {
 				DialogService.ShowNumberedDialog(9);
 			}
-			AppHelper.TrackEvent(StringResources.Get(-108795154), this);
+			AppHelper.LogInfo(StringResources.Get(-108795154), this);
 			this.linkRecentlyOpened = true;
 			new Thread(this.ResetLinkCooldown).Start();
 		}
@@ -106,17 +106,17 @@ namespace App.Printing {
 			if (AppSettings.GetInstance().GetValue(StringResources.Get(-108799605)).Equals(StringResources.Get(-108798290))) {
 				flag = 0;
 			}
-			IXRIVEX.Auxiliar.Items.Incidencia incident = new IXRIVEX.Auxiliar.Items.Incidencia(this.summaryBox.Text, this.emailBox.Text, this.GetContactText(), this.descriptionBox.Text, AppHelper.GetSystemInfo(), AppSettings.GetInstance().GetValue(StringResources.Get(-108799530)), AppSettings.GetInstance().GetValue(StringResources.Get(-108799490)), flag);
+			IXRIVEX.Auxiliar.Items.Incidencia incident = new IXRIVEX.Auxiliar.Items.Incidencia(this.summaryBox.Text, this.emailBox.Text, this.GetContactText(), this.descriptionBox.Text, AppHelper.GetEquipmentName(), AppSettings.GetInstance().GetValue(StringResources.Get(-108799530)), AppSettings.GetInstance().GetValue(StringResources.Get(-108799490)), flag);
 			if (incident.Enviar()) {
 				DialogService.ShowInputDialog(System.Windows.Window.GetWindow(this), string.Format(LocalizationManager.GetInstance().Translate(StringResources.Get(-108795245)), incident.Number));
-				AppHelper.TrackEvent(StringResources.Get(-108795221), this);
+				AppHelper.LogInfo(StringResources.Get(-108795221), this);
 				// The summary and description are cleared only after a successful send; the e-mail
 				// and contact fields keep their text.
 				this.summaryBox.Text = string.Empty;
 				this.descriptionBox.Text = string.Empty;
 			} else {
 				DialogService.ShowNumberedDialog(29);
-				AppHelper.TrackEvent(StringResources.Get(-108795328), this);
+				AppHelper.LogInfo(StringResources.Get(-108795328), this);
 			}
 		}
 		private void OnEmailTextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e) {

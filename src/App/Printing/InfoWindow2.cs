@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using LocalizedStrings = StringResources;
 
 namespace App.Printing
 {
@@ -11,7 +12,7 @@ namespace App.Printing
         public InfoWindow2()
         {
             InitializeComponent();
-            Analytics.LogStep(LocalizedStrings.Get(-108795099), this);
+            AppHelper.LogInfo(LocalizedStrings.Get(-108795099), this);
         }
 
         /// <summary>
@@ -19,7 +20,7 @@ namespace App.Printing
         /// </summary>
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
-            Analytics.ExitApplication();
+            AppHelper.ExitApplication();
         }
     }
 }

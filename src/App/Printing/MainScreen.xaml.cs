@@ -47,19 +47,19 @@ namespace App.Printing
             try
             {
                 StartUiThread();
-                AppHelper.ho();
-                AppHelper.hp();
-                AppHelper.ho(StringResources.la(-108793707) + FullVersion, this);
+                AppHelper.StartLog();
+                AppHelper.EnsureFolders();
+                AppHelper.LogInfo(StringResources.la(-108793707) + FullVersion, this);
                 UpdateProgress(1);
-                AppHelper.ho(StringResources.la(-108793684) + FullVersion, this);
+                AppHelper.LogInfo(StringResources.la(-108793684) + FullVersion, this);
                 settings = global::AppSettings.GetInstance();
                 UpdateProgress(3);
 
                 // The language is read from settings, applied, and written back, so settings hold
                 // the language the manager actually resolved.
-                LocalizationManager.GetInstance().Initialize(this, AppHelper.ayc(settings.GetValue(StringResources.la(-108802496))));
+                LocalizationManager.GetInstance().Initialize(this, AppHelper.ParseLanguage(settings.GetValue(StringResources.la(-108802496))));
                 LocalizationManager.GetInstance().SetActiveView(this);
-                settings.SetValue(StringResources.la(-108802496), AppHelper.hn(LocalizationManager.GetInstance().CurrentLanguage));
+                settings.SetValue(StringResources.la(-108802496), AppHelper.StringType(LocalizationManager.GetInstance().CurrentLanguage));
 
                 UpdateProgress(5);
                 servicesController = ServicesController.Controller;
@@ -87,12 +87,12 @@ namespace App.Printing
                 string marginValue = settings.GetValue(StringResources.la(-108799720));
                 // Margin and padding default to 15 when empty; Convert.ToInt32 throws on
                 // non-numeric text, which falls through to the load error path.
-                AppHelper.hn(marginValue != string.Empty ? Convert.ToInt32(marginValue) : 15, AppHelper.ha);
+                AppHelper.Margin = marginValue != string.Empty ? Convert.ToInt32(marginValue) : 15;
 
                 UpdateProgress(25);
 
                 string paddingValue = settings.GetValue(StringResources.la(-108799691));
-                AppHelper.ho(paddingValue != string.Empty ? Convert.ToInt32(paddingValue) : 15, AppHelper.gz);
+                AppHelper.Padding = paddingValue != string.Empty ? Convert.ToInt32(paddingValue) : 15;
 
                 UpdateProgress(27);
 
@@ -104,16 +104,16 @@ namespace App.Printing
                 {
                     settings.SetValue(StringResources.la(-108799520), DateTime.Now.ToString(StringResources.la(-108798315)));
                     UpdateProgress(29);
-                    path = AppHelper.axt();
+                    path = AppHelper.GetMachineId();
                     UpdateProgress(30);
                     settings.SetValue(StringResources.la(-108799605), StringResources.la(-108798290));
-                    AppHelper.ho("FirstTime On Offline", this);
+                    AppHelper.LogInfo("FirstTime On Offline", this);
                     UpdateProgress(38);
                     SetBusy(true);
                 }
                 else
                 {
-                    path = AppHelper.axt();
+                    path = AppHelper.GetMachineId();
                     UpdateProgress(29);
                     licenciaMAIL = settings.GetValue(StringResources.la(-108799490));
                     licencia = settings.GetValue(StringResources.la(-108799282));
@@ -123,7 +123,7 @@ namespace App.Printing
                     if (licenciaMAIL == null || licenciaMAIL.Equals(string.Empty))
                     {
                         settings.SetValue(StringResources.la(-108799605), StringResources.la(-108798290));
-                        AppHelper.ho("No License...", this);
+                        AppHelper.LogInfo("No License...", this);
                         SetBusy(true);
                         UpdateProgress(35);
                     }
@@ -131,14 +131,14 @@ namespace App.Printing
                     {
                         UpdateProgress(35);
                         settings.SetValue(StringResources.la(-108799605), StringResources.la(-108798290));
-                        AppHelper.ho("Incorrect User Login?" + licenciaMAIL + " Credentials: " + path + " " + licencia, this);
+                        AppHelper.LogInfo("Incorrect User Login?" + licenciaMAIL + " Credentials: " + path + " " + licencia, this);
                         UpdateProgress(40);
                     }
                     else
                     {
                         UpdateProgress(35);
 
-                        string licenciaSaveFile = AppHelper.axy();
+                        string licenciaSaveFile = AppHelper.NewLicenceToken();
                         UpdateProgress(37);
 
                         // The stored licence value is replaced only when verification succeeds;
@@ -189,7 +189,7 @@ namespace App.Printing
             }
             catch (Exception ex)
             {
-                AppHelper.ho(StringResources.la(-108793798) + ex, this);
+                AppHelper.LogInfo(StringResources.la(-108793798) + ex, this);
                 SetLoadError(true);
             }
             CloseSplashWindow();
@@ -225,7 +225,7 @@ namespace App.Printing
         /// </summary>
         private void MainWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            bool flagged = serviceClient.ValidateFlag(!settings.GetValue(StringResources.la(-108799605)).Equals(StringResources.la(-108798290)), AppHelper.axt());
+            bool flagged = serviceClient.ValidateFlag(!settings.GetValue(StringResources.la(-108799605)).Equals(StringResources.la(-108798290)), AppHelper.GetMachineId());
             settings.SetValue(StringResources.la(-108799960), Convert.ToString(flagged));
             if (flagged)
             {
@@ -253,11 +253,11 @@ namespace App.Printing
 
         protected override void OnClosed(EventArgs e)
         {
-            // Calls AppHelper.hr only if the window was still visible when closed; it is hidden
+            // Calls AppHelper.ExitApplication only if the window was still visible when closed; it is hidden
             // while child windows are open.
             if (Window.GetWindow(this).Visibility == Visibility.Visible)
             {
-                AppHelper.hr();
+                AppHelper.ExitApplication();
             }
         }
 

@@ -1,9 +1,14 @@
 using IXRIVEX.Auxiliar.Controllers;
 using CellKind = ViewMode;
+using Dialogs = DialogService;
 using GridAxis = ListOrientation;
+using GridHelper = UiHelper;
+using GridLayout = NumericDefaults;
 using IFolderObserver = IMessageSink;
 using IGalleryView = IPreviewHost;
 using IPhotoObserver = ISelectableTile;
+using LanguageContext = LocalizationManager;
+using LocalizedStrings = StringResources;
 using PhotoItem = LayoutItem;
 using System;
 using System.Collections;
@@ -77,7 +82,7 @@ namespace App.Printing
             p_Home = Home;
             // A new repository replaces any earlier one, so stored photos from a previous gallery
             // are not carried into this window.
-            Analytics.Repository = new PhotoRepository(App.Printing.CacheMode.Instantanea);
+            AppHelper.Session = new PresentationSession(PrintMode.Instantanea);
 
             // Pane widths split the window 30%, 2% and 68%; with a width of 1000 the panes get
             // "300px", "20px" and "680px".
@@ -99,7 +104,7 @@ namespace App.Printing
             GetWindow(this).Title = LocalizedStrings.Get(-108793792) + MainWindow.FullVersion + LocalizedStrings.Get(-108790640) + LanguageContext.GetInstance().Translate(LocalizedStrings.Get(-108794199));
             SetLabelContentValue(statusLabel, string.Format(LanguageContext.GetInstance().Translate(LocalizedStrings.Get(-108794183)), string.Empty));
             DisableReloadIfEmpty();
-            Analytics.LogStep(LocalizedStrings.Get(-108794285), this);
+            AppHelper.LogInfo(LocalizedStrings.Get(-108794285), this);
         }
 
         public string GetSelectedPath()
@@ -237,7 +242,7 @@ namespace App.Printing
             {
                 SetFolderPath(selectedPath);
             }
-            Analytics.LogStep(LocalizedStrings.Get(-108794324), this);
+            AppHelper.LogInfo(LocalizedStrings.Get(-108794324), this);
         }
 
         private void advancedSettings_Click(object sender, RoutedEventArgs e)
@@ -250,18 +255,18 @@ namespace App.Printing
 
                 // The file is read into a Bitmap before the viewer opens; a missing or unreadable
                 // image throws and ends up in the catch below.
-                ImageViewerWindow editPicture = new ImageViewerWindow(this, App.Printing.CacheMode.Instantanea, currentImage, Guid.Empty, this)
+                ImageViewerWindow editPicture = new ImageViewerWindow(this, PrintMode.Instantanea, currentImage, Guid.Empty, this)
                 {
                     SourceBitmap = new System.Drawing.Bitmap(System.Drawing.Image.FromFile(currentImage)),
                     Owner = GetWindow(this)
                 };
                 editPicture.UpdateImageSource();
                 editPicture.ShowDialog();
-                Analytics.LogStep(LocalizedStrings.Get(-108793897), this);
+                AppHelper.LogInfo(LocalizedStrings.Get(-108793897), this);
             }
             catch (Exception eW)
             {
-                Analytics.LogError(LocalizedStrings.Get(-108793971), this, eW);
+                AppHelper.LogError(LocalizedStrings.Get(-108793971), this, eW);
                 Dialogs.ShowNumberedDialog(13);
             }
         }
@@ -270,8 +275,8 @@ namespace App.Printing
         public string ToDisplayPath(string key)
         {
             // A key with no stored item gives null, and the call on item then throws.
-            PhotoItem item = Analytics.Repository.FindResource(key);
-            string path = item.GetPath().Replace(PhotoRepository.RelativeMarker, PhotoRepository.RootMarker);
+            PhotoItem item = AppHelper.Session.FindResource(key);
+            string path = item.GetPath().Replace(PresentationSession.RelativeMarker, PresentationSession.RootMarker);
             // Drops the extra prefix in front of the key so the rest of the path stays the same.
             if (path.Contains(LocalizedStrings.Get(-108799141) + item.GetKey()))
             {
@@ -362,7 +367,7 @@ namespace App.Printing
             }
             catch (Exception ex)
             {
-                Analytics.LogError(LocalizedStrings.Get(-108794041), this, ex);
+                AppHelper.LogError(LocalizedStrings.Get(-108794041), this, ex);
             }
         }
         private void SetPicturesInGrid(Grid imageUI, List<SelectableItemControl> list)
@@ -437,7 +442,7 @@ namespace App.Printing
             foreach (SelectableItemControl UI in thumbnailGrid.Children)
             {
                 UI.SetSelected(false);
-                UI.borderFrame.BorderBrush = Analytics.NormalBorderBrush;
+                UI.borderFrame.BorderBrush = AppHelper.DefaultBrush;
                 UI.borderFrame.BorderThickness = new Thickness(1);
             }
         }
@@ -464,7 +469,7 @@ namespace App.Printing
                 // count shown afterwards uses tileGrid.Children.
                 DisableReloadIfEmpty();
                 RefreshTiles();
-                Analytics.Repository.ClearResources();
+                AppHelper.Session.ClearResources();
                 statusLabel.Content = string.Format(LanguageContext.GetInstance().Translate(LocalizedStrings.Get(-108794183)), tileGrid.Children.Count);
             }
         }
@@ -498,7 +503,7 @@ namespace App.Printing
             }
             catch (Exception exW)
             {
-                Analytics.LogError(this, LocalizedStrings.Get(-108794109), exW);
+                AppHelper.LogError(this, LocalizedStrings.Get(-108794109), exW);
             }
         }
 
@@ -514,7 +519,7 @@ namespace App.Printing
                 Thread.CurrentThread.IsBackground = true;
                 Dispatcher.BeginInvoke(new SetSpinnerDelegate(ToggleSpinner), loadingPanel);
                 // A snapshot read once; photos added later are shown by AppendPendingPhotos.
-                Hashtable resources = Analytics.Repository.Resources2();
+                Hashtable resources = AppHelper.Session.Resources2();
                 Dispatcher.BeginInvoke(new ClearGridDelegate(ClearGrid), grid);
                 // -1 means the column count comes from the item count: 20 items give 20/4+1 = 6
                 // columns.
@@ -562,7 +567,7 @@ namespace App.Printing
             }
             catch (Exception ex)
             {
-                Analytics.LogError(LocalizedStrings.Get(-108794065), this, ex);
+                AppHelper.LogError(LocalizedStrings.Get(-108794065), this, ex);
             }
         }
 
@@ -595,7 +600,7 @@ namespace App.Printing
                 Thread.CurrentThread.IsBackground = true;
                 anyThreadFilling = true;
                 Dispatcher.BeginInvoke(new SetSpinnerDelegate(ToggleSpinner), loadingPanel);
-                resources = Analytics.Repository.Resources2();
+                resources = AppHelper.Session.Resources2();
                 while (imageList.Count > 0)
                 {
                     pending = imageList.First();
@@ -631,7 +636,7 @@ namespace App.Printing
             }
             catch (Exception ex)
             {
-                Analytics.LogError(LocalizedStrings.Get(-108794065), this, ex);
+                AppHelper.LogError(LocalizedStrings.Get(-108794065), this, ex);
             }
             // Runs also after an exception, so a failed worker does not block later AddPhoto
             // calls.
@@ -695,7 +700,7 @@ namespace App.Printing
         {
             loadImageOrder(GetSelectedIDGUID());
             StartLayoutThread();
-            statusLabel.Content = string.Format(LanguageContext.GetInstance().Translate(LocalizedStrings.Get(-108794183)), Analytics.Repository.Resources2().Count);
+            statusLabel.Content = string.Format(LanguageContext.GetInstance().Translate(LocalizedStrings.Get(-108794183)), AppHelper.Session.Resources2().Count);
         }
 
         /// <summary>
@@ -714,7 +719,7 @@ namespace App.Printing
                     return key;
                 }
             }
-            Analytics.LogStep(LocalizedStrings.Get(-108797730), this);
+            AppHelper.LogInfo(LocalizedStrings.Get(-108797730), this);
             return null;
         }
 
@@ -737,7 +742,7 @@ namespace App.Printing
         /// </summary>
         public void ReturnToMenu()
         {
-            Analytics.EndSession();
+            AppHelper.EndSession();
             p_Home.Show();
             GetWindow(this).Hide();
             GetWindow(this).Close();
@@ -745,10 +750,10 @@ namespace App.Printing
 
         private void exportImage_Click(object sender, RoutedEventArgs e)
         {
-            if (Analytics.Repository.Resources2().Count > 0)
+            if (AppHelper.Session.Resources2().Count > 0)
             {
-                Dialogs.ShowDialogForMode(GetWindow(this), Analytics.Repository.Mode());
-                Analytics.LogStep(LocalizedStrings.Get(-108797706), this);
+                Dialogs.ShowDialogForMode(GetWindow(this), AppHelper.Session.Mode());
+                AppHelper.LogInfo(LocalizedStrings.Get(-108797706), this);
                 return;
             }
             Dialogs.ShowNumberedDialog(26);
@@ -756,7 +761,7 @@ namespace App.Printing
 
         private void LastTrip(object sender, RoutedEventArgs e)
         {
-            if (Analytics.Repository.Mode() == App.Printing.CacheMode.Instantanea)
+            if (AppHelper.Session.Mode() == PrintMode.Instantanea)
             {
                 EnableReloadButton();
                 Thread thread = new Thread(new ThreadStart(() => receiveSelectedPicByID(this, thumbnailGrid)));
@@ -776,7 +781,7 @@ namespace App.Printing
             // first so only the gallery closes.
             if (GetWindow(this).Visibility == Visibility.Visible)
             {
-                Analytics.ExitApplication();
+                AppHelper.ExitApplication();
             }
         }
 

@@ -43,7 +43,7 @@ namespace App.Printing
             {
                 FolderTextBox.Text = ofd.SelectedPath;
             }
-            AppHelper.ho("Done...", this);
+            AppHelper.LogInfo("Done...", this);
         }
 
         private void PreviewTextInput(object sender, System.Windows.Input.TextCompositionEventArgs e)
@@ -85,7 +85,7 @@ namespace App.Printing
             }
             global::AppSettings.GetInstance().SaveSettings();
             DialogService.ShowNumberedDialog(19);
-            AppHelper.ho("Done...", this);
+            AppHelper.LogInfo("Done...", this);
         }
 
         private void BtnDefaultSettings_Click(object sender, RoutedEventArgs e)

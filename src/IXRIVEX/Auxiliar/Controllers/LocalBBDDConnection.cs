@@ -77,7 +77,7 @@ namespace IXRIVEX.Auxiliar.Controllers
         /// This is a static field, so it is built the first time the type is used. The instance
         /// field connection depends on it already holding the rewritten string.
         /// </summary>
-        private static string localConnectionString = OrganizeConnectionChain(AppHelper.DatabasePath, Properties.Settings.Default.local_conection);
+        private static string localConnectionString = OrganizeConnectionChain(AppHelper.DatabasePath, Properties.Settings.GetInstance().local_conection);
         #endregion
 
         #region STATIC METHODS
@@ -650,7 +650,7 @@ namespace IXRIVEX.Auxiliar.Controllers
         {
             // The full query text is written to the audit log before it runs, including any
             // escaped user values.
-            AppHelper.SaveAudit(typeof(LocalBBDDConnection).ToString() + "_" + query, this);
+            AppHelper.LogInfo(typeof(LocalBBDDConnection).ToString() + "_" + query, this);
             DataTable table = new DataTable();
             try
             {
@@ -664,14 +664,14 @@ namespace IXRIVEX.Auxiliar.Controllers
             {
                 // On failure the error is logged and an empty table is returned, so callers see
                 // "no rows" rather than an exception.
-                AppHelper.SaveConfigurationRecord(this, "SqlRecord_" + query, e);
+                AppHelper.LogError(this, "SqlRecord_" + query, e);
             }
             return table;
         }
 
         private void ExecuteSqlCommandNonReader(string query)
         {
-            AppHelper.SaveAudit(typeof(LocalBBDDConnection).ToString() + "_" + query, this);
+            AppHelper.LogInfo(typeof(LocalBBDDConnection).ToString() + "_" + query, this);
             try
             {
                 SqlCommand command = new SqlCommand(query, connection);
@@ -681,7 +681,7 @@ namespace IXRIVEX.Auxiliar.Controllers
             {
                 // Failures are logged and swallowed. The caller cannot tell whether the insert or
                 // update took effect.
-                AppHelper.SaveConfigurationRecord(this, "SqlRecord_" + query, e);
+                AppHelper.LogError(this, "SqlRecord_" + query, e);
             }
         }
 

@@ -71,7 +71,7 @@ namespace IXRIVEX.Auxiliar.Controllers {
                 hashtable = _conItem.LoadPagesCache();
                 return hashtable;
             } catch (Exception e) {
-                AppHelper.hn(typeof(ServicesController), StringResources.la(-108802518), e);
+                AppHelper.LogError(typeof(ServicesController), StringResources.la(-108802518), e);
             }
             return hashtable;            
         }
@@ -89,8 +89,8 @@ namespace IXRIVEX.Auxiliar.Controllers {
             // match, the last one in Hashtable enumeration order wins, and that order is not
             // defined.
             foreach(PrintJob service in this.GetAllServices().Values) {
-                if (service.bab().Equals(PrintMode.Instantanea) &&
-                    service.ou().Equals(destination.ou())) {
+                if (service.GetMode().Equals(PrintMode.Instantanea) &&
+                    service.GetPrinter().Equals(destination.GetPrinter())) {
                     foundService = service;
                 }
             }
@@ -104,7 +104,7 @@ namespace IXRIVEX.Auxiliar.Controllers {
         internal void UpdateService(PrintJob f) {
             _conItem.UpdatePage(f);
             // Keeps the cache in step with the store, keyed by os().
-            _allServices[f.os()] = f;            
+            _allServices[f.GetUserName()] = f;            
         }
 
         internal void DeleteService(PrintJob f) {
@@ -123,6 +123,20 @@ namespace IXRIVEX.Auxiliar.Controllers {
 
         internal void RemoveServiceById(string f) {
             _allServices.Remove(f);
+        }
+
+        // The same members under the names the windows call them.
+        internal Hashtable GetSizes() => LoadSizeTable();
+        internal PaperSize2 GetSize(string f) => GetSizeById(f);
+        internal void AddService(PrintJob f) => SaveService(f);
+        internal void RemoveService(string f) => RemoveServiceById(f);
+
+        /// <summary>
+        /// Removes the service from the store and from the cache.
+        /// </summary>
+        internal void RemoveService(PrintJob f) {
+            DeleteService(f);
+            RemoveServiceById(f.GetUserName());
         }
 
         /// <summary>
@@ -153,9 +167,9 @@ namespace IXRIVEX.Auxiliar.Controllers {
         public static string SearchSize(PrintJob job) {
             // Secondary labels are checked first, so a name found in both lists gets the secondary
             // result.
-            if (IsInArray(TextResources.SecondaryLabels, job.ov())) {
+            if (IsInArray(TextResources.SecondaryLabels, job.GetPrinterModel())) {
                 return StringResources.la(-108802086);
-            } else if (IsInArray(TextResources.PrimaryLabels, job.ov())) {
+            } else if (IsInArray(TextResources.PrimaryLabels, job.GetPrinterModel())) {
                 return StringResources.la(-108802066);
             }
             return null;

@@ -32,7 +32,7 @@ namespace IXRIVEX.Auxiliar.Utils {
         public const string DAYS_LOGS_SAVE = "DLS";
 
         public static string BU_FILE = StringResources.la(-108790141);
-        public static string BU_FILE_PATH = AppHelper.gy.Replace(AppHelper.gx, string.Empty) + BU_FILE;
+        public static string BU_FILE_PATH = AppHelper.AppFolder.Replace(AppHelper.AppFolderName, string.Empty) + BU_FILE;
 
         public static bool ExistsBU() {            
             return File.Exists(BU_FILE_PATH);
@@ -61,7 +61,7 @@ namespace IXRIVEX.Auxiliar.Utils {
                 try {
                     File.Delete(BU_FILE_PATH);
                 } catch (Exception ex) {
-                    AppHelper.hn(typeof(LocalBBDDUtils), StringResources.la(-108790114), ex);
+                    AppHelper.LogError(typeof(LocalBBDDUtils), StringResources.la(-108790114), ex);
                 }
             }            
         }
@@ -102,7 +102,7 @@ namespace IXRIVEX.Auxiliar.Utils {
                 // empty file behind.
                 fs.Write(info, 0, info.Length);
             } catch (Exception ex) {
-                AppHelper.hn(typeof(LocalBBDDUtils), StringResources.la(-108789772), ex);
+                AppHelper.LogError(typeof(LocalBBDDUtils), StringResources.la(-108789772), ex);
                 return;
             } finally {
                 if (fs != null) {
