@@ -47,7 +47,7 @@ public sealed class AdService
             }
             else if (response.Contains("typeof"))
             {
-                response = Newtonsoft.Json.JsonConvert.DeserializeAnonymousType(response, new ErrorResponse<string>(string.Empty)).error;
+                response = Newtonsoft.Json.JsonConvert.DeserializeAnonymousType(response, new { error = string.Empty }).error;
                 DialogService.ShowMessageWindow(response);
                 return ads;
             }

@@ -80,7 +80,7 @@ internal sealed partial class DownloadControl : UserControl
         DialogService.ShowNumberedDialog(10);
         Process.Start(downloadPath);
         AppSettings.GetInstance().WriteDefaults();
-        AppHelper.Exit();
+        AppHelper.ExitApplication();
     }
 
     private void ShowResult()
@@ -104,5 +104,11 @@ internal sealed partial class DownloadControl : UserControl
     {
         public DownloadControl OwnerControl;
         public int Percent;
+
+        internal void UpdateProgress()
+        {
+            OwnerControl.progressBar.Value = Percent;
+            OwnerControl.detailLabel.Content = Percent + "%";
+        }
     }
 }

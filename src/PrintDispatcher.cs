@@ -331,7 +331,7 @@ public sealed class PrintDispatcher
         string folder = job.GetDestination() + StringResources.Get(-108802363) + AppHelper.CurrentOrder.GetName() + StringResources.Get(-108802345);
         if (!Directory.Exists(folder))
             Directory.CreateDirectory(folder);
-        foreach (LayoutItem item in (List<LayoutItem>)folderGroups[key])
+        foreach (LayoutItem item in (List<LayoutItem>)folderGroups[job.GetKey()])
         {
             string path = folder + item.GetFileName();
             // An existing name is never overwritten. Candidates are tried as 0, 1, 2… plus the
@@ -494,7 +494,7 @@ public sealed class PrintDispatcher
         // Files are numbered from 0 within each folder call, in group order, so each page clone of
         // a batch gets its own number.
         int index1 = 0;
-        foreach (ScanBatch batch in (List<ScanBatch>)folderGroups[key])
+        foreach (ScanBatch batch in (List<ScanBatch>)folderGroups[job.GetKey()])
         {
             PhotoPage page = batch.GetDocument();
             Hashtable pages = batch.GetPages();

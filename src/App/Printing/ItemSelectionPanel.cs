@@ -11,6 +11,14 @@ namespace App.Printing {
 		private sealed partial class ComboItem {
 			private string text;
 			private bool isChecked;
+			public string Text {
+				get { return this.text; }
+				set { this.text = value; }
+			}
+			public bool IsChecked {
+				get { return this.isChecked; }
+				set { this.isChecked = value; }
+			}
 			public ComboItem(string itemText) {
 				this.Text = itemText;
 			}

@@ -101,6 +101,8 @@ namespace App.Printing
             // Starts the background thumbnail load, which uses thumbnailGrid and both borders, so
             // it has to run after InitializeComponent.
             LoadSavedFolder();
+            // Lays out the empty tile grid; AddPhoto places each picked photo in its columns.
+            StartLayoutThread();
             GetWindow(this).Title = LocalizedStrings.Get(-108793792) + MainWindow.FullVersion + LocalizedStrings.Get(-108790640) + LanguageContext.GetInstance().Translate(LocalizedStrings.Get(-108794199));
             SetLabelContentValue(statusLabel, string.Format(LanguageContext.GetInstance().Translate(LocalizedStrings.Get(-108794183)), string.Empty));
             DisableReloadIfEmpty();
@@ -370,6 +372,23 @@ namespace App.Printing
                 AppHelper.LogError(LocalizedStrings.Get(-108794041), this, ex);
             }
         }
+
+        /// <summary>
+        /// Builds the thumbnail for one file in its cell; the list is placed in the grid later by
+        /// SetPicturesInGrid.
+        /// </summary>
+        private void LoadOriginalPicInGrid(string file, BitmapImage img, int row, int col, List<SelectableItemControl> list)
+        {
+            SelectableItemControl picture = new SelectableItemControl(this, PrintMode.Instantanea)
+            {
+                Thumbnail = img
+            };
+            picture.SetItemKey(file);
+            Grid.SetRow(picture, row);
+            Grid.SetColumn(picture, col);
+            list.Add(picture);
+        }
+
         private void SetPicturesInGrid(Grid imageUI, List<SelectableItemControl> list)
         {
             imageUI.Children.Clear();
@@ -435,6 +454,11 @@ namespace App.Printing
         private void ShowFolderStatus(string folder)
         {
             Dispatcher.BeginInvoke(new Action(() => ApplyFolderStatus(folder)));
+        }
+
+        private void ApplyFolderStatus(string folder)
+        {
+            titleText.Text = folder;
         }
 
         internal void ResetTileBorders()
@@ -573,6 +597,12 @@ namespace App.Printing
 
         public void AddPhoto(PhotoItem photo)
         {
+            // The session gives null when storing fails, and for a photo picked again the item it
+            // already holds, whose tile is already in the grid.
+            if (photo == null || tileGrid.Children.OfType<CropTile>().Any(tile => tile.GetSnapshotItem() == photo))
+            {
+                return;
+            }
             EnableReloadButton();
             imageList.Add(photo);
             // Row and column counts are taken on the UI thread so the worker does not read the
@@ -773,6 +803,19 @@ namespace App.Printing
         {
             System.Action blockGrid = () => ChangeVisibilityModes(imageGrid);
             this.Dispatcher.Invoke(blockGrid);
+        }
+
+        /// <summary>
+        /// Toggles the thumbnail grid between shown and hidden, like ToggleSpinner.
+        /// </summary>
+        private void ChangeVisibilityModes(Grid imageGrid)
+        {
+            if (imageGrid.Visibility == Visibility.Hidden)
+            {
+                imageGrid.Visibility = Visibility.Visible;
+                return;
+            }
+            imageGrid.Visibility = Visibility.Hidden;
         }
 
         protected override void OnClosed(EventArgs e)

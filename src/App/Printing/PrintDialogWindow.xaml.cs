@@ -11,6 +11,9 @@ using PaperKind = MeasureUnit;
 using PrinterCatalog = PaperCatalog;
 using PrinterInfo = PaperSizeInfo;
 using PrintJobSettings = PrintJob;
+using LanguageContext = LocalizationManager;
+using Dialogs = DialogService;
+using LocalizedStrings = StringResources;
 
 namespace App.Printing {
     /// <summary>
@@ -134,8 +137,9 @@ namespace App.Printing {
             }
 
             // The same-size option is chosen when the source and output size texts match. This
-            // also fills the size box for that option.
-            SetSizeOption(GetJobSettings().GetSourceSize().SizeText == GetJobSettings().GetOutputSize().SizeText);
+            // also fills the size box for that option. A new service has no sizes yet and starts
+            // on the saved sizes.
+            SetSizeOption(GetJobSettings().GetOutputSize() != null && GetJobSettings().GetSourceSize().SizeText() == GetJobSettings().GetOutputSize().SizeText());
 
             // ComboBox de FitTo
             PaperKindComboBox.Items.Add(LanguageContext.GetInstance().Translate("dialog_fit_page"));
@@ -164,18 +168,18 @@ namespace App.Printing {
         /// </summary>
         private void LoadFolderSizes() {
             foreach (PaperConfig Size in ServicesController.Controller.GetSizes().Values) {
-                FolderComboBox.Items.Add(Size.SizeText);
+                FolderComboBox.Items.Add(Size.SizeText());
             }
             if (GetJobSettings() == null) { return; }
-            FolderComboBox.SelectedItem = GetJobSettings().GetOutputSize().SizeText;
+            FolderComboBox.SelectedItem = GetJobSettings().GetOutputSize()?.SizeText();
         }
 
         /// <summary>
         /// Añade un tamaño al desplegable de tamaño y lo selecciona
         /// </summary>
         internal void AddSizeEntry(PaperConfig Size) {
-            SizeComboBox.Items.Add(Size.SizeText);
-            SizeComboBox.SelectedIndex = SizeComboBox.Items.IndexOf(Size.SizeText);
+            SizeComboBox.Items.Add(Size.SizeText());
+            SizeComboBox.SelectedIndex = SizeComboBox.Items.IndexOf(Size.SizeText());
         }
 
         /// <summary>
@@ -188,8 +192,8 @@ namespace App.Printing {
             SizeComboBox.SelectedIndex = 0;
 
             if (GetJobSettings() == null) { return; }
-            if (GetJobSettings().GetOutputSize() != null && ServicesController.Controller.GetSizes().Contains(GetJobSettings().GetOutputSize().SizeText)) {
-                SizeComboBox.SelectedItem = GetJobSettings().GetOutputSize().SizeText;
+            if (GetJobSettings().GetOutputSize() != null && ServicesController.Controller.GetSizes().Contains(GetJobSettings().GetOutputSize().SizeText())) {
+                SizeComboBox.SelectedItem = GetJobSettings().GetOutputSize().SizeText();
             }
 
             // TargetBox_Changed is attached only after the preset selection, so filling the list
@@ -249,7 +253,7 @@ namespace App.Printing {
         }
 
         private void OutputTextBox_Changed(object sender, TextChangedEventArgs e) {
-            GetJobSettings().SetName(NameTextBox.Text);
+            GetJobSettings().SetDatabaseName(NameTextBox.Text);
         }
 
         private void PrinterBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
@@ -294,17 +298,17 @@ namespace App.Printing {
         private void PaperBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
             try {
                 if (IsFromCustomService) {
-                    GetJobSettings().SetOutputPaperName(PaperComboBox.SelectedItem.ToString());
+                    GetJobSettings().SetPrinterRip(PaperComboBox.SelectedItem.ToString());
                     // A new service takes its output size from the saved sizes. An edited one
                     // measures the paper on its printer.
-                    GetJobSettings().SetOutputSize(DialogMode == DialogMode.Add ? ServicesController.Controller.GetSize(GetJobSettings().GetOutputPaperName()) : new PaperConfig(PrinterCatalog.GetPrinter(GetJobSettings().GetDestination()).GetPaperDimensionsMm(GetJobSettings().GetOutputPaperName())));
+                    GetJobSettings().SetOutputSize(DialogMode == DialogMode.Add ? ServicesController.Controller.GetSize(GetJobSettings().GetPrinterRip()) : new PaperConfig(PrinterCatalog.GetPrinter(GetJobSettings().GetDestination()).GetPaperDimensionsMm(GetJobSettings().GetPrinterRip())));
                 }
             } catch (Exception) {
             }
         }
 
         private void FitToBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
-            GetJobSettings().SetPaperKind(GetPaperKind((string)PaperKindComboBox.SelectedItem));
+            GetJobSettings().SetMeasureUnit(GetPaperKind((string)PaperKindComboBox.SelectedItem));
         }
 
         private void Cancel_Clicked(object sender, RoutedEventArgs e) {
@@ -339,10 +343,10 @@ namespace App.Printing {
             RadioButton GoButton = (RadioButton)sender;
             // Only the buttons with these names switch the mode. Any other sender is ignored.
             switch (GoButton.Name) {
-                case "isFixedSize":
+                case "InstantRadioButton":
                     ChangeContentFromCustomOption(true);
                     break;
-                case "isSerialOption":
+                case "BatchRadioButton":
                     ChangeContentFromCustomOption(false);
                     break;
             }
@@ -371,9 +375,9 @@ namespace App.Printing {
             PaperConfig OutputSize = ServicesController.Controller.GetSize(Size);
             // A new service always targets a printer, uses both cache modes and uses multipage
             // fit, whatever the fit box shows. The name is passed twice.
-            PrintJobSettings Settings = new PrintJobSettings(Name, Name, App.Printing.CacheMode.Ambos, OutputTarget.Impresora, Printer, Paper, Size, SourceSize, OutputSize, PaperKind.MultiPage);
-            Settings.SetInstantTemplates(JobFactory.LoadDefaultTemplates(App.Printing.CacheMode.Instantanea));
-            Settings.SetBatchTemplates(JobFactory.LoadDefaultTemplates(App.Printing.CacheMode.Lote));
+            PrintJobSettings Settings = new PrintJobSettings(Name, Name, PrintMode.Ambos, OutputTarget.Impresora, Printer, Paper, Size, SourceSize, OutputSize, PaperKind.MultiPage);
+            Settings.SetInstantShots(TemplateLookup.LoadDefaultTemplates(PrintMode.Instantanea));
+            Settings.SetBatchShots(TemplateLookup.LoadDefaultTemplates(PrintMode.Lote));
             return Settings;
         }
 
@@ -441,7 +445,7 @@ namespace App.Printing {
                     }
                 }
             } catch (Exception exception) {
-                Analytics.LogException(typeof(PrintDialogWindow), string.Empty, exception);
+                AppHelper.LogError(typeof(PrintDialogWindow), string.Empty, exception);
             }
         }
 
@@ -459,7 +463,7 @@ namespace App.Printing {
                 // an output size from the saved sizes.
                 SizeComboBox.SelectionChanged -= TargetBox_Changed;
             } catch (Exception exception) {
-                Analytics.LogException(typeof(PrintDialogWindow), string.Empty, exception);
+                AppHelper.LogError(typeof(PrintDialogWindow), string.Empty, exception);
             }
         }
 
@@ -484,10 +488,10 @@ namespace App.Printing {
                     break;
                 case DialogMode.Edit:
                     ServicesController.Controller.UpdateService(GetJobSettings());
-                    Panel.NotifyStatus(GetJobSettings().GetIdentifier());
+                    Panel.NotifyStatus(GetJobSettings().GetId());
                     break;
             }
-            Analytics.LogAction(LocalizedStrings.Get(-108791965) + NameTextBox.Text, this);
+            AppHelper.LogInfo(LocalizedStrings.Get(-108791965) + NameTextBox.Text, this);
             Window.GetWindow(this).Close();
         }
 
@@ -541,16 +545,16 @@ namespace App.Printing {
             // The output fits as is when both sides are within the paper. If not, it is tried
             // turned a quarter: its width against the paper height and its height against the
             // paper width. Only when neither way fits is the size refused.
-            if (OutputSize.Width > SourceSize.Width || OutputSize.Height > SourceSize.Height) {
-                if (OutputSize.Width <= SourceSize.Height && OutputSize.Height <= SourceSize.Width) {
+            if (OutputSize.Width() > SourceSize.Width() || OutputSize.Height() > SourceSize.Height()) {
+                if (OutputSize.Width() <= SourceSize.Height() && OutputSize.Height() <= SourceSize.Width()) {
                     // The turned size swaps width and height and is named from them divided by 10.
                     // For a 100 by 150 output this gives the text "15 x 10", with width 150 and
                     // height 100.
-                    RotatedSize = new PaperConfig((OutputSize.Height / 10d).ToString() + " x " + (OutputSize.Width / 10d).ToString(), OutputSize.Height, OutputSize.Width);
+                    RotatedSize = new PaperConfig((OutputSize.Height() / 10d).ToString() + " x " + (OutputSize.Width() / 10d).ToString(), OutputSize.Height(), OutputSize.Width());
                     // Names are compared by size text, so a turned size already saved is reused
                     // instead of being added twice. After an add, the saved sizes are re-sorted.
                     if (!Exists(RotatedSize)) {
-                        ServicesController.Controller.AddSize(RotatedSize);
+                        ServicesController.Controller.SaveSize(RotatedSize);
                         ServicesController.Controller.OrderSizes();
                     }
                     // Here the check writes to the settings: the turned size replaces the output
@@ -594,7 +598,7 @@ namespace App.Printing {
         private bool Exists(PaperConfig Size) {
             foreach (object iterator in ServicesController.Controller.GetSizes().Values) {
                 // Sizes are matched by their text alone. Width and height are not compared.
-                if (((PaperConfig)iterator).SizeText == Size.SizeText) {
+                if (((PaperConfig)iterator).SizeText() == Size.SizeText()) {
                     return true;
                 }
             }

@@ -29,6 +29,7 @@ namespace App.Printing
 		private void LoadServices()
 		{
 			UiHelper.ClearGrid(serviceGrid);
+			serviceItems.Clear();
 			Hashtable allServices = ServicesController.Controller.GetAllServices();
 			if (allServices == null)
 			{
@@ -89,11 +90,29 @@ namespace App.Printing
 		{
 			PrinterSettings printerSettings = new PrinterSettings();
 			printerSettings.PrinterName = printerComboBox.SelectedItem.ToString();
-			paperSizeList.Items.Clear();
+			paperSizeList.ClearItems();
 			foreach (System.Drawing.Printing.PaperSize paperSize in printerSettings.PaperSizes)
 			{
-				paperSizeList.Items.Add(paperSize.PaperName);
+				paperSizeList.AddItem(paperSize.PaperName);
 			}
+		}
+
+		/// <summary>
+		/// A copy of the ticked papers, so the worker thread keeps its own list while the panel's
+		/// list changes.
+		/// </summary>
+		private List<string> GetSelectedPaperNames()
+		{
+			return new List<string>(paperSizeList.CheckedItems);
+		}
+
+		/// <summary>
+		/// Once the worker has its copy of the ticked papers, the paper list of the same printer is
+		/// refilled unticked for the next run.
+		/// </summary>
+		private void OnPrintStarted()
+		{
+			OnPrinterChanged(printerComboBox, null);
 		}
 
 		private void OnPrintClick(object sender, RoutedEventArgs e)
@@ -154,12 +173,11 @@ namespace App.Printing
 						rowCount++;
 					}
 					// The column is the cell number's position in its row, counted from 0; a
-					// remainder of 0 means the last column, written here as 5, which assumes a
-					// six-column grid.
+					// remainder of 0 means the last column.
 					int column = num % columnCount;
 					if (column == 0)
 					{
-						column = 5;
+						column = columnCount - 1;
 					}
 					else
 					{
@@ -291,6 +309,11 @@ namespace App.Printing
 			public int rowCount;
 
 			public int columnCount;
+
+			public void Run()
+			{
+				owner.CreatePrinterServices(owner.serviceGrid, settings, names, itemCount, rowCount, columnCount);
+			}
 		}
 
 		private delegate void AddServiceCellHandler(Grid grid, CellKind kind, PrintJob printJob, int row, int column);

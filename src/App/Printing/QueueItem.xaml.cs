@@ -44,10 +44,10 @@ namespace App.Printing
         {
             /* Boton Pulsado */
             Thread.CurrentThread.IsBackground = true;
-            this.Dispatcher.BeginInvoke(new TileColorUpdater(ApplyColors), new object[] { control, AppHelper.hl, tit, System.Windows.Media.Brushes.White });
+            this.Dispatcher.BeginInvoke(new TileColorUpdater(ApplyColors), new object[] { control, AppHelper.SelectedBrush, tit, System.Windows.Media.Brushes.White });
             System.Threading.Thread.Sleep(100);
             /* Boton Suelto */
-            this.Dispatcher.BeginInvoke(new TileColorUpdater(ApplyColors), new object[] { control, System.Windows.Media.Brushes.White, tit, AppHelper.hm });
+            this.Dispatcher.BeginInvoke(new TileColorUpdater(ApplyColors), new object[] { control, System.Windows.Media.Brushes.White, tit, AppHelper.DefaultBrush });
         }
         private void ApplyColors(Border control, System.Windows.Media.Brush newColor, Label Titulo, System.Windows.Media.Brush newColorTitulo)
         {

@@ -57,21 +57,21 @@ namespace App.Printing
 				// A service is listed if its kind contains a primary or secondary label, or
 				// whenever the filter differs from the stored value, so that value is the only
 				// filter that hides services.
-				if (ContainsAny(TextResources.SecondaryLabels, value.GetKind()) || ContainsAny(TextResources.PrimaryLabels, value.GetKind()) || filter != StringResources.Get(-108801165))
+				if (ContainsAny(TextResources.SecondaryLabels, value.GetPrinterModel()) || ContainsAny(TextResources.PrimaryLabels, value.GetPrinterModel()) || filter != StringResources.Get(-108801165))
 				{
 					ItemCard itemCard = new ItemCard(this);
 					itemCard.txt_nombre = value.GetName();
 					itemCard.txt_tipo = value.GetPrinterName();
-					itemCard.txt_tamanyo = value.GetPaperSize().SizeText;
+					itemCard.txt_tamanyo = value.GetPaperSize().SizeText();
 					itemCard.txt_destino = value.GetDestination();
-					string selectedId = ((tile == null) ? AppHelper.Session.GetActiveBatch().GetPrintJob() : tile.GetSnapshotItem().GetPrintJob()).GetId();
-					itemCard.IsSelected = value.GetId().Equals(selectedId);
-					itemCard.ItemData = value;
+					string selectedId = ((tile == null) ? AppHelper.Session.CurrentPage().GetServiceInfo() : tile.GetSnapshotItem().GetPrintJob()).GetId();
+					itemCard.IsSelected(value.GetId().Equals(selectedId));
+					itemCard.ItemData(value);
 					Grid.SetRow(itemCard, num4);
 					Grid.SetColumn(itemCard, num3);
 					itemCard.Margin = new Thickness(5.0);
 					serviceGrid.Children.Add(itemCard);
-					if (itemCard.IsSelected)
+					if (itemCard.IsSelected())
 					{
 						SetSelectedItem(itemCard);
 						// The card that matches the service already in use is shown as selected
@@ -119,18 +119,18 @@ namespace App.Printing
 		/// </summary>
 		private void OnCloseClick(object sender, RoutedEventArgs e)
 		{
-			PrintJob printJob = GetSelectedItem().ItemData;
-			switch (AppHelper.Session.GetPrintMode())
+			PrintJob printJob = GetSelectedItem().ItemData();
+			switch (AppHelper.Session.Mode())
 			{
 			case PrintMode.Instantanea:
 				tile.ApplyImageRecord(printJob);
-				((PhotoItem)AppHelper.Session.GetItems()[tile.GetSnapshotItem().GetKey()]).SetPrintJob(printJob);
-				AppHelper.Session.SetCurrentPrintJob(printJob);
+				((LayoutItem)AppHelper.Session.Resources2()[tile.GetSnapshotItem().GetKey()]).SetPrintJob(printJob);
+				AppHelper.Session.Template(printJob);
 				tile.RefreshImage();
 				break;
 			case PrintMode.Lote:
-				AppHelper.Session.SetBatchPrintJob(printJob);
-				AppHelper.Session.SetCurrentPrintJob(printJob);
+				AppHelper.Session.ChangeTemplate(printJob);
+				AppHelper.Session.Template(printJob);
 				((BatchWindow)base.Owner).ApplyPrintJob(printJob);
 				break;
 			}

@@ -14,6 +14,7 @@ namespace App.Printing
         private AppSettings settings;
         private MainWindow mainWindow;
         private List<System.Windows.Controls.Button> pageButtons;
+        private AboutPage aboutPage;
         /// <summary>
         /// mainWindow is kept so Back and notice changes can reach it. It must not be null, because
         /// OnBackClick and SetNoticeVisibility dereference it.
@@ -35,11 +36,11 @@ namespace App.Printing
             NoticeLabel.Visibility = StringResources.la(-108798290).Equals(settings.GetValue(StringResources.la(-108799605))) ? Visibility.Visible : Visibility.Hidden;
             // Only the page-side buttons go in this list. HighlightPageButton swaps images on
             // these alone, never on the Nav buttons.
-            pageButtons.Add(PageFirstButton);
-            pageButtons.Add(PageSecondButton);
-            pageButtons.Add(PageThirdButton);
-            pageButtons.Add(PageFourthButton);
-            pageButtons.Add(PageFifthButton);
+            pageButtons.Add(PageButton_Printers);
+            pageButtons.Add(PageButton_Summary);
+            pageButtons.Add(PageButton_Incidents);
+            pageButtons.Add(PageButton_Updates);
+            pageButtons.Add(PageButton_Settings);
             // The order of these items is the index scheme used by the switch below. Index 0 is
             // the default entry used for any unmatched language.
             LanguageBox.Items.Add(StringResources.la(-108792335));
@@ -53,7 +54,7 @@ namespace App.Printing
             LanguageBox.Items.Add(StringResources.la(-108792460));
             // Any language not listed here falls to index 0. Setting SelectedIndex here raises
             // OnLanguageChanged while the window is still being built.
-            switch (AppHelper.ayc(settings.GetValue(StringResources.la(-108802496))))
+            switch (AppHelper.ParseLanguage(settings.GetValue(StringResources.la(-108802496))))
             {
                 case global::Language.Catalan:
                     LanguageBox.SelectedIndex = 1;
@@ -83,7 +84,7 @@ namespace App.Printing
                     LanguageBox.SelectedIndex = 0;
                     break;
             }
-            AppHelper.ho(StringResources.la(-108792569), this);
+            AppHelper.LogInfo(StringResources.la(-108792569), this);
         }
         public string _Title
         {
@@ -99,13 +100,13 @@ namespace App.Printing
         {
         }
         /// <summary>
-        /// AppHelper.hr runs only when the window is still visible as it closes. OnBackClick hides
+        /// AppHelper.ExitApplication runs only when the window is still visible as it closes. OnBackClick hides
         /// it first, so closing through Back skips the call.
         /// </summary>
         protected override void OnClosed(EventArgs e)
         {
             if (GetWindow(this).Visibility == Visibility.Visible)
-                AppHelper.hr();
+                AppHelper.ExitApplication();
         }
         private void OnPrintersClick(object sender, RoutedEventArgs e)
         {
@@ -136,31 +137,40 @@ namespace App.Printing
             PageScroller.Visibility = Visibility.Hidden;
             ContentGrid.Visibility = Visibility.Visible;
             // A null or empty buttonName, as when called from code, falls back to the matching Nav
-            // button's name. A PageKind outside these cases leaves it null, and the Split call
-            // below then throws.
+            // button's name. Register opens the incidents page, which sends the licence e-mail and
+            // the offline state with a ticket; LiveTest opens the updates page, whose update button
+            // follows the flag that made ConfirmWindow appear. The About page has no button and is
+            // created on first use.
             if (buttonName == string.Empty || buttonName == null)
             {
                 switch (page)
                 {
                     case PageKind.Printers:
-                        buttonName = NavFirstButton.Name;
+                        buttonName = Nav_Printers.Name;
                         break;
                     case PageKind.Summary:
-                        buttonName = NavSecondButton.Name;
+                        buttonName = Nav_Summary.Name;
                         break;
                     case PageKind.Incidents:
-                        buttonName = NavThirdButton.Name;
+                    case PageKind.Register:
+                        buttonName = Nav_Incidents.Name;
                         break;
                     case PageKind.Updates:
-                        buttonName = NavFourthButton.Name;
+                    case PageKind.LiveTest:
+                        buttonName = Nav_Updates.Name;
                         break;
                     case PageKind.Settings:
-                        buttonName = NavFifthButton.Name;
+                        buttonName = Nav_Settings.Name;
+                        break;
+                    case PageKind.About:
+                        if (aboutPage == null)
+                            PageGrid.Children.Add(aboutPage = new AboutPage { Name = "Page_About" });
+                        buttonName = aboutPage.Name;
                         break;
                 }
             }
-            // With no '_' in the name, Split returns the whole name. Matching then uses a Contains
-            // check, so a short suffix can match several pages or buttons.
+            // Button and page names share the suffix after the last '_'. Matching uses a Contains
+            // check, so a short suffix could match several pages or buttons.
             string pageName = buttonName.Split('_').Last();
             // Every child of PageGrid must be a UserControl, or the foreach cast throws.
             foreach (System.Windows.Controls.UserControl uiElement in PageGrid.Children)
@@ -284,14 +294,14 @@ namespace App.Printing
             }
             // The setting is reloaded and saved only when the language actually changes. This
             // avoids rewriting settings on the selection set up by the constructor.
-            if (AppHelper.ayc(settings.GetValue(StringResources.la(-108802496))) != language)
+            if (AppHelper.ParseLanguage(settings.GetValue(StringResources.la(-108802496))) != language)
             {
                 LocalizationManager.GetInstance().Initialize(this, language);
-                settings.SetValue(StringResources.la(-108802496), AppHelper.hn(language));
+                settings.SetValue(StringResources.la(-108802496), AppHelper.StringType(language));
                 settings.SaveSettings();
             }
             // Runs on every selection, including ones that leave the language unchanged.
-            AppHelper.ho(StringResources.la(-108792534) + language.ToString(), this);
+            AppHelper.LogInfo(StringResources.la(-108792534) + language.ToString(), this);
         }
     }
 }

@@ -43,18 +43,18 @@ namespace App.Printing {
 			// itself; start is disabled first so a second download cannot begin.
 			this.downloader = new DownloadControl(this.statusLabel, this.progressBar, this.percentLabel, this.installButton, this.startButton, this.statusIndicator);
 			this.downloader.StartDownload();
-			AppHelper.TrackEvent(StringResources.Get(-108794515), this);
+			AppHelper.LogInfo(StringResources.Get(-108794515), this);
 		}
 		private void OnInstallClick(object sender, System.Windows.RoutedEventArgs e) {
 			try {
 				// The help panel is shown before the file is opened, so it stays visible even if
 				// opening throws.
 				this.Dispatcher.Invoke(new System.Action(this.ShowHelpPanel));
-				AppHelper.TrackEvent(StringResources.Get(-108794611), this);
+				AppHelper.LogInfo(StringResources.Get(-108794611), this);
 				// Needs OnStartClick to have run first; otherwise downloader is null, the call
 				// throws, and the catch shows the error dialog.
 				this.downloader.OpenDownloadedFile();
-				AppHelper.TrackEvent(StringResources.Get(-108794584), this);
+				AppHelper.LogInfo(StringResources.Get(-108794584), this);
 			} catch (System.Exception ex) {
 				DialogService.ShowNumberedDialog(24);
 				AppHelper.LogError(typeof(UpdateWindow), StringResources.Get(-108794957), ex);

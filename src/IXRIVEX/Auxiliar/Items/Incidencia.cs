@@ -115,7 +115,7 @@ namespace IXRIVEX.Auxiliar.Items {
                     return true;
                 }
             } catch (Exception ex) {
-                AppHelper.hn(typeof(Incidencia), StringResources.la(-108805119), ex);
+                AppHelper.LogError(typeof(Incidencia), StringResources.la(-108805119), ex);
                 return false;
             }
         }

@@ -1,0 +1,54 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using Xunit;
+
+public class BatchRenderingTests
+{
+    // Two portrait cells on a 100 x 150 mm page; a cell is placed at (Depth, Weight) with size
+    // Height x Width.
+    private static PhotoPage TwoSlotPage()
+    {
+        return new PhotoPage("b_10x15", 100, 150, "cut", new List<ProductSpec>
+        {
+            new ProductSpec(0, "c0", true, 1, 60, 40, 5, 10),
+            new ProductSpec(1, "c1", true, 1, 60, 40, 55, 80)
+        }, PrintMode.Lote);
+    }
+
+    [Fact]
+    public void RenderAndSaveDrawsTheFilledSlotTurnedToTheCellAndLeavesTheEmptyOne()
+    {
+        using TestFiles files = new TestFiles();
+        LayoutItem photo = new LayoutItem("a.png", files.Image("a.png", 200, 100, Color.Red, Color.Blue), 1, null);
+        Hashtable slots = new Hashtable { { 1, photo }, { 2, null } };
+        string page = files.Folder + "page.jpg";
+
+        Assert.Equal(page, ImageExporter.RenderAndSave(TwoSlotPage(), slots, page, true));
+
+        using Bitmap saved = new Bitmap(page);
+        Assert.Equal(378, saved.Width);
+        Assert.Equal(567, saved.Height);
+        // The landscape photo is turned a quarter clockwise into the portrait cell: its left
+        // (red) half comes to the top.
+        Assert.True(TestFiles.Near(saved.GetPixel(283, 330), Color.Red));
+        Assert.True(TestFiles.Near(saved.GetPixel(283, 500), Color.Blue));
+        Color empty = saved.GetPixel(95, 151);
+        Assert.False(TestFiles.Near(empty, Color.Red) || TestFiles.Near(empty, Color.Blue));
+    }
+
+    [Fact]
+    public void RenderingAgainToTheSamePathReplacesThePage()
+    {
+        using TestFiles files = new TestFiles();
+        LayoutItem photo = new LayoutItem("a.png", files.Image("a.png", 100, 200, Color.Red), 1, null);
+        string page = files.Folder + "page.jpg";
+        ImageExporter.RenderAndSave(TwoSlotPage(), new Hashtable { { 1, null } }, page, true);
+        long emptyLength = new FileInfo(page).Length;
+
+        Assert.Equal(page, ImageExporter.RenderAndSave(TwoSlotPage(), new Hashtable { { 1, photo } }, page, true));
+
+        Assert.NotEqual(emptyLength, new FileInfo(page).Length);
+    }
+}

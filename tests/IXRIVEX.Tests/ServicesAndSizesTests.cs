@@ -1,0 +1,52 @@
+using Xunit;
+
+public class ServicesAndSizesTests
+{
+    private static MeasureUnit UnitOf(string name)
+    {
+        return new PrintJob("id", name, PrintMode.Lote, DeviceKind.Carpeta, "dest", "paper", "paper", new PaperSize2(name), new PaperSize2(name)).GetMeasureUnit();
+    }
+
+    [Fact]
+    public void UnitTokensAndSpacedSizesChooseTheUnit()
+    {
+        Assert.Equal(MeasureUnit.Millimeter, UnitOf("foto xx 2"));
+        Assert.Equal(MeasureUnit.Centimeter, UnitOf("(a)yy"));
+        Assert.Equal(MeasureUnit.Inch, UnitOf("zz foto 100x150"));
+        // A token glued to other letters is no token.
+        Assert.Equal(MeasureUnit.Millimeter, UnitOf("fotoxx 100x150"));
+        Assert.Equal(MeasureUnit.Centimeter, UnitOf("foto 10 x 15"));
+        Assert.Equal(MeasureUnit.fp, UnitOf("1000x1500"));
+    }
+
+    [Fact]
+    public void PaperSizeParsesItsTextIntoSizePixelsAndRatio()
+    {
+        PaperSize2 portrait = new PaperSize2("10x15");
+        Assert.Equal(10, portrait.Width());
+        Assert.Equal(15, portrait.Height());
+        Assert.Equal(378, portrait.WidthPixels());
+        Assert.Equal(567, portrait.HeightPixels());
+        Assert.Equal(1.5, portrait.Ratio());
+        Assert.Equal(1.5, new PaperSize2("15x10").Ratio());
+
+        PaperSize2 none = new PaperSize2("sin medidas");
+        Assert.Equal(0, none.Width());
+        Assert.Equal(0, none.Height());
+    }
+
+    [Fact]
+    public void NormalizeRangeCentresTheInnerSizeAndTurnsItWhenItDoesNotFit()
+    {
+        Assert.Equal(new[] { 0.5, 0.85, 20, 28 }, IXRIVEX.Auxiliar.Controllers.ServicesController.NormalizeRange(21, 29.7, 20, 28));
+        Assert.Equal(new[] { 0.85, 0.5, 28, 20 }, IXRIVEX.Auxiliar.Controllers.ServicesController.NormalizeRange(29.7, 21, 20, 28));
+    }
+
+    [Fact]
+    public void MeasureConverterConvertsParsesAndCentres()
+    {
+        Assert.Equal(101.6, MeasureConverter.HundredthsInchToMm(400));
+        Assert.Equal(10.5, MeasureConverter.ParseNumber("10,5 cm"));
+        Assert.Equal(new System.Drawing.Rectangle(25, 0, 150, 100), MeasureConverter.FitRectangleCentered(200, 100, 3, 2));
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+using Xunit;
+
+public class StartupTests
+{
+    [Fact]
+    public void FileLoggerAppendsBannerLinesAndErrors()
+    {
+        using TestFiles files = new TestFiles();
+        string log = files.Folder + "app.log";
+
+        FileLogger.WriteBanner(log);
+        FileLogger.WriteLog(log, "first line", new StartupTests());
+        FileLogger.WriteError(log, "it failed", new InvalidOperationException("broken"));
+        FileLogger.WriteLog(log, "second line", null);
+
+        string text = File.ReadAllText(log);
+        Assert.Contains(StringResources.Get(-108804247), text);
+        Assert.Contains(typeof(StartupTests).ToString(), text);
+        Assert.Contains("first line", text);
+        Assert.Contains("InvalidOperationException: broken", text);
+        Assert.True(text.IndexOf("first line") < text.IndexOf("it failed") && text.IndexOf("it failed") < text.IndexOf("second line"));
+    }
+
+    [Fact]
+    public void SettingsEncodingRoundTripsNonAsciiValues()
+    {
+        // LayoutStore encodes the licence settings with this key (SaveSettings/LoadSettings).
+        string key = StringResources.la(-108805296);
+        string encoded = UrlEncoder.gf("licencia@año.es ñ€", key);
+
+        Assert.DoesNotContain("ñ", encoded);
+        Assert.Equal("licencia@año.es ñ€", UrlEncoder.gg(encoded, key));
+        Assert.Equal(encoded, Uri.UnescapeDataString(UrlEncoder.gh("licencia@año.es ñ€", key)));
+    }
+
+    [Fact]
+    public void AsciiByteDigitsJoinsTheCodesOfEachCharacter()
+    {
+        Assert.Equal("6566122", AsciiConverter.AsciiByteDigits("ABz"));
+    }
+}
