@@ -44,7 +44,7 @@ namespace App.Printing
             }
             InitializeComponent();
             DataContext = this;
-            if (AppHelper.Session.GetPrintMode() == PrintMode.Lote)
+            if (AppHelper.Session.Mode() == PrintMode.Lote)
             {
                 deleteButton.Visibility = Visibility.Hidden;
                 editButton.Visibility = Visibility.Hidden;
@@ -178,7 +178,7 @@ namespace App.Printing
         {
             try
             {
-                new ServiceSelectionWindow(this, AppHelper.Session.GetPrintMode(), StringResources.Get(-108805756))
+                new ServiceSelectionWindow(this, AppHelper.Session.Mode(), StringResources.Get(-108805756))
                 {
                     Owner = Window.GetWindow(this)
                 }.ShowDialog();
@@ -326,7 +326,7 @@ namespace App.Printing
 
         public void ToggleSelection()
         {
-            switch (AppHelper.Session.GetPrintMode())
+            switch (AppHelper.Session.Mode())
             {
                 case PrintMode.Instantanea:
                     {
@@ -379,15 +379,15 @@ namespace App.Printing
 
         internal void RemoveTile()
         {
-            switch (AppHelper.Session.GetPrintMode())
+            switch (AppHelper.Session.Mode())
             {
                 case PrintMode.Instantanea:
                     ((PhotoGalleryWindow)GetOwnerWindow()).SetColumnCount(((PhotoGalleryWindow)GetOwnerWindow()).tileGrid.Children.IndexOf(this));
                     ((PhotoGalleryWindow)GetOwnerWindow()).RemoveTile(this);
                     ((PhotoGalleryWindow)GetOwnerWindow()).NotifyFolderObservers(GetSnapshotItem().GetKey());
                     CroppedImage = null;
-                    AppHelper.Session.RemoveSnapshotItem(GetImageFile().Replace(StringResources.Get(-108804552), string.Empty), 0);
-                    ((PhotoGalleryWindow)GetOwnerWindow()).statusLabel.Content = string.Format(LocalizationManager.GetInstance().Translate(StringResources.Get(-108794183)), AppHelper.Session.GetSnapshotItems().Count);
+                    AppHelper.Session.UpdateResource(GetImageFile().Replace(StringResources.Get(-108804552), string.Empty), 0);
+                    ((PhotoGalleryWindow)GetOwnerWindow()).statusLabel.Content = string.Format(LocalizationManager.GetInstance().Translate(StringResources.Get(-108794183)), AppHelper.Session.Resources2().Count);
                     if (GetSnapshotItem().GetCopies() == 0)
                     {
                         ((PhotoGalleryWindow)GetOwnerWindow()).DisableReloadIfEmpty();
@@ -398,8 +398,8 @@ namespace App.Printing
                     ((BatchWindow)GetOwnerWindow()).ShiftTilesFrom(((BatchWindow)GetOwnerWindow()).tileGrid.Children.IndexOf(this));
                     ((BatchWindow)GetOwnerWindow()).RemoveTile(this);
                     CroppedImage = null;
-                    AppHelper.Session.RemoveBatchItem(GetBatchItem());
-                    ((BatchWindow)GetOwnerWindow()).statusLabel.Content = string.Format(LocalizationManager.GetInstance().Translate(StringResources.Get(-108797852)), AppHelper.Session.GetBatchItems().Count);
+                    AppHelper.Session.RemovePage(GetBatchItem());
+                    ((BatchWindow)GetOwnerWindow()).statusLabel.Content = string.Format(LocalizationManager.GetInstance().Translate(StringResources.Get(-108797852)), AppHelper.Session.Pages2().Count);
                     ((BatchWindow)GetOwnerWindow()).RefreshActions();
                     ((BatchWindow)GetOwnerWindow()).RefreshTotals();
                     break;
@@ -431,23 +431,23 @@ namespace App.Printing
 
         private CroppedBitmap ApplyFitCrop(BitmapImage source)
         {
-            System.Console.WriteLine(StringResources.Get(-108796385) + ((LayoutItem)AppHelper.Session.GetSnapshotItems()[GetSnapshotItem().GetKey()]).GetCropArea() + StringResources.Get(-108796383));
-            ((LayoutItem)AppHelper.Session.GetSnapshotItems()[GetSnapshotItem().GetKey()]).SetFillMode(FillMode.Fit);
-            ((LayoutItem)AppHelper.Session.GetSnapshotItems()[GetSnapshotItem().GetKey()]).SetCropArea(ImageCropper.ComputeFitRegion(GetSnapshotItem().GetPrintJob().GetPaperSize(), GetSnapshotItem()));
-            SetSnapshotItem((LayoutItem)AppHelper.Session.GetSnapshotItems()[GetSnapshotItem().GetKey()]);
-            System.Console.WriteLine(StringResources.Get(-108796367) + ((LayoutItem)AppHelper.Session.GetSnapshotItems()[GetSnapshotItem().GetKey()]).GetCropArea());
-            return ImageCropper.CropToPaper(AppHelper.Session.GetCurrentJob().GetPaperSize(), GetSnapshotItem(), source);
+            System.Console.WriteLine(StringResources.Get(-108796385) + ((LayoutItem)AppHelper.Session.Resources2()[GetSnapshotItem().GetKey()]).GetCropArea() + StringResources.Get(-108796383));
+            ((LayoutItem)AppHelper.Session.Resources2()[GetSnapshotItem().GetKey()]).SetFillMode(FillMode.Fit);
+            ((LayoutItem)AppHelper.Session.Resources2()[GetSnapshotItem().GetKey()]).SetCropArea(ImageCropper.ComputeFitRegion(GetSnapshotItem().GetPrintJob().GetPaperSize(), GetSnapshotItem()));
+            SetSnapshotItem((LayoutItem)AppHelper.Session.Resources2()[GetSnapshotItem().GetKey()]);
+            System.Console.WriteLine(StringResources.Get(-108796367) + ((LayoutItem)AppHelper.Session.Resources2()[GetSnapshotItem().GetKey()]).GetCropArea());
+            return ImageCropper.CropToPaper(AppHelper.Session.Template().GetPaperSize(), GetSnapshotItem(), source);
         }
 
         private CroppedBitmap ApplyFillCrop(BitmapImage source)
         {
-            System.Console.WriteLine(StringResources.Get(-108796385) + ((LayoutItem)AppHelper.Session.GetSnapshotItems()[GetSnapshotItem().GetKey()]).GetCropArea() + StringResources.Get(-108796383));
-            ((LayoutItem)AppHelper.Session.GetSnapshotItems()[GetSnapshotItem().GetKey()]).SetFillMode(FillMode.Fill);
-            ((LayoutItem)AppHelper.Session.GetSnapshotItems()[GetSnapshotItem().GetKey()]).SetCropArea(ImageCropper.ComputeCropRegion(GetSnapshotItem().GetPrintJob().GetPaperSize(), GetSnapshotItem()));
-            SetSnapshotItem((LayoutItem)AppHelper.Session.GetSnapshotItems()[GetSnapshotItem().GetKey()]);
+            System.Console.WriteLine(StringResources.Get(-108796385) + ((LayoutItem)AppHelper.Session.Resources2()[GetSnapshotItem().GetKey()]).GetCropArea() + StringResources.Get(-108796383));
+            ((LayoutItem)AppHelper.Session.Resources2()[GetSnapshotItem().GetKey()]).SetFillMode(FillMode.Fill);
+            ((LayoutItem)AppHelper.Session.Resources2()[GetSnapshotItem().GetKey()]).SetCropArea(ImageCropper.ComputeCropRegion(GetSnapshotItem().GetPrintJob().GetPaperSize(), GetSnapshotItem()));
+            SetSnapshotItem((LayoutItem)AppHelper.Session.Resources2()[GetSnapshotItem().GetKey()]);
             BitmapImage rendered = BitmapLoader.ToBitmapImage(ImageCropper.RenderToBitmap(GetSnapshotItem()));
             tileImage.Source = rendered;
-            System.Console.WriteLine(StringResources.Get(-108796367) + ((LayoutItem)AppHelper.Session.GetSnapshotItems()[GetSnapshotItem().GetKey()]).GetCropArea());
+            System.Console.WriteLine(StringResources.Get(-108796367) + ((LayoutItem)AppHelper.Session.Resources2()[GetSnapshotItem().GetKey()]).GetCropArea());
             return ImageCropper.WholeImageCrop(rendered);
         }
 

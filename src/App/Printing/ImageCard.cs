@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using BatchRunner = App.Printing.BatchWindow;
 
 namespace App.Printing
 {
@@ -9,8 +8,8 @@ namespace App.Printing
         private string key;
         private string caption;
         private PhotoPage item;
-        private BatchRunner owner;
-        public ImageCard(BatchRunner owner, PhotoPage item)
+        private BatchWindow owner;
+        public ImageCard(BatchWindow owner, PhotoPage item)
         {
             SetOwner(owner);
             SetItem(item);
@@ -18,7 +17,6 @@ namespace App.Printing
             DataContext = this;
             GetItem().RenderTo(Thumbnail);
             Caption = FitCaption(item.GetSubtitle());
-            ApplySelection();
         }
         public string GetKey() => key;
         public void SetKey(string value) => key = value;
@@ -29,14 +27,14 @@ namespace App.Printing
         }
         public PhotoPage GetItem() => item;
         public void SetItem(PhotoPage value) => item = value;
-        public BatchRunner GetOwner() => owner;
-        public void SetOwner(BatchRunner value) => owner = value;
+        public BatchWindow GetOwner() => owner;
+        public void SetOwner(BatchWindow value) => owner = value;
         public void OnMouseDown(object sender, RoutedEventArgs e) => ApplySelection();
         public void ApplySelection()
         {
-            // The item is registered before the owner is told, so acd sees the updated state.
-            AppHelper.hk.ju(GetItem(), AppHelper.hk.ayk());
-            GetOwner().acd(GetItem());
+            // The item is registered before the owner is told, so OnTemplateChosen sees the new page.
+            AppHelper.Session.AddPage(GetItem(), AppHelper.Session.Template());
+            GetOwner().OnTemplateChosen(GetItem());
         }
         /// <summary>
         /// Captions longer than 12 characters get size 12, those of 11 or 12 get size 17, and

@@ -175,10 +175,13 @@ namespace App.Printing {
         }
 
         /// <summary>
-        /// Añade un tamaño al desplegable de tamaño y lo selecciona
+        /// Añade un tamaño al desplegable de tamaño y lo selecciona. A size already listed is only
+        /// selected.
         /// </summary>
         internal void AddSizeEntry(PaperConfig Size) {
-            SizeComboBox.Items.Add(Size.SizeText());
+            if (!SizeComboBox.Items.Contains(Size.SizeText())) {
+                SizeComboBox.Items.Add(Size.SizeText());
+            }
             SizeComboBox.SelectedIndex = SizeComboBox.Items.IndexOf(Size.SizeText());
         }
 

@@ -58,7 +58,8 @@ namespace App.Printing
         public LinkTile()
         {
             InitializeComponent();
-            this.DataContext = this;
+            // Bound once loaded, so the values set after construction reach the bindings.
+            this.Loaded += (sender, e) => this.DataContext = this;
         }
     }
 #pragma warning restore

@@ -135,7 +135,7 @@ namespace App.Printing
 			{
 				// The item key is stripped of a stored marker before being used to look up the
 				// session tile.
-				GetGallery().SetSelectedTile(AppHelper.Session.GetTile(GetItemKey().Replace(StringResources.Get(-108804552), string.Empty), 1));
+				GetGallery().AddPhoto(AppHelper.Session.UpdateResource(GetItemKey().Replace(StringResources.Get(-108804552), string.Empty), 1));
 				borderFrame.BorderBrush = AppHelper.SelectedBrush;
 				borderFrame.BorderThickness = new Thickness(3.0);
 				// Registering as an observer lets the gallery call OnOtherSelected on this item
@@ -164,7 +164,7 @@ namespace App.Printing
 				return;
 			}
 			borderFrame.BorderThickness = new Thickness(2.0);
-			borderFrame.BorderBrush = AppHelper.UnselectedBrush;
+			borderFrame.BorderBrush = AppHelper.DefaultBrush;
 			SetSelected(!GetSelected());
 			if (GetGallery() != null)
 			{

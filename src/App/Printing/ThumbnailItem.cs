@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using BatchRunner = App.Printing.BatchWindow;
 using System.Windows.Input;
 using System.Windows.Media;
 
@@ -11,8 +10,8 @@ namespace App.Printing
         private bool selected;
         private int index;
         private string label;
-        private BatchRunner owner;
-        public ThumbnailItem(BatchRunner owner)
+        private BatchWindow owner;
+        public ThumbnailItem(BatchWindow owner)
         {
             SetOwner(owner);
             InitializeComponent();
@@ -23,39 +22,39 @@ namespace App.Printing
         public void SetIndex(int value) => index = value;
         public string GetLabel() => label;
         internal void SetLabel(string value) => label = value;
-        public BatchRunner GetOwner() => owner;
-        public void SetOwner(BatchRunner value) => owner = value;
+        public BatchWindow GetOwner() => owner;
+        public void SetOwner(BatchWindow value) => owner = value;
         /// <summary>
-        /// This card becomes the only selected one among the owner's abp children. The owner is
+        /// This card becomes the only selected one among the owner's slotPanel children. The owner is
         /// then notified.
         /// </summary>
         private void OnMouseDown(object sender, MouseButtonEventArgs e)
         {
             DeselectAll();
             SetSelectedState(true);
-            GetOwner().ace(this);
+            GetOwner().OnSlotSelected(this);
         }
         public ThumbnailItem SetSelectedState(bool isSelected)
         {
             SetSelected(isSelected);
             if (isSelected)
             {
-                SelectionBorder.BorderBrush = (Brush)AppHelper.hl;
+                SelectionBorder.BorderBrush = AppHelper.SelectedBrush;
                 SelectionBorder.BorderThickness = new Thickness(2.0);
             }
             else
             {
-                SelectionBorder.BorderBrush = (Brush)AppHelper.hm;
+                SelectionBorder.BorderBrush = AppHelper.DefaultBrush;
                 SelectionBorder.BorderThickness = new Thickness(1.0);
             }
             return this;
         }
         /// <summary>
-        /// Every child of the owner's abp must be a ThumbnailItem, or the foreach cast throws.
+        /// Every child of the owner's slotPanel must be a ThumbnailItem, or the foreach cast throws.
         /// </summary>
         private void DeselectAll()
         {
-            foreach (ThumbnailItem child in GetOwner().abp.Children)
+            foreach (ThumbnailItem child in GetOwner().slotPanel.Children)
                 child.SetSelectedState(false);
         }
         internal bool IsSelected() => GetSelected();
@@ -66,10 +65,10 @@ namespace App.Printing
         public void ClearImage()
         {
             ThumbnailImage.Source = null;
-            if (AppHelper.hk.jv().Count <= 0)
+            if (AppHelper.Session.Pages2().Count <= 0)
                 DialogService.ShowNumberedDialog(16);
             else
-                AppHelper.hk.ayf().qx(GetIndex());
+                AppHelper.Session.CurrentPage().RemovePage(GetIndex());
         }
         public bool HasImage() => ThumbnailImage.Source != null;
     }

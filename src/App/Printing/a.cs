@@ -235,13 +235,13 @@ namespace App.Printing
             PrintDispatcher dispatcher = new PrintDispatcher();
             // The layout file is written before dispatch, so it is saved even when dispatch then
             // fails.
-            LayoutStore.GetInstance().WriteLayoutFile(AppHelper.CurrentLayout);
+            LayoutStore.GetInstance().WriteLayoutFile(AppHelper.Session);
             switch (GetRunMode())
             {
                 case PrintMode.Instantanea:
                     // Only a successful dispatch returns the owner to the menu; on failure this
                     // window stays open behind dialog 17 so the user can retry or cancel.
-                    if (dispatcher.Dispatch(AppHelper.CurrentLayout.GetImmediateJobs(), GetRunMode()))
+                    if (dispatcher.Dispatch(AppHelper.Session.Resources2(), GetRunMode()))
                     {
                         GetImmediateRunner().ReturnToMenu();
                     }
@@ -251,7 +251,7 @@ namespace App.Printing
                     }
                     break;
                 case PrintMode.Lote:
-                    if (dispatcher.Dispatch(AppHelper.CurrentLayout.GetBatchJobs(), GetRunMode()))
+                    if (dispatcher.Dispatch(AppHelper.Session.Pages2(), GetRunMode()))
                     {
                         GetBatchRunner().ReturnToMenu();
                     }
@@ -262,7 +262,7 @@ namespace App.Printing
                     break;
             }
             // Tracked for every run click, whether dispatch succeeded or failed and for any mode.
-            AppHelper.TrackEvent(StringResources.GetString(-108796728), this);
+            AppHelper.LogInfo(StringResources.GetString(-108796728), this);
         }
     }
 
