@@ -37,7 +37,9 @@ public class InstantPrintingTests
 
         Assert.True(new PrintDispatcher().Dispatch(items, PrintMode.Instantanea));
 
-        Assert.Equal(4, Directory.GetFiles(orderFolder).Length);
+        // The folder's trailing separator is a hidden string, so with the stand-in's keys the
+        // order's files are the ones named with the folder path as their prefix.
+        Assert.Equal(4, Directory.GetFiles(Path.GetDirectoryName(orderFolder), Path.GetFileName(orderFolder) + "?*").Length);
         Assert.Equal("earlier", File.ReadAllText(orderFolder + "a.png"));
         Assert.True(File.Exists(orderFolder + "b.png"));
     }

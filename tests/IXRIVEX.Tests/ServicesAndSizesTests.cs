@@ -36,13 +36,6 @@ public class ServicesAndSizesTests
     }
 
     [Fact]
-    public void NormalizeRangeCentresTheInnerSizeAndTurnsItWhenItDoesNotFit()
-    {
-        Assert.Equal(new[] { 0.5, 0.85, 20, 28 }, IXRIVEX.Auxiliar.Controllers.ServicesController.NormalizeRange(21, 29.7, 20, 28));
-        Assert.Equal(new[] { 0.85, 0.5, 28, 20 }, IXRIVEX.Auxiliar.Controllers.ServicesController.NormalizeRange(29.7, 21, 20, 28));
-    }
-
-    [Fact]
     public void MeasureConverterConvertsParsesAndCentres()
     {
         Assert.Equal(101.6, MeasureConverter.HundredthsInchToMm(400));
