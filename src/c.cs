@@ -603,8 +603,8 @@ public sealed class PresentationSession
 			{
 				if (!Resources2().ContainsKey(text))
 				{
-					Resources2().Add(text, new LayoutItem(text, text2, g, Template()));
 					AppHelper.CopyFile(f.Replace(StringResources.Get(-108804552), string.Empty), text2);
+					Resources2().Add(text, new LayoutItem(text, text2, g, Template()));
 				}
 				else
 				{
