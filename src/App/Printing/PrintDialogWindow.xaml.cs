@@ -563,6 +563,8 @@ namespace App.Printing {
                     // Here the check writes to the settings: the turned size replaces the output
                     // size before saving.
                     GetJobSettings().SetOutputSize(RotatedSize);
+                    // Listed and selected too, so that a new service, built from the list, keeps it.
+                    AddSizeEntry(RotatedSize);
                 } else {
                     Exceeds = true;
                 }
