@@ -35,9 +35,9 @@ public static class AppHelper
     /// <summary>Full path of the local database file.</summary>
     public static string DatabasePath = AppFolder + "LocalBBDDs" + Path.DirectorySeparatorChar + "local_DB.mdf";
 
-    public static string PrimaryLinkPath = "ayuda/";
+    public static string PrimaryLinkPath = "/ayuda/";
 
-    public static string SecondaryLinkPath = "contacto/";
+    public static string SecondaryLinkPath = "/contacto/";
 
     /// <summary>Margin setting, 15 by default (SettingsPanel).</summary>
     public static int Margin { get; set; } = 15;

@@ -78,6 +78,8 @@ internal sealed partial class DownloadControl : UserControl
     internal void OpenDownloadedFile()
     {
         DialogService.ShowNumberedDialog(10);
+        // The local configuration is kept outside the application folder while the installer runs.
+        IXRIVEX.Auxiliar.Utils.LocalBBDDUtils.CreateBU();
         Process.Start(downloadPath);
         AppSettings.GetInstance().WriteDefaults();
         AppHelper.ExitApplication();

@@ -65,6 +65,8 @@ namespace App.Printing
                 servicesController = ServicesController.Controller;
                 serviceClient = new ServiceClient();
                 localConnection = new LocalBBDDConnection();
+                // A backup left by an update is restored once, then deleted.
+                IXRIVEX.Auxiliar.Utils.LocalBBDDUtils.LoadBU();
 
                 UpdateProgress(10);
                 settings.UpdateHighestVersion(FullVersion);
