@@ -36,6 +36,21 @@ public class ServicesAndSizesTests
     }
 
     [Fact]
+    public void StoredEnumTextsReadBackAsTheSameValues()
+    {
+        // LayoutStore writes a service's unit and mode with StringType and reads them back with
+        // the Parse members; the settings keep the language the same way.
+        foreach (MeasureUnit unit in System.Enum.GetValues(typeof(MeasureUnit)))
+            Assert.Equal(unit, AppHelper.ParseMeasureUnit(AppHelper.StringType(unit)));
+        foreach (PrintMode mode in System.Enum.GetValues(typeof(PrintMode)))
+            Assert.Equal(mode, AppHelper.ParsePrintMode(AppHelper.StringType(mode).ToLower()));
+        Assert.Equal(Language.Deutsch, AppHelper.ParseLanguage(AppHelper.StringType(Language.Deutsch)));
+        Assert.Equal(MeasureUnit.fp, AppHelper.ParseMeasureUnit("7"));
+        Assert.Equal(PrintMode.Instantanea, AppHelper.ParsePrintMode(""));
+        Assert.Equal(Language.Espanyol, AppHelper.ParseLanguage(string.Empty));
+    }
+
+    [Fact]
     public void MeasureConverterConvertsParsesAndCentres()
     {
         Assert.Equal(101.6, MeasureConverter.HundredthsInchToMm(400));
