@@ -33,17 +33,7 @@ public sealed class LayoutItem
         return path;
     }
 
-    public string GetImagePath()
-    {
-        return path;
-    }
-
     public string GetName()
-    {
-        return name;
-    }
-
-    public string GetFileName()
     {
         return name;
     }

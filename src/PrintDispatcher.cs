@@ -333,12 +333,12 @@ public sealed class PrintDispatcher
             Directory.CreateDirectory(folder);
         foreach (LayoutItem item in (List<LayoutItem>)folderGroups[job.GetKey()])
         {
-            string path = folder + item.GetFileName();
+            string path = folder + item.GetName();
             // An existing name is never overwritten. Candidates are tried as 0, 1, 2… plus the
             // separator and the original name, until one is free. For example, with the original
             // and the 0-prefixed name both taken, the file gets the 1 prefix.
             for (int index = 0; System.IO.File.Exists(path); ++index)
-                path = folder + index.ToString() + StringResources.Get(-108802337) + item.GetFileName();
+                path = folder + index.ToString() + StringResources.Get(-108802337) + item.GetName();
             ImageExporter.CopyImage(currentPage, item, path);
         }
     }

@@ -30,7 +30,7 @@ namespace App.Printing
             SetRequestId(Guid.NewGuid());
             if (GetSnapshotItem() != null)
             {
-                SetImageFile(GetSnapshotItem().GetImagePath());
+                SetImageFile(GetSnapshotItem().GetPath());
                 ImageUri = GetSnapshotItem().GetPrintJob().GetDisplayName();
             }
             if (GetBatchItem() != null)
