@@ -80,6 +80,9 @@ public static class AppHelper
     }
 
     #region Log
+    /// <summary>
+    /// The first call at start-up: it makes the log folder that every later log line is written in.
+    /// </summary>
     public static void StartLog()
     {
         lock (logLock)
@@ -93,7 +96,6 @@ public static class AppHelper
     {
         lock (logLock)
         {
-            Directory.CreateDirectory(LogRoot);
             FileLogger.WriteLog(LogFile, message, sender);
         }
     }
@@ -112,8 +114,7 @@ public static class AppHelper
     {
         lock (logLock)
         {
-            Directory.CreateDirectory(LogRoot);
-            FileLogger.WriteError(ErrorFile, (type != null ? type.FullName + ": " : string.Empty) + message, exception ?? new Exception(message));
+            FileLogger.WriteError(ErrorFile, (type != null ? type.FullName + ": " : string.Empty) + message, exception);
         }
     }
     #endregion
