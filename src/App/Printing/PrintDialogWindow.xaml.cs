@@ -600,7 +600,7 @@ namespace App.Printing {
         private void SizeComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
         }
 
-        private bool Exists(PaperConfig Size) {
+        internal bool Exists(PaperConfig Size) {
             foreach (object iterator in ServicesController.Controller.GetSizes().Values) {
                 // Sizes are matched by their text alone. Width and height are not compared.
                 if (((PaperConfig)iterator).SizeText() == Size.SizeText()) {

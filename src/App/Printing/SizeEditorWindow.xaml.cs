@@ -26,7 +26,7 @@ namespace App.Printing {
                 return;
             }
             PaperSize2 size = new PaperSize2(NameTextBox.Text, width, height);
-            if (!ServicesController.Controller.GetSizes().Contains(size.SizeText())) {
+            if (!owner.Exists(size)) {
                 ServicesController.Controller.SaveSize(size);
                 ServicesController.Controller.OrderSizes();
             }
