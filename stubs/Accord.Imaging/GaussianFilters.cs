@@ -19,7 +19,8 @@ namespace Accord.Imaging.Filters
 
         public void ApplyInPlace(Bitmap image)
         {
-            GaussianKernel.Apply(image, sigma, 0.0);
+            // original - (original - blurred) is the blurred image.
+            GaussianKernel.Apply(image, sigma, -1.0);
         }
     }
 
@@ -41,6 +42,7 @@ namespace Accord.Imaging.Filters
 
     internal static class GaussianKernel
     {
+        /// <summary>Each channel becomes original + amount × (original − blurred).</summary>
         internal static void Apply(Bitmap image, double sigma, double sharpenAmount)
         {
             int width = image.Width;
@@ -99,10 +101,6 @@ namespace Accord.Imaging.Filters
                             }
                             double original = pixels[y * stride + x * 4 + c];
                             double value = original + sharpenAmount * (original - blurred);
-                            if (sharpenAmount == 0.0)
-                            {
-                                value = blurred;
-                            }
                             result[y * stride + x * 4 + c] = (byte)Math.Min(255.0, Math.Max(0.0, Math.Round(value)));
                         }
                     }
