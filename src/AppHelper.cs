@@ -210,7 +210,7 @@ public static class AppHelper
     }
 
     /// <summary>
-    /// Deletes a session item's copies: the input file and its processed and clean variants. Only
+    /// Deletes a session item's copies: its input and processed files and their clean variants. Only
     /// paths inside the sessions folder are touched, never the user's original.
     /// </summary>
     public static void DeleteItemFiles(LayoutItem item)
@@ -223,6 +223,7 @@ public static class AppHelper
         string[] paths = new string[]
         {
             path,
+            path.Replace(PresentationSession.RelativeMarker, PresentationSession.RootMarker),
             Session.ToRelativePath(path),
             path.Replace(PresentationSession.RootMarker, PresentationSession.CleanMarker),
             path.Replace(PresentationSession.RelativeMarker, PresentationSession.CleanMarker)
@@ -231,7 +232,7 @@ public static class AppHelper
         {
             if (file.Contains(SessionsFolderName))
             {
-                ImageExporter.DeleteFile(file);
+                ImageExporter.DeleteIfExist(file);
             }
         }
     }

@@ -11,7 +11,7 @@ public sealed class ImageCropper
 
     public static Bitmap RenderToBitmap(LayoutItem a)
     {
-        // axk() elements 4 and 5 set the output size; these are the last two values that
+        // GetCropArea() elements 4 and 5 set the output size; these are the last two values that
         // ComputeCropRegion returns.
         Bitmap bitmap = new Bitmap((int)a.GetCropArea()[4], (int)a.GetCropArea()[5]);
 
@@ -21,8 +21,8 @@ public sealed class ImageCropper
         rg.DrawImage(a.axg(), a.axo(),
                 new Rectangle(0, 0, a.axg().Width, a.axg().Height), GraphicsUnit.Pixel);
         a.Unload();
-        // The rendered bitmap is saved under a path made by joining the folder from jz() with the
-        // item name from gv(). No separator is added between them.
+        // The rendered bitmap is saved under a path made by joining the session's ProcessedFolder()
+        // with the item's GetName(). No separator is added between them.
         bitmap.Save(
                 AppHelper.Session.ProcessedFolder() +
                 a.GetName()
@@ -31,9 +31,9 @@ public sealed class ImageCropper
     }
 
     /// <summary>
-    /// Maps the item's crop rectangle (axk elements 0 to 3, in the item's pixel space) onto the
-    /// pixel space of the decoded BitmapImage c. If anything fails, the whole image is returned
-    /// instead.
+    /// Maps the item's crop rectangle (GetCropArea() elements 0 to 3, in the item's pixel space)
+    /// onto the pixel space of the decoded BitmapImage c. If anything fails, the whole image is
+    /// returned instead.
     /// </summary>
     public static CroppedBitmap CropToPaper(PaperSize2 a, LayoutItem b, System.Windows.Media.Imaging.BitmapImage c)
     {

@@ -132,7 +132,7 @@ internal sealed class ImageExporter
     /// <summary>
     /// Elimina la imagen, si no se puede devuelve false
     /// </summary>
-    private static bool DeleteIfExist(string Dest)
+    internal static bool DeleteIfExist(string Dest)
     {
         if (File.Exists(Dest))
         {

@@ -33,6 +33,11 @@ public sealed class LayoutItem
         return path;
     }
 
+    public void SetPath(string value)
+    {
+        path = value;
+    }
+
     public string GetName()
     {
         return name;

@@ -278,8 +278,8 @@ public sealed class PhotoPage
     }
 
     /// <summary>
-    /// Pairs hashtable values with photo cells from the last cell down to the first. The pairing
-    /// order follows Hashtable enumeration, not insertion order. Null items use up no cell.
+    /// Draws each item into the photo cell whose Index() is its key in the hashtable, the key
+    /// ScanBatch gives each slot. Cells with no item stay blank.
     /// </summary>
     public void DrawBatch(System.Drawing.Graphics graphics, int width, int height, System.Collections.Hashtable items)
     {
@@ -287,17 +287,13 @@ public sealed class PhotoPage
 
         FillBackground(graphics, area);
 
-        int index = GetPhotos().Count - 1;
-        foreach (LayoutItem item in items.Values)
+        foreach (ProductSpec spec in GetPhotos())
         {
-            // Once every cell is filled, any remaining items are skipped.
-            if (index < 0)
-                return;
+            LayoutItem item = (LayoutItem)items[spec.Index()];
             if (item != null)
             {
                 try
                 {
-                    ProductSpec spec = GetPhotos()[index];
                     item.Load();
                     System.Drawing.Image image = item.axg();
                     // Turns the image a quarter turn when its orientation is the opposite of the
@@ -314,9 +310,6 @@ public sealed class PhotoPage
                     
                     image.Dispose();
 
-                    // The index only moves on after a successful draw, so after a failure the next
-                    // item tries the same cell again.
-                    index--;
                     item.gq = false;
                     
                 }

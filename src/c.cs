@@ -40,6 +40,9 @@ public sealed class PresentationSession
 
 	private int activeCount;
 
+	// Running count of the pages added, so a page name never repeats within the session.
+	private int pagesAdded;
+
 	public static string DefaultFolderName;
 
 	public static string RootMarker;
@@ -633,14 +636,16 @@ public sealed class PresentationSession
 
 	internal void AddPage(PhotoPage f, PrintJob g)
 	{
-		// The new page takes the next key after the current count, keeping keys contiguous. If Add
-		// throws, for example on a key that is already present, one retry is made with the
-		// following number. The page is selected afterwards whichever attempt succeeded, or
-		// neither.
+		// The new page takes the next key after the current count, keeping keys contiguous, and a
+		// name from the running count, so that after a removal it does not take another page's
+		// file. If Add throws, for example on a key that is already present, one retry is made
+		// with the following number. The page is selected afterwards whichever attempt succeeded,
+		// or neither.
 		int num = Pages2().Count + 1;
+		string name = StringResources.Get(-108802427) + pagesAdded++;
 		try
 		{
-			Pages2().Add(num, new ScanBatch(f, num, StringResources.Get(-108802427) + Pages2().Count, g));
+			Pages2().Add(num, new ScanBatch(f, num, name, g));
 		}
 		catch (System.Exception f2)
 		{
@@ -648,7 +653,7 @@ public sealed class PresentationSession
 			try
 			{
 				num++;
-				Pages2().Add(num, new ScanBatch(f, num, StringResources.Get(-108802427) + num, g));
+				Pages2().Add(num, new ScanBatch(f, num, name, g));
 			}
 			catch (System.Exception f3)
 			{

@@ -22,7 +22,6 @@ namespace App.Printing
         /// Folder whose JPEGs fill the thumbnail pane; falls back to My Pictures like the gallery.
         /// </summary>
         private string savedPath;
-        private string selectedImagePath;
         private ThumbnailItem selectedSlot;
 
         public BatchWindow(MainWindow home)
@@ -37,17 +36,11 @@ namespace App.Printing
             RefreshTotals();
         }
 
-        public string GetSelectedPath()
-        {
-            return selectedImagePath;
-        }
-
         /// <summary>
         /// The path is the file of a page tile; the page saved there becomes the current page.
         /// </summary>
         public void SetSelectedPath(string path)
         {
-            selectedImagePath = path;
             foreach (ScanBatch page in AppHelper.Session.Pages2().Values)
             {
                 if (page.GetFilePath() == path)
@@ -157,20 +150,11 @@ namespace App.Printing
         }
 
         /// <summary>
-        /// Page count and the number of prints of the saved pages.
+        /// Page count.
         /// </summary>
         public void RefreshTotals()
         {
-            int copies = 0;
-            foreach (ScanBatch page in AppHelper.Session.Pages2().Values)
-            {
-                if (page.GetIsSaved())
-                {
-                    copies += page.GetPageNumber();
-                }
-            }
             statusLabel.Content = string.Format(LocalizationManager.GetInstance().Translate(StringResources.Get(-108797852)), AppHelper.Session.Pages2().Count);
-            totalLabel.Content = copies;
         }
 
         private void previousButton_Click(object sender, RoutedEventArgs e)
@@ -198,7 +182,7 @@ namespace App.Printing
         /// </summary>
         private void serviceButton_Click(object sender, RoutedEventArgs e)
         {
-            new ServiceSelectionWindow(null, PrintMode.Lote, StringResources.Get(-108805647))
+            new ServiceSelectionWindow(null, PrintMode.Lote, StringResources.Get(-108801165))
             {
                 Owner = this
             }.ShowDialog();
@@ -299,14 +283,6 @@ namespace App.Printing
             foreach (ISelectableTile tile in tileGrid.Children)
             {
                 tile.ShiftAfterRemoval(removedIndex);
-            }
-        }
-
-        public void NotifyTileUpdated(Guid id, string fileName)
-        {
-            foreach (ISelectableTile tile in tileGrid.Children)
-            {
-                tile.UpdateImageForRequest(id, fileName);
             }
         }
 

@@ -17,15 +17,13 @@ namespace App.Printing
         private readonly Guid requestId;
         private readonly IPreviewHost host;
         private readonly PhotoGalleryWindow galleryWindow;
-        private readonly BatchWindow batchWindow;
         private readonly ImageAdjuster adjuster = new ImageAdjuster();
         // Clockwise quarter turns, 0 to 3.
         private int quarterTurns;
 
         /// <summary>
-        /// The owner cast must match the mode: Instantanea expects a PhotoGalleryWindow, Lote a
-        /// BatchWindow, or the cast throws. The edits are always computed from the file at
-        /// imagePath.
+        /// In Instantanea mode the owner must be a PhotoGalleryWindow, or the cast throws. The
+        /// edits are always computed from the file at imagePath.
         /// </summary>
         public ImageViewerWindow(Window owner, PrintMode mode, string imagePath, Guid requestId, IPreviewHost host)
         {
@@ -37,9 +35,6 @@ namespace App.Printing
             {
                 case PrintMode.Instantanea:
                     galleryWindow = (PhotoGalleryWindow)owner;
-                    break;
-                case PrintMode.Lote:
-                    batchWindow = (BatchWindow)owner;
                     break;
             }
             InitializeComponent();
@@ -115,13 +110,13 @@ namespace App.Printing
             string dest = AppHelper.Session.ProcessedFolder() + System.IO.Path.GetFileName(imagePath);
             ImageExporter.CropAndSave(dest, SourceBitmap, null, new Point(0, 0), 1.0, 0.0, false, SourceBitmap.HorizontalResolution, null);
             SourceBitmap = null;
+            // The session's item now points at the edited copy, so printing, folder copies and
+            // the layout file read the edit.
+            AppHelper.Session.FindResource(imagePath).SetPath(dest);
             switch (mode)
             {
                 case PrintMode.Instantanea:
                     galleryWindow.NotifyTileUpdated(requestId, dest);
-                    break;
-                case PrintMode.Lote:
-                    batchWindow.NotifyTileUpdated(requestId, dest);
                     break;
             }
             Close();

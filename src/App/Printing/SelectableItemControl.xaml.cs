@@ -134,8 +134,10 @@ namespace App.Printing
 			if (GetSelected())
 			{
 				// The item key is stripped of a stored marker before being used to look up the
-				// session tile.
-				GetGallery().AddPhoto(AppHelper.Session.UpdateResource(GetItemKey().Replace(StringResources.Get(-108804552), string.Empty), 1));
+				// session tile. A photo the session already holds keeps its item and copies; a new
+				// one is added with one copy.
+				string key = GetItemKey().Replace(StringResources.Get(-108804552), string.Empty);
+				GetGallery().AddPhoto(AppHelper.Session.FindResource(key) ?? AppHelper.Session.UpdateResource(key, 1));
 				borderFrame.BorderBrush = AppHelper.SelectedBrush;
 				borderFrame.BorderThickness = new Thickness(3.0);
 				// Registering as an observer lets the gallery call OnOtherSelected on this item
