@@ -35,9 +35,13 @@ public static class AppHelper
     /// <summary>Full path of the local database file.</summary>
     public static string DatabasePath = AppFolder + "LocalBBDDs" + Path.DirectorySeparatorChar + "local_DB.mdf";
 
-    public static string PrimaryLinkPath = "/ayuda/";
+    /// <summary>
+    /// Page paths of the two support links, joined to WebBaseUrl. The source does not give them,
+    /// so they are empty and both links open the site's root.
+    /// </summary>
+    public static string PrimaryLinkPath = string.Empty;
 
-    public static string SecondaryLinkPath = "/contacto/";
+    public static string SecondaryLinkPath = string.Empty;
 
     /// <summary>Margin setting, 15 by default (SettingsPanel).</summary>
     public static int Margin { get; set; } = 15;

@@ -15,10 +15,6 @@ namespace App.Printing {
 				get { return this.text; }
 				set { this.text = value; }
 			}
-			public bool IsChecked {
-				get { return this.isChecked; }
-				set { this.isChecked = value; }
-			}
 			public ComboItem(string itemText) {
 				this.Text = itemText;
 			}

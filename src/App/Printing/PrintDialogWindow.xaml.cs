@@ -375,7 +375,9 @@ namespace App.Printing {
             string Paper = GetSelectedInSizeBox(OutputTarget.Impresora);
             string Size = GetPaperSize();
             PaperConfig SourceSize = new PaperConfig(PrinterCatalog.GetPrinter(Printer).GetPaperDimensionsMm(Paper));
-            PaperConfig OutputSize = ServicesController.Controller.GetSize(Size);
+            // With the same-size option the size box holds the paper's name, and the output size is
+            // the source size, as TargetBox_Changed sets it.
+            PaperConfig OutputSize = IsFromCustomService ? SourceSize : ServicesController.Controller.GetSize(Size);
             // A new service always targets a printer, uses both cache modes and uses multipage
             // fit, whatever the fit box shows. The name is passed twice.
             PrintJobSettings Settings = new PrintJobSettings(Name, Name, PrintMode.Ambos, OutputTarget.Impresora, Printer, Paper, Size, SourceSize, OutputSize, PaperKind.MultiPage);

@@ -24,7 +24,7 @@ namespace App.Printing
             this.row = row;
             InitializeComponent();
             ShowService();
-            ApplySelection(false);
+            ApplySelection(IsDefaultService());
         }
 
         public PrintJob GetPrintJob()
@@ -46,8 +46,32 @@ namespace App.Printing
             SelectionBorder.BorderThickness = new Thickness(selected ? 3.0 : 2.0);
         }
 
+        /// <summary>
+        /// Whether the setting of the instant or the batch default service names this card's
+        /// service.
+        /// </summary>
+        private bool IsDefaultService()
+        {
+            AppSettings settings = AppSettings.GetInstance();
+            return printJob.GetId().Equals(settings.GetValue(StringResources.la(-108799586))) || printJob.GetId().Equals(settings.GetValue(StringResources.la(-108799576)));
+        }
+
+        /// <summary>
+        /// The card's service becomes the default service of its mode (of both for Ambos), the one
+        /// each new session of that mode takes; then every card shows whether it is a default.
+        /// </summary>
         private void OnSelectClick(object sender, MouseButtonEventArgs e)
         {
+            AppSettings settings = AppSettings.GetInstance();
+            if (printJob.GetMode() != PrintMode.Lote)
+            {
+                settings.SetValue(StringResources.la(-108799586), printJob.GetId());
+            }
+            if (printJob.GetMode() != PrintMode.Instantanea)
+            {
+                settings.SetValue(StringResources.la(-108799576), printJob.GetId());
+            }
+            settings.SaveSettings();
             owner.NotifyServiceSelected(printJob.GetId());
         }
 
@@ -76,7 +100,7 @@ namespace App.Printing
 
         public void OnServiceSelected(string id)
         {
-            ApplySelection(printJob.GetId().Equals(id));
+            ApplySelection(IsDefaultService());
         }
 
         public void OnServiceRemoved(string id)
