@@ -223,14 +223,14 @@ public static class AppHelper
         {
             return;
         }
-        string path = item.GetPath();
+        // The item's path lies in the input or the processed folder; the other copies are named
+        // from its input form.
+        string input = item.GetPath().Replace(PresentationSession.RelativeMarker, PresentationSession.RootMarker);
         string[] paths = new string[]
         {
-            path,
-            path.Replace(PresentationSession.RelativeMarker, PresentationSession.RootMarker),
-            Session.ToRelativePath(path),
-            path.Replace(PresentationSession.RootMarker, PresentationSession.CleanMarker),
-            path.Replace(PresentationSession.RelativeMarker, PresentationSession.CleanMarker)
+            input,
+            Session.ToRelativePath(input),
+            input.Replace(PresentationSession.RootMarker, PresentationSession.CleanMarker)
         };
         foreach (string file in paths)
         {

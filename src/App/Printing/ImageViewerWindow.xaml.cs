@@ -12,7 +12,6 @@ namespace App.Printing
     /// </summary>
     public sealed partial class ImageViewerWindow : Window
     {
-        private readonly PrintMode mode;
         private readonly string imagePath;
         private readonly Guid requestId;
         private readonly IPreviewHost host;
@@ -22,21 +21,15 @@ namespace App.Printing
         private int quarterTurns;
 
         /// <summary>
-        /// In Instantanea mode the owner must be a PhotoGalleryWindow, or the cast throws. The
-        /// edits are always computed from the file at imagePath.
+        /// Both callers open the editor from the gallery in Instantanea mode, so the owner is a
+        /// PhotoGalleryWindow. The edits are always computed from the file at imagePath.
         /// </summary>
         public ImageViewerWindow(Window owner, PrintMode mode, string imagePath, Guid requestId, IPreviewHost host)
         {
-            this.mode = mode;
             this.imagePath = imagePath;
             this.requestId = requestId;
             this.host = host;
-            switch (mode)
-            {
-                case PrintMode.Instantanea:
-                    galleryWindow = (PhotoGalleryWindow)owner;
-                    break;
-            }
+            galleryWindow = (PhotoGalleryWindow)owner;
             InitializeComponent();
             host.SetPreviewVisible(true);
         }
@@ -113,12 +106,7 @@ namespace App.Printing
             // The session's item now points at the edited copy, so printing, folder copies and
             // the layout file read the edit.
             AppHelper.Session.FindResource(imagePath).SetPath(dest);
-            switch (mode)
-            {
-                case PrintMode.Instantanea:
-                    galleryWindow.NotifyTileUpdated(requestId, dest);
-                    break;
-            }
+            galleryWindow.NotifyTileUpdated(requestId, dest);
             Close();
         }
 
