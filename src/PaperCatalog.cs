@@ -31,14 +31,7 @@ public static class PaperCatalog
     /// <summary>The printer's paper of this name, or its default paper when it has none so named.</summary>
     public static PaperSize GetPaperSize(PrinterSettings printer, string paperName)
     {
-        foreach (PaperSize paperSize in printer.PaperSizes)
-        {
-            if (paperSize.PaperName.Equals(paperName))
-            {
-                return paperSize;
-            }
-        }
-        return printer.DefaultPageSettings.PaperSize;
+        return new PaperSizeInfo(printer.PrinterName, printer).FindPaperSize(paperName);
     }
 
     /// <summary>The printer's highest resolution, or its default one when it lists none.</summary>
