@@ -256,8 +256,8 @@ public sealed class PresentationSession
 		ProcessedFolder(OutputFolder() + RelativeMarker + StringResources.Get(-108804770));
 		TemplateFolder(OutputFolder() + BatchTag + StringResources.Get(-108804770));
 		BackupFolder(OutputFolder() + CleanMarker + StringResources.Get(-108804770));
-		// The active folder is the template folder for one mode and the input folder otherwise.
-		ActiveFolder(f.Equals(StringResources.Get(-108801165)) ? TemplateFolder() : InputFolder());
+		// The active folder is the template folder in Lote mode and the input folder otherwise.
+		ActiveFolder((f == PrintMode.Lote) ? TemplateFolder() : InputFolder());
 		LogFolder(OutputFolder() + StringResources.Get(-108804762));
 		ReportFolder(WorkFolder() + StringResources.Get(-108804755));
 		ReportFile(WorkFolder() + StringResources.Get(-108804744));
@@ -463,11 +463,11 @@ public sealed class PresentationSession
 		string result = null;
 		string[] array = f.Replace('\\', '/').Split(new char[1] { '/' });
 		string path = f.Replace(System.Linq.Enumerable.Last<string>(array), string.Empty);
-		path.Replace(RelativeMarker, RootMarker);
+		path = path.Replace(RelativeMarker, RootMarker);
 		System.IO.DirectoryInfo directoryInfo = new System.IO.DirectoryInfo(path);
-		// Scans the folder part of f and returns the first file whose name without extension
-		// occurs in f, or null if none matches. Matching is by substring, so a short name can
-		// match a longer one.
+		// Scans the folder part of f, with the relative marker read as the root marker, and returns
+		// the first file whose name without extension occurs in f, or null if none matches.
+		// Matching is by substring, so a short name can match a longer one.
 		System.IO.FileInfo[] files = directoryInfo.GetFiles();
 		foreach (System.IO.FileInfo fileInfo in files)
 		{
@@ -880,11 +880,18 @@ public sealed class ImageAdjuster
 		IsGrayscale(grayscale);
 	}
 
+	private static System.Drawing.Bitmap LoadBitmap(string f)
+	{
+		// The copy is taken and the file's image disposed, so the file is not left locked.
+		using System.Drawing.Image image = System.Drawing.Image.FromFile(f);
+		return new System.Drawing.Bitmap(image);
+	}
+
 	public System.Drawing.Bitmap ToGrayscale(string f)
 	{
-		System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(System.Drawing.Image.FromFile(f));
-		System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmap);
-		System.Drawing.Imaging.ImageAttributes imageAttributes = new System.Drawing.Imaging.ImageAttributes();
+		System.Drawing.Bitmap bitmap = LoadBitmap(f);
+		using System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmap);
+		using System.Drawing.Imaging.ImageAttributes imageAttributes = new System.Drawing.Imaging.ImageAttributes();
 		int width = bitmap.Width;
 		int height = bitmap.Height;
 		// Every output channel gets the same weighted sum of the inputs, so R = G = B. Example:
@@ -904,9 +911,9 @@ public sealed class ImageAdjuster
 
 	public System.Drawing.Bitmap ToSepia(string f)
 	{
-		System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(System.Drawing.Image.FromFile(f));
-		System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmap);
-		System.Drawing.Imaging.ImageAttributes imageAttributes = new System.Drawing.Imaging.ImageAttributes();
+		System.Drawing.Bitmap bitmap = LoadBitmap(f);
+		using System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmap);
+		using System.Drawing.Imaging.ImageAttributes imageAttributes = new System.Drawing.Imaging.ImageAttributes();
 		int width = bitmap.Width;
 		int height = bitmap.Height;
 		// Each output channel mixes all three inputs with different weights, giving a brown tint.
@@ -926,9 +933,9 @@ public sealed class ImageAdjuster
 
 	internal System.Drawing.Bitmap CopyBitmap(string f)
 	{
-		System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(System.Drawing.Image.FromFile(f));
-		System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmap);
-		System.Drawing.Imaging.ImageAttributes imageAttributes = new System.Drawing.Imaging.ImageAttributes();
+		System.Drawing.Bitmap bitmap = LoadBitmap(f);
+		using System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmap);
+		using System.Drawing.Imaging.ImageAttributes imageAttributes = new System.Drawing.Imaging.ImageAttributes();
 		int width = bitmap.Width;
 		int height = bitmap.Height;
 		// The identity matrix redraws the pixels unchanged. The result is a bitmap detached from
@@ -951,9 +958,9 @@ public sealed class ImageAdjuster
 		NormalizeAdjustments();
 		// Sepia takes precedence over greyscale when both are set. The adjustment matrix is then
 		// drawn on top of whichever base was chosen.
-		System.Drawing.Bitmap bitmap = (IsSepia() ? ToSepia(f) : ((!IsGrayscale()) ? new System.Drawing.Bitmap(System.Drawing.Image.FromFile(f)) : ToGrayscale(f)));
-		System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmap);
-		System.Drawing.Imaging.ImageAttributes imageAttributes = new System.Drawing.Imaging.ImageAttributes();
+		System.Drawing.Bitmap bitmap = (IsSepia() ? ToSepia(f) : ((!IsGrayscale()) ? LoadBitmap(f) : ToGrayscale(f)));
+		using System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmap);
+		using System.Drawing.Imaging.ImageAttributes imageAttributes = new System.Drawing.Imaging.ImageAttributes();
 		int width = bitmap.Width;
 		int height = bitmap.Height;
 		// These are the luminance weights used to mix channels for saturation. When saturation is

@@ -118,4 +118,14 @@ public class InstantPrintingTests
         Assert.True(TestFiles.Near(bitmap.GetPixel(5, 5), Color.White));
         Assert.True(TestFiles.Near(bitmap.GetPixel(75, 60), Color.White));
     }
+    [Fact]
+    public void AFileUnderTheRelativeMarkerIsFoundInTheRootMarkerFolder()
+    {
+        using TestFiles files = new TestFiles();
+        string folder = files.Folder + AppHelper.SessionsFolderName + "/";
+        Directory.CreateDirectory(folder + PresentationSession.RootMarker);
+        string photo = files.Image(AppHelper.SessionsFolderName + "/" + PresentationSession.RootMarker + "/a.png", 10, 10, Color.Red);
+
+        Assert.Equal(photo, Order("order3").FindMatchingFile(folder + PresentationSession.RelativeMarker + "/a.png"));
+    }
 }
