@@ -880,7 +880,7 @@ public sealed class ImageAdjuster
 		IsGrayscale(grayscale);
 	}
 
-	private static System.Drawing.Bitmap LoadBitmap(string f)
+	internal static System.Drawing.Bitmap LoadBitmap(string f)
 	{
 		// The copy is taken and the file's image disposed, so the file is not left locked.
 		using System.Drawing.Image image = System.Drawing.Image.FromFile(f);

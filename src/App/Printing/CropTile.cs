@@ -295,7 +295,7 @@ namespace App.Printing
             PhotoGalleryWindow galleryWindow = (PhotoGalleryWindow)GetOwnerWindow();
             string text = galleryWindow.ToDisplayPath(GetImageFile());
             ImageViewerWindow viewerWindow = new ImageViewerWindow(GetOwnerWindow(), PrintMode.Instantanea, text, GetRequestId(), this);
-            viewerWindow.SourceBitmap = new Bitmap(System.Drawing.Image.FromFile(text));
+            viewerWindow.SourceBitmap = ImageAdjuster.LoadBitmap(text);
             viewerWindow.Owner = Window.GetWindow(this);
             viewerWindow.LoadImage();
             viewerWindow.ShowDialog();
@@ -436,7 +436,7 @@ namespace App.Printing
             ((LayoutItem)AppHelper.Session.Resources2()[GetSnapshotItem().GetKey()]).SetCropArea(ImageCropper.ComputeFitRegion(GetSnapshotItem().GetPrintJob().GetPaperSize(), GetSnapshotItem()));
             SetSnapshotItem((LayoutItem)AppHelper.Session.Resources2()[GetSnapshotItem().GetKey()]);
             System.Console.WriteLine(StringResources.Get(-108796367) + ((LayoutItem)AppHelper.Session.Resources2()[GetSnapshotItem().GetKey()]).GetCropArea());
-            return ImageCropper.CropToPaper(AppHelper.Session.Template().GetPaperSize(), GetSnapshotItem(), source);
+            return ImageCropper.CropToPaper(GetSnapshotItem().GetPrintJob().GetPaperSize(), GetSnapshotItem(), source);
         }
 
         private CroppedBitmap ApplyFillCrop(BitmapImage source)

@@ -34,8 +34,9 @@ namespace App.Printing
         /// </summary>
         private string savedPath;
         /// <summary>
-        /// Set by the worker in AppendPendingPhotos and read by AddPhoto on the UI thread, so while
-        /// a worker is draining imageList no second worker is started.
+        /// Set by AddPhoto when it starts a worker and cleared by the worker once imageList is
+        /// empty, both under the lock on imageList, so while a worker is draining imageList no
+        /// second worker is started and no queued photo is left behind.
         /// </summary>
         private bool anyThreadFilling = false;
         private string selectedImagePath;
@@ -52,8 +53,8 @@ namespace App.Printing
         private Visibility loadBorderVisibility;
         /// <summary>
         /// Flipped by every SetVisibilities call, so the two borders swap only if calls come in
-        /// pairs; LoadImgHome makes one call before loading and one after, leaving a single call
-        /// when loading throws.
+        /// pairs; LoadImgHome makes one call before loading and one after, also when loading
+        /// throws.
         /// </summary>
         public bool isAlternate;
         /// <summary>
@@ -63,8 +64,8 @@ namespace App.Printing
         public SelectableItemControl pendingTile;
 
         /// <summary>
-        /// Photos queued by AddPhoto and drained by AppendPendingPhotos on a worker thread; read
-        /// and written from both threads without a lock.
+        /// Photos queued by AddPhoto and drained by AppendPendingPhotos on a worker thread; added
+        /// and removed under a lock on the list.
         /// </summary>
         List<PhotoItem> imageList = new List<PhotoItem>();
 
@@ -238,9 +239,8 @@ namespace App.Printing
             folderDlg.SelectedPath = savedPath;
             System.Windows.Forms.DialogResult result = folderDlg.ShowDialog();
             var selectedPath = folderDlg.SelectedPath;
-            // ShowDialog never returns a value whose text is empty, so only an empty path blocks
-            // the reload; a cancel with a non-empty start path still reloads that folder.
-            if (result.ToString() != string.Empty && selectedPath != string.Empty)
+            // A cancelled dialog, or an empty path, leaves the current folder as it is.
+            if (result == System.Windows.Forms.DialogResult.OK && selectedPath != string.Empty)
             {
                 SetFolderPath(selectedPath);
             }
@@ -259,7 +259,7 @@ namespace App.Printing
                 // image throws and ends up in the catch below.
                 ImageViewerWindow editPicture = new ImageViewerWindow(this, PrintMode.Instantanea, currentImage, Guid.Empty, this)
                 {
-                    SourceBitmap = new System.Drawing.Bitmap(System.Drawing.Image.FromFile(currentImage)),
+                    SourceBitmap = ImageAdjuster.LoadBitmap(currentImage),
                     Owner = GetWindow(this)
                 };
                 editPicture.UpdateImageSource();
@@ -365,12 +365,13 @@ namespace App.Printing
                 // Queued after all the Invoke calls, so the list is complete when the grid is
                 // rebuilt.
                 Dispatcher.BeginInvoke(new AddTilesDelegate(SetPicturesInGrid), thumbnailGrid, thumbnails);
-                Dispatcher.BeginInvoke(new ToggleBordersDelegate(SetVisibilities), secondBorder, firstBorder);
             }
             catch (Exception ex)
             {
                 AppHelper.LogError(LocalizedStrings.Get(-108794041), this, ex);
             }
+            // Runs also after an exception, so the loading border never stays up.
+            Dispatcher.BeginInvoke(new ToggleBordersDelegate(SetVisibilities), secondBorder, firstBorder);
         }
 
         /// <summary>
@@ -489,10 +490,9 @@ namespace App.Printing
         {
             if (Dialogs.ConfirmWithYesNo(GetWindow(this), LanguageContext.GetInstance().Translate(LocalizedStrings.Get(-108794008))))
             {
-                // Runs before the tiles are cleared, so the button is still on at that point; the
-                // count shown afterwards uses tileGrid.Children.
-                DisableReloadIfEmpty();
+                // The count shown afterwards uses tileGrid.Children.
                 RefreshTiles();
+                DisableReloadIfEmpty();
                 AppHelper.Session.ClearResources();
                 statusLabel.Content = string.Format(LanguageContext.GetInstance().Translate(LocalizedStrings.Get(-108794183)), tileGrid.Children.Count);
             }
@@ -604,23 +604,42 @@ namespace App.Printing
                 return;
             }
             EnableReloadButton();
-            imageList.Add(photo);
-            // Row and column counts are taken on the UI thread so the worker does not read the
-            // grid itself.
-            int rows = tileGrid.RowDefinitions.Count;
-            int columns = tileGrid.ColumnDefinitions.Count;
-            if (!anyThreadFilling)
+            lock (imageList)
             {
-                Thread thread = new Thread(new ThreadStart(() => AppendPendingPhotos(tileGrid, rows, columns)));
-                thread.Start();
+                imageList.Add(photo);
+                // Row and column counts are taken on the UI thread so the worker does not read the
+                // grid itself, and so is the number of photos already shown, the stored photos
+                // that are not queued.
+                int rows = tileGrid.RowDefinitions.Count;
+                int columns = tileGrid.ColumnDefinitions.Count;
+                int shown = AppHelper.Session.Resources2().Count - imageList.Count;
+                if (!anyThreadFilling)
+                {
+                    anyThreadFilling = true;
+                    Thread thread = new Thread(new ThreadStart(() => AppendPendingPhotos(tileGrid, rows, columns, shown)));
+                    thread.Start();
+                }
             }
         }
 
         /// <summary>
-        /// Reads Resources2 once, so resources.Count, and with it the row and column for each
-        /// queued photo, does not change within the loop.
+        /// Clears the flag when no photo is queued, under the same lock as AddPhoto, so a photo
+        /// queued as the worker finishes starts a new worker.
         /// </summary>
-        private void AppendPendingPhotos(Grid grid, int rowCount, int columnCount)
+        private bool AnyPendingPhotos()
+        {
+            lock (imageList)
+            {
+                anyThreadFilling = imageList.Count > 0;
+                return anyThreadFilling;
+            }
+        }
+
+        /// <summary>
+        /// Each queued photo takes the cell after the one before it, counting on from the photos
+        /// shown when the worker was started.
+        /// </summary>
+        private void AppendPendingPhotos(Grid grid, int rowCount, int columnCount, int shown)
         {
             Hashtable resources;
             int column, row;
@@ -628,49 +647,52 @@ namespace App.Printing
             try
             {
                 Thread.CurrentThread.IsBackground = true;
-                anyThreadFilling = true;
                 Dispatcher.BeginInvoke(new SetSpinnerDelegate(ToggleSpinner), loadingPanel);
                 resources = AppHelper.Session.Resources2();
-                while (imageList.Count > 0)
+                while (AnyPendingPhotos())
                 {
                     pending = imageList.First();
+                    int count = ++shown;
                     int lastRow = rowCount;
-                    // Cell of the newest item, counting from 1: with 6 columns, 7 items give row
-                    // 1, column 0.
-                    row = resources.Count / columnCount;
-                    if (resources.Count % columnCount == 0)
+                    // Cell of this photo, counting from 1: with 6 columns, the 7th photo goes to
+                    // row 1, column 0.
+                    row = count / columnCount;
+                    if (count % columnCount == 0)
                     {
                         row--;
                     }
                     if (row >= lastRow)
                     {
                         Dispatcher.BeginInvoke(new AddDefinitionDelegate(AddDefinition), grid, GridAxis.Row);
+                        rowCount++;
                     }
-                    column = resources.Count % columnCount;
+                    column = count % columnCount;
                     if (column == 0)
                     {
-                        // A full last row puts the item in column 5, which assumes six columns.
-                        column = 5;
+                        // A full last row puts the item in the last column.
+                        column = columnCount - 1;
                     }
                     else
                     {
                         column--;
                     }
-                    Dispatcher.BeginInvoke(new AddTileDelegate(AddTile), grid, CellKind.JobPicture, pending, resources.Count, resources.Count, row, column);
+                    Dispatcher.BeginInvoke(new AddTileDelegate(AddTile), grid, CellKind.JobPicture, pending, count, count, row, column);
                     Dispatcher.BeginInvoke(new SetLabelDelegate(SetLabelContentValue), statusLabel, string.Format(LanguageContext.GetInstance().Translate(LocalizedStrings.Get(-108794183)), resources.Count));
-                    // Toggled once per photo, so the spinner alternates instead of simply hiding
-                    // when the queue is empty.
-                    Dispatcher.BeginInvoke(new SetSpinnerDelegate(ToggleSpinner), loadingPanel);
-                    imageList.Remove(pending);
+                    lock (imageList)
+                    {
+                        imageList.Remove(pending);
+                    }
                 }
+                // Second toggle hides the spinner shown at the start, once the queue is empty.
+                Dispatcher.BeginInvoke(new SetSpinnerDelegate(ToggleSpinner), loadingPanel);
             }
             catch (Exception ex)
             {
                 AppHelper.LogError(LocalizedStrings.Get(-108794065), this, ex);
+                // Cleared here after an exception, so a failed worker does not block later
+                // AddPhoto calls.
+                anyThreadFilling = false;
             }
-            // Runs also after an exception, so a failed worker does not block later AddPhoto
-            // calls.
-            anyThreadFilling = false;
         }
 
         /// <summary>
