@@ -229,6 +229,8 @@ namespace IXRIVEX.Auxiliar.Controllers
                     //Insertar rectangulos por plantillas de 1er papel
                     foreach (PhotoPage template in service.GetInstantaneaTemplates().Values)
                     {
+                        // Each template starts again from the paper's own orientation.
+                        orientacion = tamanyoId > tamanyoIdMmb ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
                         ExecuteSqlCommandNonReader(templateInsert + StringResources.GetString(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetServiceType()) + "','" +
                             orientacion + "','" + 0 + "','" + 0 + "','" + tamanyoId + "','" + tamanyoIdMmb + "','" + papers + "');");
                         string newTemplatePapers = string.Empty;
@@ -264,6 +266,7 @@ namespace IXRIVEX.Auxiliar.Controllers
                     //Insertar rectangulos por plantillas de 2o papel
                     foreach (PhotoPage template in service.GetLoteTemplates().Values)
                     {
+                        orientacion = tamanyoId > tamanyoIdMmb ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
                         ExecuteSqlCommandNonReader(templateInsert + StringResources.GetString(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetServiceType()) + "','" +
                             orientacion + "','" + 0 + "','" + 0 + "','" + tamanyoId + "','" + tamanyoIdMmb + "','" + papers + "');");
                         string newTemplatePapers = string.Empty;
@@ -322,17 +325,19 @@ namespace IXRIVEX.Auxiliar.Controllers
                             // order, matching the insert path.
                             SaveTemplate(tamanyoId, tamanyoIdMmb, newTemplatePapers);
                             SaveTemplate(tamanyoIdMmb, tamanyoId, newRotatedTemplatePapers);
-                            foreach (ProductSpec rectangle in SelectTemplateRectanglesByTemplate(template.GetSubtitle()))
+                            // The rectangles are stored under the template's Id and read once, so the
+                            // rotated twin is scaled from the same values.
+                            List<ProductSpec> rectangles = SelectTemplateRectanglesByTemplate(newTemplatePapers);
+                            foreach (ProductSpec rectangle in rectangles)
                             {
                                 double[] rectValues = MeasureConverter.ScaleBoundsRotated(tamanyoId > tamanyoIdMmb, rectangle, tamanyoId, tamanyoIdMmb, template.GetCellWidth(), template.GetCellHeight());
                                 SaveRectangle(rectValues[0], rectValues[1], rectValues[2], rectValues[3], newTemplatePapers, rectangle.Quantity());
                             }
-                            foreach (ProductSpec rectangle in SelectTemplateRectanglesByTemplate(template.GetSubtitle()))
+                            foreach (ProductSpec rectangle in rectangles)
                             {
                                 double[] rectValues = MeasureConverter.ScaleBoundsRotated(tamanyoId > tamanyoIdMmb, rectangle, tamanyoId, tamanyoIdMmb, template.GetCellWidth(), template.GetCellHeight());
-                                // Each rectangle is written twice by Id. The second call moves it
-                                // to the rotated template with its axes swapped, so this second
-                                // write is the one that stays.
+                                // The rotated twin's rectangle of the same number takes the values
+                                // with the axes swapped.
                                 SaveRectangle(rectValues[1], rectValues[0], rectValues[3], rectValues[2], newRotatedTemplatePapers, rectangle.Quantity());
                             }
                         }
@@ -355,12 +360,13 @@ namespace IXRIVEX.Auxiliar.Controllers
                             }
                             SaveTemplate(tamanyoId, tamanyoIdMmb, newTemplatePapers);
                             SaveTemplate(tamanyoIdMmb, tamanyoId, newRotatedTemplatePapers);
-                            foreach (ProductSpec rectangle in SelectTemplateRectanglesByTemplate(template.GetSubtitle()))
+                            List<ProductSpec> rectangles = SelectTemplateRectanglesByTemplate(newTemplatePapers);
+                            foreach (ProductSpec rectangle in rectangles)
                             {
                                 double[] rectValues = MeasureConverter.ScaleBoundsRotated(tamanyoId > tamanyoIdMmb, rectangle, tamanyoId, tamanyoIdMmb, template.GetCellWidth(), template.GetCellHeight());
                                 SaveRectangle(rectValues[0], rectValues[1], rectValues[2], rectValues[3], newTemplatePapers, rectangle.Quantity());
                             }
-                            foreach (ProductSpec rectangle in SelectTemplateRectanglesByTemplate(template.GetSubtitle()))
+                            foreach (ProductSpec rectangle in rectangles)
                             {
                                 double[] rectValues = MeasureConverter.ScaleBoundsRotated(tamanyoId > tamanyoIdMmb, rectangle, tamanyoId, tamanyoIdMmb, template.GetCellWidth(), template.GetCellHeight());
                                 SaveRectangle(rectValues[1], rectValues[0], rectValues[3], rectValues[2], newRotatedTemplatePapers, rectangle.Quantity());
@@ -386,7 +392,7 @@ namespace IXRIVEX.Auxiliar.Controllers
 
         private void SaveTemplate(double width, double height, string nombre)
         {
-            string d = "UPDATE template SET Width='{0}', Height='{1}' WHERE Nombre='{2}';";
+            string d = "UPDATE template SET Width='{0}', Height='{1}' WHERE Id='{2}';";
             OpenSqlConnection();
             // string.Format renders doubles with the current culture, so the decimal separator
             // follows the machine's regional settings.
@@ -408,7 +414,7 @@ namespace IXRIVEX.Auxiliar.Controllers
         
         private void SaveRectangle(double x, double y, double width, double height, string id_template, int id_rectangle)
         {
-            string d = "UPDATE template_rectangle SET X='{0}', Y='{1}', Width='{2}', Height='{3}', Id_Template='{4}' WHERE Id='{5}';";
+            string d = "UPDATE template_rectangle SET X='{0}', Y='{1}', Width='{2}', Height='{3}' WHERE Id='{5}' AND Id_Template='{4}';";
             OpenSqlConnection();
             ExecuteSqlCommandNonReader(string.Format(d, x, y, width, height, id_template, id_rectangle));
             CloseSqlConnection();
@@ -421,7 +427,7 @@ namespace IXRIVEX.Auxiliar.Controllers
             if (SelectSizeByName(defaultSize.SizeText()) == null)
             {
                 OpenSqlConnection();
-                string d = "INSERT INTO tamanyo (Id, Width, Height) values('" + EscapeSqlValue(defaultSize.SizeText()) + "','" + defaultSize.Width().ToString() + "','" + defaultSize.Height().ToString() + "');";
+                string d = "INSERT INTO tamanyo (Nombre, Width, Height) values('" + EscapeSqlValue(defaultSize.SizeText()) + "','" + defaultSize.Width().ToString() + "','" + defaultSize.Height().ToString() + "');";
                 ExecuteSqlCommandNonReader(d);
                 CloseSqlConnection();
             }
@@ -696,10 +702,8 @@ namespace IXRIVEX.Auxiliar.Controllers
         }
         private string GetDataRowValue(DataRow row, string collumn)
         {
-            // Every value read back has its single quotes removed and is trimmed, so a stored name
-            // such as "Ana's" comes back as "Anas". A later lookup with that value will not match
-            // the stored row.
-            return row[collumn].ToString().Replace("'", String.Empty).Trim();
+            // Every value read back is trimmed; a stored name such as "Ana's" comes back as it is.
+            return row[collumn].ToString().Trim();
         }
 
         private static string EscapeSqlValue(string value)

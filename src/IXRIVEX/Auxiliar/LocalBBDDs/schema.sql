@@ -73,7 +73,7 @@ CREATE TABLE dbo.template_rectangle (
 );
 GO
 
--- Paper sizes. The insert writes the size text (e.g. "10x15") into Id, but lookups use Nombre.
+-- Paper sizes. The insert writes the size text (e.g. "10x15") into Nombre, where lookups read it.
 IF OBJECT_ID(N'dbo.tamanyo', N'U') IS NULL
 CREATE TABLE dbo.tamanyo (
     Id     NVARCHAR(50) NULL,
