@@ -105,16 +105,17 @@ namespace App.Printing {
                 }
             }
             if (DialogMode == DialogMode.Add) {
-                // In add mode the first installed printer is selected. With no printers installed,
-                // the following SelectedItem.ToString() throws.
+                // In add mode the first installed printer is selected. With no printers installed
+                // nothing is selected, there are no papers, and a new service cannot be saved.
                 PrinterComboBox.SelectedIndex = 0;
+                AcceptButton.IsEnabled = PrinterComboBox.SelectedItem != null;
             }
             //Intentar coger los datos de la impresora a la que se quiere añadir las instrucciones
-            Data = DialogMode == DialogMode.Add ? PrinterCatalog.GetPrinter(PrinterComboBox.SelectedItem.ToString()) : Data;
+            Data = DialogMode == DialogMode.Add && PrinterComboBox.SelectedItem != null ? PrinterCatalog.GetPrinter(PrinterComboBox.SelectedItem.ToString()) : Data;
 
             // A new service starts on the printer's current paper. An edited one keeps the paper
             // it had saved.
-            string Fallback = DialogMode == DialogMode.Add ? Data.GetPaperSize().PaperName : FallbackPaperName;
+            string Fallback = DialogMode == DialogMode.Add ? Data?.GetPaperSize().PaperName : FallbackPaperName;
 
             if (PaperComboBox.Items.Count <= 0) {
                 if (Data != null) {
@@ -126,10 +127,10 @@ namespace App.Printing {
                     }
                 }
             } else {
-                // When the paper list is already filled, only the saved paper is reselected, and
-                // only if that printer offers it.
-                if (PaperComboBox.Items.Contains(FallbackPaperName ?? string.Empty)) {
-                    PaperComboBox.SelectedItem = FallbackPaperName ?? string.Empty;
+                // When the paper list is already filled, only the paper chosen above is reselected,
+                // and only if that printer offers it.
+                if (PaperComboBox.Items.Contains(Fallback ?? string.Empty)) {
+                    PaperComboBox.SelectedItem = Fallback ?? string.Empty;
                 }
             }
             if (FolderComboBox.Items.Count <= 0) {
@@ -238,7 +239,6 @@ namespace App.Printing {
                 case OutputTarget.Impresora:
                     PrinterComboBox.Visibility = Visibility.Visible;
                     PaperComboBox.Visibility = Visibility.Visible;
-                    NameTextBox.TextChanged += OutputTextBox_Changed;
                     PrinterComboBox.SelectionChanged += PrinterBox_SelectionChanged;
                     PaperComboBox.SelectionChanged += PaperSizeBox_SelectionChanged;
                     break;
@@ -252,6 +252,7 @@ namespace App.Printing {
             }
             // Handlers are added here on top of any attached earlier. Calling this twice would
             // make each change run twice.
+            NameTextBox.TextChanged += OutputTextBox_Changed;
             SizeComboBox.SelectionChanged += PaperBox_SelectionChanged;
         }
 
@@ -545,7 +546,8 @@ namespace App.Printing {
             if (SourcePaper == NewSize) {
                 return Exceeds;
             }
-            SourceSize = new PaperConfig(PrinterCatalog.GetPrinter(SaveInput(OutputTarget.Impresora)).GetPaperDimensionsInUnit(SourcePaper, GetJobSettings().GetPaperKind()));
+            // A folder's paper is one of the saved sizes; a printer's paper is measured on the printer.
+            SourceSize = GetJobSettings().GetOutputTarget() == OutputTarget.Carpeta ? ServicesController.Controller.GetSize(SourcePaper) : new PaperConfig(PrinterCatalog.GetPrinter(SaveInput(OutputTarget.Impresora)).GetPaperDimensionsInUnit(SourcePaper, GetJobSettings().GetPaperKind()));
             OutputSize = ServicesController.Controller.GetSize(NewSize);
             // The output fits as is when both sides are within the paper. If not, it is tried
             // turned a quarter: its width against the paper height and its height against the

@@ -117,6 +117,11 @@ namespace App.Printing
 
 		private void OnPrintClick(object sender, RoutedEventArgs e)
 		{
+			// With no printer chosen there are no papers to create services for.
+			if (printerComboBox.SelectedItem == null)
+			{
+				return;
+			}
 			PrintContext context = new PrintContext();
 			context.owner = this;
 			context.settings = new PrinterSettings();
