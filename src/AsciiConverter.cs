@@ -23,11 +23,11 @@ public sealed class AsciiConverter
         for (var a = 0; a < arraybytes.Length; a += 2)
         {
             var item = arraybytes[a].ToString();
-            var item2 = arraybytes[a + 1].ToString();
+            var item2 = a + 1 < arraybytes.Length ? arraybytes[a + 1].ToString() : string.Empty;
 
-            var array = Encoding.ASCII.GetChars(arraybytes);
+            var array = Encoding.ASCII.GetChars(arraybytes, a, a + 1 < arraybytes.Length ? 2 : 1);
 
-            text += array.ToString();
+            text += new string(array);
         }
         return text;
     }

@@ -58,6 +58,8 @@ internal sealed partial class DownloadControl : UserControl
         }
         catch (Exception)
         {
+            // Shown as a failed download, so that it can be retried.
+            this.Dispatcher.Invoke(new Action(ShowResult));
         }
     }
 

@@ -130,14 +130,16 @@ public sealed class MeasureConverter
     #endregion
 
     #region Auxiliares
+    private static readonly Random random = new Random();
+
     public static int RandomInt(int min, int max)
     {
-        return new Random().Next(min, max);
+        return random.Next(min, max);
     }
 
     public static double ApplyPercent(double value, int percent)
     {
-        if (!(value < 0d))
+        if (value < 0d)
         {
             return value;
         }

@@ -214,6 +214,8 @@ public sealed class ServiceClient
         catch (Exception e)
         {
             AppHelper.LogError(this, "Error en la query " + commandQuery, e);
+            CloseDatabaseSelectCommandSync();
+            CloseConnection();
         }
 
         return value;
@@ -251,6 +253,8 @@ public sealed class ServiceClient
             catch (Exception e)
             {
                 AppHelper.LogError(this, RecordsError, e);
+                CloseDatabaseSelectCommandSync();
+                CloseConnection();
             }
 
             return listado;
@@ -275,6 +279,8 @@ public sealed class ServiceClient
             catch (Exception e)
             {
                 AppHelper.LogError(this, "Error en la query ", e);
+                CloseDatabaseSelectCommandSync();
+                CloseConnection();
             }
 
             return listado;

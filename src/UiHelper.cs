@@ -98,12 +98,8 @@ internal sealed class UiHelper
                     }
                     else if (!v.Contains(c))
                     {
-                        // Only the first two dot-separated parts are kept, so a URI with more than
-                        // one dot, such as one with a domain or a versioned name, loses everything
-                        // after the second dot.
-                        string[] g = v.Split(new char[] { '.' });
-                        g[0] += c;
-                        v = g[0] + '.' + g[1];
+                        // The suffix goes before the last dot, that of the extension.
+                        v = v.Insert(v.LastIndexOf('.'), c);
                     }
 
                     d.Background = new System.Windows.Media.ImageBrush(new System.Windows.Media.Imaging.BitmapImage(new System.Uri(v)));

@@ -57,4 +57,10 @@ public class ServicesAndSizesTests
         Assert.Equal(10.5, MeasureConverter.ParseNumber("10,5 cm"));
         Assert.Equal(new System.Drawing.Rectangle(25, 0, 150, 100), MeasureConverter.FitRectangleCentered(200, 100, 3, 2));
     }
+
+    [Fact]
+    public void ApplyPercentTakesThePercentOfAPositiveValue()
+    {
+        Assert.Equal(100d, MeasureConverter.ApplyPercent(200d, 50));
+    }
 }

@@ -40,4 +40,16 @@ public class StartupTests
     {
         Assert.Equal("6566122", AsciiConverter.AsciiByteDigits("ABz"));
     }
+
+    [Fact]
+    public void AsciiCharsFromBytesGivesTheCharactersBack()
+    {
+        Assert.Equal("AB", AsciiConverter.AsciiCharsFromBytes("AB"));
+    }
+
+    [Fact]
+    public void AsciiCharsFromBytesKeepsTheLastOfAnOddText()
+    {
+        Assert.Equal("ABz", AsciiConverter.AsciiCharsFromBytes("ABz"));
+    }
 }

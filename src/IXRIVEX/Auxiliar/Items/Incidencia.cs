@@ -122,9 +122,9 @@ namespace IXRIVEX.Auxiliar.Items {
 
 
         private string BuildRequestBody() {
-            // Values are concatenated as they are, in this fixed order. The phone is sent as 0
+            // Values are URL-encoded and joined in this fixed order. The phone is sent as 0
             // when the constructor could not parse it.
-            string req = StringResources.la(-108805065) + this.Nombre + StringResources.la(-108805063) + this.Correo + StringResources.la(-108804664) + this.Problema + StringResources.la(-108804647) + this.Equipo + StringResources.la(-108804632) + this.Version + StringResources.la(-108804616) + this.Telefono.ToString() + StringResources.la(-108804727) + this.Licencia + StringResources.la(-108804698) + this.Valid.ToString();
+            string req = StringResources.la(-108805065) + WebUtility.UrlEncode(this.Nombre) + StringResources.la(-108805063) + WebUtility.UrlEncode(this.Correo) + StringResources.la(-108804664) + WebUtility.UrlEncode(this.Problema) + StringResources.la(-108804647) + WebUtility.UrlEncode(this.Equipo) + StringResources.la(-108804632) + WebUtility.UrlEncode(this.Version) + StringResources.la(-108804616) + this.Telefono.ToString() + StringResources.la(-108804727) + WebUtility.UrlEncode(this.Licencia) + StringResources.la(-108804698) + this.Valid.ToString();
             return req;
         }
     }

@@ -55,13 +55,14 @@ namespace IXRIVEX.Auxiliar.Utils {
         }
 
         private static void DeleteBackupFile() {
-            // Retries without delay until the file is gone, so this returns only after a delete
-            // succeeds.
-            while (ExistsBU()) {
+            // Retries ten times, a tenth of a second apart; a file that stays locked is left in
+            // place.
+            for (int i = 0; i < 10 && ExistsBU(); i++) {
                 try {
                     File.Delete(BU_FILE_PATH);
                 } catch (Exception ex) {
                     AppHelper.LogError(typeof(LocalBBDDUtils), StringResources.la(-108790114), ex);
+                    System.Threading.Thread.Sleep(100);
                 }
             }            
         }
@@ -73,37 +74,39 @@ namespace IXRIVEX.Auxiliar.Utils {
             if (fs == null) {                
                 return;
             }
-            LocalBBDDConnection _localbbdd = new LocalBBDDConnection();
-
-            System.IO.FileInfo file = new System.IO.FileInfo(BU_FILE_PATH);
-            // Assigning replaces all existing attributes with Hidden alone.
-            file.Attributes = FileAttributes.Hidden;
-
-            // GetBytes does not emit a byte order mark, so the file starts directly with text.
-            byte[] info = new UTF8Encoding(true).GetBytes(
-                StringResources.la(-108790088) + _localbbdd.SelectConfigurationData(SYSTEM_DATE)
-                + StringResources.la(-108790194) + _localbbdd.SelectConfigurationData(LICENSE_NUMBER)
-                + StringResources.la(-108790190) + _localbbdd.SelectConfigurationData(CHECK_NUMBER)
-                + StringResources.la(-108790170) + _localbbdd.SelectConfigurationData(WINDOWS_USER)
-                + StringResources.la(-108790163) + _localbbdd.SelectConfigurationData(INSTANTANEA_SERVICE)
-                + StringResources.la(-108790159) + _localbbdd.SelectConfigurationData(LOTE_SERVICE)
-                + StringResources.la(-108790267) + _localbbdd.SelectConfigurationData(MODE)
-                + StringResources.la(-108790264) + _localbbdd.SelectConfigurationData(JOBS)
-                + StringResources.la(-108790244) + _localbbdd.SelectConfigurationData(VERSION)
-                + StringResources.la(-108790240) + _localbbdd.SelectConfigurationData(GRUPO_ACTUALIZACION)
-                + StringResources.la(-108790220) + _localbbdd.SelectConfigurationData(EXISTS_NEW_VERSION)
-                + StringResources.la(-108790215) + _localbbdd.SelectConfigurationData(NEW_IXRIVEX_VERSION)
-                + StringResources.la(-108789811) + _localbbdd.SelectConfigurationData(DEFAULT_FOLDER_PATH)
-                + StringResources.la(-108789794) + _localbbdd.SelectConfigurationData(DAYS_JOBS_SAVE)
-                + StringResources.la(-108789789) + _localbbdd.SelectConfigurationData(DAYS_LOGS_SAVE)
-                + StringResources.la(-108804405));
             try {
-                // The finally block disposes the stream on both paths. A failed write can leave an
-                // empty file behind.
+                LocalBBDDConnection _localbbdd = new LocalBBDDConnection();
+
+                System.IO.FileInfo file = new System.IO.FileInfo(BU_FILE_PATH);
+                // Assigning replaces all existing attributes with Hidden alone.
+                file.Attributes = FileAttributes.Hidden;
+
+                // GetBytes does not emit a byte order mark, so the file starts directly with text.
+                byte[] info = new UTF8Encoding(true).GetBytes(
+                    StringResources.la(-108790088) + _localbbdd.SelectConfigurationData(SYSTEM_DATE)
+                    + StringResources.la(-108790194) + _localbbdd.SelectConfigurationData(LICENSE_NUMBER)
+                    + StringResources.la(-108790190) + _localbbdd.SelectConfigurationData(CHECK_NUMBER)
+                    + StringResources.la(-108790170) + _localbbdd.SelectConfigurationData(WINDOWS_USER)
+                    + StringResources.la(-108790163) + _localbbdd.SelectConfigurationData(INSTANTANEA_SERVICE)
+                    + StringResources.la(-108790159) + _localbbdd.SelectConfigurationData(LOTE_SERVICE)
+                    + StringResources.la(-108790267) + _localbbdd.SelectConfigurationData(MODE)
+                    + StringResources.la(-108790264) + _localbbdd.SelectConfigurationData(JOBS)
+                    + StringResources.la(-108790244) + _localbbdd.SelectConfigurationData(VERSION)
+                    + StringResources.la(-108790240) + _localbbdd.SelectConfigurationData(GRUPO_ACTUALIZACION)
+                    + StringResources.la(-108790220) + _localbbdd.SelectConfigurationData(EXISTS_NEW_VERSION)
+                    + StringResources.la(-108790215) + _localbbdd.SelectConfigurationData(NEW_IXRIVEX_VERSION)
+                    + StringResources.la(-108789811) + _localbbdd.SelectConfigurationData(DEFAULT_FOLDER_PATH)
+                    + StringResources.la(-108789794) + _localbbdd.SelectConfigurationData(DAYS_JOBS_SAVE)
+                    + StringResources.la(-108789789) + _localbbdd.SelectConfigurationData(DAYS_LOGS_SAVE)
+                    + StringResources.la(-108804405));
+                // The finally block disposes the stream on both paths. A failed backup is deleted
+                // and its error passed on, so the caller does not go on without one.
                 fs.Write(info, 0, info.Length);
             } catch (Exception ex) {
                 AppHelper.LogError(typeof(LocalBBDDUtils), StringResources.la(-108789772), ex);
-                return;
+                fs.Dispose();
+                File.Delete(BU_FILE_PATH);
+                throw;
             } finally {
                 if (fs != null) {
                     fs.Dispose();
