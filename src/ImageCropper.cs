@@ -20,6 +20,7 @@ public sealed class ImageCropper
         rg.FillRectangle(Brushes.White, new Rectangle(0, 0, bitmap.Width, bitmap.Height));
         rg.DrawImage(a.axg(), a.axo(),
                 new Rectangle(0, 0, a.axg().Width, a.axg().Height), GraphicsUnit.Pixel);
+        rg.Dispose();
         a.Unload();
         // The rendered bitmap is saved under a path made by joining the session's ProcessedFolder()
         // with the item's GetName(). No separator is added between them.

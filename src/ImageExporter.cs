@@ -37,14 +37,12 @@ internal sealed class ImageExporter
             int standardPicWidth = (int)Math.Round(page.GetCellWidth() * 3.7795275590551185);
             int standardPicHeight = (int)Math.Round(page.GetCellHeight() * 3.7795275590551185);
 
-            Bitmap newBitmap = new Bitmap(standardPicWidth, standardPicHeight);
-            page.DrawBatch(Graphics.FromImage(newBitmap), newBitmap.Width, newBitmap.Height, photos);
+            using Bitmap newBitmap = new Bitmap(standardPicWidth, standardPicHeight);
+            using (Graphics graphics = Graphics.FromImage(newBitmap))
+                page.DrawBatch(graphics, newBitmap.Width, newBitmap.Height, photos);
 
-            Bitmap copy = new Bitmap(newBitmap);
+            using Bitmap copy = new Bitmap(newBitmap);
             copy.Save(Dest, ImageFormat.Jpeg);
-            copy.Dispose();
-
-            newBitmap.Dispose();
             return Dest;
         }
         catch (Exception ex)
@@ -85,7 +83,8 @@ internal sealed class ImageExporter
                 using (Graphics graphics = Graphics.FromImage(result))
                 {
                     graphics.FillRectangle(Brushes.White, destRect);
-                    graphics.DrawImage(Rotate(source, angle), destRect, sourceRect, GraphicsUnit.Pixel);
+                    using (Bitmap rotated = Rotate(source, angle))
+                        graphics.DrawImage(rotated, destRect, sourceRect, GraphicsUnit.Pixel);
                 }
             }
             else
@@ -102,12 +101,13 @@ internal sealed class ImageExporter
             result.Save(Dest, GetImageFormat(Dest.Split('.')));
             result.Dispose();
             source.Dispose();
+            return Dest;
         }
         catch (Exception e)
         {
             AppHelper.LogError(typeof(ImageExporter), StringResources.Get(-108798770), e);
         }
-        return Dest;
+        return null;
     }
 
     public static void SaveWithResolution(Bitmap img, LayoutItem item)
@@ -158,7 +158,7 @@ internal sealed class ImageExporter
 
     private static ImageFormat GetImageFormat(string[] ext)
     {
-        string extension = ext.Last();
+        string extension = ext.Last().ToLower();
         if ("gif" == extension)
             return ImageFormat.Gif;
         else if ("png" == extension)
@@ -175,7 +175,7 @@ internal sealed class ImageExporter
             double height = img.Height;
             double normalized = Math.Abs(angle);
             if (normalized > 90d)
-                normalized -= 90d;
+                normalized = 180d - normalized;
 
             double radians = 0.0174532925 * normalized;
             double sin = Math.Sin(radians);
@@ -188,12 +188,13 @@ internal sealed class ImageExporter
             Bitmap rotated = new Bitmap(newWidth, newHeight);
             rotated.SetResolution(img.HorizontalResolution, img.VerticalResolution);
             Graphics graphics = Graphics.FromImage(rotated);
-            graphics.TranslateTransform((int)angle + offsetX, (int)angle + offsetY);
+            graphics.TranslateTransform(img.Width / 2 + offsetX, img.Height / 2 + offsetY);
             graphics.RotateTransform(Convert.ToSingle(angle));
-            graphics.TranslateTransform((int)(-angle) - offsetX, (int)(-angle) - offsetY);
-            graphics.FillRectangle(new SolidBrush(Color.White), new Rectangle(0, 0, newWidth, newHeight));
+            graphics.TranslateTransform(-img.Width / 2 - offsetX, -img.Height / 2 - offsetY);
+            graphics.FillRectangle(Brushes.White, new Rectangle(0, 0, newWidth, newHeight));
             graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
             graphics.DrawImage(img, offsetX, offsetY);
+            graphics.Dispose();
             return rotated;
         }
 

@@ -81,4 +81,26 @@ public class PhotoEditorTests
         Assert.True(TestFiles.Near(frame.GetPixel(3, 3), Color.White, 2));
         Assert.True(TestFiles.Near(frame.GetPixel(100, 50), Color.Blue, 2));
     }
+
+    [Fact]
+    public void ACropTurnedByThirtyDegreesTurnsAboutTheImageCentre()
+    {
+        using TestFiles files = new TestFiles();
+        string turned = files.Folder + "turned.png";
+
+        ImageExporter.CropAndSave(turned, new Bitmap(files.Image("a.png", 100, 100, Color.Red)), new double[] { 0, 0, 136, 136 }, new System.Windows.Point(0, 0), 1, 30, false, 96, null);
+
+        // The turned square's corners touch the four sides of its 136 x 136 canvas.
+        using Bitmap result = new Bitmap(turned);
+        foreach (Point corner in new[] { new Point(50, 5), new Point(131, 50), new Point(86, 131), new Point(5, 86) })
+            Assert.True(TestFiles.Near(result.GetPixel(corner.X, corner.Y), Color.Red));
+    }
+
+    [Fact]
+    public void AFailedCropReturnsNoPath()
+    {
+        using TestFiles files = new TestFiles();
+
+        Assert.Null(ImageExporter.CropAndSave(files.Folder + "missing/crop.png", new Bitmap(files.Image("a.png", 20, 10, Color.Red)), null, new System.Windows.Point(0, 0), 1, 0, false, 96, null));
+    }
 }

@@ -99,9 +99,11 @@ namespace App.Printing
             // the place where ImageCropper.RenderToBitmap writes worked images and where
             // PresentationSession.LocateFile looks for them. With no crop area and no margin the
             // whole bitmap is written at its own resolution; it is already rotated, so the angle
-            // is 0. CropAndSave disposes the bitmap.
+            // is 0. CropAndSave disposes the bitmap once written; when it fails, the window stays open
+            // with the edit.
             string dest = AppHelper.Session.ProcessedFolder() + System.IO.Path.GetFileName(imagePath);
-            ImageExporter.CropAndSave(dest, SourceBitmap, null, new Point(0, 0), 1.0, 0.0, false, SourceBitmap.HorizontalResolution, null);
+            if (ImageExporter.CropAndSave(dest, SourceBitmap, null, new Point(0, 0), 1.0, 0.0, false, SourceBitmap.HorizontalResolution, null) == null)
+                return;
             SourceBitmap = null;
             // The session's item now points at the edited copy, so printing, folder copies and
             // the layout file read the edit.
