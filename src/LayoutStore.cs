@@ -173,9 +173,11 @@ sealed class LayoutStore
         new Thread(new ThreadStart(delegate
         {
             // A random delay of 0 to 2.9 seconds in 100 ms steps before writing. Each call runs on
-            // its own thread, and no lock is shared with the other file writers.
+            // its own thread; these writes take turns, so a later one finds the file written, and a
+            // failed write is logged instead of ending the program.
             Thread.Sleep(new Random().Next(0, 30) * 100);
-            WriteLayoutFile(session);
+            try { lock (this) WriteLayoutFile(session); }
+            catch (Exception ex) { AppHelper.LogError(this, session.ReportFolder(), ex); }
         })).Start();
     }
 
@@ -837,9 +839,9 @@ sealed class LayoutStore
 
         area = new double[] { x, y, areaWidth, areaHeight };
 
-        // Scaling happens only when both dimensions differ from the template. If just one matches,
-        // the area is kept unscaled on both axes, even though the other axis does differ.
-        if (templateWidth != width && templateHeight != height)
+        // Scaling happens when either dimension differs from the template. An axis that matches
+        // scales by a ratio of one.
+        if (templateWidth != width || templateHeight != height)
             area = new double[]
             {
                 Scale(area[0], width, templateWidth),

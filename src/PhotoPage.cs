@@ -344,11 +344,13 @@ public sealed class PhotoPage
                 DrawCellFrame(graphics, retangulo);
             }
 
-            // The HBITMAP from GetHbitmap is handed to WPF here and is not freed with DeleteObject
-            // in this method.
-            target.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(canvas.GetHbitmap(), System.IntPtr.Zero,
+            // WPF copies the HBITMAP from GetHbitmap into its own source, so the handle is freed
+            // with DeleteObject right after.
+            System.IntPtr hBitmap = canvas.GetHbitmap();
+            target.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, System.IntPtr.Zero,
                System.Windows.Int32Rect.Empty,
                System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+            DeleteObject(hBitmap);
 
             graphics.Dispose();
             canvas.Dispose();
@@ -358,6 +360,9 @@ public sealed class PhotoPage
             AppHelper.LogError("Problema no pipName ao tentar desenhar a imagem: " + GetSubtitle(), this, e);
         }
     }
+
+    [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+    private static extern bool DeleteObject(System.IntPtr hObject);
 
     /// <summary>
     /// Fills from the origin using only the width and height of area; its X and Y are ignored.

@@ -269,7 +269,8 @@ public sealed class PrintDispatcher
                 AppHelper.LogError(this, StringResources.Get(-108802713) + bitmapWidth.ToString() + StringResources.Get(-108802661) + bitmapHeight.ToString() + StringResources.Get(-108802810) + marginX.ToString() + StringResources.Get(-108802805) + marginY.ToString(), new Exception());
                 // The photos are drawn at bitmap size. The bitmap is then stretched onto the full
                 // page bounds, so the photos and the page share the same proportions.
-                currentPage.DrawPhotos(Graphics.FromImage(bitmap), bitmapWidth, bitmapHeight, currentItem);
+                using (Graphics bitmapGraphics = Graphics.FromImage(bitmap))
+                    currentPage.DrawPhotos(bitmapGraphics, bitmapWidth, bitmapHeight, currentItem);
                 using (Graphics graphics = e.Graphics)
                 {
                     graphics.DrawImage(bitmap, new Rectangle(0, 0, width, height), new Rectangle(0, 0, bitmap.Width, bitmap.Height), GraphicsUnit.Pixel);
@@ -317,9 +318,10 @@ public sealed class PrintDispatcher
         }
         catch (Exception ex)
         {
-            // A failing page is logged and swallowed. HasMorePages keeps its default of false, so
-            // the rest of the document stops there.
+            // A failing page is logged and passed on, so Print stops and Dispatch reports the
+            // failure instead of clearing the order.
             AppHelper.LogError(this, StringResources.Get(-108802772), ex);
+            throw;
         }
     }
 
@@ -440,7 +442,8 @@ public sealed class PrintDispatcher
         {
             // The batch's pages are drawn into the bitmap, then scaled to the page bounds just as
             // items are.
-            currentPage.DrawBatch(Graphics.FromImage(bitmap), bitmapWidth, bitmapHeight, currentBatch.GetPages());
+            using (Graphics bitmapGraphics = Graphics.FromImage(bitmap))
+                currentPage.DrawBatch(bitmapGraphics, bitmapWidth, bitmapHeight, currentBatch.GetPages());
             using (Graphics graphics = e.Graphics)
             {
                 graphics.DrawImage(bitmap, new Rectangle(0, 0, width, height), new Rectangle(0, 0, bitmap.Width, bitmap.Height), GraphicsUnit.Pixel);

@@ -57,4 +57,17 @@ public class ServicesAndSizesTests
         Assert.Equal(10.5, MeasureConverter.ParseNumber("10,5 cm"));
         Assert.Equal(new System.Drawing.Rectangle(25, 0, 150, 100), MeasureConverter.FitRectangleCentered(200, 100, 3, 2));
     }
+
+    [Fact]
+    public void ATemplateAreaIsScaledOnTheOneSideWhereThePaperDiffers()
+    {
+        // A 100 x 150 template area read onto 100 x 300 paper (ReadArea is private).
+        System.Xml.XmlElement node = new System.Xml.XmlDocument().CreateElement("area");
+        foreach (int id in new[] { -108805566, -108805558, -108805550, -108805530 })
+            node.SetAttribute(StringResources.la(id), "10");
+        object store = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(LayoutStore));
+        object area = typeof(LayoutStore).GetMethod("ReadArea", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(store, new object[] { true, node, 100d, 300d, 100d, 150d });
+
+        Assert.Equal(new double[] { 10, 20, 10, 20 }, (double[])area);
+    }
 }
