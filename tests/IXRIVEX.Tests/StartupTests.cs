@@ -45,11 +45,7 @@ public class StartupTests
     public void AsciiCharsFromBytesGivesTheCharactersBack()
     {
         Assert.Equal("AB", AsciiConverter.AsciiCharsFromBytes("AB"));
-    }
-
-    [Fact]
-    public void AsciiCharsFromBytesKeepsTheLastOfAnOddText()
-    {
+        // An odd text keeps its last character.
         Assert.Equal("ABz", AsciiConverter.AsciiCharsFromBytes("ABz"));
     }
 }
