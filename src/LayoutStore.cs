@@ -8,21 +8,21 @@ using IXRIVEX.Auxiliar.Controllers;
 
 sealed class LayoutStore
 {
-    private string rootName = StringResources.la(-108802303);
-    private string baseFolder = StringResources.la(-108802283);
+    private string rootName = StringResources.Get(-108802303);
+    private string baseFolder = StringResources.Get(-108802283);
     private string currentDirectory = Environment.CurrentDirectory;
     private string pagesFilePath, templatesFilePath, sizesFilePath;
-    private string templatesFileName = StringResources.la(-108802269);
-    private string pagesFileName = StringResources.la(-108805946);
-    private string sizesFileName = StringResources.la(-108805914);
-    private string defaultConfigFile = StringResources.la(-108805902);
-    private string settingsFile = StringResources.la(-108806002);
+    private string templatesFileName = StringResources.Get(-108802269);
+    private string pagesFileName = StringResources.Get(-108805946);
+    private string sizesFileName = StringResources.Get(-108805914);
+    private string defaultConfigFile = StringResources.Get(-108805902);
+    private string settingsFile = StringResources.Get(-108806002);
     private Hashtable pagesCache, sizesCache;
     private XmlDocument document;
 
     private LayoutStore()
     {
-        AppHelper.LogInfo(StringResources.la(-108805986), this);
+        AppHelper.LogInfo(StringResources.Get(-108805986), this);
         baseFolder = AppHelper.ConfigFolder;
         SetPagesFilePath(baseFolder + pagesFileName);
         SetTemplatesFilePath(baseFolder + templatesFileName);
@@ -45,30 +45,30 @@ sealed class LayoutStore
 
     private void EnsureFiles()
     {
-        AppHelper.LogInfo(StringResources.la(-108805966), this);
+        AppHelper.LogInfo(StringResources.Get(-108805966), this);
         try
         {
             if (!File.Exists(GetPagesFilePath()))
             {
-                AppHelper.LogInfo(StringResources.la(-108806079) + GetPagesFilePath(), this);
+                AppHelper.LogInfo(StringResources.Get(-108806079) + GetPagesFilePath(), this);
                 File.WriteAllText(GetPagesFilePath(), LocalizedResources.GetStringResource8());
             }
             if (!File.Exists(GetTemplatesFilePath()))
             {
-                AppHelper.LogInfo(StringResources.la(-108806079) + GetTemplatesFilePath(), this);
+                AppHelper.LogInfo(StringResources.Get(-108806079) + GetTemplatesFilePath(), this);
                 File.WriteAllText(GetTemplatesFilePath(), LocalizedResources.GetStringResource1());
             }
 
             if (!File.Exists(GetSizesFilePath()))
             {
-                AppHelper.LogInfo(StringResources.la(-108806079) + GetSizesFilePath(), this);
+                AppHelper.LogInfo(StringResources.Get(-108806079) + GetSizesFilePath(), this);
                 File.WriteAllText(GetSizesFilePath(), LocalizedResources.GetStringResource9());
             }
         }
         catch (Exception ex)
         {
-            AppHelper.LogInfo(StringResources.la(-108806056) + ex.Message, this);
-            AppHelper.LogError(this, StringResources.la(-108806134), ex);
+            AppHelper.LogInfo(StringResources.Get(-108806056) + ex.Message, this);
+            AppHelper.LogError(this, StringResources.Get(-108806134), ex);
         }
     }
 
@@ -78,29 +78,29 @@ sealed class LayoutStore
         if (!File.Exists(session.ReportFolder()))
         {
             XmlDocument doc = new();
-            XmlNode declaration = doc.CreateXmlDeclaration(StringResources.la(-108806103), StringResources.la(-108806081), null), entry, root, container;
+            XmlNode declaration = doc.CreateXmlDeclaration(StringResources.Get(-108806103), StringResources.Get(-108806081), null), entry, root, container;
             XmlAttribute countAttribute, typeAttribute, numberAttribute, positionAttribute, startAttribute, pathAttribute, pageAttribute, savedAttribute, serviceAttribute;
 
-            root = doc.CreateElement(StringResources.la(-108805693));
+            root = doc.CreateElement(StringResources.Get(-108805693));
             doc.AppendChild(declaration);
-            positionAttribute = doc.CreateAttribute(StringResources.la(-108805675));
-            startAttribute = doc.CreateAttribute(StringResources.la(-108805670));
+            positionAttribute = doc.CreateAttribute(StringResources.Get(-108805675));
+            startAttribute = doc.CreateAttribute(StringResources.Get(-108805670));
             positionAttribute.Value = session.Position().ToString();
             startAttribute.Value = session.StartTime().ToString();
             root.Attributes.Append(positionAttribute);
             root.Attributes.Append(startAttribute);
 
-            countAttribute = doc.CreateAttribute(StringResources.la(-108805650));
-            typeAttribute = doc.CreateAttribute(StringResources.la(-108801274));
+            countAttribute = doc.CreateAttribute(StringResources.Get(-108805650));
+            typeAttribute = doc.CreateAttribute(StringResources.Get(-108801274));
             if (session.Mode() == PrintMode.Lote)
             {
                 countAttribute.Value = session.ActiveCount().ToString();
-                typeAttribute.Value = StringResources.la(-108805647);
+                typeAttribute.Value = StringResources.Get(-108805647);
             }
             else
             {
                 countAttribute.Value = session.Resources2().Count.ToString();
-                typeAttribute.Value = StringResources.la(-108805756);
+                typeAttribute.Value = StringResources.Get(-108805756);
             }
             root.Attributes.Append(typeAttribute);
             root.Attributes.Append(countAttribute);
@@ -108,33 +108,33 @@ sealed class LayoutStore
             container = null;
             if (session.Mode() == PrintMode.Lote)
             {
-                container = doc.CreateElement(StringResources.la(-108805742));
+                container = doc.CreateElement(StringResources.Get(-108805742));
                 foreach (ScanBatch batch in session.Pages2().Values)
                 {
                     // Unsaved batches are left out, while the count attribute uses the session's
                     // active count instead of the number written.
                     if (batch.GetIsSaved())
                     {
-                        entry = doc.CreateElement(StringResources.la(-108805647));
-                        numberAttribute = doc.CreateAttribute(StringResources.la(-108798198));
+                        entry = doc.CreateElement(StringResources.Get(-108805647));
+                        numberAttribute = doc.CreateAttribute(StringResources.Get(-108798198));
                         numberAttribute.Value = batch.GetNumber().ToString();
                         entry.Attributes.Append(numberAttribute);
-                        pathAttribute = doc.CreateAttribute(StringResources.la(-108805722));
+                        pathAttribute = doc.CreateAttribute(StringResources.Get(-108805722));
                         pathAttribute.Value = batch.GetFilePath();
                         entry.Attributes.Append(pathAttribute);
-                        pageAttribute = doc.CreateAttribute(StringResources.la(-108805715));
+                        pageAttribute = doc.CreateAttribute(StringResources.Get(-108805715));
                         pageAttribute.Value = batch.GetPageNumber().ToString();
                         entry.Attributes.Append(pageAttribute);
-                        savedAttribute = doc.CreateAttribute(StringResources.la(-108805698));
+                        savedAttribute = doc.CreateAttribute(StringResources.Get(-108805698));
                         savedAttribute.Value = batch.GetIsSaved().ToString();
                         entry.Attributes.Append(savedAttribute);
-                        serviceAttribute = doc.CreateAttribute(StringResources.la(-108805821));
+                        serviceAttribute = doc.CreateAttribute(StringResources.Get(-108805821));
                         serviceAttribute.Value = batch.GetServiceInfo().GetDatabaseName();
                         entry.Attributes.Append(serviceAttribute);
 
                         foreach (LayoutItem item in batch.GetPages().Values)
                         {
-                            XmlNode itemNode = doc.CreateElement(StringResources.la(-108805806));
+                            XmlNode itemNode = doc.CreateElement(StringResources.Get(-108805806));
                             // A null item in a batch becomes an empty element, so positions within
                             // the batch are kept.
                             itemNode.InnerText = item == null ? string.Empty : item.GetPath();
@@ -146,15 +146,15 @@ sealed class LayoutStore
             }
             else
             {
-                container = doc.CreateElement(StringResources.la(-108805799));
+                container = doc.CreateElement(StringResources.Get(-108805799));
                 foreach (LayoutItem item in session.Resources2().Values)
                 {
-                    entry = doc.CreateElement(StringResources.la(-108805806));
+                    entry = doc.CreateElement(StringResources.Get(-108805806));
                     entry.InnerText = item.GetPath();
-                    XmlAttribute indexAttribute = doc.CreateAttribute(StringResources.la(-108805772));
+                    XmlAttribute indexAttribute = doc.CreateAttribute(StringResources.Get(-108805772));
                     indexAttribute.Value = item.GetCopies().ToString();
                     entry.Attributes.Append(indexAttribute);
-                    XmlAttribute itemServiceAttribute = doc.CreateAttribute(StringResources.la(-108805821));
+                    XmlAttribute itemServiceAttribute = doc.CreateAttribute(StringResources.Get(-108805821));
                     itemServiceAttribute.Value = item.GetPrintJob().GetDatabaseName();
                     entry.Attributes.Append(itemServiceAttribute);
                     container.AppendChild(entry);
@@ -206,12 +206,12 @@ sealed class LayoutStore
     internal void RemovePageEntry(PrintJob job)
     {
         SetDocument(new XmlDocument());
-        try { GetDocument().Load(GetPagesFilePath()); } catch (Exception e) { AppHelper.LogError(this, StringResources.la(-108805767) + GetPagesFilePath(), e); }
+        try { GetDocument().Load(GetPagesFilePath()); } catch (Exception e) { AppHelper.LogError(this, StringResources.Get(-108805767) + GetPagesFilePath(), e); }
 
-        XmlNode root = GetDocument().SelectSingleNode(StringResources.la(-108805869));
-        foreach (XmlNode node in GetDocument().SelectNodes(StringResources.la(-108805854)))
+        XmlNode root = GetDocument().SelectSingleNode(StringResources.Get(-108805869));
+        foreach (XmlNode node in GetDocument().SelectNodes(StringResources.Get(-108805854)))
         {
-            if (node.Attributes[StringResources.la(-108805675)].Value.Equals(job.GetUserName().ToString()))
+            if (node.Attributes[StringResources.Get(-108805675)].Value.Equals(job.GetUserName().ToString()))
             {
                 // Break after the first match. Removing inside a foreach over the node list is
                 // safe only because iteration stops here.
@@ -234,7 +234,7 @@ sealed class LayoutStore
             SetDocument(new XmlDocument());
             try { GetDocument().Load(GetPagesFilePath()); } catch (Exception e)
             {
-                AppHelper.LogError(this, StringResources.la(-108805767) + GetPagesFilePath(), e);
+                AppHelper.LogError(this, StringResources.Get(-108805767) + GetPagesFilePath(), e);
                 // A corrupt pages file is overwritten with the default content. ReadPages still
                 // runs on the empty document that failed to load, so it returns an empty table for
                 // this call.
@@ -260,7 +260,7 @@ sealed class LayoutStore
     {
         if (PagesFileExists()) return;
         XmlDocument doc = new();
-        XmlNode declaration = doc.CreateXmlDeclaration(StringResources.la(-108806103), StringResources.la(-108806081), null), root = doc.CreateElement(StringResources.la(-108805869));
+        XmlNode declaration = doc.CreateXmlDeclaration(StringResources.Get(-108806103), StringResources.Get(-108806081), null), root = doc.CreateElement(StringResources.Get(-108805869));
         doc.AppendChild(declaration);
         doc.AppendChild(root);
         doc.Save(GetPagesFilePath());
@@ -269,38 +269,38 @@ sealed class LayoutStore
     public void AppendPageEntry(PrintJob job)
     {
         SetDocument(new XmlDocument());
-        try { GetDocument().Load(GetPagesFilePath()); } catch (Exception e) { AppHelper.LogError(this, StringResources.la(-108805767) + GetPagesFilePath(), e); }
+        try { GetDocument().Load(GetPagesFilePath()); } catch (Exception e) { AppHelper.LogError(this, StringResources.Get(-108805767) + GetPagesFilePath(), e); }
 
-        XmlNode root = GetDocument().SelectSingleNode(StringResources.la(-108805869)),
-        page = GetDocument().CreateElement(StringResources.la(-108805838));
-        XmlAttribute idAttribute = GetDocument().CreateAttribute(StringResources.la(-108805675)), nameAttribute, deviceAttribute, modeAttribute, codeAttribute, sizeAttribute, productAttribute, printSizeAttribute, optionsAttribute;
+        XmlNode root = GetDocument().SelectSingleNode(StringResources.Get(-108805869)),
+        page = GetDocument().CreateElement(StringResources.Get(-108805838));
+        XmlAttribute idAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805675)), nameAttribute, deviceAttribute, modeAttribute, codeAttribute, sizeAttribute, productAttribute, printSizeAttribute, optionsAttribute;
         idAttribute.Value = job.GetUserName().ToString();
         page.Attributes.Append(idAttribute);
-        nameAttribute = GetDocument().CreateAttribute(StringResources.la(-108805436));
+        nameAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805436));
         nameAttribute.Value = job.GetDatabaseName().ToString();
         page.Attributes.Append(nameAttribute);
-        deviceAttribute = GetDocument().CreateAttribute(StringResources.la(-108805429));
+        deviceAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805429));
         deviceAttribute.Value = job.GetDeviceKind().ToString();
         page.Attributes.Append(deviceAttribute);
-        modeAttribute = GetDocument().CreateAttribute(StringResources.la(-108805410));
+        modeAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805410));
         modeAttribute.Value = job.GetMode().ToString();
         page.Attributes.Append(modeAttribute);
-        codeAttribute = GetDocument().CreateAttribute(StringResources.la(-108805403));
+        codeAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805403));
         codeAttribute.Value = job.GetPrinter().ToString();
         page.Attributes.Append(codeAttribute);
-        sizeAttribute = GetDocument().CreateAttribute(StringResources.la(-108805400));
+        sizeAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805400));
         sizeAttribute.Value = job.GetFullPhoto().ToString();
         page.Attributes.Append(sizeAttribute);
-        productAttribute = GetDocument().CreateAttribute(StringResources.la(-108805377));
+        productAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805377));
         productAttribute.Value = job.GetPrinterModel().ToString();
         page.Attributes.Append(productAttribute);
-        printSizeAttribute = GetDocument().CreateAttribute(StringResources.la(-108805501));
+        printSizeAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805501));
         // When the print size text equals the paper size text, the product value is stored
         // instead. On load, ResolveSize treats a print size equal to the product as "no override"
         // and falls back to the size.
         printSizeAttribute.Value = job.GetCuttingPhoto().SizeText() == job.GetFullPhoto().SizeText() ? job.GetPrinterModel().ToString() : job.GetCuttingPhoto().SizeText();
         page.Attributes.Append(printSizeAttribute);
-        optionsAttribute = GetDocument().CreateAttribute(StringResources.la(-108805485));
+        optionsAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805485));
         optionsAttribute.Value = AppHelper.StringType(job.GetMeasureUnit());
         page.Attributes.Append(optionsAttribute);
 
@@ -326,57 +326,57 @@ sealed class LayoutStore
 
         // The instant and batch sections are imported alike, differing only in the section node
         // and the mode passed in.
-        foreach (XmlNode template in templates.SelectSingleNode(StringResources.la(-108805465)).SelectNodes(StringResources.la(-108805453)))
+        foreach (XmlNode template in templates.SelectSingleNode(StringResources.Get(-108805465)).SelectNodes(StringResources.Get(-108805453)))
         {
             string name, x, y, width, height, orientation;
 
-            name = template.Attributes[StringResources.la(-108805675)].Value;
-            x = template.Attributes[StringResources.la(-108805566)].Value;
-            y = template.Attributes[StringResources.la(-108805558)].Value;
-            width = template.Attributes[StringResources.la(-108805550)].Value;
-            height = template.Attributes[StringResources.la(-108805530)].Value;
+            name = template.Attributes[StringResources.Get(-108805675)].Value;
+            x = template.Attributes[StringResources.Get(-108805566)].Value;
+            y = template.Attributes[StringResources.Get(-108805558)].Value;
+            width = template.Attributes[StringResources.Get(-108805550)].Value;
+            height = template.Attributes[StringResources.Get(-108805530)].Value;
             // One orientation value maps to the secondary key and every other value to the primary
             // key. LoadShots uses the same mapping for landscape.
-            orientation = template.Attributes[StringResources.la(-108805525)].Value.Equals(StringResources.la(-108803269)) ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
+            orientation = template.Attributes[StringResources.Get(-108805525)].Value.Equals(StringResources.Get(-108803269)) ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
             connection.InsertTemplateRectangle(name, x, y, width, height, orientation, PrintMode.Instantanea);
 
-            foreach (XmlNode area in template.SelectNodes(StringResources.la(-108805509)))
+            foreach (XmlNode area in template.SelectNodes(StringResources.Get(-108805509)))
             {
                 string areaName, areaX, areaY, areaWidth, areaHeight;
 
-                areaName = area.Attributes[StringResources.la(-108805675)].Value;
-                areaX = area.Attributes[StringResources.la(-108805566)].Value;
-                areaY = area.Attributes[StringResources.la(-108805558)].Value;
-                areaWidth = area.Attributes[StringResources.la(-108805550)].Value;
-                areaHeight = area.Attributes[StringResources.la(-108805530)].Value;
+                areaName = area.Attributes[StringResources.Get(-108805675)].Value;
+                areaX = area.Attributes[StringResources.Get(-108805566)].Value;
+                areaY = area.Attributes[StringResources.Get(-108805558)].Value;
+                areaWidth = area.Attributes[StringResources.Get(-108805550)].Value;
+                areaHeight = area.Attributes[StringResources.Get(-108805530)].Value;
                 // The area names are prefixed with the template name and the separator, the same
                 // pattern used when rectangles are appended to pages.
-                connection.InsertRectangleIfMissing(name + StringResources.la(-108802337) + areaName, areaX, areaY, areaWidth, areaHeight, name);
+                connection.InsertRectangleIfMissing(name + StringResources.Get(-108802337) + areaName, areaX, areaY, areaWidth, areaHeight, name);
             }
         }
 
-        foreach (XmlNode template in templates.SelectSingleNode(StringResources.la(-108805621)).SelectNodes(StringResources.la(-108805453)))
+        foreach (XmlNode template in templates.SelectSingleNode(StringResources.Get(-108805621)).SelectNodes(StringResources.Get(-108805453)))
         {
             string name, x, y, width, height, orientation;
 
-            name = template.Attributes[StringResources.la(-108805675)].Value;
-            x = template.Attributes[StringResources.la(-108805566)].Value;
-            y = template.Attributes[StringResources.la(-108805558)].Value;
-            width = template.Attributes[StringResources.la(-108805550)].Value;
-            height = template.Attributes[StringResources.la(-108805530)].Value;
-            orientation = template.Attributes[StringResources.la(-108805525)].Value.Equals(StringResources.la(-108803269)) ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
+            name = template.Attributes[StringResources.Get(-108805675)].Value;
+            x = template.Attributes[StringResources.Get(-108805566)].Value;
+            y = template.Attributes[StringResources.Get(-108805558)].Value;
+            width = template.Attributes[StringResources.Get(-108805550)].Value;
+            height = template.Attributes[StringResources.Get(-108805530)].Value;
+            orientation = template.Attributes[StringResources.Get(-108805525)].Value.Equals(StringResources.Get(-108803269)) ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
             connection.InsertTemplateRectangle(name, x, y, width, height, orientation, PrintMode.Lote);
 
-            foreach (XmlNode area in template.SelectNodes(StringResources.la(-108805509)))
+            foreach (XmlNode area in template.SelectNodes(StringResources.Get(-108805509)))
             {
                 string areaName, areaX, areaY, areaWidth, areaHeight;
 
-                areaName = area.Attributes[StringResources.la(-108805675)].Value;
-                areaX = area.Attributes[StringResources.la(-108805566)].Value;
-                areaY = area.Attributes[StringResources.la(-108805558)].Value;
-                areaWidth = area.Attributes[StringResources.la(-108805550)].Value;
-                areaHeight = area.Attributes[StringResources.la(-108805530)].Value;
-                connection.InsertRectangleIfMissing(name + StringResources.la(-108802337) + areaName, areaX, areaY, areaWidth, areaHeight, name);
+                areaName = area.Attributes[StringResources.Get(-108805675)].Value;
+                areaX = area.Attributes[StringResources.Get(-108805566)].Value;
+                areaY = area.Attributes[StringResources.Get(-108805558)].Value;
+                areaWidth = area.Attributes[StringResources.Get(-108805550)].Value;
+                areaHeight = area.Attributes[StringResources.Get(-108805530)].Value;
+                connection.InsertRectangleIfMissing(name + StringResources.Get(-108802337) + areaName, areaX, areaY, areaWidth, areaHeight, name);
             }
         }
     }
@@ -393,10 +393,10 @@ sealed class LayoutStore
         XmlDocument templates = new();
         templates.Load(GetTemplatesFilePath());
 
-        foreach (XmlNode template in templates.SelectSingleNode(StringResources.la(-108805465)).SelectNodes(StringResources.la(-108805453)))
+        foreach (XmlNode template in templates.SelectSingleNode(StringResources.Get(-108805465)).SelectNodes(StringResources.Get(-108805453)))
         {
             PaperSizeInfo paperInfo = job.GetDeviceKind().Equals(DeviceKind.Impresora) ? PaperCatalog.GetPrinter(job.GetPrinter()) : null;
-            string name = job.GetDatabaseName() + StringResources.la(-108802337) + template.Attributes[StringResources.la(-108805675)].Value;
+            string name = job.GetDatabaseName() + StringResources.Get(-108802337) + template.Attributes[StringResources.Get(-108805675)].Value;
             int x = 0, y = 0;
             double width = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.GetPrinterModel()).Width) : job.GetFullPhoto().Width();
             double height = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.GetPrinterModel()).Height) : job.GetFullPhoto().Height();
@@ -431,13 +431,13 @@ sealed class LayoutStore
         templates.Load(GetTemplatesFilePath());
 
         // A service with no matching node gives null here, and the loop below then throws.
-        XmlNode serviceNode = templates.SelectSingleNode(StringResources.la(-108805604) + service + StringResources.la(-108805592));
+        XmlNode serviceNode = templates.SelectSingleNode(StringResources.Get(-108805604) + service + StringResources.Get(-108805592));
         double width, height;
         List<double[]> areas;
         int index;
 
         PaperSizeInfo paperInfo = job.GetDeviceKind().Equals(DeviceKind.Impresora) ? PaperCatalog.GetPrinter(job.GetPrinter()) : null;
-        foreach (XmlNode template in serviceNode.SelectNodes(StringResources.la(-108805453)))
+        foreach (XmlNode template in serviceNode.SelectNodes(StringResources.Get(-108805453)))
         {
             string name;
             int x, y, count;
@@ -446,10 +446,10 @@ sealed class LayoutStore
             double templateWidth, templateHeight;
             double[] area;
 
-            name = job.GetDatabaseName() + StringResources.la(-108802337) + template.Attributes[StringResources.la(-108805675)].Value;
+            name = job.GetDatabaseName() + StringResources.Get(-108802337) + template.Attributes[StringResources.Get(-108805675)].Value;
             // The template x and y must be integers; a decimal value makes int.Parse throw.
-            x = int.Parse(template.Attributes[StringResources.la(-108805566)].Value);
-            y = int.Parse(template.Attributes[StringResources.la(-108805558)].Value);
+            x = int.Parse(template.Attributes[StringResources.Get(-108805566)].Value);
+            y = int.Parse(template.Attributes[StringResources.Get(-108805558)].Value);
             width = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.GetPrinterModel()).Width) : job.GetFullPhoto().Width();
             height = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.GetPrinterModel()).Height) : job.GetFullPhoto().Height();
             // Batch rectangles are normalised to portrait (width ≤ height). Instant rectangles are
@@ -464,8 +464,8 @@ sealed class LayoutStore
             children = template.ChildNodes;
             count = children.Count;
             areas = new();
-            templateWidth = double.Parse(template.Attributes[StringResources.la(-108805550)].Value);
-            templateHeight = double.Parse(template.Attributes[StringResources.la(-108805530)].Value);
+            templateWidth = double.Parse(template.Attributes[StringResources.Get(-108805550)].Value);
+            templateHeight = double.Parse(template.Attributes[StringResources.Get(-108805530)].Value);
             isPortrait = height > width;
             templatePortrait = templateHeight > templateWidth;
             bool sameOrientation = isPortrait == templatePortrait;
@@ -490,49 +490,49 @@ sealed class LayoutStore
 
     private void AppendRectangle(XmlNode parent, string name, int x, int y, double width, double height, PrintMode mode, List<double[]> areas)
     {
-        XmlNode rectangle = GetDocument().CreateElement(StringResources.la(-108805453)), areaNode;
-        XmlAttribute nameAttribute = GetDocument().CreateAttribute(StringResources.la(-108805675));
+        XmlNode rectangle = GetDocument().CreateElement(StringResources.Get(-108805453)), areaNode;
+        XmlAttribute nameAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805675));
         nameAttribute.Value = name;
         rectangle.Attributes.Append(nameAttribute);
-        XmlAttribute landscapeAttribute = GetDocument().CreateAttribute(StringResources.la(-108805525));
+        XmlAttribute landscapeAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805525));
         // The landscape flag is derived from the dimensions passed in, so the swapped call records
         // the opposite orientation.
         landscapeAttribute.Value = (width > height).ToString();
         rectangle.Attributes.Append(landscapeAttribute);
-        XmlAttribute xAttribute = GetDocument().CreateAttribute(StringResources.la(-108805566));
+        XmlAttribute xAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805566));
         xAttribute.Value = x.ToString();
         rectangle.Attributes.Append(xAttribute);
-        XmlAttribute yAttribute = GetDocument().CreateAttribute(StringResources.la(-108805558));
+        XmlAttribute yAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805558));
         yAttribute.Value = y.ToString();
         rectangle.Attributes.Append(yAttribute);
-        XmlAttribute widthAttribute = GetDocument().CreateAttribute(StringResources.la(-108805550));
+        XmlAttribute widthAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805550));
         widthAttribute.Value = width.ToString();
         rectangle.Attributes.Append(widthAttribute);
-        XmlAttribute heightAttribute = GetDocument().CreateAttribute(StringResources.la(-108805530));
+        XmlAttribute heightAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805530));
         heightAttribute.Value = height.ToString();
         rectangle.Attributes.Append(heightAttribute);
-        XmlAttribute modeAttribute = GetDocument().CreateAttribute(StringResources.la(-108805410));
+        XmlAttribute modeAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805410));
         modeAttribute.Value = AppHelper.StringType(mode);
         rectangle.Attributes.Append(modeAttribute);
 
         foreach (var area in areas)
         {
-            areaNode = GetDocument().CreateElement(StringResources.la(-108805509));
-            XmlAttribute areaNameAttribute = GetDocument().CreateAttribute(StringResources.la(-108805675));
+            areaNode = GetDocument().CreateElement(StringResources.Get(-108805509));
+            XmlAttribute areaNameAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805675));
             // IndexOf finds the first element by reference. Each area array is a distinct
             // instance, so this gives 1-based positions.
             areaNameAttribute.Value = (areas.IndexOf(area) + 1).ToString();
             areaNode.Attributes.Append(areaNameAttribute);
-            XmlAttribute areaXAttribute = GetDocument().CreateAttribute(StringResources.la(-108805566));
+            XmlAttribute areaXAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805566));
             areaXAttribute.Value = area[0].ToString();
             areaNode.Attributes.Append(areaXAttribute);
-            XmlAttribute areaYAttribute = GetDocument().CreateAttribute(StringResources.la(-108805558));
+            XmlAttribute areaYAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805558));
             areaYAttribute.Value = area[1].ToString();
             areaNode.Attributes.Append(areaYAttribute);
-            XmlAttribute areaWidthAttribute = GetDocument().CreateAttribute(StringResources.la(-108805550));
+            XmlAttribute areaWidthAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805550));
             areaWidthAttribute.Value = area[2].ToString();
             areaNode.Attributes.Append(areaWidthAttribute);
-            XmlAttribute areaHeightAttribute = GetDocument().CreateAttribute(StringResources.la(-108805530));
+            XmlAttribute areaHeightAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805530));
             areaHeightAttribute.Value = area[3].ToString();
             areaNode.Attributes.Append(areaHeightAttribute);
 
@@ -555,13 +555,13 @@ sealed class LayoutStore
     {
         Hashtable pages = new();
 
-        foreach (XmlNode node in GetDocument().SelectNodes(StringResources.la(-108805854)))
+        foreach (XmlNode node in GetDocument().SelectNodes(StringResources.Get(-108805854)))
         {
             PrintJob job;
-            PrintMode mode = node.Attributes[StringResources.la(-108805410)].Value.ToLower().Equals(StringResources.la(-108801165)) ? PrintMode.Lote : PrintMode.Instantanea;
-            DeviceKind device = node.Attributes[StringResources.la(-108805429)].Value.ToLower().Equals(StringResources.la(-108801267)) ? DeviceKind.Plantilla : DeviceKind.Impresora;
-            string printSize = ResolveSize(node.Attributes[StringResources.la(-108805400)].Value, node.Attributes[StringResources.la(-108805377)].Value, node.Attributes[StringResources.la(-108805501)] != null ? node.Attributes[StringResources.la(-108805501)].Value : null);
-            job = new(node.Attributes[StringResources.la(-108805675)].Value, node.Attributes[StringResources.la(-108805436)].Value, mode, device, node.Attributes[StringResources.la(-108805403)].Value, node.Attributes[StringResources.la(-108805377)].Value, printSize, new(node.Attributes[StringResources.la(-108805400)].Value), new(printSize), AppHelper.ParseMeasureUnit(node.Attributes[StringResources.la(-108805485)].Value));
+            PrintMode mode = node.Attributes[StringResources.Get(-108805410)].Value.ToLower().Equals(StringResources.Get(-108801165)) ? PrintMode.Lote : PrintMode.Instantanea;
+            DeviceKind device = node.Attributes[StringResources.Get(-108805429)].Value.ToLower().Equals(StringResources.Get(-108801267)) ? DeviceKind.Plantilla : DeviceKind.Impresora;
+            string printSize = ResolveSize(node.Attributes[StringResources.Get(-108805400)].Value, node.Attributes[StringResources.Get(-108805377)].Value, node.Attributes[StringResources.Get(-108805501)] != null ? node.Attributes[StringResources.Get(-108805501)].Value : null);
+            job = new(node.Attributes[StringResources.Get(-108805675)].Value, node.Attributes[StringResources.Get(-108805436)].Value, mode, device, node.Attributes[StringResources.Get(-108805403)].Value, node.Attributes[StringResources.Get(-108805377)].Value, printSize, new(node.Attributes[StringResources.Get(-108805400)].Value), new(printSize), AppHelper.ParseMeasureUnit(node.Attributes[StringResources.Get(-108805485)].Value));
             job = LoadShots(job);
             // A duplicate id replaces the earlier entry, so the last matching node in the file
             // wins.
@@ -587,7 +587,7 @@ sealed class LayoutStore
             // This reads from whatever document was last loaded into the shared field. SavePage
             // relies on AppendPageEntry having just loaded and saved the pages file.
             XmlNodeList rectangles = GetDocument()
-                .SelectSingleNode(StringResources.la(-108805583) + job.GetUserName() + StringResources.la(-108805592))
+                .SelectSingleNode(StringResources.Get(-108805583) + job.GetUserName() + StringResources.Get(-108805592))
                 .ChildNodes;
 
             PhotoPage shot = null;
@@ -600,22 +600,22 @@ sealed class LayoutStore
                 double width, height, x, y;
                 bool landscape;
                 PrintMode mode;
-                name = rectangle.Attributes[StringResources.la(-108805675)].Value;
-                width = double.Parse(rectangle.Attributes[StringResources.la(-108805550)].Value);
-                height = double.Parse(rectangle.Attributes[StringResources.la(-108805530)].Value);
-                landscape = bool.Parse(rectangle.Attributes[StringResources.la(-108805525)].Value);
-                mode = AppHelper.ParsePrintMode(rectangle.Attributes[StringResources.la(-108805410)].Value);
+                name = rectangle.Attributes[StringResources.Get(-108805675)].Value;
+                width = double.Parse(rectangle.Attributes[StringResources.Get(-108805550)].Value);
+                height = double.Parse(rectangle.Attributes[StringResources.Get(-108805530)].Value);
+                landscape = bool.Parse(rectangle.Attributes[StringResources.Get(-108805525)].Value);
+                mode = AppHelper.ParsePrintMode(rectangle.Attributes[StringResources.Get(-108805410)].Value);
 
                 areas = new();
 
                 foreach (XmlNode areaNode in rectangle.ChildNodes)
                 {
-                    number = int.Parse(areaNode.Attributes[StringResources.la(-108805675)].Value);
+                    number = int.Parse(areaNode.Attributes[StringResources.Get(-108805675)].Value);
                     label = string.Empty;
-                    double areaHeight = double.Parse(areaNode.Attributes[StringResources.la(-108805530)].Value);
-                    double areaWidth = double.Parse(areaNode.Attributes[StringResources.la(-108805550)].Value);
-                    x = double.Parse(areaNode.Attributes[StringResources.la(-108805566)].Value);
-                    y = double.Parse(areaNode.Attributes[StringResources.la(-108805558)].Value);
+                    double areaHeight = double.Parse(areaNode.Attributes[StringResources.Get(-108805530)].Value);
+                    double areaWidth = double.Parse(areaNode.Attributes[StringResources.Get(-108805550)].Value);
+                    x = double.Parse(areaNode.Attributes[StringResources.Get(-108805566)].Value);
+                    y = double.Parse(areaNode.Attributes[StringResources.Get(-108805558)].Value);
 
                     ProductSpec spec = new(number, label, false, number, areaHeight, areaWidth, x, y);
                     areas.Add(spec);
@@ -633,7 +633,7 @@ sealed class LayoutStore
             if (pagesCache != null && !pagesCache.Contains(job.GetUserName())) pagesCache.Add(job.GetUserName(), job);
             return job;
         }
-        catch (Exception e) { AppHelper.LogError(this, StringResources.la(-108805173), e); }
+        catch (Exception e) { AppHelper.LogError(this, StringResources.Get(-108805173), e); }
         // Any failure while reading shots, including a page node that is not found, is logged and
         // yields null. Callers of SavePage and UpdatePage can therefore receive null.
         return null;
@@ -646,7 +646,7 @@ sealed class LayoutStore
         SetDocument(new XmlDocument());
         // A load failure is only logged. ReadSizes then runs on the empty document and caches an
         // empty table.
-        try { GetDocument().Load(GetSizesFilePath()); } catch (Exception e) { AppHelper.LogError(this, StringResources.la(-108805767) + GetSizesFilePath(), e); }
+        try { GetDocument().Load(GetSizesFilePath()); } catch (Exception e) { AppHelper.LogError(this, StringResources.Get(-108805767) + GetSizesFilePath(), e); }
 
         sizesCache = ReadSizes();
         return sizesCache;
@@ -656,9 +656,9 @@ sealed class LayoutStore
     {
         Hashtable sizes = new();
 
-        foreach (XmlNode node in GetDocument().SelectNodes(StringResources.la(-108805127)))
+        foreach (XmlNode node in GetDocument().SelectNodes(StringResources.Get(-108805127)))
         {
-            PaperSize2 size = new(node.Attributes[StringResources.la(-108805675)].Value, double.Parse(node.Attributes[StringResources.la(-108805550)].Value), double.Parse(node.Attributes[StringResources.la(-108805530)].Value));
+            PaperSize2 size = new(node.Attributes[StringResources.Get(-108805675)].Value, double.Parse(node.Attributes[StringResources.Get(-108805550)].Value), double.Parse(node.Attributes[StringResources.Get(-108805530)].Value));
             // A duplicate size text in the file makes Add throw, and the whole sizes load then
             // fails.
             sizes.Add(size.SizeText(), size);
@@ -670,18 +670,18 @@ sealed class LayoutStore
     internal void AddSize(PaperSize2 size)
     {
         SetDocument(new XmlDocument());
-        try { GetDocument().Load(GetSizesFilePath()); } catch (Exception e) { AppHelper.LogError(this, StringResources.la(-108805767) + GetSizesFilePath(), e); }
+        try { GetDocument().Load(GetSizesFilePath()); } catch (Exception e) { AppHelper.LogError(this, StringResources.Get(-108805767) + GetSizesFilePath(), e); }
 
-        XmlNode root = GetDocument().SelectSingleNode(StringResources.la(-108805239)),
-        sizeNode = GetDocument().CreateElement(StringResources.la(-108805224));
+        XmlNode root = GetDocument().SelectSingleNode(StringResources.Get(-108805239)),
+        sizeNode = GetDocument().CreateElement(StringResources.Get(-108805224));
         XmlAttribute nameAttribute, widthAttribute, heightAttribute;
-        nameAttribute = GetDocument().CreateAttribute(StringResources.la(-108805675));
+        nameAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805675));
         nameAttribute.Value = size.SizeText().ToString();
         sizeNode.Attributes.Append(nameAttribute);
-        widthAttribute = GetDocument().CreateAttribute(StringResources.la(-108805550));
+        widthAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805550));
         widthAttribute.Value = size.Width().ToString();
         sizeNode.Attributes.Append(widthAttribute);
-        heightAttribute = GetDocument().CreateAttribute(StringResources.la(-108805530));
+        heightAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805530));
         heightAttribute.Value = size.Height().ToString();
         sizeNode.Attributes.Append(heightAttribute);
         root.AppendChild(sizeNode);
@@ -696,22 +696,22 @@ sealed class LayoutStore
     internal void SaveSettings(Hashtable settings)
     {
         XmlDocument doc = new();
-        doc.CreateXmlDeclaration(StringResources.la(-108806103), StringResources.la(-108806081), null);
-        XmlNode root = doc.CreateElement(StringResources.la(-108805206));
+        doc.CreateXmlDeclaration(StringResources.Get(-108806103), StringResources.Get(-108806081), null);
+        XmlNode root = doc.CreateElement(StringResources.Get(-108805206));
         doc.AppendChild(root);
         // Only keys in this list are saved. Anything else in the table is dropped, and the list
         // order sets the element order in the file.
-        foreach (string key in new List<string> { StringResources.la(-108799520), StringResources.la(-108799490), StringResources.la(-108799605), StringResources.la(-108799586), StringResources.la(-108799576), StringResources.la(-108799673), StringResources.la(-108799670), StringResources.la(-108799530), StringResources.la(-108799655), StringResources.la(-108799960), StringResources.la(-108799628), StringResources.la(-108799742), StringResources.la(-108799720), StringResources.la(-108799691), StringResources.la(-108799282), StringResources.la(-108799977), StringResources.la(-108802496), StringResources.la(-108802544) })
+        foreach (string key in new List<string> { StringResources.Get(-108799520), StringResources.Get(-108799490), StringResources.Get(-108799605), StringResources.Get(-108799586), StringResources.Get(-108799576), StringResources.Get(-108799673), StringResources.Get(-108799670), StringResources.Get(-108799530), StringResources.Get(-108799655), StringResources.Get(-108799960), StringResources.Get(-108799628), StringResources.Get(-108799742), StringResources.Get(-108799720), StringResources.Get(-108799691), StringResources.Get(-108799282), StringResources.Get(-108799977), StringResources.Get(-108802496), StringResources.Get(-108802544) })
         {
             if (settings.ContainsKey(key))
             {
-                if (StringResources.la(-108799977).Equals(key))
+                if (StringResources.Get(-108799977).Equals(key))
                 {
-                    XmlNode xmlNode = doc.CreateElement(StringResources.la(-108805301));
+                    XmlNode xmlNode = doc.CreateElement(StringResources.Get(-108805301));
                     // This setting key is written as a marker element encoding the key name
                     // itself, not the stored value. LoadSettings maps the marker back to a fixed
                     // value and never restores the original.
-                    xmlNode.InnerText = UrlEncoder.gf(StringResources.la(-108799977), StringResources.la(-108805296));
+                    xmlNode.InnerText = UrlEncoder.gf(StringResources.Get(-108799977), StringResources.Get(-108805296));
                     root.AppendChild(xmlNode);
                 }
                 else
@@ -720,14 +720,14 @@ sealed class LayoutStore
                     // These three settings are encoded with UrlEncoder.gf and decoded with gg on
                     // load. The same key list must stay in step between SaveSettings and
                     // LoadSettings.
-                    if (StringResources.la(-108799520).Equals(key) || StringResources.la(-108799490).Equals(key) || StringResources.la(-108799282).Equals(key)) xmlNode.InnerText = UrlEncoder.gf(settings[key].ToString(), StringResources.la(-108805296));
+                    if (StringResources.Get(-108799520).Equals(key) || StringResources.Get(-108799490).Equals(key) || StringResources.Get(-108799282).Equals(key)) xmlNode.InnerText = UrlEncoder.gf(settings[key].ToString(), StringResources.Get(-108805296));
                     else
                     {
                         try
                         {
                             xmlNode.InnerText = settings[key].ToString();
                         }
-                        catch (Exception e) { AppHelper.LogInfo(StringResources.la(-108805261) + key + StringResources.la(-108805366) + e.ToString(), this); }
+                        catch (Exception e) { AppHelper.LogInfo(StringResources.Get(-108805261) + key + StringResources.Get(-108805366) + e.ToString(), this); }
                     }
                     root.AppendChild(xmlNode);
                 }
@@ -745,15 +745,15 @@ sealed class LayoutStore
         {
             XmlDocument doc = new();
             doc.Load(settingsFile);
-            foreach (XmlNode node in doc.SelectSingleNode(StringResources.la(-108805357)).ChildNodes)
+            foreach (XmlNode node in doc.SelectSingleNode(StringResources.Get(-108805357)).ChildNodes)
             {
-                if (node.Name.Equals(StringResources.la(-108799490))
-                || node.Name.Equals(StringResources.la(-108799520))
-                || node.Name.Equals(StringResources.la(-108799282))
+                if (node.Name.Equals(StringResources.Get(-108799490))
+                || node.Name.Equals(StringResources.Get(-108799520))
+                || node.Name.Equals(StringResources.Get(-108799282))
                 )
-                    settings.Add(node.Name, UrlEncoder.gg(node.InnerText, StringResources.la(-108805296)));
-                else if (node.Name.Equals(StringResources.la(-108805301)))
-                    settings.Add(StringResources.la(-108799977), StringResources.la(-108799968));
+                    settings.Add(node.Name, UrlEncoder.gg(node.InnerText, StringResources.Get(-108805296)));
+                else if (node.Name.Equals(StringResources.Get(-108805301)))
+                    settings.Add(StringResources.Get(-108799977), StringResources.Get(-108799968));
                 else
                     settings.Add(node.Name, node.InnerText);
             }
@@ -761,7 +761,7 @@ sealed class LayoutStore
 
         // Guarantees that this key is always present, as empty when it is missing from the file or
         // when there is no file.
-        if (!settings.ContainsKey(StringResources.la(-108799490))) settings.Add(StringResources.la(-108799490), string.Empty);
+        if (!settings.ContainsKey(StringResources.Get(-108799490))) settings.Add(StringResources.Get(-108799490), string.Empty);
 
         return settings;
     }
@@ -773,10 +773,10 @@ sealed class LayoutStore
         if (!File.Exists(defaultConfigFile))
         {
             XmlDocument doc = new();
-            doc.CreateXmlDeclaration(StringResources.la(-108806103), StringResources.la(-108806081), null);
-            XmlNode root = doc.CreateElement(StringResources.la(-108805206));
+            doc.CreateXmlDeclaration(StringResources.Get(-108806103), StringResources.Get(-108806081), null);
+            XmlNode root = doc.CreateElement(StringResources.Get(-108805206));
             doc.AppendChild(root);
-            foreach (string key in new List<string> { StringResources.la(-108799520), StringResources.la(-108799490), StringResources.la(-108799605), StringResources.la(-108799586), StringResources.la(-108799576), StringResources.la(-108799673), StringResources.la(-108799670), StringResources.la(-108799530), StringResources.la(-108799655), StringResources.la(-108799960), StringResources.la(-108799628), StringResources.la(-108799742), StringResources.la(-108799720), StringResources.la(-108799691) })
+            foreach (string key in new List<string> { StringResources.Get(-108799520), StringResources.Get(-108799490), StringResources.Get(-108799605), StringResources.Get(-108799586), StringResources.Get(-108799576), StringResources.Get(-108799673), StringResources.Get(-108799670), StringResources.Get(-108799530), StringResources.Get(-108799655), StringResources.Get(-108799960), StringResources.Get(-108799628), StringResources.Get(-108799742), StringResources.Get(-108799720), StringResources.Get(-108799691) })
             {
                 XmlNode node = doc.CreateElement(key);
                 node.InnerText = connection.SelectConfigurationData(key);
@@ -794,7 +794,7 @@ sealed class LayoutStore
         {
             XmlDocument doc = new();
             doc.Load(defaultConfigFile);
-            foreach (XmlNode node in doc.SelectSingleNode(StringResources.la(-108805357)).ChildNodes)
+            foreach (XmlNode node in doc.SelectSingleNode(StringResources.Get(-108805357)).ChildNodes)
             {
                 // A repeated element name in the file makes Add throw.
                 settings.Add(node.Name, node.InnerText);
@@ -832,10 +832,10 @@ sealed class LayoutStore
         // height. This transposes the template area so it matches the portrait-first layout of its
         // parent.
         double
-            x = double.Parse(node.Attributes[portrait ? StringResources.la(-108805566) : StringResources.la(-108805558)].Value),
-            y = double.Parse(node.Attributes[portrait ? StringResources.la(-108805558) : StringResources.la(-108805566)].Value),
-            areaWidth = double.Parse(node.Attributes[portrait ? StringResources.la(-108805550) : StringResources.la(-108805530)].Value),
-            areaHeight = double.Parse(node.Attributes[portrait ? StringResources.la(-108805530) : StringResources.la(-108805550)].Value);
+            x = double.Parse(node.Attributes[portrait ? StringResources.Get(-108805566) : StringResources.Get(-108805558)].Value),
+            y = double.Parse(node.Attributes[portrait ? StringResources.Get(-108805558) : StringResources.Get(-108805566)].Value),
+            areaWidth = double.Parse(node.Attributes[portrait ? StringResources.Get(-108805550) : StringResources.Get(-108805530)].Value),
+            areaHeight = double.Parse(node.Attributes[portrait ? StringResources.Get(-108805530) : StringResources.Get(-108805550)].Value);
 
         area = new double[] { x, y, areaWidth, areaHeight };
 

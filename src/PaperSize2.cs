@@ -141,16 +141,16 @@ public sealed class PaperSize2
     /// </summary>
     private string DetectUnit(string text)
     {
-        if (text.Contains(StringResources.la(-108804889)))
+        if (text.Contains(StringResources.Get(-108804889)))
         {
-            return StringResources.la(-108804889);
+            return StringResources.Get(-108804889);
         }
-        if (text.Contains(StringResources.la(-108804884)))
+        if (text.Contains(StringResources.Get(-108804884)))
         {
-            return StringResources.la(-108804884);
+            return StringResources.Get(-108804884);
         }
-        AppHelper.LogInfo(StringResources.la(-108804875) + text, this);
-        return StringResources.la(-108804889);
+        AppHelper.LogInfo(StringResources.Get(-108804875) + text, this);
+        return StringResources.Get(-108804889);
     }
 
     /// <summary>
@@ -159,7 +159,7 @@ public sealed class PaperSize2
     /// </summary>
     private double ToMillimeters(double value)
     {
-        if (Unit() == StringResources.la(-108804889))
+        if (Unit() == StringResources.Get(-108804889))
         {
             return 10d * value;
         }
@@ -174,7 +174,7 @@ public sealed class PaperSize2
     public double[] ParseDimensions(string text)
     {
         // The split is on lowercase 'x' only, so an uppercase 'X' separator leaves a single part.
-        string[] parts = text.Replace(StringResources.la(-108799485), string.Empty).Split(new char[] { 'x' });
+        string[] parts = text.Replace(StringResources.Get(-108799485), string.Empty).Split(new char[] { 'x' });
         double[] result = null;
         try
         {
@@ -205,8 +205,8 @@ public sealed class PaperSize2
     /// </summary>
     private string RemoveBracketedText(string text)
     {
-        int start = text.IndexOf(StringResources.la(-108804983));
-        int length = text.IndexOf(StringResources.la(-108804975)) - start + 1;
+        int start = text.IndexOf(StringResources.Get(-108804983));
+        int length = text.IndexOf(StringResources.Get(-108804975)) - start + 1;
         if (start < 0 || length <= 0)
         {
             return text;
@@ -217,13 +217,13 @@ public sealed class PaperSize2
 
     private void UpdateDisplaySize()
     {
-        if (Unit() == StringResources.la(-108804889))
+        if (Unit() == StringResources.Get(-108804889))
         {
             // For the first unit the display size truncates toward zero, so 10.9 shows as 10.
             DisplayWidth((int)Width());
             DisplayHeight((int)Height());
         }
-        else if (Unit() == StringResources.la(-108804884))
+        else if (Unit() == StringResources.Get(-108804884))
         {
             // For the second unit the display size divides by 10 and keeps the fraction.
             DisplayWidth(Width() / 10d);
@@ -237,7 +237,7 @@ public sealed class PaperSize2
         // bracketed detail is shown as is.
         if (!SizeText().Contains('('))
         {
-            return SizeText() + StringResources.la(-108804967);
+            return SizeText() + StringResources.Get(-108804967);
         }
         return SizeText();
     }

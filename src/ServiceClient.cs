@@ -9,48 +9,48 @@ using System.Net;
 public sealed class ServiceClient
 {
     #region Textos del servicio
-    private static readonly string RowSeparator = StringResources.la(-108803527);
-    private static readonly string RecordsQuery = StringResources.la(-108803101);
-    private static readonly string RecordsTimeSlots = StringResources.la(-108803076);
-    private static readonly string RecordsValues = StringResources.la(-108803188);
-    private static readonly string RecordsError = StringResources.la(-108803170);
+    private static readonly string RowSeparator = StringResources.Get(-108803527);
+    private static readonly string RecordsQuery = StringResources.Get(-108803101);
+    private static readonly string RecordsTimeSlots = StringResources.Get(-108803076);
+    private static readonly string RecordsValues = StringResources.Get(-108803188);
+    private static readonly string RecordsError = StringResources.Get(-108803170);
 
-    private static readonly string ActionActive = StringResources.la(-108803263);
-    private static readonly string ActionValidate = StringResources.la(-108803287);
-    private static readonly string ActionRegistration = StringResources.la(-108802863);
-    private static readonly string ActionRequest = StringResources.la(-108802866);
-    private static readonly string ActionEnabled = StringResources.la(-108802847);
-    private static readonly string UpdateFirst = StringResources.la(-108803320);
-    private static readonly string UpdateSecond = StringResources.la(-108803303);
+    private static readonly string ActionActive = StringResources.Get(-108803263);
+    private static readonly string ActionValidate = StringResources.Get(-108803287);
+    private static readonly string ActionRegistration = StringResources.Get(-108802863);
+    private static readonly string ActionRequest = StringResources.Get(-108802866);
+    private static readonly string ActionEnabled = StringResources.Get(-108802847);
+    private static readonly string UpdateFirst = StringResources.Get(-108803320);
+    private static readonly string UpdateSecond = StringResources.Get(-108803303);
 
-    private static readonly string ElementFirst = StringResources.la(-108803243);
-    private static readonly string ElementSecond = StringResources.la(-108803230);
-    private static readonly string ElementThird = StringResources.la(-108803201);
+    private static readonly string ElementFirst = StringResources.Get(-108803243);
+    private static readonly string ElementSecond = StringResources.Get(-108803230);
+    private static readonly string ElementThird = StringResources.Get(-108803201);
 
-    private static readonly string Success = StringResources.la(-108803269);
-    private static readonly string Failure = StringResources.la(-108799550);
+    private static readonly string Success = StringResources.Get(-108803269);
+    private static readonly string Failure = StringResources.Get(-108799550);
 
-    private static readonly string SettingVersion = StringResources.la(-108799530);
-    private static readonly string SettingNewer = StringResources.la(-108799960);
-    private static readonly string SettingLatest = StringResources.la(-108799628);
-    private static readonly string SettingPeriods = StringResources.la(-108799655);
-    private static readonly string DefaultPeriods = StringResources.la(-108802966);
+    private static readonly string SettingVersion = StringResources.Get(-108799530);
+    private static readonly string SettingNewer = StringResources.Get(-108799960);
+    private static readonly string SettingLatest = StringResources.Get(-108799628);
+    private static readonly string SettingPeriods = StringResources.Get(-108799655);
+    private static readonly string DefaultPeriods = StringResources.Get(-108802966);
 
-    private static readonly string UrlQuery = StringResources.la(-108802824);
-    private static readonly string UrlAction = StringResources.la(-108802944);
-    private static readonly string UrlValue = StringResources.la(-108802935);
-    private static readonly string UrlCode = StringResources.la(-108802913);
-    private static readonly string UrlNumber = StringResources.la(-108802907);
-    private static readonly string UrlRaw = StringResources.la(-108802901);
-    private static readonly string UrlRawSecond = StringResources.la(-108803041);
-    private static readonly string UrlExtra = StringResources.la(-108803038);
+    private static readonly string UrlQuery = StringResources.Get(-108802824);
+    private static readonly string UrlAction = StringResources.Get(-108802944);
+    private static readonly string UrlValue = StringResources.Get(-108802935);
+    private static readonly string UrlCode = StringResources.Get(-108802913);
+    private static readonly string UrlNumber = StringResources.Get(-108802907);
+    private static readonly string UrlRaw = StringResources.Get(-108802901);
+    private static readonly string UrlRawSecond = StringResources.Get(-108803041);
+    private static readonly string UrlExtra = StringResources.Get(-108803038);
 
-    private static readonly string ResponseMarker = StringResources.la(-108802882);
-    private static readonly string ErrorMarker = StringResources.la(-108800155);
-    private static readonly string SkipCount = StringResources.la(-108802995);
-    private static readonly string ErrorTitle = StringResources.la(-108802987);
-    private static readonly string ErrorSeparator = StringResources.la(-108802970);
-    private static readonly string RequestFailed = StringResources.la(-108802958);
+    private static readonly string ResponseMarker = StringResources.Get(-108802882);
+    private static readonly string ErrorMarker = StringResources.Get(-108800155);
+    private static readonly string SkipCount = StringResources.Get(-108802995);
+    private static readonly string ErrorTitle = StringResources.Get(-108802987);
+    private static readonly string ErrorSeparator = StringResources.Get(-108802970);
+    private static readonly string RequestFailed = StringResources.Get(-108802958);
     #endregion
 
     #region Getters && Setters
@@ -64,10 +64,10 @@ public sealed class ServiceClient
     private MySqlDataReader _reader;
     private LocalBBDDConnection cLocalbbdd;
     private AppSettings settings = AppSettings.GetInstance();
-    private readonly string serviceUrl = string.Concat(baseUrl, StringResources.la(-108803688));
-    private readonly string updateUrl = string.Concat(baseUrl, StringResources.la(-108803653));
-    private readonly string checkUrl = string.Concat(baseUrl, StringResources.la(-108803749));
-    private readonly string encodingKey = StringResources.la(-108803717);
+    private readonly string serviceUrl = string.Concat(baseUrl, StringResources.Get(-108803688));
+    private readonly string updateUrl = string.Concat(baseUrl, StringResources.Get(-108803653));
+    private readonly string checkUrl = string.Concat(baseUrl, StringResources.Get(-108803749));
+    private readonly string encodingKey = StringResources.Get(-108803717);
 
     private static string baseUrl = App.Printing.MainWindow.DefaultLabel;
 

@@ -6,28 +6,28 @@ public sealed class TextResources
 {
     public static readonly string[] PrimaryLabels = new string[]
     {
-        StringResources.la(-108791584),
-        StringResources.la(-108791562),
-        StringResources.la(-108791556),
-        StringResources.la(-108791680),
-        StringResources.la(-108802066),
-        StringResources.la(-108791660),
-        StringResources.la(-108791656),
-        StringResources.la(-108791638),
-        StringResources.la(-108791620),
-        StringResources.la(-108791732)
+        StringResources.Get(-108791584),
+        StringResources.Get(-108791562),
+        StringResources.Get(-108791556),
+        StringResources.Get(-108791680),
+        StringResources.Get(-108802066),
+        StringResources.Get(-108791660),
+        StringResources.Get(-108791656),
+        StringResources.Get(-108791638),
+        StringResources.Get(-108791620),
+        StringResources.Get(-108791732)
     };
 
     public static readonly string[] SecondaryLabels = new string[]
     {
-        StringResources.la(-108791706),
-        StringResources.la(-108791700),
-        StringResources.la(-108791694),
-        StringResources.la(-108791802),
-        StringResources.la(-108802086),
-        StringResources.la(-108791798),
-        StringResources.la(-108791778),
-        StringResources.la(-108791776),
-        StringResources.la(-108791758)
+        StringResources.Get(-108791706),
+        StringResources.Get(-108791700),
+        StringResources.Get(-108791694),
+        StringResources.Get(-108791802),
+        StringResources.Get(-108802086),
+        StringResources.Get(-108791798),
+        StringResources.Get(-108791778),
+        StringResources.Get(-108791776),
+        StringResources.Get(-108791758)
     };
 }

@@ -65,7 +65,7 @@ public class ServicesAndSizesTests
         // A 100 x 150 template area read onto 100 x 300 paper (ReadArea is private).
         System.Xml.XmlElement node = new System.Xml.XmlDocument().CreateElement("area");
         foreach (int id in new[] { -108805566, -108805558, -108805550, -108805530 })
-            node.SetAttribute(StringResources.la(id), "10");
+            node.SetAttribute(StringResources.Get(id), "10");
         object store = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(LayoutStore));
         object area = typeof(LayoutStore).GetMethod("ReadArea", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(store, new object[] { true, node, 100d, 300d, 100d, 150d });
 

@@ -27,7 +27,7 @@ public class StartupTests
     public void SettingsEncodingRoundTripsNonAsciiValues()
     {
         // LayoutStore encodes the licence settings with this key (SaveSettings/LoadSettings).
-        string key = StringResources.la(-108805296);
+        string key = StringResources.Get(-108805296);
         string encoded = UrlEncoder.gf("licencia@año.es ñ€", key);
 
         Assert.DoesNotContain("ñ", encoded);

@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using LocalizedStrings = StringResources;
 
 namespace App.Printing
 {
@@ -12,7 +11,7 @@ namespace App.Printing
         public App2()
         {
             // The start window's URI comes from the localized string table, not from the XAML.
-            StartupUri = new Uri(LocalizedStrings.Get(-108799926), UriKind.Relative);
+            StartupUri = new Uri(StringResources.Get(-108799926), UriKind.Relative);
         }
     }
 }

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using LocalizedStrings = StringResources;
 
 namespace App.Printing
 {
@@ -12,7 +11,7 @@ namespace App.Printing
         public InfoWindow2()
         {
             InitializeComponent();
-            AppHelper.LogInfo(LocalizedStrings.Get(-108795099), this);
+            AppHelper.LogInfo(StringResources.Get(-108795099), this);
         }
 
         /// <summary>

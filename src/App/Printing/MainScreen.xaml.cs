@@ -49,17 +49,17 @@ namespace App.Printing
                 StartUiThread();
                 AppHelper.StartLog();
                 AppHelper.EnsureFolders();
-                AppHelper.LogInfo(StringResources.la(-108793707) + FullVersion, this);
+                AppHelper.LogInfo(StringResources.Get(-108793707) + FullVersion, this);
                 UpdateProgress(1);
-                AppHelper.LogInfo(StringResources.la(-108793684) + FullVersion, this);
+                AppHelper.LogInfo(StringResources.Get(-108793684) + FullVersion, this);
                 settings = global::AppSettings.GetInstance();
                 UpdateProgress(3);
 
                 // The language is read from settings, applied, and written back, so settings hold
                 // the language the manager actually resolved.
-                LocalizationManager.GetInstance().Initialize(this, AppHelper.ParseLanguage(settings.GetValue(StringResources.la(-108802496))));
+                LocalizationManager.GetInstance().Initialize(this, AppHelper.ParseLanguage(settings.GetValue(StringResources.Get(-108802496))));
                 LocalizationManager.GetInstance().SetActiveView(this);
-                settings.SetValue(StringResources.la(-108802496), AppHelper.StringType(LocalizationManager.GetInstance().CurrentLanguage));
+                settings.SetValue(StringResources.Get(-108802496), AppHelper.StringType(LocalizationManager.GetInstance().CurrentLanguage));
 
                 UpdateProgress(5);
                 servicesController = ServicesController.Controller;
@@ -70,7 +70,7 @@ namespace App.Printing
 
                 UpdateProgress(10);
                 settings.UpdateHighestVersion(FullVersion);
-                _Title = StringResources.la(-108793792) + FullVersion;
+                _Title = StringResources.Get(-108793792) + FullVersion;
                 UpdateProgress(15);
                 // Loaded is attached before InitializeComponent, and StatusLabel is only touched
                 // after it, where the control exists.
@@ -82,18 +82,18 @@ namespace App.Printing
 
                 string getSynMode, path, licenciaMAIL, licencia;
 
-                getSynMode = settings.GetValue(StringResources.la(-108799520));
+                getSynMode = settings.GetValue(StringResources.Get(-108799520));
 
                 UpdateProgress(23);
 
-                string marginValue = settings.GetValue(StringResources.la(-108799720));
+                string marginValue = settings.GetValue(StringResources.Get(-108799720));
                 // Margin and padding default to 15 when empty; Convert.ToInt32 throws on
                 // non-numeric text, which falls through to the load error path.
                 AppHelper.Margin = marginValue != string.Empty ? Convert.ToInt32(marginValue) : 15;
 
                 UpdateProgress(25);
 
-                string paddingValue = settings.GetValue(StringResources.la(-108799691));
+                string paddingValue = settings.GetValue(StringResources.Get(-108799691));
                 AppHelper.Padding = paddingValue != string.Empty ? Convert.ToInt32(paddingValue) : 15;
 
                 UpdateProgress(27);
@@ -104,11 +104,11 @@ namespace App.Printing
                 // offline mode is set and the window is marked busy.
                 if (getSynMode == null || getSynMode.Equals(string.Empty))
                 {
-                    settings.SetValue(StringResources.la(-108799520), DateTime.Now.ToString(StringResources.la(-108798315)));
+                    settings.SetValue(StringResources.Get(-108799520), DateTime.Now.ToString(StringResources.Get(-108798315)));
                     UpdateProgress(29);
                     path = AppHelper.GetMachineId();
                     UpdateProgress(30);
-                    settings.SetValue(StringResources.la(-108799605), StringResources.la(-108798290));
+                    settings.SetValue(StringResources.Get(-108799605), StringResources.Get(-108798290));
                     AppHelper.LogInfo("FirstTime On Offline", this);
                     UpdateProgress(38);
                     SetBusy(true);
@@ -117,14 +117,14 @@ namespace App.Printing
                 {
                     path = AppHelper.GetMachineId();
                     UpdateProgress(29);
-                    licenciaMAIL = settings.GetValue(StringResources.la(-108799490));
-                    licencia = settings.GetValue(StringResources.la(-108799282));
+                    licenciaMAIL = settings.GetValue(StringResources.Get(-108799490));
+                    licencia = settings.GetValue(StringResources.Get(-108799282));
                     UpdateProgress(30);
 
                     // No licence e-mail sets offline mode and marks the window busy.
                     if (licenciaMAIL == null || licenciaMAIL.Equals(string.Empty))
                     {
-                        settings.SetValue(StringResources.la(-108799605), StringResources.la(-108798290));
+                        settings.SetValue(StringResources.Get(-108799605), StringResources.Get(-108798290));
                         AppHelper.LogInfo("No License...", this);
                         SetBusy(true);
                         UpdateProgress(35);
@@ -132,7 +132,7 @@ namespace App.Printing
                     else if (!serviceClient.RequestActivation(licenciaMAIL, path, licencia, 1))
                     {
                         UpdateProgress(35);
-                        settings.SetValue(StringResources.la(-108799605), StringResources.la(-108798290));
+                        settings.SetValue(StringResources.Get(-108799605), StringResources.Get(-108798290));
                         AppHelper.LogInfo("Incorrect User Login?" + licenciaMAIL + " Credentials: " + path + " " + licencia, this);
                         UpdateProgress(40);
                     }
@@ -145,15 +145,15 @@ namespace App.Printing
 
                         // The stored licence value is replaced only when verification succeeds;
                         // online mode is set in either case.
-                        if (serviceClient.VerifyLicense(StringResources.la(-108803076), licenciaMAIL, path, licencia, licenciaSaveFile))
+                        if (serviceClient.VerifyLicense(StringResources.Get(-108803076), licenciaMAIL, path, licencia, licenciaSaveFile))
                         {
                             UpdateProgress(40);
-                            settings.SetValue(StringResources.la(-108799282), licenciaSaveFile);
+                            settings.SetValue(StringResources.Get(-108799282), licenciaSaveFile);
                         }
 
                         UpdateProgress(45);
 
-                        settings.SetValue(StringResources.la(-108799605), StringResources.la(-108798283));
+                        settings.SetValue(StringResources.Get(-108799605), StringResources.Get(-108798283));
 
                         StatusLabel.Visibility = Visibility.Hidden;
                         UpdateProgress(48);
@@ -166,7 +166,7 @@ namespace App.Printing
 
                 // Stores the Windows user name without the "MACHINE\" prefix; a domain prefix is
                 // kept.
-                settings.SetValue(StringResources.la(-108799670), identity.Name.Replace(machineName + "\\", string.Empty));
+                settings.SetValue(StringResources.Get(-108799670), identity.Name.Replace(machineName + "\\", string.Empty));
 
                 UpdateProgress(55);
 
@@ -176,11 +176,11 @@ namespace App.Printing
                 {
                     if (!serviceClient.IsActive(path))
                     {
-                        serviceClient.CheckLicense(StringResources.la(-108803188), new string[] { path });
+                        serviceClient.CheckLicense(StringResources.Get(-108803188), new string[] { path });
                     }
                     else
                     {
-                        serviceClient.DispatchRequest(StringResources.la(-108803188), StringResources.la(-108803201), new string[] { path, FullVersion });
+                        serviceClient.DispatchRequest(StringResources.Get(-108803188), StringResources.Get(-108803201), new string[] { path, FullVersion });
                     }
                 }
                 UpdateProgress(60);
@@ -191,7 +191,7 @@ namespace App.Printing
             }
             catch (Exception ex)
             {
-                AppHelper.LogInfo(StringResources.la(-108793798) + ex, this);
+                AppHelper.LogInfo(StringResources.Get(-108793798) + ex, this);
                 SetLoadError(true);
             }
             CloseSplashWindow();
@@ -227,13 +227,13 @@ namespace App.Printing
         /// </summary>
         private void MainWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            bool flagged = serviceClient.ValidateFlag(!settings.GetValue(StringResources.la(-108799605)).Equals(StringResources.la(-108798290)), AppHelper.GetMachineId());
-            settings.SetValue(StringResources.la(-108799960), Convert.ToString(flagged));
+            bool flagged = serviceClient.ValidateFlag(!settings.GetValue(StringResources.Get(-108799605)).Equals(StringResources.Get(-108798290)), AppHelper.GetMachineId());
+            settings.SetValue(StringResources.Get(-108799960), Convert.ToString(flagged));
             if (flagged)
             {
                 DialogService.ShowOwnedDialog(Window.GetWindow(this));
             }
-            if (IsBusy() && settings.GetValue(StringResources.la(-108799977)) == string.Empty && serviceClient.IsEnabled(FullVersion))
+            if (IsBusy() && settings.GetValue(StringResources.Get(-108799977)) == string.Empty && serviceClient.IsEnabled(FullVersion))
             {
                 ShowVersionNotes();
             }
@@ -246,7 +246,7 @@ namespace App.Printing
             {
                 DialogService.ShowNumberedDialog(33);
             }
-            else if (settings.GetValue(StringResources.la(-108799605)).Equals(StringResources.la(-108798290)))
+            else if (settings.GetValue(StringResources.Get(-108799605)).Equals(StringResources.Get(-108798290)))
             {
                 DialogService.ShowOwnedSettingsDialog(Window.GetWindow(this));
             }
@@ -319,7 +319,7 @@ namespace App.Printing
             }
             // Instant work needs a stored value under its key and a default service for the
             // Instantanea mode; otherwise dialog 14 is shown.
-            if (settings.GetValue(StringResources.la(-108799586)) != string.Empty && ServicesController.Controller.GetDefaultServices()[PrintMode.Instantanea] != null)
+            if (settings.GetValue(StringResources.Get(-108799586)) != string.Empty && ServicesController.Controller.GetDefaultServices()[PrintMode.Instantanea] != null)
             {
                 PhotoGalleryWindow imposicion = new PhotoGalleryWindow(this);
                 imposicion.Show();
@@ -339,7 +339,7 @@ namespace App.Printing
                 return;
             }
             // Batch work has the same rule for the Lote mode, with dialog 15.
-            if (settings.GetValue(StringResources.la(-108799576)) != string.Empty && ServicesController.Controller.GetDefaultServices()[PrintMode.Lote] != null)
+            if (settings.GetValue(StringResources.Get(-108799576)) != string.Empty && ServicesController.Controller.GetDefaultServices()[PrintMode.Lote] != null)
             {
                 BatchWindow batchWindow = new BatchWindow(this);
                 batchWindow.Show();

@@ -8,7 +8,6 @@ using IFolderObserver = IMessageSink;
 using IGalleryView = IPreviewHost;
 using IPhotoObserver = ISelectableTile;
 using LanguageContext = LocalizationManager;
-using LocalizedStrings = StringResources;
 using PhotoItem = LayoutItem;
 using System;
 using System.Collections;
@@ -104,10 +103,10 @@ namespace App.Printing
             LoadSavedFolder();
             // Lays out the empty tile grid; AddPhoto places each picked photo in its columns.
             StartLayoutThread();
-            GetWindow(this).Title = LocalizedStrings.Get(-108793792) + MainWindow.FullVersion + LocalizedStrings.Get(-108790640) + LanguageContext.GetInstance().Translate(LocalizedStrings.Get(-108794199));
-            SetLabelContentValue(statusLabel, string.Format(LanguageContext.GetInstance().Translate(LocalizedStrings.Get(-108794183)), string.Empty));
+            GetWindow(this).Title = StringResources.Get(-108793792) + MainWindow.FullVersion + StringResources.Get(-108790640) + LanguageContext.GetInstance().Translate(StringResources.Get(-108794199));
+            SetLabelContentValue(statusLabel, string.Format(LanguageContext.GetInstance().Translate(StringResources.Get(-108794183)), string.Empty));
             DisableReloadIfEmpty();
-            AppHelper.LogInfo(LocalizedStrings.Get(-108794285), this);
+            AppHelper.LogInfo(StringResources.Get(-108794285), this);
         }
 
         public string GetSelectedPath()
@@ -211,7 +210,7 @@ namespace App.Printing
 
                 if (propertyChanged != null)
                 {
-                    propertyChanged(this, new PropertyChangedEventArgs(LocalizedStrings.Get(-108794365)));
+                    propertyChanged(this, new PropertyChangedEventArgs(StringResources.Get(-108794365)));
                 }
 
             }
@@ -225,7 +224,7 @@ namespace App.Printing
 
                 if (propertyChanged != null)
                 {
-                    propertyChanged(this, new PropertyChangedEventArgs(LocalizedStrings.Get(-108794337)));
+                    propertyChanged(this, new PropertyChangedEventArgs(StringResources.Get(-108794337)));
                 }
 
             }
@@ -244,7 +243,7 @@ namespace App.Printing
             {
                 SetFolderPath(selectedPath);
             }
-            AppHelper.LogInfo(LocalizedStrings.Get(-108794324), this);
+            AppHelper.LogInfo(StringResources.Get(-108794324), this);
         }
 
         private void advancedSettings_Click(object sender, RoutedEventArgs e)
@@ -264,11 +263,11 @@ namespace App.Printing
                 };
                 editPicture.UpdateImageSource();
                 editPicture.ShowDialog();
-                AppHelper.LogInfo(LocalizedStrings.Get(-108793897), this);
+                AppHelper.LogInfo(StringResources.Get(-108793897), this);
             }
             catch (Exception eW)
             {
-                AppHelper.LogError(LocalizedStrings.Get(-108793971), this, eW);
+                AppHelper.LogError(StringResources.Get(-108793971), this, eW);
                 Dialogs.ShowNumberedDialog(13);
             }
         }
@@ -280,16 +279,16 @@ namespace App.Printing
             PhotoItem item = AppHelper.Session.FindResource(key);
             string path = item.GetPath().Replace(PresentationSession.RelativeMarker, PresentationSession.RootMarker);
             // Drops the extra prefix in front of the key so the rest of the path stays the same.
-            if (path.Contains(LocalizedStrings.Get(-108799141) + item.GetKey()))
+            if (path.Contains(StringResources.Get(-108799141) + item.GetKey()))
             {
-                path = path.Replace(LocalizedStrings.Get(-108799141) + item.GetKey(), item.GetKey());
+                path = path.Replace(StringResources.Get(-108799141) + item.GetKey(), item.GetKey());
             }
             return path;
         }
 
         private void LoadSavedFolder()
         {
-            string folder = AppSettings.GetInstance().GetValue(LocalizedStrings.Get(-108799742));
+            string folder = AppSettings.GetInstance().GetValue(StringResources.Get(-108799742));
             // An unset or empty setting falls back to the database default folder.
             folder = folder != null && folder != string.Empty ? folder : LocalBBDDConnection.VALUE_DEFAULT_FOLDER_PATH;
             SetFolderPath(folder);
@@ -368,7 +367,7 @@ namespace App.Printing
             }
             catch (Exception ex)
             {
-                AppHelper.LogError(LocalizedStrings.Get(-108794041), this, ex);
+                AppHelper.LogError(StringResources.Get(-108794041), this, ex);
             }
             // Runs also after an exception, so the loading border never stays up.
             Dispatcher.BeginInvoke(new ToggleBordersDelegate(SetVisibilities), secondBorder, firstBorder);
@@ -478,7 +477,7 @@ namespace App.Printing
             {
                 // Compares the image source text with the prefix removed against id; the first
                 // match wins, and null means no tile matched.
-                if (ui.tileImage.Source.ToString().Replace(LocalizedStrings.Get(-108804552), string.Empty) == id)
+                if (ui.tileImage.Source.ToString().Replace(StringResources.Get(-108804552), string.Empty) == id)
                 {
                     return ui;
                 }
@@ -488,13 +487,13 @@ namespace App.Printing
 
         private void reloadButton_Click(object sender, RoutedEventArgs e)
         {
-            if (Dialogs.ConfirmWithYesNo(GetWindow(this), LanguageContext.GetInstance().Translate(LocalizedStrings.Get(-108794008))))
+            if (Dialogs.ConfirmWithYesNo(GetWindow(this), LanguageContext.GetInstance().Translate(StringResources.Get(-108794008))))
             {
                 // The count shown afterwards uses tileGrid.Children.
                 RefreshTiles();
                 DisableReloadIfEmpty();
                 AppHelper.Session.ClearResources();
-                statusLabel.Content = string.Format(LanguageContext.GetInstance().Translate(LocalizedStrings.Get(-108794183)), tileGrid.Children.Count);
+                statusLabel.Content = string.Format(LanguageContext.GetInstance().Translate(StringResources.Get(-108794183)), tileGrid.Children.Count);
             }
         }
 
@@ -527,7 +526,7 @@ namespace App.Printing
             }
             catch (Exception exW)
             {
-                AppHelper.LogError(this, LocalizedStrings.Get(-108794109), exW);
+                AppHelper.LogError(this, StringResources.Get(-108794109), exW);
             }
         }
 
@@ -584,14 +583,14 @@ namespace App.Printing
                         row++;
                     }
                 }
-                Dispatcher.BeginInvoke(new SetLabelDelegate(SetLabelContentValue), statusLabel, string.Format(LanguageContext.GetInstance().Translate(LocalizedStrings.Get(-108794183)), resources.Count));
+                Dispatcher.BeginInvoke(new SetLabelDelegate(SetLabelContentValue), statusLabel, string.Format(LanguageContext.GetInstance().Translate(StringResources.Get(-108794183)), resources.Count));
                 // Second toggle hides the spinner shown at the start; an exception skips it and
                 // the spinner stays visible.
                 Dispatcher.BeginInvoke(new SetSpinnerDelegate(ToggleSpinner), loadingPanel);
             }
             catch (Exception ex)
             {
-                AppHelper.LogError(LocalizedStrings.Get(-108794065), this, ex);
+                AppHelper.LogError(StringResources.Get(-108794065), this, ex);
             }
         }
 
@@ -677,7 +676,7 @@ namespace App.Printing
                         column--;
                     }
                     Dispatcher.BeginInvoke(new AddTileDelegate(AddTile), grid, CellKind.JobPicture, pending, count, count, row, column);
-                    Dispatcher.BeginInvoke(new SetLabelDelegate(SetLabelContentValue), statusLabel, string.Format(LanguageContext.GetInstance().Translate(LocalizedStrings.Get(-108794183)), resources.Count));
+                    Dispatcher.BeginInvoke(new SetLabelDelegate(SetLabelContentValue), statusLabel, string.Format(LanguageContext.GetInstance().Translate(StringResources.Get(-108794183)), resources.Count));
                     lock (imageList)
                     {
                         imageList.Remove(pending);
@@ -688,7 +687,7 @@ namespace App.Printing
             }
             catch (Exception ex)
             {
-                AppHelper.LogError(LocalizedStrings.Get(-108794065), this, ex);
+                AppHelper.LogError(StringResources.Get(-108794065), this, ex);
                 // Cleared here after an exception, so a failed worker does not block later
                 // AddPhoto calls.
                 anyThreadFilling = false;
@@ -752,7 +751,7 @@ namespace App.Printing
         {
             loadImageOrder(GetSelectedIDGUID());
             StartLayoutThread();
-            statusLabel.Content = string.Format(LanguageContext.GetInstance().Translate(LocalizedStrings.Get(-108794183)), AppHelper.Session.Resources2().Count);
+            statusLabel.Content = string.Format(LanguageContext.GetInstance().Translate(StringResources.Get(-108794183)), AppHelper.Session.Resources2().Count);
         }
 
         /// <summary>
@@ -771,7 +770,7 @@ namespace App.Printing
                     return key;
                 }
             }
-            AppHelper.LogInfo(LocalizedStrings.Get(-108797730), this);
+            AppHelper.LogInfo(StringResources.Get(-108797730), this);
             return null;
         }
 
@@ -805,7 +804,7 @@ namespace App.Printing
             if (AppHelper.Session.Resources2().Count > 0)
             {
                 Dialogs.ShowDialogForMode(GetWindow(this), AppHelper.Session.Mode());
-                AppHelper.LogInfo(LocalizedStrings.Get(-108797706), this);
+                AppHelper.LogInfo(StringResources.Get(-108797706), this);
                 return;
             }
             Dialogs.ShowNumberedDialog(26);

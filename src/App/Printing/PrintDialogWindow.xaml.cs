@@ -13,7 +13,6 @@ using PrinterInfo = PaperSizeInfo;
 using PrintJobSettings = PrintJob;
 using LanguageContext = LocalizationManager;
 using Dialogs = DialogService;
-using LocalizedStrings = StringResources;
 
 namespace App.Printing {
     /// <summary>
@@ -56,10 +55,10 @@ namespace App.Printing {
                     // attached before LoadPrinters so that selecting the first printer fills the
                     // papers.
                     this.PrinterComboBox.SelectionChanged += PrinterBox_SelectionChanged;
-                    SetCurrentLabel(LocalizedStrings.Get(-108791864));
+                    SetCurrentLabel(StringResources.Get(-108791864));
                     break;
                 case DialogMode.Edit:
-                    SetCurrentLabel(LocalizedStrings.Get(-108791835));
+                    SetCurrentLabel(StringResources.Get(-108791835));
                     this.PrinterComboBox.Visibility = Visibility.Hidden;
                     // In edit mode the fields are filled and the handlers attached before the
                     // printer list is loaded, so selecting the current printer while loading
@@ -497,7 +496,7 @@ namespace App.Printing {
                     Panel.NotifyStatus(GetJobSettings().GetId());
                     break;
             }
-            AppHelper.LogInfo(LocalizedStrings.Get(-108791965) + NameTextBox.Text, this);
+            AppHelper.LogInfo(StringResources.Get(-108791965) + NameTextBox.Text, this);
             Window.GetWindow(this).Close();
         }
 
@@ -510,7 +509,7 @@ namespace App.Printing {
             if (DefaultPrintSize()) {
                 Dialogs.ShowNumberedDialog(12);
             }
-            if (MessageBox.Show(LocalizedStrings.Get(-108792057) + GetJobSettings().GetName() + LocalizedStrings.Get(-108802824), LocalizedStrings.Get(-108792030), MessageBoxButton.YesNo)
+            if (MessageBox.Show(StringResources.Get(-108792057) + GetJobSettings().GetName() + StringResources.Get(-108802824), StringResources.Get(-108792030), MessageBoxButton.YesNo)
                 == MessageBoxResult.Yes) {
                 ServicesController.Controller.RemoveService(GetJobSettings());
                 Panel.Reload();

@@ -53,7 +53,7 @@ namespace App.Printing
         private bool IsDefaultService()
         {
             AppSettings settings = AppSettings.GetInstance();
-            return printJob.GetId().Equals(settings.GetValue(StringResources.la(-108799586))) || printJob.GetId().Equals(settings.GetValue(StringResources.la(-108799576)));
+            return printJob.GetId().Equals(settings.GetValue(StringResources.Get(-108799586))) || printJob.GetId().Equals(settings.GetValue(StringResources.Get(-108799576)));
         }
 
         /// <summary>
@@ -65,11 +65,11 @@ namespace App.Printing
             AppSettings settings = AppSettings.GetInstance();
             if (printJob.GetMode() != PrintMode.Lote)
             {
-                settings.SetValue(StringResources.la(-108799586), printJob.GetId());
+                settings.SetValue(StringResources.Get(-108799586), printJob.GetId());
             }
             if (printJob.GetMode() != PrintMode.Instantanea)
             {
-                settings.SetValue(StringResources.la(-108799576), printJob.GetId());
+                settings.SetValue(StringResources.Get(-108799576), printJob.GetId());
             }
             settings.SaveSettings();
             owner.NotifyServiceSelected(printJob.GetId());

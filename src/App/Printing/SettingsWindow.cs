@@ -29,11 +29,11 @@ namespace App.Printing
             // _Title is set before InitializeComponent, and the plain property raises no change
             // notification. The Title binding reads it once, so a later assignment does not update
             // the caption.
-            _Title = string.Concat(StringResources.la(-108793792), MainWindow.FullVersion, StringResources.la(-108792346));
+            _Title = string.Concat(StringResources.Get(-108793792), MainWindow.FullVersion, StringResources.Get(-108792346));
             InitializeComponent();
             DataContext = this;
             // This reads controls created by XAML, so it must run after InitializeComponent.
-            NoticeLabel.Visibility = StringResources.la(-108798290).Equals(settings.GetValue(StringResources.la(-108799605))) ? Visibility.Visible : Visibility.Hidden;
+            NoticeLabel.Visibility = StringResources.Get(-108798290).Equals(settings.GetValue(StringResources.Get(-108799605))) ? Visibility.Visible : Visibility.Hidden;
             // Only the page-side buttons go in this list. HighlightPageButton swaps images on
             // these alone, never on the Nav buttons.
             pageButtons.Add(PageButton_Printers);
@@ -43,18 +43,18 @@ namespace App.Printing
             pageButtons.Add(PageButton_Settings);
             // The order of these items is the index scheme used by the switch below. Index 0 is
             // the default entry used for any unmatched language.
-            LanguageBox.Items.Add(StringResources.la(-108792335));
-            LanguageBox.Items.Add(StringResources.la(-108792445));
-            LanguageBox.Items.Add(StringResources.la(-108792419));
-            LanguageBox.Items.Add(StringResources.la(-108792401));
-            LanguageBox.Items.Add(StringResources.la(-108792399));
-            LanguageBox.Items.Add(StringResources.la(-108792509));
-            LanguageBox.Items.Add(StringResources.la(-108792492));
-            LanguageBox.Items.Add(StringResources.la(-108792475));
-            LanguageBox.Items.Add(StringResources.la(-108792460));
+            LanguageBox.Items.Add(StringResources.Get(-108792335));
+            LanguageBox.Items.Add(StringResources.Get(-108792445));
+            LanguageBox.Items.Add(StringResources.Get(-108792419));
+            LanguageBox.Items.Add(StringResources.Get(-108792401));
+            LanguageBox.Items.Add(StringResources.Get(-108792399));
+            LanguageBox.Items.Add(StringResources.Get(-108792509));
+            LanguageBox.Items.Add(StringResources.Get(-108792492));
+            LanguageBox.Items.Add(StringResources.Get(-108792475));
+            LanguageBox.Items.Add(StringResources.Get(-108792460));
             // Any language not listed here falls to index 0. Setting SelectedIndex here raises
             // OnLanguageChanged while the window is still being built.
-            switch (AppHelper.ParseLanguage(settings.GetValue(StringResources.la(-108802496))))
+            switch (AppHelper.ParseLanguage(settings.GetValue(StringResources.Get(-108802496))))
             {
                 case global::Language.Catalan:
                     LanguageBox.SelectedIndex = 1;
@@ -84,7 +84,7 @@ namespace App.Printing
                     LanguageBox.SelectedIndex = 0;
                     break;
             }
-            AppHelper.LogInfo(StringResources.la(-108792569), this);
+            AppHelper.LogInfo(StringResources.Get(-108792569), this);
         }
         public string _Title
         {
@@ -225,21 +225,21 @@ namespace App.Printing
                         switch (str[1])
                         {
                             case 'E':
-                                if (str == StringResources.la(-108792399))
+                                if (str == StringResources.Get(-108792399))
                                 {
                                     language = global::Language.Deutsch;
                                     break;
                                 }
                                 break;
                             case 'N':
-                                if (str == StringResources.la(-108792401))
+                                if (str == StringResources.Get(-108792401))
                                 {
                                     language = global::Language.English;
                                     break;
                                 }
                                 break;
                             case 'U':
-                                if (str == StringResources.la(-108792419))
+                                if (str == StringResources.Get(-108792419))
                                 {
                                     language = global::Language.Euskara;
                                     break;
@@ -251,14 +251,14 @@ namespace App.Printing
                         switch (str[0])
                         {
                             case 'F':
-                                if (str == StringResources.la(-108792460))
+                                if (str == StringResources.Get(-108792460))
                                 {
                                     language = global::Language.Frances;
                                     break;
                                 }
                                 break;
                             case 'I':
-                                if (str == StringResources.la(-108792475))
+                                if (str == StringResources.Get(-108792475))
                                 {
                                     language = global::Language.Italiano;
                                     break;
@@ -270,21 +270,21 @@ namespace App.Printing
                     case 9:
                         break;
                     case 10:
-                        if (str == StringResources.la(-108792492))
+                        if (str == StringResources.Get(-108792492))
                         {
                             language = global::Language.Nederlands;
                             break;
                         }
                         break;
                     case 15:
-                        if (str == StringResources.la(-108792445))
+                        if (str == StringResources.Get(-108792445))
                         {
                             language = global::Language.Catalan;
                             break;
                         }
                         break;
                     default:
-                        if (length == 6 && str == StringResources.la(-108792509))
+                        if (length == 6 && str == StringResources.Get(-108792509))
                         {
                             language = global::Language.Polski;
                             break;
@@ -294,14 +294,14 @@ namespace App.Printing
             }
             // The setting is reloaded and saved only when the language actually changes. This
             // avoids rewriting settings on the selection set up by the constructor.
-            if (AppHelper.ParseLanguage(settings.GetValue(StringResources.la(-108802496))) != language)
+            if (AppHelper.ParseLanguage(settings.GetValue(StringResources.Get(-108802496))) != language)
             {
                 LocalizationManager.GetInstance().Initialize(this, language);
-                settings.SetValue(StringResources.la(-108802496), AppHelper.StringType(language));
+                settings.SetValue(StringResources.Get(-108802496), AppHelper.StringType(language));
                 settings.SaveSettings();
             }
             // Runs on every selection, including ones that leave the language unchanged.
-            AppHelper.LogInfo(StringResources.la(-108792534) + language.ToString(), this);
+            AppHelper.LogInfo(StringResources.Get(-108792534) + language.ToString(), this);
         }
     }
 }

@@ -56,13 +56,13 @@ namespace App.Printing
 
         private void MarginTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            Values()[StringResources.la(-108799720)] = MarginTextBox.Text;
+            Values()[StringResources.Get(-108799720)] = MarginTextBox.Text;
         }
 
 
         private void PaddingTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            Values()[StringResources.la(-108799691)] = PaddingTextBox.Text;
+            Values()[StringResources.Get(-108799691)] = PaddingTextBox.Text;
         }
 
         private void FolderTextBox_TextChanged(object sender, TextChangedEventArgs e)
@@ -71,7 +71,7 @@ namespace App.Printing
             // existed stays pending.
             if (System.IO.Directory.Exists(FolderTextBox.Text))
             {
-                Values()[StringResources.la(-108799742)] = FolderTextBox.Text;
+                Values()[StringResources.Get(-108799742)] = FolderTextBox.Text;
             }
         }
 
@@ -117,9 +117,9 @@ namespace App.Printing
         private void LoadSettings()
         {
             new IXRIVEX.Auxiliar.Controllers.LocalBBDDConnection();
-            FolderTextBox.Text = global::AppSettings.GetInstance().GetValue(StringResources.la(-108799742));
-            MarginTextBox.Text = global::AppSettings.GetInstance().GetValue(StringResources.la(-108799720));
-            PaddingTextBox.Text = global::AppSettings.GetInstance().GetValue(StringResources.la(-108799691));
+            FolderTextBox.Text = global::AppSettings.GetInstance().GetValue(StringResources.Get(-108799742));
+            MarginTextBox.Text = global::AppSettings.GetInstance().GetValue(StringResources.Get(-108799720));
+            PaddingTextBox.Text = global::AppSettings.GetInstance().GetValue(StringResources.Get(-108799691));
             // Empty stored values fall back to the default folder and to 15 for margin and
             // padding.
             if (FolderTextBox.Text == string.Empty)

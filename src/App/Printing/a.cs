@@ -97,21 +97,21 @@ namespace App.Printing
         {
             LocalizationManager localization = LocalizationManager.GetInstance();
             string key = WatermarkText;
-            if (key == StringResources.GetString(-108791426))
+            if (key == StringResources.Get(-108791426))
             {
-                return localization.Translate(StringResources.GetString(-108791500));
+                return localization.Translate(StringResources.Get(-108791500));
             }
-            if (key == StringResources.GetString(-108791552))
+            if (key == StringResources.Get(-108791552))
             {
-                return localization.Translate(StringResources.GetString(-108791103));
+                return localization.Translate(StringResources.Get(-108791103));
             }
-            if (key == StringResources.GetString(-108791534))
+            if (key == StringResources.Get(-108791534))
             {
-                return localization.Translate(StringResources.GetString(-108791078));
+                return localization.Translate(StringResources.Get(-108791078));
             }
-            if (key == StringResources.GetString(-108791515))
+            if (key == StringResources.Get(-108791515))
             {
-                return localization.Translate(StringResources.GetString(-108791051));
+                return localization.Translate(StringResources.Get(-108791051));
             }
             // A WatermarkText matching none of the four keys shows an empty hint, though the box
             // still counts as showing one.
@@ -137,7 +137,7 @@ namespace App.Printing
         public InfoWindow()
         {
             InitializeComponent();
-            switch (AppHelper.ParseLanguage(AppSettings.GetInstance().GetValue(StringResources.GetString(-108802496))))
+            switch (AppHelper.ParseLanguage(AppSettings.GetInstance().GetValue(StringResources.Get(-108802496))))
             {
                 case global::Language.English:
                     infoText = LocalizedResources.GetStringResource4();
@@ -159,13 +159,13 @@ namespace App.Printing
         {
             // Blank or whitespace-only lines are dropped, and each kept line is appended followed
             // by the separator, so the result always ends with one.
-            foreach (string line in infoText.Split(StringResources.GetString(-108804405).ToCharArray()))
+            foreach (string line in infoText.Split(StringResources.Get(-108804405).ToCharArray()))
             {
                 if (!line.Trim().Equals(string.Empty))
                 {
                     // Appends to whatever ContentTextBlock already holds, so calling FillContent
                     // twice duplicates the text.
-                    ContentTextBlock.Text = string.Concat(ContentTextBlock.Text, line.Replace(StringResources.GetString(-108799141), StringResources.GetString(-108804405)), StringResources.GetString(-108804405));
+                    ContentTextBlock.Text = string.Concat(ContentTextBlock.Text, line.Replace(StringResources.Get(-108799141), StringResources.Get(-108804405)), StringResources.Get(-108804405));
                 }
             }
         }
@@ -262,7 +262,7 @@ namespace App.Printing
                     break;
             }
             // Tracked for every run click, whether dispatch succeeded or failed and for any mode.
-            AppHelper.LogInfo(StringResources.GetString(-108796728), this);
+            AppHelper.LogInfo(StringResources.Get(-108796728), this);
         }
     }
 

@@ -15,10 +15,10 @@ namespace IXRIVEX.Properties {
             "epos\\IXRIVEX\\IXRIVEX\\Auxiliar\\LocalBBDDs\\local_DB.mdf;Integrated Security=True")]
         public string local_db_connection_string {
             get {
-                return ((string)(this[StringResources.la(-108793051)]));
+                return ((string)(this[StringResources.Get(-108793051)]));
             }
             set {
-                this[StringResources.la(-108793051)] = value;
+                this[StringResources.Get(-108793051)] = value;
             }
         }
 
@@ -29,7 +29,7 @@ namespace IXRIVEX.Properties {
             "ocalBBDDs\\local_DB.mdf;Integrated Security=True;Connect Timeout=30")]
         public string local_conection {
             get {
-                return ((string)(this[StringResources.la(-108792638)]));
+                return ((string)(this[StringResources.Get(-108792638)]));
             }
         }
 
@@ -40,7 +40,7 @@ namespace IXRIVEX.Properties {
             "f;Integrated Security=True;Connect Timeout=30")]
         public string connection {
             get {
-                return ((string)(this[StringResources.la(-108792612)]));
+                return ((string)(this[StringResources.Get(-108792612)]));
             }
         }
     }

@@ -87,7 +87,7 @@ namespace IXRIVEX.Auxiliar.Controllers
         static string GetDefaultFilePath()
         {
             string path = String.Empty;
-            path = AppSettings.GetInstance().GetValue(StringResources.GetString(-108799670));
+            path = AppSettings.GetInstance().GetValue(StringResources.Get(-108799670));
             // An empty setting falls back to the current user name. Either way the result becomes
             // C:/<value>/RECURSOS/VIRTUAL.
             path = path != String.Empty ? path : MainWindow.GetCurrentUserName();
@@ -135,7 +135,7 @@ namespace IXRIVEX.Auxiliar.Controllers
             valor = String.Empty;
             foreach (DataRow row in table.Rows)
             {
-                valor = GetDataRowValue(row, StringResources.GetString(-108798913));
+                valor = GetDataRowValue(row, StringResources.Get(-108798913));
             }
             CloseSqlConnection();
             return valor;
@@ -152,7 +152,7 @@ namespace IXRIVEX.Auxiliar.Controllers
 
         internal void InsertConfiguration(string clave, string valor)
         {
-            string cmd = StringResources.GetString(-108798525) + EscapeSqlValue(clave) + "','" + EscapeSqlValue(valor) + "');";
+            string cmd = StringResources.Get(-108798525) + EscapeSqlValue(clave) + "','" + EscapeSqlValue(valor) + "');";
             OpenSqlConnection();
             ExecuteSqlCommandNonReader(cmd);
             CloseSqlConnection();
@@ -160,7 +160,7 @@ namespace IXRIVEX.Auxiliar.Controllers
 
         internal void UpdateConfiguration(string clave, string valor)
         {
-            string cmd = StringResources.GetString(-108798568) + EscapeSqlValue(valor) + StringResources.GetString(-108798638) + EscapeSqlValue(clave) + "';";
+            string cmd = StringResources.Get(-108798568) + EscapeSqlValue(valor) + StringResources.Get(-108798638) + EscapeSqlValue(clave) + "';";
             OpenSqlConnection();
             ExecuteSqlCommandNonReader(cmd);
             CloseSqlConnection();
@@ -188,7 +188,7 @@ namespace IXRIVEX.Auxiliar.Controllers
         public void SetDemo(bool demo)
         {
             if (demo)
-                SaveConfigurationData("", StringResources.GetString(-108798290));
+                SaveConfigurationData("", StringResources.Get(-108798290));
             else
                 SaveConfigurationData("", "");
         }
@@ -203,8 +203,8 @@ namespace IXRIVEX.Auxiliar.Controllers
 
         public void SaveService(PrintJob service, PrintMode2 mode)
         {
-            string templateInsert = StringResources.GetString(-108798394);
-            string rectangleInsert = StringResources.GetString(-108798439);
+            string templateInsert = StringResources.Get(-108798394);
+            string rectangleInsert = StringResources.Get(-108798439);
             PaperSizeInfo printerPaper = service.GetDeviceKind().Equals(DeviceKind.Impresora) ? PaperCatalog.GetPrinter(service.GetTargetDestination()) : null;
             // Printer paper sizes come in hundredths of an inch and are converted to millimetres,
             // e.g. 600 becomes 152.4 mm. For other devices the selected size is used as it is.
@@ -218,7 +218,7 @@ namespace IXRIVEX.Auxiliar.Controllers
             switch (mode)
             {
                 case PrintMode2.New:
-                    ExecuteSqlCommandNonReader(StringResources.GetString(-108797965) + EscapeSqlValue(service.GetName()) + "','" + EscapeSqlValue(service.GetPrinterName())
+                    ExecuteSqlCommandNonReader(StringResources.Get(-108797965) + EscapeSqlValue(service.GetName()) + "','" + EscapeSqlValue(service.GetPrinterName())
                         + "','" + AppHelper.StringType(service.GetServiceType()) + "','" + EscapeSqlValue(service.GetTargetDestination()) + "','" + EscapeSqlValue(service.GetSizeSelected().SizeText()) + "','" + service.GetOrientation() + "');");
                     foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM IXRIVEX_SERVICE WHERE Nombre='" + EscapeSqlValue(service.GetName()) + "';").Rows)
                     {
@@ -231,11 +231,11 @@ namespace IXRIVEX.Auxiliar.Controllers
                     {
                         // Each template starts again from the paper's own orientation.
                         orientacion = tamanyoId > tamanyoIdMmb ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
-                        ExecuteSqlCommandNonReader(templateInsert + StringResources.GetString(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetServiceType()) + "','" +
+                        ExecuteSqlCommandNonReader(templateInsert + StringResources.Get(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetServiceType()) + "','" +
                             orientacion + "','" + 0 + "','" + 0 + "','" + tamanyoId + "','" + tamanyoIdMmb + "','" + papers + "');");
                         string newTemplatePapers = string.Empty;
                         string newRotatedTemplatePapers = string.Empty;
-                        foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.GetString(-108801829) + orientacion + StringResources.GetString(-108801797) + papers + "';").Rows)
+                        foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.Get(-108801829) + orientacion + StringResources.Get(-108801797) + papers + "';").Rows)
                         {
                             newTemplatePapers = GetDataRowValue(row, "Id");
                         }
@@ -243,9 +243,9 @@ namespace IXRIVEX.Auxiliar.Controllers
                         orientacion = orientacion.Equals(SettingKeys.PrimaryKey) ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
                         // The duplicate template stores the paper with width and height swapped,
                         // so each template exists in both orientations.
-                        ExecuteSqlCommandNonReader(templateInsert + StringResources.GetString(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetServiceType()) + "','" +
+                        ExecuteSqlCommandNonReader(templateInsert + StringResources.Get(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetServiceType()) + "','" +
                             orientacion + "','" + 0 + "','" + 0 + "','" + tamanyoIdMmb + "','" + tamanyoId + "','" + papers + "');");
-                        foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.GetString(-108801829) + orientacion + StringResources.GetString(-108801797) + papers + "';").Rows)
+                        foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.Get(-108801829) + orientacion + StringResources.Get(-108801797) + papers + "';").Rows)
                         {
                             newRotatedTemplatePapers = GetDataRowValue(row, "Id");
                         }
@@ -255,11 +255,11 @@ namespace IXRIVEX.Auxiliar.Controllers
                             // Rectangles are scaled once against the unrotated paper. The rotated
                             // copy below reuses the same values with the axes swapped.
                             double[] rectValues = MeasureConverter.ScaleBoundsRotated(tamanyoId > tamanyoIdMmb, rectangle, tamanyoId, tamanyoIdMmb, template.GetCellWidth(), template.GetCellHeight());
-                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.GetString(-108798189) + rectangle.Quantity() + "','" + newTemplatePapers + "','" +
+                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.Get(-108798189) + rectangle.Quantity() + "','" + newTemplatePapers + "','" +
                                     rectValues[0] + "','" + rectValues[1] + "','" + rectValues[2] + "','" + rectValues[3] + "');");
                             // The rotated copy swaps X with Y and Width with Height, e.g. (10, 20,
                             // 50, 70) becomes (20, 10, 70, 50).
-                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.GetString(-108798189) + rectangle.Quantity() + "','" + newRotatedTemplatePapers + "','" +
+                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.Get(-108798189) + rectangle.Quantity() + "','" + newRotatedTemplatePapers + "','" +
                                     rectValues[1] + "','" + rectValues[0] + "','" + rectValues[3] + "','" + rectValues[2] + "');");
                         }
                     }
@@ -267,19 +267,19 @@ namespace IXRIVEX.Auxiliar.Controllers
                     foreach (PhotoPage template in service.GetLoteTemplates().Values)
                     {
                         orientacion = tamanyoId > tamanyoIdMmb ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
-                        ExecuteSqlCommandNonReader(templateInsert + StringResources.GetString(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetServiceType()) + "','" +
+                        ExecuteSqlCommandNonReader(templateInsert + StringResources.Get(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetServiceType()) + "','" +
                             orientacion + "','" + 0 + "','" + 0 + "','" + tamanyoId + "','" + tamanyoIdMmb + "','" + papers + "');");
                         string newTemplatePapers = string.Empty;
                         string newRotatedTemplatePapers = string.Empty;
-                        foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.GetString(-108801829) + orientacion + StringResources.GetString(-108801797) + papers + "';").Rows)
+                        foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.Get(-108801829) + orientacion + StringResources.Get(-108801797) + papers + "';").Rows)
                         {
                             newTemplatePapers = GetDataRowValue(row, "Id");
                         }
                         //Invertir orientación
                         orientacion = orientacion.Equals(SettingKeys.PrimaryKey) ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
-                        ExecuteSqlCommandNonReader(templateInsert + StringResources.GetString(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetServiceType()) + "','" +
+                        ExecuteSqlCommandNonReader(templateInsert + StringResources.Get(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetServiceType()) + "','" +
                             orientacion + "','" + 0 + "','" + 0 + "','" + tamanyoIdMmb + "','" + tamanyoId + "','" + papers + "');");
-                        foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.GetString(-108801829) + orientacion + StringResources.GetString(-108801797) + papers + "';").Rows)
+                        foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.Get(-108801829) + orientacion + StringResources.Get(-108801797) + papers + "';").Rows)
                         {
                             newRotatedTemplatePapers = GetDataRowValue(row, "Id");
                         }
@@ -287,17 +287,17 @@ namespace IXRIVEX.Auxiliar.Controllers
                         foreach (ProductSpec rectangle in template.GetPhotos())
                         {
                             double[] rectValues = MeasureConverter.ScaleBoundsRotated(tamanyoId > tamanyoIdMmb, rectangle, tamanyoId, tamanyoIdMmb, template.GetCellWidth(), template.GetCellHeight());
-                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.GetString(-108798189) + rectangle.Quantity() + "','" + newTemplatePapers + "','" +
+                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.Get(-108798189) + rectangle.Quantity() + "','" + newTemplatePapers + "','" +
                                     rectValues[0] + "','" + rectValues[1] + "','" + rectValues[2] + "','" + rectValues[3] + "');");
-                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.GetString(-108798189) + rectangle.Quantity() + "','" + newRotatedTemplatePapers + "','" +
+                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.Get(-108798189) + rectangle.Quantity() + "','" + newRotatedTemplatePapers + "','" +
                                     rectValues[1] + "','" + rectValues[0] + "','" + rectValues[3] + "','" + rectValues[2] + "');");
                         }
                     }
                     break;
                 
                 case PrintMode2.Modify:
-                    ExecuteSqlCommandNonReader(StringResources.GetString(-108801893) + EscapeSqlValue(service.GetTargetDestination()) + StringResources.GetString(-108801970) + EscapeSqlValue(service.GetSizeSelected().SizeText()) + 
-                        StringResources.GetString(-108801957) + service.GetOrientation() + StringResources.GetString(-108801930) + EscapeSqlValue(service.GetName()) + "';");
+                    ExecuteSqlCommandNonReader(StringResources.Get(-108801893) + EscapeSqlValue(service.GetTargetDestination()) + StringResources.Get(-108801970) + EscapeSqlValue(service.GetSizeSelected().SizeText()) + 
+                        StringResources.Get(-108801957) + service.GetOrientation() + StringResources.Get(-108801930) + EscapeSqlValue(service.GetName()) + "';");
                     //Recuperar id del servicio
                     foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM IXRIVEX_SERVICE WHERE Nombre='" + EscapeSqlValue(service.GetName()) + "';").Rows)
                     {
@@ -313,11 +313,11 @@ namespace IXRIVEX.Auxiliar.Controllers
                         {
                             string newTemplatePapers = string.Empty;
                             string newRotatedTemplatePapers = string.Empty;
-                            foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.GetString(-108802038) + papers + StringResources.GetString(-108801829) + templateOrientation + "';").Rows)
+                            foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.Get(-108802038) + papers + StringResources.Get(-108801829) + templateOrientation + "';").Rows)
                             {
                                 newTemplatePapers = GetDataRowValue(row, "Id");
                             }
-                            foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.GetString(-108802038) + papers + StringResources.GetString(-108802005) + orientacion + "';").Rows)
+                            foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.Get(-108802038) + papers + StringResources.Get(-108802005) + orientacion + "';").Rows)
                             {
                                 newRotatedTemplatePapers = GetDataRowValue(row, "Id");
                             }
@@ -350,11 +350,11 @@ namespace IXRIVEX.Auxiliar.Controllers
                         {
                             string newTemplatePapers = string.Empty;
                             string newRotatedTemplatePapers = string.Empty;
-                            foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.GetString(-108802038) + papers + StringResources.GetString(-108801829) + templateOrientation + "';").Rows)
+                            foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.Get(-108802038) + papers + StringResources.Get(-108801829) + templateOrientation + "';").Rows)
                             {
                                 newTemplatePapers = GetDataRowValue(row, "Id");
                             }
-                            foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.GetString(-108802038) + papers + StringResources.GetString(-108802005) + orientacion + "';").Rows)
+                            foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.Get(-108802038) + papers + StringResources.Get(-108802005) + orientacion + "';").Rows)
                             {
                                 newRotatedTemplatePapers = GetDataRowValue(row, "Id");
                             }
@@ -407,7 +407,7 @@ namespace IXRIVEX.Auxiliar.Controllers
             // template name is not inserted.
             if (ExecuteSqlCommand("SELECT * FROM RECTANGLES WHERE Nombre_Template='" + EscapeSqlValue(nombre) + "';").Rows.Count < 1)
             {
-                ExecuteSqlCommandNonReader(StringResources.GetString(-108801306) + EscapeSqlValue(nombre) + "','" + EscapeSqlValue(id_template) + "','" + EscapeSqlValue(x) + "','" + EscapeSqlValue(y) + "','" + EscapeSqlValue(width) + "','" + EscapeSqlValue(height) + "');");
+                ExecuteSqlCommandNonReader(StringResources.Get(-108801306) + EscapeSqlValue(nombre) + "','" + EscapeSqlValue(id_template) + "','" + EscapeSqlValue(x) + "','" + EscapeSqlValue(y) + "','" + EscapeSqlValue(width) + "','" + EscapeSqlValue(height) + "');");
             }
             CloseSqlConnection();
         }
@@ -441,7 +441,7 @@ namespace IXRIVEX.Auxiliar.Controllers
             OpenSqlConnection();
             foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM IXRIVEX_SYSTEM_CONFIGURATION WHERE Clave='" + EscapeSqlValue(Clave) + "';").Rows)
             {
-                valor = GetDataRowValue(row, StringResources.GetString(-108798913));
+                valor = GetDataRowValue(row, StringResources.Get(-108798913));
             }
             CloseSqlConnection();
             return valor;

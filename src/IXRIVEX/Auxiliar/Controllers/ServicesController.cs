@@ -57,8 +57,8 @@ namespace IXRIVEX.Auxiliar.Controllers {
         /// </summary>
         public Hashtable GetDefaultServices() {
             Hashtable tit = new Hashtable {
-                {PrintMode.Instantanea, GetService(_utils.GetValue(StringResources.la(-108799586)))},
-                {PrintMode.Lote, GetService(_utils.GetValue(StringResources.la(-108799576)))},
+                {PrintMode.Instantanea, GetService(_utils.GetValue(StringResources.Get(-108799586)))},
+                {PrintMode.Lote, GetService(_utils.GetValue(StringResources.Get(-108799576)))},
             };
             return tit;
         }
@@ -71,7 +71,7 @@ namespace IXRIVEX.Auxiliar.Controllers {
                 hashtable = _conItem.LoadPagesCache();
                 return hashtable;
             } catch (Exception e) {
-                AppHelper.LogError(typeof(ServicesController), StringResources.la(-108802518), e);
+                AppHelper.LogError(typeof(ServicesController), StringResources.Get(-108802518), e);
             }
             return hashtable;            
         }
@@ -168,9 +168,9 @@ namespace IXRIVEX.Auxiliar.Controllers {
             // Secondary labels are checked first, so a name found in both lists gets the secondary
             // result.
             if (IsInArray(TextResources.SecondaryLabels, job.GetPrinterModel())) {
-                return StringResources.la(-108802086);
+                return StringResources.Get(-108802086);
             } else if (IsInArray(TextResources.PrimaryLabels, job.GetPrinterModel())) {
-                return StringResources.la(-108802066);
+                return StringResources.Get(-108802066);
             }
             return null;
         }
@@ -192,7 +192,7 @@ namespace IXRIVEX.Auxiliar.Controllers {
         public void OrderSizes() {            
             List<PaperSize2> imSizes = new List<PaperSize2>();
             List<PaperSize2> fillerSizes = new List<PaperSize2>();
-            PaperSize2 temp = new PaperSize2(StringResources.la(-108802062));
+            PaperSize2 temp = new PaperSize2(StringResources.Get(-108802062));
 
             try {
                 // Clear throws on the first run while the list is still null, and the catch

@@ -13,7 +13,7 @@ namespace IXRIVEX.Auxiliar.Items {
         private int _telefono;
         private string _licencia;
         private int _valid;
-        private string _ticketAPI = global::App.Printing.MainWindow.DefaultLabel + StringResources.la(-108804947);
+        private string _ticketAPI = global::App.Printing.MainWindow.DefaultLabel + StringResources.Get(-108804947);
 
         public Incidencia(string _nombre, string _mail, string _telefono,
             string _problema, string _equipo, string _version, string _licencia, int _valid) {
@@ -89,8 +89,8 @@ namespace IXRIVEX.Auxiliar.Items {
             try {
                 byte[] d2 = Encoding.UTF8.GetBytes(BuildRequestBody());
                 HttpWebRequest r = (HttpWebRequest)WebRequest.Create(_ticketAPI);
-                r.Method = StringResources.la(-108805044);
-                r.ContentType = StringResources.la(-108805037);
+                r.Method = StringResources.Get(-108805044);
+                r.ContentType = StringResources.Get(-108805037);
                 // The length is the UTF-8 byte count, which is larger than the character count
                 // when non-ASCII text is present.
                 r.ContentLength = d2.Length;
@@ -104,18 +104,18 @@ namespace IXRIVEX.Auxiliar.Items {
                 using (StreamReader reader = new StreamReader(httpRequestStream, Encoding.UTF8)) {
                     var resultado = reader.ReadToEnd();
                     // A reply containing this marker is shown to the user and counts as failure.
-                    if (resultado.Contains(StringResources.la(-108802882))) {
+                    if (resultado.Contains(StringResources.Get(-108802882))) {
                         DialogService.ShowMessageWindow(resultado);
                         return false;
                     }
-                    this.Number = StringResources.la(-108799141) + JsonConvert.DeserializeAnonymousType(resultado, new { number = string.Empty }).number;
-                    if (this.Number == StringResources.la(-108804997)) {
+                    this.Number = StringResources.Get(-108799141) + JsonConvert.DeserializeAnonymousType(resultado, new { number = string.Empty }).number;
+                    if (this.Number == StringResources.Get(-108804997)) {
                         return false;
                     }
                     return true;
                 }
             } catch (Exception ex) {
-                AppHelper.LogError(typeof(Incidencia), StringResources.la(-108805119), ex);
+                AppHelper.LogError(typeof(Incidencia), StringResources.Get(-108805119), ex);
                 return false;
             }
         }
@@ -124,7 +124,7 @@ namespace IXRIVEX.Auxiliar.Items {
         private string BuildRequestBody() {
             // Values are URL-encoded and joined in this fixed order. The phone is sent as 0
             // when the constructor could not parse it.
-            string req = StringResources.la(-108805065) + WebUtility.UrlEncode(this.Nombre) + StringResources.la(-108805063) + WebUtility.UrlEncode(this.Correo) + StringResources.la(-108804664) + WebUtility.UrlEncode(this.Problema) + StringResources.la(-108804647) + WebUtility.UrlEncode(this.Equipo) + StringResources.la(-108804632) + WebUtility.UrlEncode(this.Version) + StringResources.la(-108804616) + this.Telefono.ToString() + StringResources.la(-108804727) + WebUtility.UrlEncode(this.Licencia) + StringResources.la(-108804698) + this.Valid.ToString();
+            string req = StringResources.Get(-108805065) + WebUtility.UrlEncode(this.Nombre) + StringResources.Get(-108805063) + WebUtility.UrlEncode(this.Correo) + StringResources.Get(-108804664) + WebUtility.UrlEncode(this.Problema) + StringResources.Get(-108804647) + WebUtility.UrlEncode(this.Equipo) + StringResources.Get(-108804632) + WebUtility.UrlEncode(this.Version) + StringResources.Get(-108804616) + this.Telefono.ToString() + StringResources.Get(-108804727) + WebUtility.UrlEncode(this.Licencia) + StringResources.Get(-108804698) + this.Valid.ToString();
             return req;
         }
     }

@@ -31,7 +31,7 @@ namespace IXRIVEX.Auxiliar.Utils {
         public const string DAYS_JOBS_SAVE = "DJS";
         public const string DAYS_LOGS_SAVE = "DLS";
 
-        public static string BU_FILE = StringResources.la(-108790141);
+        public static string BU_FILE = StringResources.Get(-108790141);
         public static string BU_FILE_PATH = AppHelper.AppFolder.Replace(AppHelper.AppFolderName, string.Empty) + BU_FILE;
 
         public static bool ExistsBU() {            
@@ -61,7 +61,7 @@ namespace IXRIVEX.Auxiliar.Utils {
                 try {
                     File.Delete(BU_FILE_PATH);
                 } catch (Exception ex) {
-                    AppHelper.LogError(typeof(LocalBBDDUtils), StringResources.la(-108790114), ex);
+                    AppHelper.LogError(typeof(LocalBBDDUtils), StringResources.Get(-108790114), ex);
                     System.Threading.Thread.Sleep(100);
                 }
             }            
@@ -83,27 +83,27 @@ namespace IXRIVEX.Auxiliar.Utils {
 
                 // GetBytes does not emit a byte order mark, so the file starts directly with text.
                 byte[] info = new UTF8Encoding(true).GetBytes(
-                    StringResources.la(-108790088) + _localbbdd.SelectConfigurationData(SYSTEM_DATE)
-                    + StringResources.la(-108790194) + _localbbdd.SelectConfigurationData(LICENSE_NUMBER)
-                    + StringResources.la(-108790190) + _localbbdd.SelectConfigurationData(CHECK_NUMBER)
-                    + StringResources.la(-108790170) + _localbbdd.SelectConfigurationData(WINDOWS_USER)
-                    + StringResources.la(-108790163) + _localbbdd.SelectConfigurationData(INSTANTANEA_SERVICE)
-                    + StringResources.la(-108790159) + _localbbdd.SelectConfigurationData(LOTE_SERVICE)
-                    + StringResources.la(-108790267) + _localbbdd.SelectConfigurationData(MODE)
-                    + StringResources.la(-108790264) + _localbbdd.SelectConfigurationData(JOBS)
-                    + StringResources.la(-108790244) + _localbbdd.SelectConfigurationData(VERSION)
-                    + StringResources.la(-108790240) + _localbbdd.SelectConfigurationData(GRUPO_ACTUALIZACION)
-                    + StringResources.la(-108790220) + _localbbdd.SelectConfigurationData(EXISTS_NEW_VERSION)
-                    + StringResources.la(-108790215) + _localbbdd.SelectConfigurationData(NEW_IXRIVEX_VERSION)
-                    + StringResources.la(-108789811) + _localbbdd.SelectConfigurationData(DEFAULT_FOLDER_PATH)
-                    + StringResources.la(-108789794) + _localbbdd.SelectConfigurationData(DAYS_JOBS_SAVE)
-                    + StringResources.la(-108789789) + _localbbdd.SelectConfigurationData(DAYS_LOGS_SAVE)
-                    + StringResources.la(-108804405));
+                    StringResources.Get(-108790088) + _localbbdd.SelectConfigurationData(SYSTEM_DATE)
+                    + StringResources.Get(-108790194) + _localbbdd.SelectConfigurationData(LICENSE_NUMBER)
+                    + StringResources.Get(-108790190) + _localbbdd.SelectConfigurationData(CHECK_NUMBER)
+                    + StringResources.Get(-108790170) + _localbbdd.SelectConfigurationData(WINDOWS_USER)
+                    + StringResources.Get(-108790163) + _localbbdd.SelectConfigurationData(INSTANTANEA_SERVICE)
+                    + StringResources.Get(-108790159) + _localbbdd.SelectConfigurationData(LOTE_SERVICE)
+                    + StringResources.Get(-108790267) + _localbbdd.SelectConfigurationData(MODE)
+                    + StringResources.Get(-108790264) + _localbbdd.SelectConfigurationData(JOBS)
+                    + StringResources.Get(-108790244) + _localbbdd.SelectConfigurationData(VERSION)
+                    + StringResources.Get(-108790240) + _localbbdd.SelectConfigurationData(GRUPO_ACTUALIZACION)
+                    + StringResources.Get(-108790220) + _localbbdd.SelectConfigurationData(EXISTS_NEW_VERSION)
+                    + StringResources.Get(-108790215) + _localbbdd.SelectConfigurationData(NEW_IXRIVEX_VERSION)
+                    + StringResources.Get(-108789811) + _localbbdd.SelectConfigurationData(DEFAULT_FOLDER_PATH)
+                    + StringResources.Get(-108789794) + _localbbdd.SelectConfigurationData(DAYS_JOBS_SAVE)
+                    + StringResources.Get(-108789789) + _localbbdd.SelectConfigurationData(DAYS_LOGS_SAVE)
+                    + StringResources.Get(-108804405));
                 // The finally block disposes the stream on both paths. A failed backup is deleted
                 // and its error passed on, so the caller does not go on without one.
                 fs.Write(info, 0, info.Length);
             } catch (Exception ex) {
-                AppHelper.LogError(typeof(LocalBBDDUtils), StringResources.la(-108789772), ex);
+                AppHelper.LogError(typeof(LocalBBDDUtils), StringResources.Get(-108789772), ex);
                 fs.Dispose();
                 File.Delete(BU_FILE_PATH);
                 throw;
@@ -128,21 +128,21 @@ namespace IXRIVEX.Auxiliar.Utils {
             LocalBBDDConnection _localbbdd = new LocalBBDDConnection();
             // Every key must be present. A missing one makes ToString throw, leaving the earlier
             // values saved and the file in place.
-            _localbbdd.SaveConfigurationData(SYSTEM_DATE, entries[StringResources.la(-108789863)].ToString());
-            _localbbdd.SaveConfigurationData(LICENSE_NUMBER, entries[StringResources.la(-108789842)].ToString());
-            _localbbdd.SaveConfigurationData(CHECK_NUMBER, entries[StringResources.la(-108789833)].ToString());
-            _localbbdd.SaveConfigurationData(WINDOWS_USER, entries[StringResources.la(-108790965)].ToString());
-            _localbbdd.SaveConfigurationData(INSTANTANEA_SERVICE, entries[StringResources.la(-108789828)].ToString());
-            _localbbdd.SaveConfigurationData(LOTE_SERVICE, entries[StringResources.la(-108789947)].ToString());
-            _localbbdd.SaveConfigurationData(MODE, entries[StringResources.la(-108790861)].ToString());
-            _localbbdd.SaveConfigurationData(JOBS, entries[StringResources.la(-108789942)].ToString());
-            _localbbdd.SaveConfigurationData(VERSION, entries[StringResources.la(-108789933)].ToString());
-            _localbbdd.SaveConfigurationData(GRUPO_ACTUALIZACION, entries[StringResources.la(-108789928)].ToString());
-            _localbbdd.SaveConfigurationData(EXISTS_NEW_VERSION, entries[StringResources.la(-108789919)].ToString());
-            _localbbdd.SaveConfigurationData(NEW_IXRIVEX_VERSION, entries[StringResources.la(-108789897)].ToString());
-            _localbbdd.SaveConfigurationData(DEFAULT_FOLDER_PATH, entries[StringResources.la(-108789892)].ToString());
-            _localbbdd.SaveConfigurationData(DAYS_JOBS_SAVE, entries[StringResources.la(-108790014)].ToString());
-            _localbbdd.SaveConfigurationData(DAYS_LOGS_SAVE, entries[StringResources.la(-108790008)].ToString());
+            _localbbdd.SaveConfigurationData(SYSTEM_DATE, entries[StringResources.Get(-108789863)].ToString());
+            _localbbdd.SaveConfigurationData(LICENSE_NUMBER, entries[StringResources.Get(-108789842)].ToString());
+            _localbbdd.SaveConfigurationData(CHECK_NUMBER, entries[StringResources.Get(-108789833)].ToString());
+            _localbbdd.SaveConfigurationData(WINDOWS_USER, entries[StringResources.Get(-108790965)].ToString());
+            _localbbdd.SaveConfigurationData(INSTANTANEA_SERVICE, entries[StringResources.Get(-108789828)].ToString());
+            _localbbdd.SaveConfigurationData(LOTE_SERVICE, entries[StringResources.Get(-108789947)].ToString());
+            _localbbdd.SaveConfigurationData(MODE, entries[StringResources.Get(-108790861)].ToString());
+            _localbbdd.SaveConfigurationData(JOBS, entries[StringResources.Get(-108789942)].ToString());
+            _localbbdd.SaveConfigurationData(VERSION, entries[StringResources.Get(-108789933)].ToString());
+            _localbbdd.SaveConfigurationData(GRUPO_ACTUALIZACION, entries[StringResources.Get(-108789928)].ToString());
+            _localbbdd.SaveConfigurationData(EXISTS_NEW_VERSION, entries[StringResources.Get(-108789919)].ToString());
+            _localbbdd.SaveConfigurationData(NEW_IXRIVEX_VERSION, entries[StringResources.Get(-108789897)].ToString());
+            _localbbdd.SaveConfigurationData(DEFAULT_FOLDER_PATH, entries[StringResources.Get(-108789892)].ToString());
+            _localbbdd.SaveConfigurationData(DAYS_JOBS_SAVE, entries[StringResources.Get(-108790014)].ToString());
+            _localbbdd.SaveConfigurationData(DAYS_LOGS_SAVE, entries[StringResources.Get(-108790008)].ToString());
 
             // Deleted only after every value is saved, so an interrupted restore can run again.
             DeleteBackupFile();
