@@ -16,10 +16,10 @@ namespace App.Printing
             InitializeComponent();
             AppHelper.LogInfo("After InitializeComponent Done...", this);
         }
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void ConfirmButton_Click(object sender, RoutedEventArgs e)
         {
             Console.WriteLine("CLOSE DIALOG.....");
-            ((MainWindow)Owner).OpenDetailWindow().NavigateToPage(PageKind.Register, null);
+            ((MainWindow)Owner).OpenSettingsWindow().NavigateToPage(PageKind.Register, null);
             this.Close();
         }
 

@@ -13,9 +13,9 @@ namespace App.Printing
         /// Message is set before InitializeComponent so the binding reads it once DataContext is
         /// assigned.
         /// </summary>
-        public MessageWindow(string messageAlert)
+        public MessageWindow(string message)
         {
-            this.Message = messageAlert;
+            this.Message = message;
             InitializeComponent();
             this.DataContext = this;
         }

@@ -17,7 +17,7 @@ namespace App.Printing
 		private void OnConfirmClick(object sender, RoutedEventArgs e)
 		{
 			AppHelper.LogInfo(StringResources.Get(-108794487), this);
-			((MainWindow)base.Owner).OpenDetailWindow().NavigateToPage(PageKind.LiveTest, null);
+			((MainWindow)base.Owner).OpenSettingsWindow().NavigateToPage(PageKind.LiveTest, null);
 		}
 	}
 }

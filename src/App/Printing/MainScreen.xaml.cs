@@ -216,13 +216,13 @@ namespace App.Printing
             loadError = value;
         }
 
-        private void ShowVersionNotes()
+        private void ShowUpdateWindow()
         {
             DialogService.ShowTextWindow(FullVersion, this);
         }
 
         /// <summary>
-        /// The flag is computed from whether the stored mode is not offline. Version notes are
+        /// The flag is computed from whether the stored mode is not offline. The update window is
         /// shown only on first busy start; otherwise busy is cleared, re-enabling the buttons.
         /// </summary>
         private void MainWindow_Loaded(object sender, RoutedEventArgs e)
@@ -235,7 +235,7 @@ namespace App.Printing
             }
             if (IsBusy() && settings.GetValue(StringResources.Get(-108799977)) == string.Empty && serviceClient.IsEnabled(FullVersion))
             {
-                ShowVersionNotes();
+                ShowUpdateWindow();
             }
             else
             {
@@ -310,7 +310,7 @@ namespace App.Printing
             { }
         }
 
-        private void btn_step1_Click(object sender, RoutedEventArgs e)
+        private void Instantanea_Click(object sender, RoutedEventArgs e)
         {
             if (IsBusy())
             {
@@ -331,7 +331,7 @@ namespace App.Printing
             }
         }
 
-        private void btn_step2_Click(object sender, RoutedEventArgs e)
+        private void Lote_Click(object sender, RoutedEventArgs e)
         {
             if (IsBusy())
             {
@@ -351,18 +351,18 @@ namespace App.Printing
             }
         }
 
-        private void Register_Click(object sender, RoutedEventArgs e)
+        private void Settings_Click(object sender, RoutedEventArgs e)
         {
             if (IsBusy())
             {
                 DialogService.ShowNumberedDialog(27);    // Modo Offline.
                 return;
             }
-            OpenDetailWindow();
+            OpenSettingsWindow();
 
         }
 
-        private void SettingsButton_Click(object sender, RoutedEventArgs e)
+        private void Ads_Click(object sender, RoutedEventArgs e)
         {
             if (IsBusy())
             {
@@ -375,7 +375,7 @@ namespace App.Printing
         /// <summary>
         /// Hides the main window; the caller may then navigate the returned window.
         /// </summary>
-        public SettingsWindow OpenDetailWindow()
+        public SettingsWindow OpenSettingsWindow()
         {
             SettingsWindow settingsWindow = new SettingsWindow(this);
             settingsWindow.Show();
@@ -390,7 +390,7 @@ namespace App.Printing
                 DialogService.ShowNumberedDialog(27);    // Modo Offline.
                 return;
             }
-            OpenDetailWindow().NavigateToPage(PageKind.About, null);
+            OpenSettingsWindow().NavigateToPage(PageKind.About, null);
 
         }
 
@@ -402,7 +402,7 @@ namespace App.Printing
         {
             if (screen_Preloader != null)
             {
-                screen_Preloader._Progressmax(value);
+                screen_Preloader.SetProgress(value);
             }
         }
     }

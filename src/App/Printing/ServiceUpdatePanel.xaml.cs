@@ -109,10 +109,10 @@ namespace App.Printing
 				base.Dispatcher.Invoke(ShowLoadingOverlay);
 				downloadControl.OpenDownloadedFile();
 			}
-			catch (Exception e2)
+			catch (Exception ex)
 			{
 				DialogService.ShowNumberedDialog(24);
-				AppHelper.LogError(typeof(ServiceUpdatePanel), StringResources.Get(-108794957), e2);
+				AppHelper.LogError(typeof(ServiceUpdatePanel), StringResources.Get(-108794957), ex);
 			}
 		}
 

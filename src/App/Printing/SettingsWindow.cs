@@ -215,31 +215,31 @@ namespace App.Printing
             global::Language language = global::Language.Espanyol;
             // SelectedValue is null when nothing is selected, and ToString then throws before the
             // null check below runs.
-            string str = LanguageBox.SelectedValue.ToString();
-            if (str != null)
+            string languageName = LanguageBox.SelectedValue.ToString();
+            if (languageName != null)
             {
-                int length = str.Length;
+                int length = languageName.Length;
                 switch (length)
                 {
                     case 7:
-                        switch (str[1])
+                        switch (languageName[1])
                         {
                             case 'E':
-                                if (str == StringResources.Get(-108792399))
+                                if (languageName == StringResources.Get(-108792399))
                                 {
                                     language = global::Language.Deutsch;
                                     break;
                                 }
                                 break;
                             case 'N':
-                                if (str == StringResources.Get(-108792401))
+                                if (languageName == StringResources.Get(-108792401))
                                 {
                                     language = global::Language.English;
                                     break;
                                 }
                                 break;
                             case 'U':
-                                if (str == StringResources.Get(-108792419))
+                                if (languageName == StringResources.Get(-108792419))
                                 {
                                     language = global::Language.Euskara;
                                     break;
@@ -248,17 +248,17 @@ namespace App.Printing
                         }
                         break;
                     case 8:
-                        switch (str[0])
+                        switch (languageName[0])
                         {
                             case 'F':
-                                if (str == StringResources.Get(-108792460))
+                                if (languageName == StringResources.Get(-108792460))
                                 {
                                     language = global::Language.Frances;
                                     break;
                                 }
                                 break;
                             case 'I':
-                                if (str == StringResources.Get(-108792475))
+                                if (languageName == StringResources.Get(-108792475))
                                 {
                                     language = global::Language.Italiano;
                                     break;
@@ -270,21 +270,21 @@ namespace App.Printing
                     case 9:
                         break;
                     case 10:
-                        if (str == StringResources.Get(-108792492))
+                        if (languageName == StringResources.Get(-108792492))
                         {
                             language = global::Language.Nederlands;
                             break;
                         }
                         break;
                     case 15:
-                        if (str == StringResources.Get(-108792445))
+                        if (languageName == StringResources.Get(-108792445))
                         {
                             language = global::Language.Catalan;
                             break;
                         }
                         break;
                     default:
-                        if (length == 6 && str == StringResources.Get(-108792509))
+                        if (length == 6 && languageName == StringResources.Get(-108792509))
                         {
                             language = global::Language.Polski;
                             break;

@@ -18,7 +18,7 @@ namespace App.Printing
         /// <summary>
         /// Shows start-up progress, from 0 to 100.
         /// </summary>
-        public void _Progressmax(double value)
+        public void SetProgress(double value)
         {
             Dispatcher.Invoke(new Action(() => progressBar.Value = value));
         }

@@ -19,11 +19,11 @@ namespace App.Printing
         /// before LoadSettings runs, because that sets the text boxes and fires the TextChanged
         /// handlers that write here.
         /// </summary>
-        Hashtable ht;
+        Hashtable pendingValues;
         public SettingsPanel()
         {
             InitializeComponent();
-            Values(new Hashtable());
+            PendingValues(new Hashtable());
             LoadSettings();
         }
 
@@ -33,20 +33,20 @@ namespace App.Printing
         /// </summary>
         private static readonly Regex _regex = new Regex("[^0-9.-]+"); //regex that matches disallowed text
 
-        private void button1_Click(object sender, RoutedEventArgs e)
+        private void BrowseFolderButton_Click(object sender, RoutedEventArgs e)
         {
             // Show folder browser dialog box
-            System.Windows.Forms.FolderBrowserDialog ofd = new System.Windows.Forms.FolderBrowserDialog();
+            System.Windows.Forms.FolderBrowserDialog folderDialog = new System.Windows.Forms.FolderBrowserDialog();
             // ShowDialog().ToString() is never empty, so only a non-empty SelectedPath decides
             // whether the text box is updated.
-            if (ofd.ShowDialog().ToString() != string.Empty && ofd.SelectedPath != string.Empty)
+            if (folderDialog.ShowDialog().ToString() != string.Empty && folderDialog.SelectedPath != string.Empty)
             {
-                FolderTextBox.Text = ofd.SelectedPath;
+                FolderTextBox.Text = folderDialog.SelectedPath;
             }
             AppHelper.LogInfo("Done...", this);
         }
 
-        private void PreviewTextInput(object sender, System.Windows.Input.TextCompositionEventArgs e)
+        private void NumericTextBox_PreviewTextInput(object sender, System.Windows.Input.TextCompositionEventArgs e)
         {
             string text = e.Text;
             // Marks the input handled, which discards it, when it holds a disallowed character.
@@ -56,13 +56,13 @@ namespace App.Printing
 
         private void MarginTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            Values()[StringResources.Get(-108799720)] = MarginTextBox.Text;
+            PendingValues()[StringResources.Get(-108799720)] = MarginTextBox.Text;
         }
 
 
         private void PaddingTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            Values()[StringResources.Get(-108799691)] = PaddingTextBox.Text;
+            PendingValues()[StringResources.Get(-108799691)] = PaddingTextBox.Text;
         }
 
         private void FolderTextBox_TextChanged(object sender, TextChangedEventArgs e)
@@ -71,7 +71,7 @@ namespace App.Printing
             // existed stays pending.
             if (System.IO.Directory.Exists(FolderTextBox.Text))
             {
-                Values()[StringResources.Get(-108799742)] = FolderTextBox.Text;
+                PendingValues()[StringResources.Get(-108799742)] = FolderTextBox.Text;
             }
         }
 
@@ -79,9 +79,9 @@ namespace App.Printing
         {
             new IXRIVEX.Auxiliar.Controllers.LocalBBDDConnection();
             // Only keys touched since the panel opened are written, then saved once at the end.
-            foreach (string key in Values().Keys)
+            foreach (string key in PendingValues().Keys)
             {
-                global::AppSettings.GetInstance().SetValue(key, Values()[key].ToString());
+                global::AppSettings.GetInstance().SetValue(key, PendingValues()[key].ToString());
             }
             global::AppSettings.GetInstance().SaveSettings();
             DialogService.ShowNumberedDialog(19);
@@ -104,14 +104,14 @@ namespace App.Printing
             PaddingTextBox.Text = 15.ToString();
         }
 
-        public System.Collections.Hashtable Values()
+        public System.Collections.Hashtable PendingValues()
         {
-            return ht;
+            return pendingValues;
         }
 
-        public void Values(System.Collections.Hashtable value)
+        public void PendingValues(System.Collections.Hashtable value)
         {
-            ht = value;
+            pendingValues = value;
         }
 
         private void LoadSettings()
