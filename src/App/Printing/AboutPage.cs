@@ -28,17 +28,8 @@ namespace App.Printing
 
         private string BuildImageHtml(string path)
         {
-            string ext = path.Split(new char[]
-            {
-                '.'
-            }).Last<string>();
-            string[] array = new string[5];
-            array[0] = StringResources.Get(-108815987);
-            array[1] = path;
-            array[2] = StringResources.Get(-108816115);
-            array[3] = ext;
-            array[4] = StringResources.Get(-108816092);
-            return string.Concat(array);
+            string ext = path.Split('.').Last();
+            return string.Concat(StringResources.Get(-108815987), path, StringResources.Get(-108816115), ext, StringResources.Get(-108816092));
         }
 
         [DebuggerNonUserCode]

@@ -153,10 +153,9 @@ namespace App.Printing {
 			this.submitButton.IsEnabled = ((summaryFilled && emailValid) && descriptionFilled);
 		}
 		private void OnContactPreviewTextInput(object sender, TextCompositionEventArgs e) {
-			string input = e.Text;
 			// Marking the input handled rejects it, so typed text that matches the filter is never
 			// inserted.
-			e.Handled = ContactInputFilter.IsMatch(input);
+			e.Handled = ContactInputFilter.IsMatch(e.Text);
 		}
 		private bool IsFilled(string text) {
 			// A field counts as filled only when it is not empty, not the placeholder text, and
@@ -170,7 +169,7 @@ namespace App.Printing {
 			try {
 				// The matched host part is converted to its ASCII form before validation; a
 				// timeout or conversion error is logged and the address is treated as invalid.
-				email = System.Text.RegularExpressions.Regex.Replace(email, StringResources.Get(-108795538), new MatchEvaluator(IncidentReportPanel.EncodeHostName), RegexOptions.None, TimeSpan.FromMilliseconds(200));
+				email = System.Text.RegularExpressions.Regex.Replace(email, StringResources.Get(-108795538), IncidentReportPanel.EncodeHostName, RegexOptions.None, TimeSpan.FromMilliseconds(200));
 			} catch (Exception ex) {
 				AppHelper.LogError(typeof(IncidentReportPanel), StringResources.Get(-108795284), ex);
 				return false;

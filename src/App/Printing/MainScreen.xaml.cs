@@ -286,7 +286,7 @@ namespace App.Printing
         /// </summary>
         public void StartUiThread()
         {
-            Thread thread = new Thread(new ThreadStart(ShowSplashWindow));
+            Thread thread = new Thread(ShowSplashWindow);
             thread.SetApartmentState(ApartmentState.STA);
             thread.IsBackground = true;
             thread.Start();

@@ -75,8 +75,7 @@ namespace App.Printing
 			try
 			{
 				retryButton.IsEnabled = false;
-				bool isEnabled = Convert.ToBoolean(settings.GetValue(StringResources.Get(-108799960)));
-				startButton.IsEnabled = isEnabled;
+				startButton.IsEnabled = Convert.ToBoolean(settings.GetValue(StringResources.Get(-108799960)));
 			}
 			catch (Exception e)
 			{

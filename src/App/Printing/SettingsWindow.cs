@@ -25,7 +25,7 @@ namespace App.Printing
             settings = AppSettings.GetInstance();
             pageButtons = new List<System.Windows.Controls.Button>();
             SetMainWindow(mainWindow);
-            Loaded += new RoutedEventHandler(OnLoaded);
+            Loaded += OnLoaded;
             // _Title is set before InitializeComponent, and the plain property raises no change
             // notification. The Title binding reads it once, so a later assignment does not update
             // the caption.

@@ -48,10 +48,9 @@ namespace App.Printing
 
         private void NumericTextBox_PreviewTextInput(object sender, System.Windows.Input.TextCompositionEventArgs e)
         {
-            string text = e.Text;
             // Marks the input handled, which discards it, when it holds a disallowed character.
             // Pasted text does not go through this event.
-            e.Handled = _regex.IsMatch(text);
+            e.Handled = _regex.IsMatch(e.Text);
         }
 
         private void MarginTextBox_TextChanged(object sender, TextChangedEventArgs e)

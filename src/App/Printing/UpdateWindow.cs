@@ -49,7 +49,7 @@ namespace App.Printing {
 			try {
 				// The help panel is shown before the file is opened, so it stays visible even if
 				// opening throws.
-				this.Dispatcher.Invoke(new System.Action(this.ShowHelpPanel));
+				this.Dispatcher.Invoke(this.ShowHelpPanel);
 				AppHelper.LogInfo(StringResources.Get(-108794611), this);
 				// Needs OnStartClick to have run first; otherwise downloader is null, the call
 				// throws, and the catch shows the error dialog.
