@@ -18,8 +18,8 @@ public sealed class ImageCropper
         Graphics rg = Graphics.FromImage(bitmap);
         a.Load();
         rg.FillRectangle(Brushes.White, new Rectangle(0, 0, bitmap.Width, bitmap.Height));
-        rg.DrawImage(a.axg(), a.axo(),
-                new Rectangle(0, 0, a.axg().Width, a.axg().Height), GraphicsUnit.Pixel);
+        rg.DrawImage(a.GetLoadedImage(), a.GetCropRectangle(),
+                new Rectangle(0, 0, a.GetLoadedImage().Width, a.GetLoadedImage().Height), GraphicsUnit.Pixel);
         rg.Dispose();
         a.Unload();
         // The rendered bitmap is saved under a path made by joining the session's ProcessedFolder()
@@ -42,7 +42,7 @@ public sealed class ImageCropper
         {
             b.Load();
 
-            int height = b.axg().Height, width = b.axg().Width;
+            int height = b.GetLoadedImage().Height, width = b.GetLoadedImage().Width;
 
             b.Unload();
             double ratio = 1;
@@ -115,8 +115,8 @@ public sealed class ImageCropper
     public static double[] ComputeCropRegion(PaperSize2 a, LayoutItem b)
     {
         b.Load();
-        double imageHeight = b.axg().Height;
-        double imageWidth = b.axg().Width;
+        double imageHeight = b.GetLoadedImage().Height;
+        double imageWidth = b.GetLoadedImage().Width;
 
         b.Unload();
 
@@ -196,8 +196,8 @@ public sealed class ImageCropper
     public static double[] ComputeFitRegion(PaperSize2 a, LayoutItem b)
     {
         b.Load();
-        double imageHeight = b.axg().Height;
-        double imageWidth = b.axg().Width;
+        double imageHeight = b.GetLoadedImage().Height;
+        double imageWidth = b.GetLoadedImage().Width;
 
         b.Unload();
 

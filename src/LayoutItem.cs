@@ -3,7 +3,7 @@ using System.IO;
 
 /// <summary>
 /// One photo of a session: its file, copies, service, crop and fill mode. Load reads the image
-/// afresh each time (callers dispose what axg gives them); Unload frees it.
+/// afresh each time (callers dispose what GetLoadedImage gives them); Unload frees it.
 /// </summary>
 public sealed class LayoutItem
 {
@@ -18,7 +18,7 @@ public sealed class LayoutItem
     private object tileImage;
 
     /// <summary>Set while the image is loaded.</summary>
-    public bool gq;
+    public bool isLoaded;
 
     public LayoutItem(string name, string path, int copies, PrintJob printJob)
     {
@@ -94,7 +94,7 @@ public sealed class LayoutItem
     }
 
     /// <summary>The mode of the item's service.</summary>
-    public PrintMode axj()
+    public PrintMode GetMode()
     {
         return printJob.GetMode();
     }
@@ -109,7 +109,7 @@ public sealed class LayoutItem
         {
             image = new Bitmap(read);
         }
-        gq = true;
+        isLoaded = true;
     }
 
     public void Unload()
@@ -119,17 +119,17 @@ public sealed class LayoutItem
             image.Dispose();
             image = null;
         }
-        gq = false;
+        isLoaded = false;
     }
 
     /// <summary>The loaded image.</summary>
-    public Image axg()
+    public Image GetLoadedImage()
     {
         return image;
     }
 
     /// <summary>The crop rectangle in image pixels; the whole loaded image when there is no crop.</summary>
-    public Rectangle axo()
+    public Rectangle GetCropRectangle()
     {
         if (cropArea == null || cropArea.Length < 4)
         {

@@ -236,16 +236,16 @@ public sealed class PhotoPage
             try
             {
                 item.Load();
-                System.Drawing.Image image = item.axg();
+                System.Drawing.Image image = item.GetLoadedImage();
 
                 System.Drawing.Rectangle target = MeasureConverter.ComputeScaledRectangle(this, spec, area);
                 
                 // Instant mode draws the item's own source rectangle into the cell. Other modes
                 // letterbox the whole image inside the cell, keeping its aspect ratio.
-                if (item.axj() == PrintMode.Instantanea)
+                if (item.GetMode() == PrintMode.Instantanea)
                 {
-                    MeasureConverter.ScaleRectangle(item.axo(), target);
-                    graphics.DrawImage(image, target, item.axo(), System.Drawing.GraphicsUnit.Pixel);
+                    MeasureConverter.ScaleRectangle(item.GetCropRectangle(), target);
+                    graphics.DrawImage(image, target, item.GetCropRectangle(), System.Drawing.GraphicsUnit.Pixel);
                 }
                 else
                 {
@@ -260,12 +260,12 @@ public sealed class PhotoPage
                     double x = (target.Width - w) / 2;
                     double y = (target.Height - h) / 2;
 
-                    MeasureConverter.ScaleRectangle(item.axo(), target);
+                    MeasureConverter.ScaleRectangle(item.GetCropRectangle(), target);
                     graphics.DrawImage(image, new System.Drawing.Rectangle((int)(target.X + x),
                                                                 (int)(target.Y + y), (int)w, (int)h)
                         , new System.Drawing.Rectangle(0, 0, image.Width, image.Height), System.Drawing.GraphicsUnit.Pixel);
                 }
-                // The image from axg() is disposed after each cell, so axg() has to give a fresh
+                // The image from GetLoadedImage() is disposed after each cell, so GetLoadedImage() has to give a fresh
                 // image on every call.
                 image.Dispose();
             }
@@ -295,7 +295,7 @@ public sealed class PhotoPage
                 try
                 {
                     item.Load();
-                    System.Drawing.Image image = item.axg();
+                    System.Drawing.Image image = item.GetLoadedImage();
                     // Turns the image a quarter turn when its orientation is the opposite of the
                     // cell's, so portrait photos go into portrait cells. Square images are never
                     // rotated.
@@ -310,12 +310,12 @@ public sealed class PhotoPage
                     
                     image.Dispose();
 
-                    item.gq = false;
+                    item.isLoaded = false;
                     
                 }
                 catch (System.Exception e)
                 {
-                    item.gq = false;
+                    item.isLoaded = false;
                     AppHelper.LogError("Problema no pipPicture ao tentar desenhar a imagem: " + item.GetName() + " com a imagem da PON!", this, e);
                 }
             }                               
