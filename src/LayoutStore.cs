@@ -99,7 +99,7 @@ sealed class LayoutStore
             }
             else
             {
-                countAttribute.Value = session.Resources2().Count.ToString();
+                countAttribute.Value = session.Resources().Count.ToString();
                 typeAttribute.Value = StringResources.Get(-108805756);
             }
             root.Attributes.Append(typeAttribute);
@@ -109,7 +109,7 @@ sealed class LayoutStore
             if (session.Mode() == PrintMode.Lote)
             {
                 container = doc.CreateElement(StringResources.Get(-108805742));
-                foreach (ScanBatch batch in session.Pages2().Values)
+                foreach (ScanBatch batch in session.Pages().Values)
                 {
                     // Unsaved batches are left out, while the count attribute uses the session's
                     // active count instead of the number written.
@@ -147,7 +147,7 @@ sealed class LayoutStore
             else
             {
                 container = doc.CreateElement(StringResources.Get(-108805799));
-                foreach (LayoutItem item in session.Resources2().Values)
+                foreach (LayoutItem item in session.Resources().Values)
                 {
                     entry = doc.CreateElement(StringResources.Get(-108805806));
                     entry.InnerText = item.GetPath();

@@ -53,22 +53,22 @@ public sealed class PresentationSession
 
 	public static string CleanMarker;
 
-	public System.Collections.Hashtable Resources2()
+	public System.Collections.Hashtable Resources()
 	{
 		return resources;
 	}
 
-	public void Resources2(System.Collections.Hashtable f)
+	public void Resources(System.Collections.Hashtable f)
 	{
 		resources = f;
 	}
 
-	public System.Collections.Hashtable Pages2()
+	public System.Collections.Hashtable Pages()
 	{
 		return pages;
 	}
 
-	public void Pages2(System.Collections.Hashtable f)
+	public void Pages(System.Collections.Hashtable f)
 	{
 		pages = f;
 	}
@@ -261,9 +261,9 @@ public sealed class PresentationSession
 		LogFolder(OutputFolder() + StringResources.Get(-108804762));
 		ReportFolder(WorkFolder() + StringResources.Get(-108804755));
 		ReportFile(WorkFolder() + StringResources.Get(-108804744));
-		Resources2(new System.Collections.Hashtable());
+		Resources(new System.Collections.Hashtable());
 		Mode(f);
-		Pages2(new System.Collections.Hashtable());
+		Pages(new System.Collections.Hashtable());
 		CreateFolders();
 		LoadTemplate();
 	}
@@ -308,12 +308,12 @@ public sealed class PresentationSession
 		}
 		CurrentPage().SetServiceInfo(f);
 		CurrentPage().SetDocument(bh2);
-		Pages2()[CurrentPage().GetNumber()] = CurrentPage();
+		Pages()[CurrentPage().GetNumber()] = CurrentPage();
 	}
 
 	public void SelectPage(int f)
 	{
-		CurrentPage((ScanBatch)Pages2()[f]);
+		CurrentPage((ScanBatch)Pages()[f]);
 	}
 
 	internal void AttachResource(App.Printing.ThumbnailItem f)
@@ -325,10 +325,10 @@ public sealed class PresentationSession
 	internal void LoadResources(PrintJob f)
 	{
 		// Rebuilds the table keyed by each page's file path. Add throws if two pages share a path.
-		Resources2(new System.Collections.Hashtable());
-		foreach (object value in Pages2().Values)
+		Resources(new System.Collections.Hashtable());
+		foreach (object value in Pages().Values)
 		{
-			Resources2().Add(((ScanBatch)value).GetFilePath(), new LayoutItem(System.Linq.Enumerable.Last<string>(((ScanBatch)value).GetFilePath().Replace('\\', '/').Split(new char[1] { '/' })), ((ScanBatch)value).GetFilePath(), 1, f));
+			Resources().Add(((ScanBatch)value).GetFilePath(), new LayoutItem(System.Linq.Enumerable.Last<string>(((ScanBatch)value).GetFilePath().Replace('\\', '/').Split(new char[1] { '/' })), ((ScanBatch)value).GetFilePath(), 1, f));
 		}
 	}
 
@@ -342,8 +342,8 @@ public sealed class PresentationSession
 		// Clamp to the new count, because the renumbered page may have been the last one. Example:
 		// three pages, current 3, which becomes two pages and selects 2. With no pages left, key 0
 		// is looked up and the Hashtable returns null.
-		int num = ((CurrentPage().GetNumber() <= Pages2().Count) ? CurrentPage().GetNumber() : Pages2().Count);
-		CurrentPage((ScanBatch)Pages2()[num]);
+		int num = ((CurrentPage().GetNumber() <= Pages().Count) ? CurrentPage().GetNumber() : Pages().Count);
+		CurrentPage((ScanBatch)Pages()[num]);
 	}
 
 	public void RemovePage(ScanBatch f)
@@ -353,8 +353,8 @@ public sealed class PresentationSession
 			// Renumber first so the clamp below sees the reduced count. After that the page's
 			// saved file is deleted and ActiveCount goes down by one, balancing MarkPageModified.
 			RenumberPagesFrom(f.GetNumber());
-			int num = ((f.GetNumber() <= Pages2().Count) ? f.GetNumber() : Pages2().Count);
-			CurrentPage((ScanBatch)Pages2()[num]);
+			int num = ((f.GetNumber() <= Pages().Count) ? f.GetNumber() : Pages().Count);
+			CurrentPage((ScanBatch)Pages()[num]);
 			f.DeleteSavedFile();
 			int num2 = ActiveCount();
 			ActiveCount(num2 - 1);
@@ -366,12 +366,12 @@ public sealed class PresentationSession
 		// Pages are keyed 1..Count with no gaps. Each later page moves down one key and takes its
 		// new number, overwriting the page at key f, and the now-duplicate last key is dropped.
 		// Example: pages 1-4, f = 2 gives 2←3, 3←4, key 4 removed, leaving 1-3.
-		for (int i = f; i < Pages2().Count; i++)
+		for (int i = f; i < Pages().Count; i++)
 		{
-			Pages2()[i] = Pages2()[i + 1];
-			((ScanBatch)Pages2()[i]).SetNumber(i);
+			Pages()[i] = Pages()[i + 1];
+			((ScanBatch)Pages()[i]).SetNumber(i);
 		}
-		Pages2().Remove(Pages2().Count);
+		Pages().Remove(Pages().Count);
 	}
 
 	public void WriteReport(PrintJob f)
@@ -386,7 +386,7 @@ public sealed class PresentationSession
 		switch (Mode())
 		{
 		case PrintMode.Instantanea:
-			foreach (LayoutItem item in Resources2().Values)
+			foreach (LayoutItem item in Resources().Values)
 			{
 				text3 = text3 + num + StringResources.Get(-108804541) + item.GetPath() + text;
 				text4 = text4 + num + StringResources.Get(-108804541) + item.GetCopies() + text;
@@ -394,7 +394,7 @@ public sealed class PresentationSession
 			}
 			break;
 		case PrintMode.Lote:
-			foreach (ScanBatch batch in Pages2().Values)
+			foreach (ScanBatch batch in Pages().Values)
 			{
 				text3 = text3 + num + StringResources.Get(-108804541) + batch.GetFilePath() + text;
 				text4 = text4 + num + StringResources.Get(-108804541) + batch.GetPageNumber() + text;
@@ -502,7 +502,7 @@ public sealed class PresentationSession
 		switch (Mode())
 		{
 		case PrintMode.Instantanea:
-			foreach (LayoutItem item in Resources2().Values)
+			foreach (LayoutItem item in Resources().Values)
 			{
 				if (item.GetName().Equals(fileName))
 				{
@@ -531,7 +531,7 @@ public sealed class PresentationSession
 		{
 			return false;
 		}
-		foreach (object value in Resources2().Values)
+		foreach (object value in Resources().Values)
 		{
 			if (((LayoutItem)value).GetPath().Contains(System.Linq.Enumerable.Last<string>(f.Replace('\\', '/').Split(new char[1] { '/' }))))
 			{
@@ -547,7 +547,7 @@ public sealed class PresentationSession
 		{
 			// Each image is released before its files are deleted. Pages are only torn down in
 			// Lote mode. Errors are logged and the table may be left partly cleared.
-			foreach (LayoutItem value in Resources2().Values)
+			foreach (LayoutItem value in Resources().Values)
 			{
 				value.ReleaseImage();
 				AppHelper.DeleteItemFiles(value);
@@ -556,7 +556,7 @@ public sealed class PresentationSession
 			{
 				DeletePages(GetPageKeys());
 			}
-			Resources2().Clear();
+			Resources().Clear();
 		}
 		catch (System.Exception f)
 		{
@@ -567,7 +567,7 @@ public sealed class PresentationSession
 	private System.Collections.Generic.List<int> GetPageKeys()
 	{
 		System.Collections.Generic.List<int> list = new System.Collections.Generic.List<int>();
-		foreach (int key in Pages2().Keys)
+		foreach (int key in Pages().Keys)
 		{
 			list.Add(key);
 		}
@@ -579,14 +579,14 @@ public sealed class PresentationSession
 		// Always removes whichever key comes first in the list. RemovePage has already shrunk the
 		// table, so recursion stops once no pages remain. Recursion depth equals the number of
 		// pages.
-		if (f.Count > 0 && Pages2().Count > 0)
+		if (f.Count > 0 && Pages().Count > 0)
 		{
-			ScanBatch batch = (ScanBatch)Pages2()[f[0]];
+			ScanBatch batch = (ScanBatch)Pages()[f[0]];
 			batch.DeletePageFiles();
 			RemovePage(batch);
-			if (Pages2().Count > 0)
+			if (Pages().Count > 0)
 			{
-				Pages2().Remove(f[0]);
+				Pages().Remove(f[0]);
 				f.Remove(f[0]);
 				DeletePages(f);
 			}
@@ -604,19 +604,19 @@ public sealed class PresentationSession
 			string text2 = InputFolder() + text;
 			if (g > 0)
 			{
-				if (!Resources2().ContainsKey(text))
+				if (!Resources().ContainsKey(text))
 				{
 					AppHelper.CopyFile(f.Replace(StringResources.Get(-108804552), string.Empty), text2);
-					Resources2().Add(text, new LayoutItem(text, text2, g, Template()));
+					Resources().Add(text, new LayoutItem(text, text2, g, Template()));
 				}
 				else
 				{
-					((LayoutItem)Resources2()[text]).SetCopies(g);
+					((LayoutItem)Resources()[text]).SetCopies(g);
 				}
-				return (LayoutItem)Resources2()[text];
+				return (LayoutItem)Resources()[text];
 			}
-			AppHelper.DeleteItemFiles((LayoutItem)Resources2()[text]);
-			Resources2().Remove(text);
+			AppHelper.DeleteItemFiles((LayoutItem)Resources()[text]);
+			Resources().Remove(text);
 			return null;
 		}
 		catch (System.Exception f2)
@@ -641,11 +641,11 @@ public sealed class PresentationSession
 		// file. If Add throws, for example on a key that is already present, one retry is made
 		// with the following number. The page is selected afterwards whichever attempt succeeded,
 		// or neither.
-		int num = Pages2().Count + 1;
+		int num = Pages().Count + 1;
 		string name = StringResources.Get(-108802427) + pagesAdded++;
 		try
 		{
-			Pages2().Add(num, new ScanBatch(f, num, name, g));
+			Pages().Add(num, new ScanBatch(f, num, name, g));
 		}
 		catch (System.Exception f2)
 		{
@@ -653,7 +653,7 @@ public sealed class PresentationSession
 			try
 			{
 				num++;
-				Pages2().Add(num, new ScanBatch(f, num, name, g));
+				Pages().Add(num, new ScanBatch(f, num, name, g));
 			}
 			catch (System.Exception f3)
 			{
@@ -671,18 +671,18 @@ public sealed class PresentationSession
 		f = f.Replace(StringResources.Get(-108804552), string.Empty);
 		if (g > 0)
 		{
-			if (!Resources2().ContainsKey(f))
+			if (!Resources().ContainsKey(f))
 			{
-				Resources2().Add(f, new LayoutItem(fileName, f, g, Template()));
+				Resources().Add(f, new LayoutItem(fileName, f, g, Template()));
 			}
 			else
 			{
-				((LayoutItem)Resources2()[f]).SetCopies(g);
+				((LayoutItem)Resources()[f]).SetCopies(g);
 			}
-			return (LayoutItem)Resources2()[f];
+			return (LayoutItem)Resources()[f];
 		}
-		AppHelper.DeleteItemFiles((LayoutItem)Resources2()[f]);
-		Resources2().Remove(f);
+		AppHelper.DeleteItemFiles((LayoutItem)Resources()[f]);
+		Resources().Remove(f);
 		return null;
 	}
 
@@ -690,10 +690,10 @@ public sealed class PresentationSession
 	{
 		// Stops at the last key and does not wrap. It requires CurrentPage to be set.
 		int num = CurrentPage().GetNumber();
-		if (num < Pages2().Count)
+		if (num < Pages().Count)
 		{
 			num++;
-			CurrentPage((ScanBatch)Pages2()[num]);
+			CurrentPage((ScanBatch)Pages()[num]);
 		}
 		return CurrentPage();
 	}
@@ -705,7 +705,7 @@ public sealed class PresentationSession
 		if (num > 1)
 		{
 			num--;
-			CurrentPage((ScanBatch)Pages2()[num]);
+			CurrentPage((ScanBatch)Pages()[num]);
 		}
 		return CurrentPage();
 	}

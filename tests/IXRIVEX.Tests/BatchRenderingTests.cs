@@ -59,7 +59,7 @@ public class BatchRenderingTests
     {
         // The session constructor reaches the database (WPF), which cannot load under Mono.
         PresentationSession session = (PresentationSession)FormatterServices.GetUninitializedObject(typeof(PresentationSession));
-        session.Pages2(new Hashtable());
+        session.Pages(new Hashtable());
         session.TemplateFolder("pages-");
         AppHelper.Session = session;
         for (int i = 0; i < 3; i++)
@@ -67,9 +67,9 @@ public class BatchRenderingTests
             session.AddPage(TwoSlotPage(), null);
         }
 
-        session.RemovePage((ScanBatch)session.Pages2()[1]);
+        session.RemovePage((ScanBatch)session.Pages()[1]);
         session.AddPage(TwoSlotPage(), null);
 
-        Assert.Equal(3, session.Pages2().Values.Cast<ScanBatch>().Select(page => page.GetFilePath()).Distinct().Count());
+        Assert.Equal(3, session.Pages().Values.Cast<ScanBatch>().Select(page => page.GetFilePath()).Distinct().Count());
     }
 }

@@ -41,7 +41,7 @@ namespace App.Printing
         /// </summary>
         public void SetSelectedPath(string path)
         {
-            foreach (ScanBatch page in AppHelper.Session.Pages2().Values)
+            foreach (ScanBatch page in AppHelper.Session.Pages().Values)
             {
                 if (page.GetFilePath() == path)
                 {
@@ -125,7 +125,7 @@ namespace App.Printing
             ScanBatch page = AppHelper.Session.CurrentPage();
             slotPanel.Children.Clear();
             selectedSlot = null;
-            pageLabel.Content = page == null ? string.Empty : page.GetNumber() + " / " + AppHelper.Session.Pages2().Count;
+            pageLabel.Content = page == null ? string.Empty : page.GetNumber() + " / " + AppHelper.Session.Pages().Count;
             if (page != null)
             {
                 foreach (ProductSpec spec in page.GetDocument().GetPhotos())
@@ -154,7 +154,7 @@ namespace App.Printing
         /// </summary>
         public void RefreshTotals()
         {
-            statusLabel.Content = string.Format(LocalizationManager.GetInstance().Translate(StringResources.Get(-108797852)), AppHelper.Session.Pages2().Count);
+            statusLabel.Content = string.Format(LocalizationManager.GetInstance().Translate(StringResources.Get(-108797852)), AppHelper.Session.Pages().Count);
         }
 
         private void previousButton_Click(object sender, RoutedEventArgs e)

@@ -387,7 +387,7 @@ namespace App.Printing
                     ((PhotoGalleryWindow)GetOwnerWindow()).NotifyFolderObservers(GetSnapshotItem().GetKey());
                     CroppedImage = null;
                     AppHelper.Session.UpdateResource(GetImageFile().Replace(StringResources.Get(-108804552), string.Empty), 0);
-                    ((PhotoGalleryWindow)GetOwnerWindow()).statusLabel.Content = string.Format(LocalizationManager.GetInstance().Translate(StringResources.Get(-108794183)), AppHelper.Session.Resources2().Count);
+                    ((PhotoGalleryWindow)GetOwnerWindow()).statusLabel.Content = string.Format(LocalizationManager.GetInstance().Translate(StringResources.Get(-108794183)), AppHelper.Session.Resources().Count);
                     if (GetSnapshotItem().GetCopies() == 0)
                     {
                         ((PhotoGalleryWindow)GetOwnerWindow()).DisableReloadIfEmpty();
@@ -399,7 +399,7 @@ namespace App.Printing
                     ((BatchWindow)GetOwnerWindow()).RemoveTile(this);
                     CroppedImage = null;
                     AppHelper.Session.RemovePage(GetBatchItem());
-                    ((BatchWindow)GetOwnerWindow()).statusLabel.Content = string.Format(LocalizationManager.GetInstance().Translate(StringResources.Get(-108797852)), AppHelper.Session.Pages2().Count);
+                    ((BatchWindow)GetOwnerWindow()).statusLabel.Content = string.Format(LocalizationManager.GetInstance().Translate(StringResources.Get(-108797852)), AppHelper.Session.Pages().Count);
                     ((BatchWindow)GetOwnerWindow()).RefreshActions();
                     ((BatchWindow)GetOwnerWindow()).RefreshTotals();
                     break;
@@ -431,23 +431,23 @@ namespace App.Printing
 
         private CroppedBitmap ApplyFitCrop(BitmapImage source)
         {
-            System.Console.WriteLine(StringResources.Get(-108796385) + ((LayoutItem)AppHelper.Session.Resources2()[GetSnapshotItem().GetKey()]).GetCropArea() + StringResources.Get(-108796383));
-            ((LayoutItem)AppHelper.Session.Resources2()[GetSnapshotItem().GetKey()]).SetFillMode(FillMode.Fit);
-            ((LayoutItem)AppHelper.Session.Resources2()[GetSnapshotItem().GetKey()]).SetCropArea(ImageCropper.ComputeFitRegion(GetSnapshotItem().GetPrintJob().GetPaperSize(), GetSnapshotItem()));
-            SetSnapshotItem((LayoutItem)AppHelper.Session.Resources2()[GetSnapshotItem().GetKey()]);
-            System.Console.WriteLine(StringResources.Get(-108796367) + ((LayoutItem)AppHelper.Session.Resources2()[GetSnapshotItem().GetKey()]).GetCropArea());
+            System.Console.WriteLine(StringResources.Get(-108796385) + ((LayoutItem)AppHelper.Session.Resources()[GetSnapshotItem().GetKey()]).GetCropArea() + StringResources.Get(-108796383));
+            ((LayoutItem)AppHelper.Session.Resources()[GetSnapshotItem().GetKey()]).SetFillMode(FillMode.Fit);
+            ((LayoutItem)AppHelper.Session.Resources()[GetSnapshotItem().GetKey()]).SetCropArea(ImageCropper.ComputeFitRegion(GetSnapshotItem().GetPrintJob().GetPaperSize(), GetSnapshotItem()));
+            SetSnapshotItem((LayoutItem)AppHelper.Session.Resources()[GetSnapshotItem().GetKey()]);
+            System.Console.WriteLine(StringResources.Get(-108796367) + ((LayoutItem)AppHelper.Session.Resources()[GetSnapshotItem().GetKey()]).GetCropArea());
             return ImageCropper.CropToPaper(GetSnapshotItem().GetPrintJob().GetPaperSize(), GetSnapshotItem(), source);
         }
 
         private CroppedBitmap ApplyFillCrop(BitmapImage source)
         {
-            System.Console.WriteLine(StringResources.Get(-108796385) + ((LayoutItem)AppHelper.Session.Resources2()[GetSnapshotItem().GetKey()]).GetCropArea() + StringResources.Get(-108796383));
-            ((LayoutItem)AppHelper.Session.Resources2()[GetSnapshotItem().GetKey()]).SetFillMode(FillMode.Fill);
-            ((LayoutItem)AppHelper.Session.Resources2()[GetSnapshotItem().GetKey()]).SetCropArea(ImageCropper.ComputeCropRegion(GetSnapshotItem().GetPrintJob().GetPaperSize(), GetSnapshotItem()));
-            SetSnapshotItem((LayoutItem)AppHelper.Session.Resources2()[GetSnapshotItem().GetKey()]);
+            System.Console.WriteLine(StringResources.Get(-108796385) + ((LayoutItem)AppHelper.Session.Resources()[GetSnapshotItem().GetKey()]).GetCropArea() + StringResources.Get(-108796383));
+            ((LayoutItem)AppHelper.Session.Resources()[GetSnapshotItem().GetKey()]).SetFillMode(FillMode.Fill);
+            ((LayoutItem)AppHelper.Session.Resources()[GetSnapshotItem().GetKey()]).SetCropArea(ImageCropper.ComputeCropRegion(GetSnapshotItem().GetPrintJob().GetPaperSize(), GetSnapshotItem()));
+            SetSnapshotItem((LayoutItem)AppHelper.Session.Resources()[GetSnapshotItem().GetKey()]);
             BitmapImage rendered = BitmapLoader.ToBitmapImage(ImageCropper.RenderToBitmap(GetSnapshotItem()));
             tileImage.Source = rendered;
-            System.Console.WriteLine(StringResources.Get(-108796367) + ((LayoutItem)AppHelper.Session.Resources2()[GetSnapshotItem().GetKey()]).GetCropArea());
+            System.Console.WriteLine(StringResources.Get(-108796367) + ((LayoutItem)AppHelper.Session.Resources()[GetSnapshotItem().GetKey()]).GetCropArea());
             return ImageCropper.WholeImageCrop(rendered);
         }
 

@@ -542,7 +542,7 @@ namespace App.Printing
                 Thread.CurrentThread.IsBackground = true;
                 Dispatcher.BeginInvoke(new SetSpinnerDelegate(ToggleSpinner), loadingPanel);
                 // A snapshot read once; photos added later are shown by AppendPendingPhotos.
-                Hashtable resources = AppHelper.Session.Resources2();
+                Hashtable resources = AppHelper.Session.Resources();
                 Dispatcher.BeginInvoke(new ClearGridDelegate(ClearGrid), grid);
                 // -1 means the column count comes from the item count: 20 items give 20/4+1 = 6
                 // columns.
@@ -611,7 +611,7 @@ namespace App.Printing
                 // that are not queued.
                 int rows = tileGrid.RowDefinitions.Count;
                 int columns = tileGrid.ColumnDefinitions.Count;
-                int shown = AppHelper.Session.Resources2().Count - imageList.Count;
+                int shown = AppHelper.Session.Resources().Count - imageList.Count;
                 if (!anyThreadFilling)
                 {
                     anyThreadFilling = true;
@@ -647,7 +647,7 @@ namespace App.Printing
             {
                 Thread.CurrentThread.IsBackground = true;
                 Dispatcher.BeginInvoke(new SetSpinnerDelegate(ToggleSpinner), loadingPanel);
-                resources = AppHelper.Session.Resources2();
+                resources = AppHelper.Session.Resources();
                 while (AnyPendingPhotos())
                 {
                     pending = imageList.First();
@@ -751,7 +751,7 @@ namespace App.Printing
         {
             loadImageOrder(GetSelectedIDGUID());
             StartLayoutThread();
-            statusLabel.Content = string.Format(LanguageContext.GetInstance().Translate(StringResources.Get(-108794183)), AppHelper.Session.Resources2().Count);
+            statusLabel.Content = string.Format(LanguageContext.GetInstance().Translate(StringResources.Get(-108794183)), AppHelper.Session.Resources().Count);
         }
 
         /// <summary>
@@ -801,7 +801,7 @@ namespace App.Printing
 
         private void exportImage_Click(object sender, RoutedEventArgs e)
         {
-            if (AppHelper.Session.Resources2().Count > 0)
+            if (AppHelper.Session.Resources().Count > 0)
             {
                 Dialogs.ShowDialogForMode(GetWindow(this), AppHelper.Session.Mode());
                 AppHelper.LogInfo(StringResources.Get(-108797706), this);

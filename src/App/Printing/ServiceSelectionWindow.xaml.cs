@@ -124,7 +124,7 @@ namespace App.Printing
 			{
 			case PrintMode.Instantanea:
 				tile.ApplyImageRecord(printJob);
-				((LayoutItem)AppHelper.Session.Resources2()[tile.GetSnapshotItem().GetKey()]).SetPrintJob(printJob);
+				((LayoutItem)AppHelper.Session.Resources()[tile.GetSnapshotItem().GetKey()]).SetPrintJob(printJob);
 				AppHelper.Session.Template(printJob);
 				tile.RefreshImage();
 				break;

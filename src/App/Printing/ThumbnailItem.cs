@@ -65,7 +65,7 @@ namespace App.Printing
         public void ClearImage()
         {
             ThumbnailImage.Source = null;
-            if (AppHelper.Session.Pages2().Count <= 0)
+            if (AppHelper.Session.Pages().Count <= 0)
                 DialogService.ShowNumberedDialog(16);
             else
                 AppHelper.Session.CurrentPage().RemovePage(GetIndex());

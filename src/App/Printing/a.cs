@@ -241,7 +241,7 @@ namespace App.Printing
                 case PrintMode.Instantanea:
                     // Only a successful dispatch returns the owner to the menu; on failure this
                     // window stays open behind dialog 17 so the user can retry or cancel.
-                    if (dispatcher.Dispatch(AppHelper.Session.Resources2(), GetRunMode()))
+                    if (dispatcher.Dispatch(AppHelper.Session.Resources(), GetRunMode()))
                     {
                         GetImmediateRunner().ReturnToMenu();
                     }
@@ -251,7 +251,7 @@ namespace App.Printing
                     }
                     break;
                 case PrintMode.Lote:
-                    if (dispatcher.Dispatch(AppHelper.Session.Pages2(), GetRunMode()))
+                    if (dispatcher.Dispatch(AppHelper.Session.Pages(), GetRunMode()))
                     {
                         GetBatchRunner().ReturnToMenu();
                     }
