@@ -58,9 +58,9 @@ public sealed class PresentationSession
 		return resources;
 	}
 
-	public void Resources(System.Collections.Hashtable f)
+	public void Resources(System.Collections.Hashtable value)
 	{
-		resources = f;
+		resources = value;
 	}
 
 	public System.Collections.Hashtable Pages()
@@ -68,9 +68,9 @@ public sealed class PresentationSession
 		return pages;
 	}
 
-	public void Pages(System.Collections.Hashtable f)
+	public void Pages(System.Collections.Hashtable value)
 	{
-		pages = f;
+		pages = value;
 	}
 
 	public ScanBatch CurrentPage()
@@ -78,9 +78,9 @@ public sealed class PresentationSession
 		return currentPage;
 	}
 
-	public void CurrentPage(ScanBatch f)
+	public void CurrentPage(ScanBatch value)
 	{
-		currentPage = f;
+		currentPage = value;
 	}
 
 	public int Position()
@@ -88,9 +88,9 @@ public sealed class PresentationSession
 		return position;
 	}
 
-	public void Position(int f)
+	public void Position(int value)
 	{
-		position = f;
+		position = value;
 	}
 
 	public string WorkFolder()
@@ -98,9 +98,9 @@ public sealed class PresentationSession
 		return workFolder;
 	}
 
-	public void WorkFolder(string f)
+	public void WorkFolder(string value)
 	{
-		workFolder = f;
+		workFolder = value;
 	}
 
 	public string OutputFolder()
@@ -108,9 +108,9 @@ public sealed class PresentationSession
 		return outputFolder;
 	}
 
-	public void OutputFolder(string f)
+	public void OutputFolder(string value)
 	{
-		outputFolder = f;
+		outputFolder = value;
 	}
 
 	public string InputFolder()
@@ -118,9 +118,9 @@ public sealed class PresentationSession
 		return inputFolder;
 	}
 
-	public void InputFolder(string f)
+	public void InputFolder(string value)
 	{
-		inputFolder = f;
+		inputFolder = value;
 	}
 
 	public string ProcessedFolder()
@@ -128,9 +128,9 @@ public sealed class PresentationSession
 		return processedFolder;
 	}
 
-	public void ProcessedFolder(string f)
+	public void ProcessedFolder(string value)
 	{
-		processedFolder = f;
+		processedFolder = value;
 	}
 
 	public string TemplateFolder()
@@ -138,9 +138,9 @@ public sealed class PresentationSession
 		return templateFolder;
 	}
 
-	public void TemplateFolder(string f)
+	public void TemplateFolder(string value)
 	{
-		templateFolder = f;
+		templateFolder = value;
 	}
 
 	public string BackupFolder()
@@ -148,9 +148,9 @@ public sealed class PresentationSession
 		return backupFolder;
 	}
 
-	public void BackupFolder(string f)
+	public void BackupFolder(string value)
 	{
-		backupFolder = f;
+		backupFolder = value;
 	}
 
 	public string ActiveFolder()
@@ -158,9 +158,9 @@ public sealed class PresentationSession
 		return activeFolder;
 	}
 
-	public void ActiveFolder(string f)
+	public void ActiveFolder(string value)
 	{
-		activeFolder = f;
+		activeFolder = value;
 	}
 
 	public string LogFolder()
@@ -168,9 +168,9 @@ public sealed class PresentationSession
 		return logFolder;
 	}
 
-	public void LogFolder(string f)
+	public void LogFolder(string value)
 	{
-		logFolder = f;
+		logFolder = value;
 	}
 
 	public string ReportFolder()
@@ -178,9 +178,9 @@ public sealed class PresentationSession
 		return reportFolder;
 	}
 
-	public void ReportFolder(string f)
+	public void ReportFolder(string value)
 	{
-		reportFolder = f;
+		reportFolder = value;
 	}
 
 	public string ReportFile()
@@ -188,9 +188,9 @@ public sealed class PresentationSession
 		return reportFile;
 	}
 
-	public void ReportFile(string f)
+	public void ReportFile(string value)
 	{
-		reportFile = f;
+		reportFile = value;
 	}
 
 	public DateTime StartTime()
@@ -198,9 +198,9 @@ public sealed class PresentationSession
 		return startTime;
 	}
 
-	public void StartTime(DateTime f)
+	public void StartTime(DateTime value)
 	{
-		startTime = f;
+		startTime = value;
 	}
 
 	public PrintMode Mode()
@@ -208,9 +208,9 @@ public sealed class PresentationSession
 		return mode;
 	}
 
-	public void Mode(PrintMode f)
+	public void Mode(PrintMode value)
 	{
-		mode = f;
+		mode = value;
 	}
 
 	public string SessionId()
@@ -218,9 +218,9 @@ public sealed class PresentationSession
 		return sessionId;
 	}
 
-	public void SessionId(string f)
+	public void SessionId(string value)
 	{
-		sessionId = f;
+		sessionId = value;
 	}
 
 	public PrintJob Template()
@@ -228,9 +228,9 @@ public sealed class PresentationSession
 		return template;
 	}
 
-	public void Template(PrintJob f)
+	public void Template(PrintJob value)
 	{
-		template = f;
+		template = value;
 	}
 
 	public int ActiveCount()
@@ -238,12 +238,12 @@ public sealed class PresentationSession
 		return activeCount;
 	}
 
-	public void ActiveCount(int f)
+	public void ActiveCount(int value)
 	{
-		activeCount = f;
+		activeCount = value;
 	}
 
-	public PresentationSession(PrintMode f)
+	public PresentationSession(PrintMode mode)
 	{
 		// Step order matters here. SessionId comes from the start time, and every folder path
 		// builds on WorkFolder. Mode must be set before LoadTemplate, which indexes the default
@@ -257,12 +257,12 @@ public sealed class PresentationSession
 		TemplateFolder(OutputFolder() + BatchTag + StringResources.Get(-108804770));
 		BackupFolder(OutputFolder() + CleanMarker + StringResources.Get(-108804770));
 		// The active folder is the template folder in Lote mode and the input folder otherwise.
-		ActiveFolder((f == PrintMode.Lote) ? TemplateFolder() : InputFolder());
+		ActiveFolder((mode == PrintMode.Lote) ? TemplateFolder() : InputFolder());
 		LogFolder(OutputFolder() + StringResources.Get(-108804762));
 		ReportFolder(WorkFolder() + StringResources.Get(-108804755));
 		ReportFile(WorkFolder() + StringResources.Get(-108804744));
 		Resources(new System.Collections.Hashtable());
-		Mode(f);
+		Mode(mode);
 		Pages(new System.Collections.Hashtable());
 		CreateFolders();
 		LoadTemplate();
@@ -297,38 +297,38 @@ public sealed class PresentationSession
 		}
 	}
 
-	internal void ChangeTemplate(PrintJob f)
+	internal void ChangeTemplate(PrintJob job)
 	{
 		// Prefers the backup page that matches the current page under the new job, and falls back
 		// to the job's default page. The page is then stored back under its number.
-		PhotoPage bh2 = TemplateLookup.FindTemplateBackup(CurrentPage().GetDocument(), f);
-		if (bh2 == null)
+		PhotoPage page = TemplateLookup.FindTemplateBackup(CurrentPage().GetDocument(), job);
+		if (page == null)
 		{
-			bh2 = f.GetBatchPage();
+			page = job.GetBatchPage();
 		}
-		CurrentPage().SetServiceInfo(f);
-		CurrentPage().SetDocument(bh2);
+		CurrentPage().SetServiceInfo(job);
+		CurrentPage().SetDocument(page);
 		Pages()[CurrentPage().GetNumber()] = CurrentPage();
 	}
 
-	public void SelectPage(int f)
+	public void SelectPage(int number)
 	{
-		CurrentPage((ScanBatch)Pages()[f]);
+		CurrentPage((ScanBatch)Pages()[number]);
 	}
 
-	internal void AttachResource(App.Printing.ThumbnailItem f)
+	internal void AttachResource(App.Printing.ThumbnailItem thumbnail)
 	{
-		LayoutItem temp = RegisterResource(f.ThumbnailImage.Source.ToString(), 1);
-		CurrentPage().AddPage(f, temp);
+		LayoutItem item = RegisterResource(thumbnail.ThumbnailImage.Source.ToString(), 1);
+		CurrentPage().AddPage(thumbnail, item);
 	}
 
-	internal void LoadResources(PrintJob f)
+	internal void LoadResources(PrintJob job)
 	{
 		// Rebuilds the table keyed by each page's file path. Add throws if two pages share a path.
 		Resources(new System.Collections.Hashtable());
 		foreach (object value in Pages().Values)
 		{
-			Resources().Add(((ScanBatch)value).GetFilePath(), new LayoutItem(System.Linq.Enumerable.Last<string>(((ScanBatch)value).GetFilePath().Replace('\\', '/').Split(new char[1] { '/' })), ((ScanBatch)value).GetFilePath(), 1, f));
+			Resources().Add(((ScanBatch)value).GetFilePath(), new LayoutItem(System.Linq.Enumerable.Last<string>(((ScanBatch)value).GetFilePath().Replace('\\', '/').Split(new char[1] { '/' })), ((ScanBatch)value).GetFilePath(), 1, job));
 		}
 	}
 
@@ -342,31 +342,31 @@ public sealed class PresentationSession
 		// Clamp to the new count, because the renumbered page may have been the last one. Example:
 		// three pages, current 3, which becomes two pages and selects 2. With no pages left, key 0
 		// is looked up and the Hashtable returns null.
-		int num = ((CurrentPage().GetNumber() <= Pages().Count) ? CurrentPage().GetNumber() : Pages().Count);
-		CurrentPage((ScanBatch)Pages()[num]);
+		int number = ((CurrentPage().GetNumber() <= Pages().Count) ? CurrentPage().GetNumber() : Pages().Count);
+		CurrentPage((ScanBatch)Pages()[number]);
 	}
 
-	public void RemovePage(ScanBatch f)
+	public void RemovePage(ScanBatch page)
 	{
-		if (f != null)
+		if (page != null)
 		{
 			// Renumber first so the clamp below sees the reduced count. After that the page's
 			// saved file is deleted and ActiveCount goes down by one, balancing MarkPageModified.
-			RenumberPagesFrom(f.GetNumber());
-			int num = ((f.GetNumber() <= Pages().Count) ? f.GetNumber() : Pages().Count);
-			CurrentPage((ScanBatch)Pages()[num]);
-			f.DeleteSavedFile();
+			RenumberPagesFrom(page.GetNumber());
+			int number = ((page.GetNumber() <= Pages().Count) ? page.GetNumber() : Pages().Count);
+			CurrentPage((ScanBatch)Pages()[number]);
+			page.DeleteSavedFile();
 			int num2 = ActiveCount();
 			ActiveCount(num2 - 1);
 		}
 	}
 
-	internal void RenumberPagesFrom(int f)
+	internal void RenumberPagesFrom(int number)
 	{
 		// Pages are keyed 1..Count with no gaps. Each later page moves down one key and takes its
-		// new number, overwriting the page at key f, and the now-duplicate last key is dropped.
-		// Example: pages 1-4, f = 2 gives 2←3, 3←4, key 4 removed, leaving 1-3.
-		for (int i = f; i < Pages().Count; i++)
+		// new number, overwriting the page at key number, and the now-duplicate last key is dropped.
+		// Example: pages 1-4, number = 2 gives 2←3, 3←4, key 4 removed, leaving 1-3.
+		for (int i = number; i < Pages().Count; i++)
 		{
 			Pages()[i] = Pages()[i + 1];
 			((ScanBatch)Pages()[i]).SetNumber(i);
@@ -374,39 +374,39 @@ public sealed class PresentationSession
 		Pages().Remove(Pages().Count);
 	}
 
-	public void WriteReport(PrintJob f)
+	public void WriteReport(PrintJob job)
 	{
-		string text = StringResources.Get(-108804405);
+		string separator = StringResources.Get(-108804405);
 		// The report is header, paths, counts and then job info, each line ending with the same
 		// separator. Lote mode lists page numbers in place of copy counts.
-		string text2 = StringResources.Get(-108804400) + text + StringResources.Get(-108804384) + text + StringResources.Get(-108804355) + GetModeName() + text + StringResources.Get(-108804479) + Environment.OSVersion?.ToString() + text + StringResources.Get(-108804463) + StartTime().ToString() + text;
-		string text3 = StringResources.Get(-108804447) + text;
-		string text4 = StringResources.Get(-108804432) + text;
-		int num = 1;
+		string header = StringResources.Get(-108804400) + separator + StringResources.Get(-108804384) + separator + StringResources.Get(-108804355) + GetModeName() + separator + StringResources.Get(-108804479) + Environment.OSVersion?.ToString() + separator + StringResources.Get(-108804463) + StartTime().ToString() + separator;
+		string paths = StringResources.Get(-108804447) + separator;
+		string counts = StringResources.Get(-108804432) + separator;
+		int index = 1;
 		switch (Mode())
 		{
 		case PrintMode.Instantanea:
 			foreach (LayoutItem item in Resources().Values)
 			{
-				text3 = text3 + num + StringResources.Get(-108804541) + item.GetPath() + text;
-				text4 = text4 + num + StringResources.Get(-108804541) + item.GetCopies() + text;
-				num++;
+				paths = paths + index + StringResources.Get(-108804541) + item.GetPath() + separator;
+				counts = counts + index + StringResources.Get(-108804541) + item.GetCopies() + separator;
+				index++;
 			}
 			break;
 		case PrintMode.Lote:
 			foreach (ScanBatch batch in Pages().Values)
 			{
-				text3 = text3 + num + StringResources.Get(-108804541) + batch.GetFilePath() + text;
-				text4 = text4 + num + StringResources.Get(-108804541) + batch.GetPageNumber() + text;
-				num++;
+				paths = paths + index + StringResources.Get(-108804541) + batch.GetFilePath() + separator;
+				counts = counts + index + StringResources.Get(-108804541) + batch.GetPageNumber() + separator;
+				index++;
 			}
 			break;
 		}
-		string text5 = StringResources.Get(-108804533) + text;
-		text5 = text5 + StringResources.Get(-108804517) + f.GetName() + text + StringResources.Get(-108804502) + f.GetDescription();
-		string value = text2 + text3 + text4 + text5;
+		string jobInfo = StringResources.Get(-108804533) + separator;
+		jobInfo = jobInfo + StringResources.Get(-108804517) + job.GetName() + separator + StringResources.Get(-108804502) + job.GetDescription();
+		string report = header + paths + counts + jobInfo;
 		using System.IO.FileStream fileStream = System.IO.File.Create(ReportFile());
-		byte[] bytes = new System.Text.UTF8Encoding(encoderShouldEmitUTF8Identifier: true).GetBytes(value);
+		byte[] bytes = new System.Text.UTF8Encoding(encoderShouldEmitUTF8Identifier: true).GetBytes(report);
 		fileStream.Write(bytes, 0, bytes.Length);
 	}
 
@@ -420,9 +420,9 @@ public sealed class PresentationSession
 				System.IO.Directory.Delete(WorkFolder(), recursive: true);
 			}
 		}
-		catch (System.Exception f)
+		catch (System.Exception ex)
 		{
-			AppHelper.LogError(StringResources.Get(-108804482) + SessionId(), this, f);
+			AppHelper.LogError(StringResources.Get(-108804482) + SessionId(), this, ex);
 		}
 	}
 
@@ -436,42 +436,42 @@ public sealed class PresentationSession
 		};
 	}
 
-	internal string ToRelativePath(string f)
+	internal string ToRelativePath(string path)
 	{
 		// Paths that already hold the relative marker are returned as is, so a second call does
 		// not change them.
-		if (f.Contains(RelativeMarker))
+		if (path.Contains(RelativeMarker))
 		{
-			return f;
+			return path;
 		}
-		return f.Replace(RootMarker, RelativeMarker);
+		return path.Replace(RootMarker, RelativeMarker);
 	}
 
-	internal string FindMatchingFile(string f)
+	internal string FindMatchingFile(string filePath)
 	{
-		f.Replace('\\', '/');
+		filePath.Replace('\\', '/');
 		// Paths outside the sessions folder, and paths already under the root marker, are returned
 		// unchanged.
-		if (!f.Contains(AppHelper.SessionsFolderName))
+		if (!filePath.Contains(AppHelper.SessionsFolderName))
 		{
-			return f;
+			return filePath;
 		}
-		if (f.Contains(RootMarker))
+		if (filePath.Contains(RootMarker))
 		{
-			return f;
+			return filePath;
 		}
 		string result = null;
-		string[] array = f.Replace('\\', '/').Split(new char[1] { '/' });
-		string path = f.Replace(System.Linq.Enumerable.Last<string>(array), string.Empty);
+		string[] array = filePath.Replace('\\', '/').Split(new char[1] { '/' });
+		string path = filePath.Replace(System.Linq.Enumerable.Last<string>(array), string.Empty);
 		path = path.Replace(RelativeMarker, RootMarker);
 		System.IO.DirectoryInfo directoryInfo = new System.IO.DirectoryInfo(path);
-		// Scans the folder part of f, with the relative marker read as the root marker, and returns
-		// the first file whose name without extension occurs in f, or null if none matches.
+		// Scans the folder part of filePath, with the relative marker read as the root marker, and returns
+		// the first file whose name without extension occurs in filePath, or null if none matches.
 		// Matching is by substring, so a short name can match a longer one.
 		System.IO.FileInfo[] files = directoryInfo.GetFiles();
 		foreach (System.IO.FileInfo fileInfo in files)
 		{
-			if (f.Contains(fileInfo.Name.Replace(fileInfo.Extension, string.Empty)))
+			if (filePath.Contains(fileInfo.Name.Replace(fileInfo.Extension, string.Empty)))
 			{
 				result = fileInfo.FullName;
 				break;
@@ -480,25 +480,25 @@ public sealed class PresentationSession
 		return result;
 	}
 
-	internal string GetRootPath(string f)
+	internal string GetRootPath(string path)
 	{
-		return FindResource(f).GetPath().Replace(RelativeMarker, RootMarker);
+		return FindResource(path).GetPath().Replace(RelativeMarker, RootMarker);
 	}
 
-	internal string GetDisplayPath(string f)
+	internal string GetDisplayPath(string path)
 	{
-		string text = FindResource(f).GetPath();
+		string itemPath = FindResource(path).GetPath();
 		// Whichever marker the stored path holds is swapped for the clean marker. FindResource
 		// returning null makes this throw.
-		return text.Contains(RootMarker) ? text.Replace(RootMarker, CleanMarker) : text.Replace(RelativeMarker, CleanMarker);
+		return itemPath.Contains(RootMarker) ? itemPath.Replace(RootMarker, CleanMarker) : itemPath.Replace(RelativeMarker, CleanMarker);
 	}
 
-	public LayoutItem FindResource(string f)
+	public LayoutItem FindResource(string path)
 	{
 		// Matches on file name only, so two files with the same name in different folders resolve
 		// to the first one found. In Lote mode only the current page's items are searched, which
 		// requires a current page. Returns null when nothing matches.
-		string fileName = System.IO.Path.GetFileName(f);
+		string fileName = System.IO.Path.GetFileName(path);
 		switch (Mode())
 		{
 		case PrintMode.Instantanea:
@@ -523,7 +523,7 @@ public sealed class PresentationSession
 		return null;
 	}
 
-	internal bool IsResourceUsed(string f)
+	internal bool IsResourceUsed(string path)
 	{
 		// In Lote mode resources are never reported as in use. Otherwise the check is a substring
 		// test of the file name against each stored path.
@@ -533,7 +533,7 @@ public sealed class PresentationSession
 		}
 		foreach (object value in Resources().Values)
 		{
-			if (((LayoutItem)value).GetPath().Contains(System.Linq.Enumerable.Last<string>(f.Replace('\\', '/').Split(new char[1] { '/' }))))
+			if (((LayoutItem)value).GetPath().Contains(System.Linq.Enumerable.Last<string>(path.Replace('\\', '/').Split(new char[1] { '/' }))))
 			{
 				return true;
 			}
@@ -558,9 +558,9 @@ public sealed class PresentationSession
 			}
 			Resources().Clear();
 		}
-		catch (System.Exception f)
+		catch (System.Exception ex)
 		{
-			AppHelper.LogError(StringResources.Get(-108804582), this, f);
+			AppHelper.LogError(StringResources.Get(-108804582), this, ex);
 		}
 	}
 
@@ -574,54 +574,54 @@ public sealed class PresentationSession
 		return list;
 	}
 
-	private void DeletePages(System.Collections.Generic.List<int> f)
+	private void DeletePages(System.Collections.Generic.List<int> keys)
 	{
 		// Always removes whichever key comes first in the list. RemovePage has already shrunk the
 		// table, so recursion stops once no pages remain. Recursion depth equals the number of
 		// pages.
-		if (f.Count > 0 && Pages().Count > 0)
+		if (keys.Count > 0 && Pages().Count > 0)
 		{
-			ScanBatch batch = (ScanBatch)Pages()[f[0]];
+			ScanBatch batch = (ScanBatch)Pages()[keys[0]];
 			batch.DeletePageFiles();
 			RemovePage(batch);
 			if (Pages().Count > 0)
 			{
-				Pages().Remove(f[0]);
-				f.Remove(f[0]);
-				DeletePages(f);
+				Pages().Remove(keys[0]);
+				keys.Remove(keys[0]);
+				DeletePages(keys);
 			}
 		}
 	}
 
-	public LayoutItem UpdateResource(string f, int g)
+	public LayoutItem UpdateResource(string path, int copies)
 	{
 		try
 		{
 			// Keyed by bare file name, and the file is copied into the input folder the first time
 			// it is seen. A count of zero or less removes the entry and its files. Any failure is
 			// logged and returns null.
-			string text = System.Linq.Enumerable.Last<string>(f.Replace('\\', '/').Split(new char[1] { '/' }));
-			string text2 = InputFolder() + text;
-			if (g > 0)
+			string fileName = System.Linq.Enumerable.Last<string>(path.Replace('\\', '/').Split(new char[1] { '/' }));
+			string inputPath = InputFolder() + fileName;
+			if (copies > 0)
 			{
-				if (!Resources().ContainsKey(text))
+				if (!Resources().ContainsKey(fileName))
 				{
-					AppHelper.CopyFile(f.Replace(StringResources.Get(-108804552), string.Empty), text2);
-					Resources().Add(text, new LayoutItem(text, text2, g, Template()));
+					AppHelper.CopyFile(path.Replace(StringResources.Get(-108804552), string.Empty), inputPath);
+					Resources().Add(fileName, new LayoutItem(fileName, inputPath, copies, Template()));
 				}
 				else
 				{
-					((LayoutItem)Resources()[text]).SetCopies(g);
+					((LayoutItem)Resources()[fileName]).SetCopies(copies);
 				}
-				return (LayoutItem)Resources()[text];
+				return (LayoutItem)Resources()[fileName];
 			}
-			AppHelper.DeleteItemFiles((LayoutItem)Resources()[text]);
-			Resources().Remove(text);
+			AppHelper.DeleteItemFiles((LayoutItem)Resources()[fileName]);
+			Resources().Remove(fileName);
 			return null;
 		}
-		catch (System.Exception f2)
+		catch (System.Exception ex)
 		{
-			AppHelper.LogError(StringResources.Get(-108804149), this, f2);
+			AppHelper.LogError(StringResources.Get(-108804149), this, ex);
 			return null;
 		}
 	}
@@ -634,99 +634,99 @@ public sealed class PresentationSession
 		ActiveCount(num + 1);
 	}
 
-	internal void AddPage(PhotoPage f, PrintJob g)
+	internal void AddPage(PhotoPage page, PrintJob job)
 	{
 		// The new page takes the next key after the current count, keeping keys contiguous, and a
 		// name from the running count, so that after a removal it does not take another page's
 		// file. If Add throws, for example on a key that is already present, one retry is made
 		// with the following number. The page is selected afterwards whichever attempt succeeded,
 		// or neither.
-		int num = Pages().Count + 1;
+		int number = Pages().Count + 1;
 		string name = StringResources.Get(-108802427) + pagesAdded++;
 		try
 		{
-			Pages().Add(num, new ScanBatch(f, num, name, g));
+			Pages().Add(number, new ScanBatch(page, number, name, job));
 		}
-		catch (System.Exception f2)
+		catch (System.Exception ex)
 		{
-			AppHelper.LogError(StringResources.Get(-108804118), this, f2);
+			AppHelper.LogError(StringResources.Get(-108804118), this, ex);
 			try
 			{
-				num++;
-				Pages().Add(num, new ScanBatch(f, num, name, g));
+				number++;
+				Pages().Add(number, new ScanBatch(page, number, name, job));
 			}
-			catch (System.Exception f3)
+			catch (System.Exception retryEx)
 			{
-				AppHelper.LogError(StringResources.Get(-108804223), this, f3);
+				AppHelper.LogError(StringResources.Get(-108804223), this, retryEx);
 			}
 		}
-		SelectPage(num);
+		SelectPage(number);
 	}
 
-	public LayoutItem RegisterResource(string f, int g)
+	public LayoutItem RegisterResource(string path, int copies)
 	{
-		string fileName = System.IO.Path.GetFileName(f);
+		string fileName = System.IO.Path.GetFileName(path);
 		// Unlike UpdateResource, this table is keyed by the full path after a prefix is stripped.
 		// The same file therefore gets a different key here than there.
-		f = f.Replace(StringResources.Get(-108804552), string.Empty);
-		if (g > 0)
+		path = path.Replace(StringResources.Get(-108804552), string.Empty);
+		if (copies > 0)
 		{
-			if (!Resources().ContainsKey(f))
+			if (!Resources().ContainsKey(path))
 			{
-				Resources().Add(f, new LayoutItem(fileName, f, g, Template()));
+				Resources().Add(path, new LayoutItem(fileName, path, copies, Template()));
 			}
 			else
 			{
-				((LayoutItem)Resources()[f]).SetCopies(g);
+				((LayoutItem)Resources()[path]).SetCopies(copies);
 			}
-			return (LayoutItem)Resources()[f];
+			return (LayoutItem)Resources()[path];
 		}
-		AppHelper.DeleteItemFiles((LayoutItem)Resources()[f]);
-		Resources().Remove(f);
+		AppHelper.DeleteItemFiles((LayoutItem)Resources()[path]);
+		Resources().Remove(path);
 		return null;
 	}
 
 	public ScanBatch NextPage()
 	{
 		// Stops at the last key and does not wrap. It requires CurrentPage to be set.
-		int num = CurrentPage().GetNumber();
-		if (num < Pages().Count)
+		int number = CurrentPage().GetNumber();
+		if (number < Pages().Count)
 		{
-			num++;
-			CurrentPage((ScanBatch)Pages()[num]);
+			number++;
+			CurrentPage((ScanBatch)Pages()[number]);
 		}
 		return CurrentPage();
 	}
 
 	public ScanBatch PreviousPage()
 	{
-		int num = CurrentPage().GetNumber();
+		int number = CurrentPage().GetNumber();
 		// Stops at page 1 and does not wrap.
-		if (num > 1)
+		if (number > 1)
 		{
-			num--;
-			CurrentPage((ScanBatch)Pages()[num]);
+			number--;
+			CurrentPage((ScanBatch)Pages()[number]);
 		}
 		return CurrentPage();
 	}
 
-	internal string LocateFile(string f)
+	internal string LocateFile(string sourcePath)
 	{
-		string fileName = System.IO.Path.GetFileName(f);
-		string text = InputFolder() + fileName;
-		if (!System.IO.File.Exists(text))
+		string fileName = System.IO.Path.GetFileName(sourcePath);
+		string inputPath = InputFolder() + fileName;
+		if (!System.IO.File.Exists(inputPath))
 		{
-			AppHelper.CopyFile(f.Replace(StringResources.Get(-108804552), string.Empty), text);
+			AppHelper.CopyFile(sourcePath.Replace(StringResources.Get(-108804552), string.Empty), inputPath);
 		}
 		else
 		{
-			string path = ToRelativePath(text);
-			if (System.IO.File.Exists(path))
+			string relativePath = ToRelativePath(inputPath);
+			if (System.IO.File.Exists(relativePath))
 			{
-				return path;
+				return relativePath;
 			}
 		}
-		return text;
+		return inputPath;
 	}
 }
 public sealed class TitledImage
@@ -744,9 +744,9 @@ public sealed class TitledImage
 		return key;
 	}
 
-	public void Key(string f)
+	public void Key(string value)
 	{
-		key = f;
+		key = value;
 	}
 
 	public string IMG
@@ -778,17 +778,17 @@ public sealed class TitledImage
 		return description;
 	}
 
-	public void Description(string f)
+	public void Description(string value)
 	{
-		description = f;
+		description = value;
 	}
 
-	public TitledImage(string f, string g, string r, string s)
+	public TitledImage(string key, string image, string title, string description)
 	{
-		Key(f);
-		IMG = g;
-		TITULO = r;
-		Description(s);
+		Key(key);
+		IMG = image;
+		TITULO = title;
+		Description(description);
 	}
 }
 public sealed class ConnectionChecker
@@ -839,9 +839,9 @@ public sealed class ImageAdjuster
 		return isGrayscale;
 	}
 
-	internal void IsGrayscale(bool f)
+	internal void IsGrayscale(bool value)
 	{
-		isGrayscale = f;
+		isGrayscale = value;
 	}
 
 	public bool IsSepia()
@@ -849,9 +849,9 @@ public sealed class ImageAdjuster
 		return isSepia;
 	}
 
-	internal void IsSepia(bool f)
+	internal void IsSepia(bool value)
 	{
-		isSepia = f;
+		isSepia = value;
 	}
 
 	public ImageAdjuster()
@@ -880,16 +880,16 @@ public sealed class ImageAdjuster
 		IsGrayscale(grayscale);
 	}
 
-	internal static System.Drawing.Bitmap LoadBitmap(string f)
+	internal static System.Drawing.Bitmap LoadBitmap(string path)
 	{
 		// The copy is taken and the file's image disposed, so the file is not left locked.
-		using System.Drawing.Image image = System.Drawing.Image.FromFile(f);
+		using System.Drawing.Image image = System.Drawing.Image.FromFile(path);
 		return new System.Drawing.Bitmap(image);
 	}
 
-	public System.Drawing.Bitmap ToGrayscale(string f)
+	public System.Drawing.Bitmap ToGrayscale(string path)
 	{
-		System.Drawing.Bitmap bitmap = LoadBitmap(f);
+		System.Drawing.Bitmap bitmap = LoadBitmap(path);
 		using System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmap);
 		using System.Drawing.Imaging.ImageAttributes imageAttributes = new System.Drawing.Imaging.ImageAttributes();
 		int width = bitmap.Width;
@@ -909,9 +909,9 @@ public sealed class ImageAdjuster
 		return bitmap;
 	}
 
-	public System.Drawing.Bitmap ToSepia(string f)
+	public System.Drawing.Bitmap ToSepia(string path)
 	{
-		System.Drawing.Bitmap bitmap = LoadBitmap(f);
+		System.Drawing.Bitmap bitmap = LoadBitmap(path);
 		using System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmap);
 		using System.Drawing.Imaging.ImageAttributes imageAttributes = new System.Drawing.Imaging.ImageAttributes();
 		int width = bitmap.Width;
@@ -931,9 +931,9 @@ public sealed class ImageAdjuster
 		return bitmap;
 	}
 
-	internal System.Drawing.Bitmap CopyBitmap(string f)
+	internal System.Drawing.Bitmap CopyBitmap(string path)
 	{
-		System.Drawing.Bitmap bitmap = LoadBitmap(f);
+		System.Drawing.Bitmap bitmap = LoadBitmap(path);
 		using System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmap);
 		using System.Drawing.Imaging.ImageAttributes imageAttributes = new System.Drawing.Imaging.ImageAttributes();
 		int width = bitmap.Width;
@@ -953,12 +953,12 @@ public sealed class ImageAdjuster
 		return bitmap;
 	}
 
-	public System.Drawing.Bitmap ApplyAdjustments(string f)
+	public System.Drawing.Bitmap ApplyAdjustments(string path)
 	{
 		NormalizeAdjustments();
 		// Sepia takes precedence over greyscale when both are set. The adjustment matrix is then
 		// drawn on top of whichever base was chosen.
-		System.Drawing.Bitmap bitmap = (IsSepia() ? ToSepia(f) : ((!IsGrayscale()) ? LoadBitmap(f) : ToGrayscale(f)));
+		System.Drawing.Bitmap bitmap = (IsSepia() ? ToSepia(path) : ((!IsGrayscale()) ? LoadBitmap(path) : ToGrayscale(path)));
 		using System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmap);
 		using System.Drawing.Imaging.ImageAttributes imageAttributes = new System.Drawing.Imaging.ImageAttributes();
 		int width = bitmap.Width;
@@ -966,52 +966,52 @@ public sealed class ImageAdjuster
 		// These are the luminance weights used to mix channels for saturation. When saturation is
 		// 0 the matrix reduces to plain per-channel scaling times contrast, with no cross-channel
 		// terms.
-		float num = (1f - saturation) * 0.3086f;
-		float num2 = (1f - saturation) * 0.6094f;
-		float num3 = (1f - saturation) * 0.082f;
-		float num4 = ((saturation != 0f) ? (redScale * contrast * (num + saturation)) : (redScale * contrast));
-		float num5 = ((saturation != 0f) ? (greenScale * contrast * (num2 + saturation)) : (greenScale * contrast));
-		float num6 = ((saturation != 0f) ? (blueScale * contrast * (num3 + saturation)) : (blueScale * contrast));
-		float num7 = ((saturation != 0f) ? (contrast * num) : 0f);
-		float num8 = ((saturation != 0f) ? (contrast * num2) : 0f);
-		float num9 = ((saturation != 0f) ? (contrast * num3) : 0f);
+		float redWeight = (1f - saturation) * 0.3086f;
+		float greenWeight = (1f - saturation) * 0.6094f;
+		float blueWeight = (1f - saturation) * 0.082f;
+		float redGain = ((saturation != 0f) ? (redScale * contrast * (redWeight + saturation)) : (redScale * contrast));
+		float greenGain = ((saturation != 0f) ? (greenScale * contrast * (greenWeight + saturation)) : (greenScale * contrast));
+		float blueGain = ((saturation != 0f) ? (blueScale * contrast * (blueWeight + saturation)) : (blueScale * contrast));
+		float redMix = ((saturation != 0f) ? (contrast * redWeight) : 0f);
+		float greenMix = ((saturation != 0f) ? (contrast * greenWeight) : 0f);
+		float blueMix = ((saturation != 0f) ? (contrast * blueWeight) : 0f);
 		// A normalized brightness of exactly 1 is treated as no brightness change, matching
 		// SetAdjustments.
 		brightness = ((brightness == 1f) ? 0f : brightness);
-		float num10 = CalculateBrightnessOffset();
+		float brightnessOffset = CalculateBrightnessOffset();
 		// GDI+ colour matrices act on row vectors. Rows 0-2 are the source R, G and B, and the
 		// fifth row adds the brightness offset to every colour channel. Alpha passes through
 		// unchanged.
 		System.Drawing.Imaging.ColorMatrix newColorMatrix = new System.Drawing.Imaging.ColorMatrix(new float[5][]
 		{
-			new float[5] { num4, num7, num7, 0f, 0f },
-			new float[5] { num8, num5, num8, 0f, 0f },
-			new float[5] { num9, num9, num6, 0f, 0f },
+			new float[5] { redGain, redMix, redMix, 0f, 0f },
+			new float[5] { greenMix, greenGain, greenMix, 0f, 0f },
+			new float[5] { blueMix, blueMix, blueGain, 0f, 0f },
 			new float[5] { 0f, 0f, 0f, 1f, 0f },
-			new float[5] { num10, num10, num10, 0f, 1f }
+			new float[5] { brightnessOffset, brightnessOffset, brightnessOffset, 0f, 1f }
 		});
 		imageAttributes.SetColorMatrix(newColorMatrix, System.Drawing.Imaging.ColorMatrixFlag.Default, System.Drawing.Imaging.ColorAdjustType.Bitmap);
 		graphics.DrawImage(bitmap, new System.Drawing.Rectangle(0, 0, width, height), 0, 0, width, height, System.Drawing.GraphicsUnit.Pixel, imageAttributes);
 		return bitmap;
 	}
 
-	internal System.Drawing.Bitmap ApplyBlurOrSharpen(System.Drawing.Bitmap f, float g)
+	internal System.Drawing.Bitmap ApplyBlurOrSharpen(System.Drawing.Bitmap bitmap, float strength)
 	{
-		// Positive strength sharpens and negative strength blurs, both in place on f. Zero returns
+		// Positive strength sharpens and negative strength blurs, both in place on bitmap. Zero returns
 		// the bitmap untouched.
-		if (g == 0f)
+		if (strength == 0f)
 		{
-			return f;
+			return bitmap;
 		}
-		if (g > 0f)
+		if (strength > 0f)
 		{
-			new Accord.Imaging.Filters.GaussianSharpen(GetFilterSigma(g)).ApplyInPlace(f);
+			new Accord.Imaging.Filters.GaussianSharpen(GetFilterSigma(strength)).ApplyInPlace(bitmap);
 		}
 		else
 		{
-			new Accord.Imaging.Filters.GaussianBlur(GetFilterSigma(g)).ApplyInPlace(f);
+			new Accord.Imaging.Filters.GaussianBlur(GetFilterSigma(strength)).ApplyInPlace(bitmap);
 		}
-		return f;
+		return bitmap;
 	}
 
 	public void NormalizeAdjustments()
@@ -1084,33 +1084,33 @@ public sealed class ImageAdjuster
 
 	private float CalculateBrightnessOffset()
 	{
-		float num = 0f;
+		float offset = 0f;
 		// The offset goes in the matrix translation row, in 0..1 units. Example with contrast 1:
 		// brightness 1.2 gives 0.2 and brightness -0.3 gives -0.3. With contrast 1.5, offset -0.25
 		// and brightness 1.2 sum to 0.95, so the result is -0.05.
 		if (contrast == 1f)
 		{
-			num = brightness;
-			num = ((num > 1f) ? (num - 1f) : num);
+			offset = brightness;
+			offset = ((offset > 1f) ? (offset - 1f) : offset);
 		}
 		else if (contrast > 1f)
 		{
-			num = contrastOffset + brightness;
-			num = ((num > 0f) ? (num - 1f) : num);
+			offset = contrastOffset + brightness;
+			offset = ((offset > 0f) ? (offset - 1f) : offset);
 		}
 		else
 		{
-			num = contrastOffset * 2f + brightness;
-			num = ((num > 1f) ? (num - 1f) : num);
+			offset = contrastOffset * 2f + brightness;
+			offset = ((offset > 1f) ? (offset - 1f) : offset);
 		}
-		return num;
+		return offset;
 	}
 
-	private double GetFilterSigma(float f)
+	private double GetFilterSigma(float strength)
 	{
-		// Maps strength to a Gaussian sigma as |g| × 0.055 - 0.5. Example: 100 gives 5.0 and 20
+		// Maps strength to a Gaussian sigma as |strength| × 0.055 - 0.5. Example: 100 gives 5.0 and 20
 		// gives 0.6. Very small strengths give a sigma at or below zero.
-		return Convert.ToDouble(System.Math.Abs(f) * 5.5f / 100f - 0.5f);
+		return Convert.ToDouble(System.Math.Abs(strength) * 5.5f / 100f - 0.5f);
 	}
 
 	internal bool IsIdentity()
@@ -1124,9 +1124,9 @@ public sealed class ImageAdjuster
 		return false;
 	}
 
-	internal string BuildDescription(string f)
+	internal string BuildDescription(string label)
 	{
-		return StringResources.Get(-108799013) + f + StringResources.Get(-108798996) + brightness + StringResources.Get(-108799098) + contrast + StringResources.Get(-108799083) + saturation + StringResources.Get(-108799071) + redScale + StringResources.Get(-108799053) + greenScale + StringResources.Get(-108799166) + blueScale + StringResources.Get(-108799148) + contrastOffset;
+		return StringResources.Get(-108799013) + label + StringResources.Get(-108798996) + brightness + StringResources.Get(-108799098) + contrast + StringResources.Get(-108799083) + saturation + StringResources.Get(-108799071) + redScale + StringResources.Get(-108799053) + greenScale + StringResources.Get(-108799166) + blueScale + StringResources.Get(-108799148) + contrastOffset;
 	}
 
 	public bool UsesCustomMatrix()
@@ -1151,25 +1151,25 @@ internal sealed class TemplateLookup
 		LayoutStore.GetInstance().SaveDefaultSizesToDatabase();
 	}
 
-	internal static System.Collections.Hashtable LoadDefaultTemplates(PrintMode f)
+	internal static System.Collections.Hashtable LoadDefaultTemplates(PrintMode mode)
 	{
-		return new IXRIVEX.Auxiliar.Controllers.LocalBBDDConnection().SelectDefaultTemplates(f);
+		return new IXRIVEX.Auxiliar.Controllers.LocalBBDDConnection().SelectDefaultTemplates(mode);
 	}
 
-	internal static PhotoPage FindTemplateBackup(PhotoPage f, PrintJob g)
+	internal static PhotoPage FindTemplateBackup(PhotoPage page, PrintJob job)
 	{
 		// Null inputs return the page unchanged. The mode selects which table the job is searched
 		// by, and each table uses its own key shape. Unknown modes give null.
-		if (f == null || g == null)
+		if (page == null || job == null)
 		{
-			return f;
+			return page;
 		}
-		switch (f.GetMode())
+		switch (page.GetMode())
 		{
 		case PrintMode.Instantanea:
-			return (PhotoPage)g.GetInstantShots()[f.GetCaption() + f.GetIsFixed()];
+			return (PhotoPage)job.GetInstantShots()[page.GetCaption() + page.GetIsFixed()];
 		case PrintMode.Lote:
-			return (PhotoPage)g.GetBatchShots()[g.GetDatabaseName() + StringResources.Get(-108802337) + f.GetSubtitle() + f.GetIsFixed()];
+			return (PhotoPage)job.GetBatchShots()[job.GetDatabaseName() + StringResources.Get(-108802337) + page.GetSubtitle() + page.GetIsFixed()];
 		default:
 			return null;
 		}
@@ -1187,68 +1187,68 @@ internal sealed class FileLogger
 	{
 	}
 
-	private static bool EnsureFileExists(string f)
+	private static bool EnsureFileExists(string path)
 	{
 		// Returns whether the file exists after the attempt. A failed create is written to the
 		// console and the caller then skips writing.
-		if (!System.IO.File.Exists(f))
+		if (!System.IO.File.Exists(path))
 		{
 			try
 			{
-				System.IO.File.Open(f, System.IO.FileMode.OpenOrCreate).Close();
+				System.IO.File.Open(path, System.IO.FileMode.OpenOrCreate).Close();
 			}
 			catch (System.Exception ex)
 			{
 				System.Console.Write(ex.GetBaseException());
 			}
 		}
-		return System.IO.File.Exists(f);
+		return System.IO.File.Exists(path);
 	}
 
-	public static void ShowMessage(string f)
+	public static void ShowMessage(string message)
 	{
-		System.Windows.MessageBox.Show(f);
+		System.Windows.MessageBox.Show(message);
 	}
 
-	public static void WriteLog(string f, string g, object r)
+	public static void WriteLog(string file, string message, object sender)
 	{
 		try
 		{
-			if (EnsureFileExists(f))
+			if (EnsureFileExists(file))
 			{
-				string text = string.Empty;
-				if (r != null)
+				string senderName = string.Empty;
+				if (sender != null)
 				{
-					text = StringResources.Get(-108799485) + r.GetType();
+					senderName = StringResources.Get(-108799485) + sender.GetType();
 				}
-				string text2 = System.DateTime.Now.ToString() + text + StringResources.Get(-108804275) + g;
+				string line = System.DateTime.Now.ToString() + senderName + StringResources.Get(-108804275) + message;
 				// Appends by reading the whole file and rewriting it, so cost grows with file
 				// size, and concurrent writers can drop each other's lines.
-				string text3 = System.IO.File.ReadAllText(f);
-				text3 = text3 + text2 + LineBreak;
-				System.IO.File.WriteAllText(f, text3);
-				System.Console.WriteLine(text2);
+				string content = System.IO.File.ReadAllText(file);
+				content = content + line + LineBreak;
+				System.IO.File.WriteAllText(file, content);
+				System.Console.WriteLine(line);
 			}
 		}
 		catch (System.Exception ex)
 		{
 			// On failure the entry goes to a fallback error file named by the current date, under
 			// the log root.
-			WriteError(FallbackLogPath + System.DateTime.Now.ToString(StringResources.Get(-108804270)) + StringResources.Get(-108804254), g, ex);
+			WriteError(FallbackLogPath + System.DateTime.Now.ToString(StringResources.Get(-108804270)) + StringResources.Get(-108804254), message, ex);
 		}
 	}
 
-	public static void WriteBanner(string f)
+	public static void WriteBanner(string file)
 	{
 		try
 		{
-			if (EnsureFileExists(f))
+			if (EnsureFileExists(file))
 			{
-				string value = StringResources.Get(-108804247) + LineBreak + StringResources.Get(-108804317) + System.DateTime.Now.ToString() + LineBreak + StringResources.Get(-108804247);
-				string text = System.IO.File.ReadAllText(f);
-				text = text + value + LineBreak;
-				System.IO.File.WriteAllText(f, text);
-				System.Console.WriteLine(value);
+				string entry = StringResources.Get(-108804247) + LineBreak + StringResources.Get(-108804317) + System.DateTime.Now.ToString() + LineBreak + StringResources.Get(-108804247);
+				string content = System.IO.File.ReadAllText(file);
+				content = content + entry + LineBreak;
+				System.IO.File.WriteAllText(file, content);
+				System.Console.WriteLine(entry);
 			}
 		}
 		catch (System.Exception ex)
@@ -1257,17 +1257,17 @@ internal sealed class FileLogger
 		}
 	}
 
-	public static void WriteFooter(string f)
+	public static void WriteFooter(string file)
 	{
 		try
 		{
-			if (EnsureFileExists(f))
+			if (EnsureFileExists(file))
 			{
-				string value = StringResources.Get(-108804247) + LineBreak + StringResources.Get(-108791604) + System.DateTime.Now.ToString() + LineBreak + StringResources.Get(-108804247);
-				string text = System.IO.File.ReadAllText(f);
-				text = text + value + LineBreak;
-				System.IO.File.WriteAllText(f, text);
-				System.Console.WriteLine(value);
+				string entry = StringResources.Get(-108804247) + LineBreak + StringResources.Get(-108791604) + System.DateTime.Now.ToString() + LineBreak + StringResources.Get(-108804247);
+				string content = System.IO.File.ReadAllText(file);
+				content = content + entry + LineBreak;
+				System.IO.File.WriteAllText(file, content);
+				System.Console.WriteLine(entry);
 			}
 		}
 		catch (System.Exception ex)
@@ -1276,18 +1276,18 @@ internal sealed class FileLogger
 		}
 	}
 
-	public static void WriteError(string f, string g, System.Exception r)
+	public static void WriteError(string file, string message, System.Exception exception)
 	{
 		try
 		{
 			// OpenOrCreate makes sure the file exists before ReadAllText. Errors here go only to
 			// the console, so logging itself never throws.
-			System.IO.File.Open(f, System.IO.FileMode.OpenOrCreate).Close();
-			string value = System.DateTime.Now.ToString() + StringResources.Get(-108791590) + g + LineBreak + r.ToString();
-			string text = System.IO.File.ReadAllText(f);
-			text = text + value + LineBreak;
-			System.IO.File.WriteAllText(f, text);
-			System.Console.WriteLine(value);
+			System.IO.File.Open(file, System.IO.FileMode.OpenOrCreate).Close();
+			string entry = System.DateTime.Now.ToString() + StringResources.Get(-108791590) + message + LineBreak + exception.ToString();
+			string content = System.IO.File.ReadAllText(file);
+			content = content + entry + LineBreak;
+			System.IO.File.WriteAllText(file, content);
+			System.Console.WriteLine(entry);
 		}
 		catch (System.Exception ex)
 		{
