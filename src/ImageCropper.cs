@@ -9,48 +9,48 @@ public sealed class ImageCropper
 {
     //métodos usados pelo update imagem para reduzir a sobrecarga no arquivo principal
 
-    public static Bitmap RenderToBitmap(LayoutItem a)
+    public static Bitmap RenderToBitmap(LayoutItem item)
     {
         // GetCropArea() elements 4 and 5 set the output size; these are the last two values that
         // ComputeCropRegion returns.
-        Bitmap bitmap = new Bitmap((int)a.GetCropArea()[4], (int)a.GetCropArea()[5]);
+        Bitmap bitmap = new Bitmap((int)item.GetCropArea()[4], (int)item.GetCropArea()[5]);
 
-        Graphics rg = Graphics.FromImage(bitmap);
-        a.Load();
-        rg.FillRectangle(Brushes.White, new Rectangle(0, 0, bitmap.Width, bitmap.Height));
-        rg.DrawImage(a.GetLoadedImage(), a.GetCropRectangle(),
-                new Rectangle(0, 0, a.GetLoadedImage().Width, a.GetLoadedImage().Height), GraphicsUnit.Pixel);
-        rg.Dispose();
-        a.Unload();
+        Graphics graphics = Graphics.FromImage(bitmap);
+        item.Load();
+        graphics.FillRectangle(Brushes.White, new Rectangle(0, 0, bitmap.Width, bitmap.Height));
+        graphics.DrawImage(item.GetLoadedImage(), item.GetCropRectangle(),
+                new Rectangle(0, 0, item.GetLoadedImage().Width, item.GetLoadedImage().Height), GraphicsUnit.Pixel);
+        graphics.Dispose();
+        item.Unload();
         // The rendered bitmap is saved under a path made by joining the session's ProcessedFolder()
         // with the item's GetName(). No separator is added between them.
         bitmap.Save(
                 AppHelper.Session.ProcessedFolder() +
-                a.GetName()
+                item.GetName()
                 );
         return bitmap;
     }
 
     /// <summary>
     /// Maps the item's crop rectangle (GetCropArea() elements 0 to 3, in the item's pixel space)
-    /// onto the pixel space of the decoded BitmapImage c. If anything fails, the whole image is
+    /// onto the pixel space of the decoded BitmapImage. If anything fails, the whole image is
     /// returned instead.
     /// </summary>
-    public static CroppedBitmap CropToPaper(PaperSize2 a, LayoutItem b, System.Windows.Media.Imaging.BitmapImage c)
+    public static CroppedBitmap CropToPaper(PaperSize2 paper, LayoutItem item, System.Windows.Media.Imaging.BitmapImage decoded)
     {
         try
         {
-            b.Load();
+            item.Load();
 
-            int height = b.GetLoadedImage().Height, width = b.GetLoadedImage().Width;
+            int height = item.GetLoadedImage().Height, width = item.GetLoadedImage().Width;
 
-            b.Unload();
+            item.Unload();
             double ratio = 1;
             double pixelWidth;
             double pixelHeight;
 
-            pixelWidth = c.PixelWidth;
-            pixelHeight = c.PixelHeight;
+            pixelWidth = decoded.PixelWidth;
+            pixelHeight = decoded.PixelHeight;
 
             // The ratio is always at least 1 (long side over short side), so orientation does not
             // change the comparison.
@@ -61,7 +61,7 @@ public sealed class ImageCropper
 
             // Exact floating-point comparison: even a tiny difference in ratio leads to the crop
             // path.
-            if (a.Ratio() != ratio)
+            if (paper.Ratio() != ratio)
             {
                 int x_src = 0;
                 int y_src = 0;
@@ -70,12 +70,12 @@ public sealed class ImageCropper
 
                 // Example: an item 4000 wide decoded at 600 gives crop x 1000 -> 150. Width and
                 // height are clamped so they cannot exceed the decoded size.
-                x_src = (int)((b.GetCropArea()[0] * pixelWidth) / width);
-                y_src = (int)((b.GetCropArea()[1] * pixelHeight) / height);
-                w_src = (int)Math.Min(pixelWidth, (b.GetCropArea()[2] * pixelWidth) / width);
-                h_src = (int)Math.Min(pixelHeight, (b.GetCropArea()[3] * pixelHeight) / height);
+                x_src = (int)((item.GetCropArea()[0] * pixelWidth) / width);
+                y_src = (int)((item.GetCropArea()[1] * pixelHeight) / height);
+                w_src = (int)Math.Min(pixelWidth, (item.GetCropArea()[2] * pixelWidth) / width);
+                h_src = (int)Math.Min(pixelHeight, (item.GetCropArea()[3] * pixelHeight) / height);
 
-                return new CroppedBitmap(c, new System.Windows.Int32Rect(
+                return new CroppedBitmap(decoded, new System.Windows.Int32Rect(
                 x_src,
                 y_src,
                 w_src,
@@ -83,42 +83,42 @@ public sealed class ImageCropper
             }
                      
             
-            return new CroppedBitmap(c, new System.Windows.Int32Rect(
+            return new CroppedBitmap(decoded, new System.Windows.Int32Rect(
                 0,
                 0,
             (int)pixelWidth,
             (int)pixelHeight));
 
         }
-        catch (System.Exception x)
+        catch (System.Exception ex)
         {
-            AppHelper.LogError("Print(): Extract_status() failed", (object)null, x);
+            AppHelper.LogError("Print(): Extract_status() failed", (object)null, ex);
 
-            return new CroppedBitmap(c, new System.Windows.Int32Rect(
+            return new CroppedBitmap(decoded, new System.Windows.Int32Rect(
                 0,
                 0,
-            (int)c.PixelWidth, (int)c.PixelHeight));
+            decoded.PixelWidth, decoded.PixelHeight));
         }
 
         
     }
 
-    public static CroppedBitmap WholeImageCrop(System.Windows.Media.Imaging.BitmapImage a)
+    public static CroppedBitmap WholeImageCrop(System.Windows.Media.Imaging.BitmapImage image)
     {
-        return new CroppedBitmap(a, new System.Windows.Int32Rect(
+        return new CroppedBitmap(image, new System.Windows.Int32Rect(
                                   0,
                                   0,
-                a.PixelWidth, a.PixelHeight));
+                image.PixelWidth, image.PixelHeight));
     }
 
     // x,y,w1,h1
-    public static double[] ComputeCropRegion(PaperSize2 a, LayoutItem b)
+    public static double[] ComputeCropRegion(PaperSize2 paper, LayoutItem item)
     {
-        b.Load();
-        double imageHeight = b.GetLoadedImage().Height;
-        double imageWidth = b.GetLoadedImage().Width;
+        item.Load();
+        double imageHeight = item.GetLoadedImage().Height;
+        double imageWidth = item.GetLoadedImage().Width;
 
-        b.Unload();
+        item.Unload();
 
         double x_src,y_src;
         double ratio = 1;
@@ -128,40 +128,40 @@ public sealed class ImageCropper
         else
             ratio = imageHeight / imageWidth;
 
-        if (a.Ratio() != ratio)
+        if (paper.Ratio() != ratio)
         {
             System.Console.WriteLine("AREAS DIFERENTES");
-            if (a.Height() > a.Width())
+            if (paper.Height() > paper.Width())
             {
                 if (imageWidth <= imageHeight)
                 {
                     System.Console.WriteLine("AREAS IGUAIS 33 - w < h");
-                    x_src = Math.Min(imageWidth, imageHeight * a.DisplayWidth() / a.DisplayHeight());
-                    y_src = Math.Min(imageHeight, imageWidth * a.DisplayHeight() / a.DisplayWidth());
-                    System.Console.WriteLine("fonte w = " + imageHeight * a.DisplayWidth() / a.DisplayHeight());
-                    System.Console.WriteLine("fonte h = " + imageWidth * a.DisplayHeight() / a.DisplayWidth());
+                    x_src = Math.Min(imageWidth, imageHeight * paper.DisplayWidth() / paper.DisplayHeight());
+                    y_src = Math.Min(imageHeight, imageWidth * paper.DisplayHeight() / paper.DisplayWidth());
+                    System.Console.WriteLine("fonte w = " + imageHeight * paper.DisplayWidth() / paper.DisplayHeight());
+                    System.Console.WriteLine("fonte h = " + imageWidth * paper.DisplayHeight() / paper.DisplayWidth());
                 }
                 else
                 {
                     System.Console.WriteLine("AREAS IGUAIS 23 - h <= w");
 
-                    x_src = Math.Min(imageWidth, (imageHeight * a.DisplayHeight()) / a.DisplayWidth());
-                    y_src = Math.Min(imageHeight, (imageWidth * a.DisplayWidth()) / a.DisplayHeight());
-                    System.Console.WriteLine("fonte w = " + imageHeight * a.DisplayHeight() / a.DisplayWidth());
-                    System.Console.WriteLine("fonte h = " + imageWidth * a.DisplayWidth() / a.DisplayHeight());
+                    x_src = Math.Min(imageWidth, (imageHeight * paper.DisplayHeight()) / paper.DisplayWidth());
+                    y_src = Math.Min(imageHeight, (imageWidth * paper.DisplayWidth()) / paper.DisplayHeight());
+                    System.Console.WriteLine("fonte w = " + imageHeight * paper.DisplayHeight() / paper.DisplayWidth());
+                    System.Console.WriteLine("fonte h = " + imageWidth * paper.DisplayWidth() / paper.DisplayHeight());
                 }
             }
             else
             {
                 if (imageWidth <= imageHeight)
                 {
-                    x_src = Math.Min(imageWidth, imageHeight * a.DisplayHeight() / a.DisplayWidth());
-                    y_src = Math.Min(imageHeight, imageWidth * a.DisplayWidth() / a.DisplayHeight());
+                    x_src = Math.Min(imageWidth, imageHeight * paper.DisplayHeight() / paper.DisplayWidth());
+                    y_src = Math.Min(imageHeight, imageWidth * paper.DisplayWidth() / paper.DisplayHeight());
                 }
                 else
                 {
-                    x_src = Math.Min(imageWidth, imageHeight * a.DisplayWidth() / a.DisplayHeight());
-                    y_src = Math.Min(imageHeight, imageWidth * a.DisplayHeight() / a.DisplayWidth());
+                    x_src = Math.Min(imageWidth, imageHeight * paper.DisplayWidth() / paper.DisplayHeight());
+                    y_src = Math.Min(imageHeight, imageWidth * paper.DisplayHeight() / paper.DisplayWidth());
                 }
             }
 
@@ -193,50 +193,50 @@ public sealed class ImageCropper
     }
 
     // x,y,w1,h1
-    public static double[] ComputeFitRegion(PaperSize2 a, LayoutItem b)
+    public static double[] ComputeFitRegion(PaperSize2 paper, LayoutItem item)
     {
-        b.Load();
-        double imageHeight = b.GetLoadedImage().Height;
-        double imageWidth = b.GetLoadedImage().Width;
+        item.Load();
+        double imageHeight = item.GetLoadedImage().Height;
+        double imageWidth = item.GetLoadedImage().Width;
 
-        b.Unload();
+        item.Unload();
 
         double x_src, y_src;
         double ratio = 1;
         // The ratio here is short over long (at most 1), the opposite of ComputeCropRegion, so
-        // a.Ratio() is compared against a different value.
+        // paper.Ratio() is compared against a different value.
         if (imageHeight >= imageWidth)
             ratio = imageWidth / imageHeight;
         else
             ratio = imageHeight / imageWidth;
 
-        if (a.Ratio() != ratio)
+        if (paper.Ratio() != ratio)
         {
-            System.Console.WriteLine((a.Width() > a.Height()) + ":" + (imageWidth > imageHeight) + ":" + (a.Width() > a.Height() == imageWidth > imageHeight));
-            if (a.Height() > a.Width())
+            System.Console.WriteLine((paper.Width() > paper.Height()) + ":" + (imageWidth > imageHeight) + ":" + (paper.Width() > paper.Height() == imageWidth > imageHeight));
+            if (paper.Height() > paper.Width())
             {
                 if (imageHeight >= imageWidth)
                 {
-                    x_src = Math.Min(imageWidth, (imageHeight * a.DisplayWidth()) / a.DisplayHeight());
-                    y_src = Math.Min(imageHeight, (imageWidth * a.DisplayHeight()) / a.DisplayWidth());
+                    x_src = Math.Min(imageWidth, (imageHeight * paper.DisplayWidth()) / paper.DisplayHeight());
+                    y_src = Math.Min(imageHeight, (imageWidth * paper.DisplayHeight()) / paper.DisplayWidth());
                 }
                 else
                 {
-                    x_src = Math.Min(imageWidth, (imageHeight * a.DisplayHeight()) / a.DisplayWidth());
-                    y_src = Math.Min(imageHeight, (imageWidth * a.DisplayWidth()) / a.DisplayHeight());
+                    x_src = Math.Min(imageWidth, (imageHeight * paper.DisplayHeight()) / paper.DisplayWidth());
+                    y_src = Math.Min(imageHeight, (imageWidth * paper.DisplayWidth()) / paper.DisplayHeight());
                 }
             }
             else
             {
                 if (imageHeight >= imageWidth)
                 {
-                    x_src = Math.Min(imageWidth, (imageHeight * a.DisplayHeight()) / a.DisplayWidth());
-                    y_src = Math.Min(imageHeight, (imageWidth * a.DisplayWidth()) / a.DisplayHeight());
+                    x_src = Math.Min(imageWidth, (imageHeight * paper.DisplayHeight()) / paper.DisplayWidth());
+                    y_src = Math.Min(imageHeight, (imageWidth * paper.DisplayWidth()) / paper.DisplayHeight());
                 }
                 else
                 {
-                    x_src = Math.Min(imageWidth, (imageHeight * a.DisplayWidth()) / a.DisplayHeight());
-                    y_src = Math.Min(imageHeight, (imageWidth * a.DisplayHeight()) / a.DisplayWidth());
+                    x_src = Math.Min(imageWidth, (imageHeight * paper.DisplayWidth()) / paper.DisplayHeight());
+                    y_src = Math.Min(imageHeight, (imageWidth * paper.DisplayHeight()) / paper.DisplayWidth());
                 }
             }
 

@@ -125,7 +125,7 @@ internal sealed class ImageExporter
         if (File.Exists(path))
         {
             File.Delete(path);
-            AppHelper.LogInfo(StringResources.Get(-108798729) + path, (object)LogCategory);
+            AppHelper.LogInfo(StringResources.Get(-108798729) + path, LogCategory);
         }
     }
 
