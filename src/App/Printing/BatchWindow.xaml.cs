@@ -240,7 +240,7 @@ namespace App.Printing
         {
             if (tileGrid.ColumnDefinitions.Count == 0)
             {
-                for (int i = 0; i < NumericDefaults.BatchSize; i++)
+                for (int i = 0; i < NumericDefaults.BatchTileColumns; i++)
                 {
                     tileGrid.ColumnDefinitions.Add(new ColumnDefinition());
                 }

@@ -330,7 +330,7 @@ namespace App.Printing
                 // .jpeg in any case, so .jpeg files can pass only if the pattern also matched
                 // them.
                 IEnumerable<string> files = Directory.EnumerateFiles(savedPath, "*.jpg", System.IO.SearchOption.TopDirectoryOnly).Where(file => file.EndsWith(".jpg", StringComparison.CurrentCultureIgnoreCase) ||file.EndsWith(".jpeg", StringComparison.CurrentCultureIgnoreCase));
-                int columns = GridLayout.MaxRetries;
+                int columns = GridLayout.ThumbnailColumns;
                 int column = 0;
                 int row = 0;
                 List<SelectableItemControl> thumbnails = new List<SelectableItemControl>();
@@ -395,7 +395,7 @@ namespace App.Printing
             imageUI.RowDefinitions.Clear();
             imageUI.ColumnDefinitions.Clear();
 
-            int imageCellXRow = GridLayout.MaxRetries;
+            int imageCellXRow = GridLayout.ThumbnailColumns;
             // Always one more row than full rows, with at least 4; 12 items in 6 columns give 3,
             // raised to 4.
             int rows = (list.Count() / imageCellXRow) + 1;
@@ -546,7 +546,7 @@ namespace App.Printing
                 Dispatcher.BeginInvoke(new ClearGridDelegate(ClearGrid), grid);
                 // -1 means the column count comes from the item count: 20 items give 20/4+1 = 6
                 // columns.
-                int columns = GridLayout.TimeoutSeconds;
+                int columns = GridLayout.GalleryTileColumns;
                 int minRows = 4;
                 // A column count of 0 would make the row division below throw.
                 if (columns == -1)

@@ -37,7 +37,7 @@ namespace App.Printing
 			}
 			// Same layout rule as the selection window: the returned column count decides when a
 			// row wraps.
-			int num2 = UiHelper.BuildGridDefinitions(allServices.Count, serviceGrid, NumericDefaults.LevelStep, 2);
+			int num2 = UiHelper.BuildGridDefinitions(allServices.Count, serviceGrid, NumericDefaults.ServiceColumns, 2);
 			int num3 = 0;
 			int num4 = 0;
 			foreach (PrintJob value in allServices.Values)
