@@ -1,14 +1,4 @@
 using IXRIVEX.Auxiliar.Controllers;
-using CellKind = ViewMode;
-using Dialogs = DialogService;
-using GridAxis = ListOrientation;
-using GridHelper = UiHelper;
-using GridLayout = NumericDefaults;
-using IFolderObserver = IMessageSink;
-using IGalleryView = IPreviewHost;
-using IPhotoObserver = ISelectableTile;
-using LanguageContext = LocalizationManager;
-using PhotoItem = LayoutItem;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -25,7 +15,7 @@ namespace App.Printing
     /// <summary>
     /// Lógica de interacción para PhotoGalleryWindow.xaml
     /// </summary>
-    public sealed partial class PhotoGalleryWindow : Window, IGalleryView
+    public sealed partial class PhotoGalleryWindow : Window, IPreviewHost
     {
         /// <summary>
         /// Folder whose JPEGs fill the thumbnail pane. Set only by SetFolderPath, which falls back
@@ -66,12 +56,12 @@ namespace App.Printing
         /// Photos queued by AddPhoto and drained by AppendPendingPhotos on a worker thread; added
         /// and removed under a lock on the list.
         /// </summary>
-        List<PhotoItem> imageList = new List<PhotoItem>();
+        List<LayoutItem> imageList = new List<LayoutItem>();
 
         LocalBBDDConnection localBBDD = new LocalBBDDConnection();
 
-        public List<IPhotoObserver> tileObservers = new List<IPhotoObserver>();
-        public List<IFolderObserver> folderObservers = new List<IFolderObserver>();
+        public List<ISelectableTile> tileObservers = new List<ISelectableTile>();
+        public List<IMessageSink> folderObservers = new List<IMessageSink>();
 
         /// <summary>
         /// Window size fields are still zero here, so the three pane widths come out as "0px"
@@ -103,8 +93,8 @@ namespace App.Printing
             LoadSavedFolder();
             // Lays out the empty tile grid; AddPhoto places each picked photo in its columns.
             StartLayoutThread();
-            GetWindow(this).Title = StringResources.Get(-108793792) + MainWindow.FullVersion + StringResources.Get(-108790640) + LanguageContext.GetInstance().Translate(StringResources.Get(-108794199));
-            SetLabelContentValue(statusLabel, string.Format(LanguageContext.GetInstance().Translate(StringResources.Get(-108794183)), string.Empty));
+            GetWindow(this).Title = StringResources.Get(-108793792) + MainWindow.FullVersion + StringResources.Get(-108790640) + LocalizationManager.GetInstance().Translate(StringResources.Get(-108794199));
+            SetLabelContentValue(statusLabel, string.Format(LocalizationManager.GetInstance().Translate(StringResources.Get(-108794183)), string.Empty));
             DisableReloadIfEmpty();
             AppHelper.LogInfo(StringResources.Get(-108794285), this);
         }
@@ -268,7 +258,7 @@ namespace App.Printing
             catch (Exception eW)
             {
                 AppHelper.LogError(StringResources.Get(-108793971), this, eW);
-                Dialogs.ShowNumberedDialog(13);
+                DialogService.ShowNumberedDialog(13);
             }
         }
         #endregion
@@ -276,7 +266,7 @@ namespace App.Printing
         public string ToDisplayPath(string key)
         {
             // A key with no stored item gives null, and the call on item then throws.
-            PhotoItem item = AppHelper.Session.FindResource(key);
+            LayoutItem item = AppHelper.Session.FindResource(key);
             string path = item.GetPath().Replace(PresentationSession.RelativeMarker, PresentationSession.RootMarker);
             // Drops the extra prefix in front of the key so the rest of the path stays the same.
             if (path.Contains(StringResources.Get(-108799141) + item.GetKey()))
@@ -305,7 +295,7 @@ namespace App.Printing
             }
             else
             {
-                Dialogs.ShowNumberedDialog(32);
+                DialogService.ShowNumberedDialog(32);
                 savedPath = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
             }
 
@@ -330,7 +320,7 @@ namespace App.Printing
                 // .jpeg in any case, so .jpeg files can pass only if the pattern also matched
                 // them.
                 IEnumerable<string> files = Directory.EnumerateFiles(savedPath, "*.jpg", System.IO.SearchOption.TopDirectoryOnly).Where(file => file.EndsWith(".jpg", StringComparison.CurrentCultureIgnoreCase) ||file.EndsWith(".jpeg", StringComparison.CurrentCultureIgnoreCase));
-                int columns = GridLayout.ThumbnailColumns;
+                int columns = NumericDefaults.ThumbnailColumns;
                 int column = 0;
                 int row = 0;
                 List<SelectableItemControl> thumbnails = new List<SelectableItemControl>();
@@ -395,7 +385,7 @@ namespace App.Printing
             imageUI.RowDefinitions.Clear();
             imageUI.ColumnDefinitions.Clear();
 
-            int imageCellXRow = GridLayout.ThumbnailColumns;
+            int imageCellXRow = NumericDefaults.ThumbnailColumns;
             // Always one more row than full rows, with at least 4; 12 items in 6 columns give 3,
             // raised to 4.
             int rows = (list.Count() / imageCellXRow) + 1;
@@ -487,13 +477,13 @@ namespace App.Printing
 
         private void reloadButton_Click(object sender, RoutedEventArgs e)
         {
-            if (Dialogs.ConfirmWithYesNo(GetWindow(this), LanguageContext.GetInstance().Translate(StringResources.Get(-108794008))))
+            if (DialogService.ConfirmWithYesNo(GetWindow(this), LocalizationManager.GetInstance().Translate(StringResources.Get(-108794008))))
             {
                 // The count shown afterwards uses tileGrid.Children.
                 RefreshTiles();
                 DisableReloadIfEmpty();
                 AppHelper.Session.ClearResources();
-                statusLabel.Content = string.Format(LanguageContext.GetInstance().Translate(StringResources.Get(-108794183)), tileGrid.Children.Count);
+                statusLabel.Content = string.Format(LocalizationManager.GetInstance().Translate(StringResources.Get(-108794183)), tileGrid.Children.Count);
             }
         }
 
@@ -546,7 +536,7 @@ namespace App.Printing
                 Dispatcher.BeginInvoke(new ClearGridDelegate(ClearGrid), grid);
                 // -1 means the column count comes from the item count: 20 items give 20/4+1 = 6
                 // columns.
-                int columns = GridLayout.GalleryTileColumns;
+                int columns = NumericDefaults.GalleryTileColumns;
                 int minRows = 4;
                 // A column count of 0 would make the row division below throw.
                 if (columns == -1)
@@ -558,24 +548,24 @@ namespace App.Printing
                 rows = rows < minRows ? minRows : rows;
                 for (int i = 0; i < columns; i++)
                 {
-                    Dispatcher.BeginInvoke(new AddDefinitionDelegate(AddDefinition), grid, GridAxis.Column);
+                    Dispatcher.BeginInvoke(new AddDefinitionDelegate(AddDefinition), grid, ListOrientation.Column);
                 }
                 // Queued work runs in order on the dispatcher, so the pause is not needed for the
                 // order of columns, rows and tiles.
                 Thread.Sleep(1000);
                 for (int i = 0; i < rows; i++)
                 {
-                    Dispatcher.BeginInvoke(new AddDefinitionDelegate(AddDefinition), grid, GridAxis.Row);
+                    Dispatcher.BeginInvoke(new AddDefinitionDelegate(AddDefinition), grid, ListOrientation.Row);
                 }
                 int column = 0;
                 int row = 0;
                 int index = -1;
-                foreach (PhotoItem item in resources.Values)
+                foreach (LayoutItem item in resources.Values)
                 {
                     index++;
                     // Index reaches count only if the two are equal, so no tile here is flagged as
                     // last; AppendPendingPhotos passes index equal to count.
-                    Dispatcher.BeginInvoke(new AddTileDelegate(AddTile), grid, CellKind.JobPicture, item, index, resources.Count, row, column);
+                    Dispatcher.BeginInvoke(new AddTileDelegate(AddTile), grid, ViewMode.JobPicture, item, index, resources.Count, row, column);
                     column++;
                     if (column == columns)
                     {
@@ -583,7 +573,7 @@ namespace App.Printing
                         row++;
                     }
                 }
-                Dispatcher.BeginInvoke(new SetLabelDelegate(SetLabelContentValue), statusLabel, string.Format(LanguageContext.GetInstance().Translate(StringResources.Get(-108794183)), resources.Count));
+                Dispatcher.BeginInvoke(new SetLabelDelegate(SetLabelContentValue), statusLabel, string.Format(LocalizationManager.GetInstance().Translate(StringResources.Get(-108794183)), resources.Count));
                 // Second toggle hides the spinner shown at the start; an exception skips it and
                 // the spinner stays visible.
                 Dispatcher.BeginInvoke(new SetSpinnerDelegate(ToggleSpinner), loadingPanel);
@@ -594,7 +584,7 @@ namespace App.Printing
             }
         }
 
-        public void AddPhoto(PhotoItem photo)
+        public void AddPhoto(LayoutItem photo)
         {
             // The session gives null when storing fails, and for a photo picked again the item it
             // already holds, whose tile is already in the grid.
@@ -642,7 +632,7 @@ namespace App.Printing
         {
             Hashtable resources;
             int column, row;
-            PhotoItem pending = null;
+            LayoutItem pending = null;
             try
             {
                 Thread.CurrentThread.IsBackground = true;
@@ -662,7 +652,7 @@ namespace App.Printing
                     }
                     if (row >= lastRow)
                     {
-                        Dispatcher.BeginInvoke(new AddDefinitionDelegate(AddDefinition), grid, GridAxis.Row);
+                        Dispatcher.BeginInvoke(new AddDefinitionDelegate(AddDefinition), grid, ListOrientation.Row);
                         rowCount++;
                     }
                     column = count % columnCount;
@@ -675,8 +665,8 @@ namespace App.Printing
                     {
                         column--;
                     }
-                    Dispatcher.BeginInvoke(new AddTileDelegate(AddTile), grid, CellKind.JobPicture, pending, count, count, row, column);
-                    Dispatcher.BeginInvoke(new SetLabelDelegate(SetLabelContentValue), statusLabel, string.Format(LanguageContext.GetInstance().Translate(StringResources.Get(-108794183)), resources.Count));
+                    Dispatcher.BeginInvoke(new AddTileDelegate(AddTile), grid, ViewMode.JobPicture, pending, count, count, row, column);
+                    Dispatcher.BeginInvoke(new SetLabelDelegate(SetLabelContentValue), statusLabel, string.Format(LocalizationManager.GetInstance().Translate(StringResources.Get(-108794183)), resources.Count));
                     lock (imageList)
                     {
                         imageList.Remove(pending);
@@ -709,29 +699,29 @@ namespace App.Printing
 
         private void ClearGrid(Grid grid)
         {
-            GridHelper.ClearGrid(grid);
+            UiHelper.ClearGrid(grid);
         }
 
-        private void AddDefinition(Grid grid, GridAxis axis)
+        private void AddDefinition(Grid grid, ListOrientation axis)
         {
             switch (axis)
             {
-                case GridAxis.Column:
+                case ListOrientation.Column:
                     grid.ColumnDefinitions.Add(new ColumnDefinition());
                     return;
-                case GridAxis.Row:
+                case ListOrientation.Row:
                     grid.RowDefinitions.Add(new RowDefinition());
                     return;
             }
         }
 
-        private void AddTile(Grid grid, CellKind kind, PhotoItem item, int index, int count, int row, int column)
+        private void AddTile(Grid grid, ViewMode kind, LayoutItem item, int index, int count, int row, int column)
         {
             if (item == null)
             {
                 return;
             }
-            if (kind == CellKind.JobPicture)
+            if (kind == ViewMode.JobPicture)
             {
                 // Index equal to count marks the tile passed as last.
                 CropTile tile = new CropTile(index == count, item, null, this, column, row);
@@ -751,7 +741,7 @@ namespace App.Printing
         {
             loadImageOrder(GetSelectedIDGUID());
             StartLayoutThread();
-            statusLabel.Content = string.Format(LanguageContext.GetInstance().Translate(StringResources.Get(-108794183)), AppHelper.Session.Resources().Count);
+            statusLabel.Content = string.Format(LocalizationManager.GetInstance().Translate(StringResources.Get(-108794183)), AppHelper.Session.Resources().Count);
         }
 
         /// <summary>
@@ -803,11 +793,11 @@ namespace App.Printing
         {
             if (AppHelper.Session.Resources().Count > 0)
             {
-                Dialogs.ShowDialogForMode(GetWindow(this), AppHelper.Session.Mode());
+                DialogService.ShowDialogForMode(GetWindow(this), AppHelper.Session.Mode());
                 AppHelper.LogInfo(StringResources.Get(-108797706), this);
                 return;
             }
-            Dialogs.ShowNumberedDialog(26);
+            DialogService.ShowNumberedDialog(26);
         }
 
         private void LastTrip(object sender, RoutedEventArgs e)
@@ -861,7 +851,7 @@ namespace App.Printing
             {
                 // Any observer that changes tileObservers while this runs would stop the foreach
                 // with an exception.
-                foreach (IPhotoObserver l in tileObservers)
+                foreach (ISelectableTile l in tileObservers)
                 {
                     l.ShiftAfterRemoval(flag);
                 }
@@ -872,7 +862,7 @@ namespace App.Printing
         {
             if (tileObservers.Count > 0)
             {
-                foreach (IPhotoObserver l in tileObservers)
+                foreach (ISelectableTile l in tileObservers)
                 {
                     l.UpdateImageForRequest(id, fileName);
                 }
@@ -883,7 +873,7 @@ namespace App.Printing
         {
             if (folderObservers.Count > 0)
             {
-                foreach (IFolderObserver l in folderObservers)
+                foreach (IMessageSink l in folderObservers)
                 {
                     l.OnOtherSelected(GUID);
                 }
@@ -915,8 +905,8 @@ namespace App.Printing
         {
         }
 
-        private delegate void AddTileDelegate(Grid grid, CellKind kind, PhotoItem item, int index, int count, int row, int column);
-        private delegate void AddDefinitionDelegate(Grid grid, GridAxis axis);
+        private delegate void AddTileDelegate(Grid grid, ViewMode kind, LayoutItem item, int index, int count, int row, int column);
+        private delegate void AddDefinitionDelegate(Grid grid, ListOrientation axis);
         private delegate void ClearGridDelegate(Grid grid);
         private delegate void SetSpinnerDelegate(EmptyPanel panel);
         private delegate void AddTilesDelegate(Grid grid, List<SelectableItemControl> tiles);
