@@ -382,7 +382,7 @@ namespace App.Printing
             switch (AppHelper.Session.Mode())
             {
                 case PrintMode.Instantanea:
-                    ((PhotoGalleryWindow)GetOwnerWindow()).SetColumnCount(((PhotoGalleryWindow)GetOwnerWindow()).tileGrid.Children.IndexOf(this));
+                    ((PhotoGalleryWindow)GetOwnerWindow()).ShiftTilesFrom(((PhotoGalleryWindow)GetOwnerWindow()).tileGrid.Children.IndexOf(this));
                     ((PhotoGalleryWindow)GetOwnerWindow()).RemoveTile(this);
                     ((PhotoGalleryWindow)GetOwnerWindow()).NotifyFolderObservers(GetSnapshotItem().GetKey());
                     CroppedImage = null;

@@ -42,7 +42,7 @@ namespace App.Printing
         private Visibility loadBorderVisibility;
         /// <summary>
         /// Flipped by every SetVisibilities call, so the two borders swap only if calls come in
-        /// pairs; LoadImgHome makes one call before loading and one after, also when loading
+        /// pairs; LoadFolderThumbnails makes one call before loading and one after, also when loading
         /// throws.
         /// </summary>
         public bool isAlternate;
@@ -67,9 +67,9 @@ namespace App.Printing
         /// Window size fields are still zero here, so the three pane widths come out as "0px"
         /// unless they are set before construction.
         /// </summary>
-        public PhotoGalleryWindow(MainWindow Home)
+        public PhotoGalleryWindow(MainWindow home)
         {
-            p_Home = Home;
+            p_Home = home;
             // A new repository replaces any earlier one, so stored photos from a previous gallery
             // are not carried into this window.
             AppHelper.Session = new PresentationSession(PrintMode.Instantanea);
@@ -236,7 +236,7 @@ namespace App.Printing
             AppHelper.LogInfo(StringResources.Get(-108794324), this);
         }
 
-        private void advancedSettings_Click(object sender, RoutedEventArgs e)
+        private void viewButton_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -255,9 +255,9 @@ namespace App.Printing
                 editPicture.ShowDialog();
                 AppHelper.LogInfo(StringResources.Get(-108793897), this);
             }
-            catch (Exception eW)
+            catch (Exception ex)
             {
-                AppHelper.LogError(StringResources.Get(-108793971), this, eW);
+                AppHelper.LogError(StringResources.Get(-108793971), this, ex);
                 DialogService.ShowNumberedDialog(13);
             }
         }
@@ -301,11 +301,11 @@ namespace App.Printing
 
             // Each call starts a new loader thread; earlier loads are not stopped, so quick
             // repeated picks can run side by side.
-            Thread thread = new Thread(new ThreadStart(LoadImgHome));
+            Thread thread = new Thread(new ThreadStart(LoadFolderThumbnails));
             thread.Start();
         }
 
-        private void LoadImgHome()
+        private void LoadFolderThumbnails()
         {
             // A background thread does not keep the process alive after the last window closes.
             Thread.CurrentThread.IsBackground = true;
@@ -326,23 +326,23 @@ namespace App.Printing
                 List<SelectableItemControl> thumbnails = new List<SelectableItemControl>();
                 foreach (var file in files)
                 {
-                    BitmapImage currentImg = new BitmapImage();
-                    currentImg.BeginInit();
+                    BitmapImage image = new BitmapImage();
+                    image.BeginInit();
                     // OnLoad reads the whole file at EndInit, so the file is not held open
                     // afterwards.
-                    currentImg.CacheOption = BitmapCacheOption.OnLoad;
-                    currentImg.CreateOptions = BitmapCreateOptions.IgnoreImageCache;//Pay attention to this property. It is important.
+                    image.CacheOption = BitmapCacheOption.OnLoad;
+                    image.CreateOptions = BitmapCreateOptions.IgnoreImageCache;//Pay attention to this property. It is important.
                     // Decoding at 200 px wide keeps memory use low for large photos.
-                    currentImg.DecodePixelWidth = 200;
-                    currentImg.UriSource = new Uri(file);
-                    currentImg.EndInit();
+                    image.DecodePixelWidth = 200;
+                    image.UriSource = new Uri(file);
+                    image.EndInit();
                     // Frozen so the bitmap built on this thread can be used by UI elements on the
                     // dispatcher thread.
-                    currentImg.Freeze();
+                    image.Freeze();
 
                     // Invoke waits for the UI thread, so each tile is built before the row and
                     // column move on.
-                    Dispatcher.Invoke(new System.Windows.Forms.MethodInvoker(() => LoadOriginalPicInGrid(file, currentImg, row, column, thumbnails)));
+                    Dispatcher.Invoke(new System.Windows.Forms.MethodInvoker(() => BuildThumbnail(file, image, row, column, thumbnails)));
                     column++;
                     // Fills across first; with 6 columns the 7th file goes to row 1, column 0.
                     if (column == columns)
@@ -367,45 +367,45 @@ namespace App.Printing
         /// Builds the thumbnail for one file in its cell; the list is placed in the grid later by
         /// SetPicturesInGrid.
         /// </summary>
-        private void LoadOriginalPicInGrid(string file, BitmapImage img, int row, int col, List<SelectableItemControl> list)
+        private void BuildThumbnail(string file, BitmapImage image, int row, int column, List<SelectableItemControl> list)
         {
             SelectableItemControl picture = new SelectableItemControl(this, PrintMode.Instantanea)
             {
-                Thumbnail = img
+                Thumbnail = image
             };
             picture.SetItemKey(file);
             Grid.SetRow(picture, row);
-            Grid.SetColumn(picture, col);
+            Grid.SetColumn(picture, column);
             list.Add(picture);
         }
 
-        private void SetPicturesInGrid(Grid imageUI, List<SelectableItemControl> list)
+        private void SetPicturesInGrid(Grid grid, List<SelectableItemControl> list)
         {
-            imageUI.Children.Clear();
-            imageUI.RowDefinitions.Clear();
-            imageUI.ColumnDefinitions.Clear();
+            grid.Children.Clear();
+            grid.RowDefinitions.Clear();
+            grid.ColumnDefinitions.Clear();
 
-            int imageCellXRow = NumericDefaults.ThumbnailColumns;
+            int columns = NumericDefaults.ThumbnailColumns;
             // Always one more row than full rows, with at least 4; 12 items in 6 columns give 3,
             // raised to 4.
-            int rows = (list.Count() / imageCellXRow) + 1;
+            int rows = (list.Count() / columns) + 1;
             rows = rows < 4 ? 4 : rows;
 
-            for (int i = 0; i < imageCellXRow; i++)// Columns definitions (vertical lines)
+            for (int i = 0; i < columns; i++)// Columns definitions (vertical lines)
             {
                 ColumnDefinition column = new ColumnDefinition();
-                imageUI.ColumnDefinitions.Add(column);
+                grid.ColumnDefinitions.Add(column);
             }
 
             for (int i = 0; i < rows; i++)// Rows definitions (horizontal lines)
             {
                 RowDefinition row = new RowDefinition();
-                imageUI.RowDefinitions.Add(row);
+                grid.RowDefinitions.Add(row);
             }
 
             foreach (UIElement element in list)
             {
-                imageUI.Children.Add(element);
+                grid.Children.Add(element);
             }
         }
 
@@ -453,23 +453,23 @@ namespace App.Printing
 
         internal void ResetTileBorders()
         {
-            foreach (SelectableItemControl UI in thumbnailGrid.Children)
+            foreach (SelectableItemControl thumbnail in thumbnailGrid.Children)
             {
-                UI.SetSelected(false);
-                UI.borderFrame.BorderBrush = AppHelper.DefaultBrush;
-                UI.borderFrame.BorderThickness = new Thickness(1);
+                thumbnail.SetSelected(false);
+                thumbnail.borderFrame.BorderBrush = AppHelper.DefaultBrush;
+                thumbnail.borderFrame.BorderThickness = new Thickness(1);
             }
         }
 
         public CropTile FindTile(string id)
         {
-            foreach (CropTile ui in tileGrid.Children)
+            foreach (CropTile tile in tileGrid.Children)
             {
                 // Compares the image source text with the prefix removed against id; the first
                 // match wins, and null means no tile matched.
-                if (ui.tileImage.Source.ToString().Replace(StringResources.Get(-108804552), string.Empty) == id)
+                if (tile.tileImage.Source.ToString().Replace(StringResources.Get(-108804552), string.Empty) == id)
                 {
-                    return ui;
+                    return tile;
                 }
             }
             return null;
@@ -502,21 +502,21 @@ namespace App.Printing
         {
             try
             {
-                UIElement orderedChildren = children[0];
-                if (typeof(CropTile).Equals(orderedChildren.GetType()))
+                UIElement firstChild = children[0];
+                if (typeof(CropTile).Equals(firstChild.GetType()))
                 {
                     // Notifies folder observers for the tile's key before the tile removes itself.
-                    loadImageOrder(((CropTile)orderedChildren).GetSnapshotItem().GetKey());
-                    ((CropTile)orderedChildren).RemoveTile();
+                    NotifyRemovedKey(((CropTile)firstChild).GetSnapshotItem().GetKey());
+                    ((CropTile)firstChild).RemoveTile();
                     if (children.Count > 0)
                     {
                         ClearTiles(children);
                     }
                 }
             }
-            catch (Exception exW)
+            catch (Exception ex)
             {
-                AppHelper.LogError(this, StringResources.Get(-108794109), exW);
+                AppHelper.LogError(this, StringResources.Get(-108794109), ex);
             }
         }
 
@@ -739,16 +739,16 @@ namespace App.Printing
 
         private void deleteImage_Click(object sender, RoutedEventArgs e)
         {
-            loadImageOrder(GetSelectedIDGUID());
+            NotifyRemovedKey(RemoveSelectedTile());
             StartLayoutThread();
             statusLabel.Content = string.Format(LocalizationManager.GetInstance().Translate(StringResources.Get(-108794183)), AppHelper.Session.Resources().Count);
         }
 
         /// <summary>
-        /// Despite its name, this removes the selected tile from the grid as a side effect and
-        /// returns its key; null when nothing is selected.
+        /// Removes the selected tile from the grid and returns its key; null when nothing is
+        /// selected.
         /// </summary>
-        private string GetSelectedIDGUID()
+        private string RemoveSelectedTile()
         {
             foreach (CropTile tile in tileGrid.Children)
             {
@@ -764,13 +764,13 @@ namespace App.Printing
             return null;
         }
 
-        private void loadImageOrder(string currentIDGUID)
+        private void NotifyRemovedKey(string key)
         {
-            if (currentIDGUID == null)
+            if (key == null)
             {
                 return;
             }
-            NotifyFolderObservers(currentIDGUID);
+            NotifyFolderObservers(key);
         }
 
         private void backButton_Click(object sender, RoutedEventArgs e)
@@ -800,26 +800,26 @@ namespace App.Printing
             DialogService.ShowNumberedDialog(26);
         }
 
-        private void LastTrip(object sender, RoutedEventArgs e)
+        private void startButton_Click(object sender, RoutedEventArgs e)
         {
             if (AppHelper.Session.Mode() == PrintMode.Instantanea)
             {
                 EnableReloadButton();
-                Thread thread = new Thread(new ThreadStart(() => receiveSelectedPicByID(this, thumbnailGrid)));
+                Thread thread = new Thread(new ThreadStart(() => ToggleVisibilityOnUiThread(this, thumbnailGrid)));
                 thread.Start();
             }
         }
 
-        private void receiveSelectedPicByID(PhotoGalleryWindow current, Grid imageGrid)
+        private void ToggleVisibilityOnUiThread(PhotoGalleryWindow window, Grid imageGrid)
         {
-            System.Action blockGrid = () => ChangeVisibilityModes(imageGrid);
-            this.Dispatcher.Invoke(blockGrid);
+            System.Action toggle = () => ToggleVisibility(imageGrid);
+            this.Dispatcher.Invoke(toggle);
         }
 
         /// <summary>
         /// Toggles the thumbnail grid between shown and hidden, like ToggleSpinner.
         /// </summary>
-        private void ChangeVisibilityModes(Grid imageGrid)
+        private void ToggleVisibility(Grid imageGrid)
         {
             if (imageGrid.Visibility == Visibility.Hidden)
             {
@@ -845,15 +845,15 @@ namespace App.Printing
             tileObservers.Remove(tile);
         }
 
-        public void SetColumnCount(int flag)
+        public void ShiftTilesFrom(int removedIndex)
         {
             if (tileObservers.Count > 0)
             {
                 // Any observer that changes tileObservers while this runs would stop the foreach
                 // with an exception.
-                foreach (ISelectableTile l in tileObservers)
+                foreach (ISelectableTile observer in tileObservers)
                 {
-                    l.ShiftAfterRemoval(flag);
+                    observer.ShiftAfterRemoval(removedIndex);
                 }
             }
         }
@@ -862,20 +862,20 @@ namespace App.Printing
         {
             if (tileObservers.Count > 0)
             {
-                foreach (ISelectableTile l in tileObservers)
+                foreach (ISelectableTile observer in tileObservers)
                 {
-                    l.UpdateImageForRequest(id, fileName);
+                    observer.UpdateImageForRequest(id, fileName);
                 }
             }
         }
 
-        public void NotifyFolderObservers(string GUID)
+        public void NotifyFolderObservers(string key)
         {
             if (folderObservers.Count > 0)
             {
-                foreach (IMessageSink l in folderObservers)
+                foreach (IMessageSink observer in folderObservers)
                 {
-                    l.OnOtherSelected(GUID);
+                    observer.OnOtherSelected(key);
                 }
                 // The pending tile is removed only after the broadcast, so it is still notified
                 // this time.
