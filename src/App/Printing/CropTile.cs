@@ -46,7 +46,7 @@ namespace App.Printing
             DataContext = this;
             if (AppHelper.Session.Mode() == PrintMode.Lote)
             {
-                deleteButton.Visibility = Visibility.Hidden;
+                viewButton.Visibility = Visibility.Hidden;
                 editButton.Visibility = Visibility.Hidden;
                 Grid.SetColumn(captionText, 0);
                 Grid.SetColumnSpan(captionText, 2);
@@ -193,9 +193,7 @@ namespace App.Printing
         {
             if (GetSnapshotItem() != null)
             {
-                LayoutItem layoutItem = GetSnapshotItem();
-                int num = layoutItem.GetCopies();
-                layoutItem.SetCopies(num + 1);
+                GetSnapshotItem().SetCopies(GetSnapshotItem().GetCopies() + 1);
                 countLabel.Content = GetSnapshotItem().GetCopies();
                 if (GetSnapshotItem().GetCopies() > 1)
                 {
@@ -205,9 +203,7 @@ namespace App.Printing
             }
             if (GetBatchItem() != null)
             {
-                ScanBatch scanBatch = GetBatchItem();
-                int num = scanBatch.GetPageNumber();
-                scanBatch.SetPageNumber(num + 1);
+                GetBatchItem().SetPageNumber(GetBatchItem().GetPageNumber() + 1);
                 countLabel.Content = GetBatchItem().GetPageNumber();
                 if (GetBatchItem().GetPageNumber() > 1)
                 {
@@ -223,9 +219,7 @@ namespace App.Printing
             {
                 if (GetSnapshotItem().GetCopies() >= 1)
                 {
-                    LayoutItem layoutItem = GetSnapshotItem();
-                    int num = layoutItem.GetCopies();
-                    layoutItem.SetCopies(num - 1);
+                    GetSnapshotItem().SetCopies(GetSnapshotItem().GetCopies() - 1);
                 }
                 if (GetSnapshotItem().GetCopies() > 0)
                 {
@@ -237,9 +231,7 @@ namespace App.Printing
                 }
                 else
                 {
-                    LayoutItem layoutItem = GetSnapshotItem();
-                    int num = layoutItem.GetCopies();
-                    layoutItem.SetCopies(num + 1);
+                    GetSnapshotItem().SetCopies(GetSnapshotItem().GetCopies() + 1);
                 }
                 if (GetSnapshotItem().GetCopies() == 1)
                 {
@@ -251,9 +243,7 @@ namespace App.Printing
             {
                 if (GetBatchItem().GetPageNumber() >= 1)
                 {
-                    ScanBatch scanBatch = GetBatchItem();
-                    int num = scanBatch.GetPageNumber();
-                    scanBatch.SetPageNumber(num - 1);
+                    GetBatchItem().SetPageNumber(GetBatchItem().GetPageNumber() - 1);
                 }
                 if (GetBatchItem().GetPageNumber() > 0)
                 {
@@ -265,9 +255,7 @@ namespace App.Printing
                 }
                 else
                 {
-                    ScanBatch scanBatch = GetBatchItem();
-                    int num = scanBatch.GetPageNumber();
-                    scanBatch.SetPageNumber(num + 1);
+                    GetBatchItem().SetPageNumber(GetBatchItem().GetPageNumber() + 1);
                 }
                 if (GetBatchItem().GetPageNumber() == 1)
                 {
@@ -293,9 +281,9 @@ namespace App.Printing
         private void OnOpenViewerClick(object sender, RoutedEventArgs e)
         {
             PhotoGalleryWindow galleryWindow = (PhotoGalleryWindow)GetOwnerWindow();
-            string text = galleryWindow.ToDisplayPath(GetImageFile());
-            ImageViewerWindow viewerWindow = new ImageViewerWindow(GetOwnerWindow(), PrintMode.Instantanea, text, GetRequestId(), this);
-            viewerWindow.SourceBitmap = ImageAdjuster.LoadBitmap(text);
+            string path = galleryWindow.ToDisplayPath(GetImageFile());
+            ImageViewerWindow viewerWindow = new ImageViewerWindow(GetOwnerWindow(), PrintMode.Instantanea, path, GetRequestId(), this);
+            viewerWindow.SourceBitmap = ImageAdjuster.LoadBitmap(path);
             viewerWindow.Owner = Window.GetWindow(this);
             viewerWindow.LoadImage();
             viewerWindow.ShowDialog();
@@ -412,15 +400,15 @@ namespace App.Printing
         {
             try
             {
-                BitmapImage t = new BitmapImage();
-                t.BeginInit();
-                t.CacheOption = BitmapCacheOption.OnLoad;
-                t.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
-                t.DecodePixelWidth = 200;
-                t.UriSource = new Uri(path);
-                t.EndInit();
-                t.Freeze();
-                return t;
+                BitmapImage image = new BitmapImage();
+                image.BeginInit();
+                image.CacheOption = BitmapCacheOption.OnLoad;
+                image.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
+                image.DecodePixelWidth = 200;
+                image.UriSource = new Uri(path);
+                image.EndInit();
+                image.Freeze();
+                return image;
             }
             catch (Exception ex)
             {
@@ -454,33 +442,33 @@ namespace App.Printing
         private void SetCaption(string text)
         {
             captionText.Text = text;
-            int num = text.Length;
-            if (num >= 30)
+            int length = text.Length;
+            if (length >= 30)
             {
                 captionText.FontSize = 10.0;
                 return;
             }
-            if (num >= 25)
+            if (length >= 25)
             {
                 captionText.FontSize = 11.0;
                 return;
             }
-            if (num >= 20)
+            if (length >= 20)
             {
                 captionText.FontSize = 12.0;
                 return;
             }
-            if (num >= 15)
+            if (length >= 15)
             {
                 captionText.FontSize = 13.0;
                 return;
             }
-            if (num >= 10)
+            if (length >= 10)
             {
                 captionText.FontSize = 14.0;
                 return;
             }
-            if (num >= 5)
+            if (length >= 5)
             {
                 captionText.FontSize = 15.0;
             }
@@ -497,7 +485,6 @@ namespace App.Printing
 
         public void ShiftAfterRemoval(int removedIndex)
         {
-            int num;
             int index = (GetSnapshotItem() != null) ? ((PhotoGalleryWindow)GetOwnerWindow()).tileGrid.Children.IndexOf(this) : ((BatchWindow)GetOwnerWindow()).tileGrid.Children.IndexOf(this);
             int oldColumn = GetColumn();
             int oldRow = GetRow();
@@ -506,14 +493,12 @@ namespace App.Printing
             {
                 if (index >= removedIndex)
                 {
-                    num = GetColumn();
-                    SetColumn(num - 1);
+                    SetColumn(GetColumn() - 1);
                     if (GetColumn() < 0)
                     {
                         SetColumn((GetSnapshotItem() != null) ? ((PhotoGalleryWindow)GetOwnerWindow()).tileGrid.ColumnDefinitions.Count : ((BatchWindow)GetOwnerWindow()).tileGrid.ColumnDefinitions.Count);
                         SetColumn(GetColumn() - 1);
-                        num = GetRow();
-                        SetRow(num - 1);
+                        SetRow(GetRow() - 1);
                     }
                     System.Console.WriteLine(string.Concat(new string[]
                     {
@@ -604,8 +589,8 @@ namespace App.Printing
                     captionText = (TextBlock)target;
                     return;
                 case 5:
-                    deleteButton = (Button)target;
-                    deleteButton.Click += new RoutedEventHandler(OnOpenViewerClick);
+                    viewButton = (Button)target;
+                    viewButton.Click += new RoutedEventHandler(OnOpenViewerClick);
                     return;
                 case 6:
                     editButton = (Button)target;
@@ -657,7 +642,7 @@ namespace App.Printing
 
         internal TextBlock captionText;
 
-        internal Button deleteButton;
+        internal Button viewButton;
 
         internal Button editButton;
 
