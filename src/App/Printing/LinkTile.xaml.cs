@@ -8,11 +8,11 @@ namespace App.Printing
 {
 #pragma warning disable
     /// <summary>
-    /// Lógica de interacción para TicketsCardBox.xaml
+    /// Lógica de interacción para LinkTile.xaml
     /// </summary>
     public partial class LinkTile : UserControl
     {
-        private delegate void TileColorUpdater(Border myControl, System.Windows.Media.Brush newColor, Label tit, System.Windows.Media.Brush newColorTitulo);
+        private delegate void TileColorUpdater(Border control, System.Windows.Media.Brush newColor, Label title, System.Windows.Media.Brush newColorTitulo);
         private string url;
         public string Url() { return url; }
         public void Url(string value) { url = value; }
@@ -25,8 +25,8 @@ namespace App.Printing
             // Opens the URL with the shell while a side thread flashes the tile colours.
             if (Url() != null && Url() != string.Empty)
             {
-                Thread t = new Thread(AnimateClick);
-                t.Start();
+                Thread thread = new Thread(AnimateClick);
+                thread.Start();
                 Process.Start(Url());
             }
         }
@@ -40,19 +40,19 @@ namespace App.Printing
         /// Runs off the UI thread, so colour changes go through the Dispatcher. The 100 ms sleep
         /// spaces the pressed and released colours apart.
         /// </summary>
-        private void FlashTile(Border control, Label tit)
+        private void FlashTile(Border control, Label title)
         {
             /* Boton Pulsado */
             Thread.CurrentThread.IsBackground = true;
-            this.Dispatcher.BeginInvoke(new TileColorUpdater(ApplyColors), new object[] { control, AppHelper.SelectedBrush, tit, System.Windows.Media.Brushes.White });
+            this.Dispatcher.BeginInvoke(new TileColorUpdater(ApplyColors), new object[] { control, AppHelper.SelectedBrush, title, System.Windows.Media.Brushes.White });
             System.Threading.Thread.Sleep(100);
             /* Boton Suelto */
-            this.Dispatcher.BeginInvoke(new TileColorUpdater(ApplyColors), new object[] { control, System.Windows.Media.Brushes.White, tit, AppHelper.DefaultBrush });
+            this.Dispatcher.BeginInvoke(new TileColorUpdater(ApplyColors), new object[] { control, System.Windows.Media.Brushes.White, title, AppHelper.DefaultBrush });
         }
-        private void ApplyColors(Border control, System.Windows.Media.Brush newColor, Label Titulo, System.Windows.Media.Brush newColorTitulo)
+        private void ApplyColors(Border control, System.Windows.Media.Brush newColor, Label title, System.Windows.Media.Brush newColorTitulo)
         {
             control.Background = newColor;
-            Titulo.Foreground = newColorTitulo;
+            title.Foreground = newColorTitulo;
         }
 
         public LinkTile()
