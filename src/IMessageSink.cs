@@ -4,5 +4,5 @@ using IXRIVEX.Auxiliar.Controllers;
 /// Told, with its key, that another item was selected.
 /// </summary>
 public interface IMessageSink {
-    void OnOtherSelected(string message);
+    void OnOtherSelected(string key);
 }

@@ -6,6 +6,6 @@ using System;
 /// A tile told of a removal by index, or of a new file for a request id.
 /// </summary>
 public interface ISelectableTile {
-    void ShiftAfterRemoval(int value);
-    void UpdateImageForRequest(Guid id, string name);
+    void ShiftAfterRemoval(int removedIndex);
+    void UpdateImageForRequest(Guid id, string path);
 }

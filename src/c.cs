@@ -356,8 +356,7 @@ public sealed class PresentationSession
 			int number = ((page.GetNumber() <= Pages().Count) ? page.GetNumber() : Pages().Count);
 			CurrentPage((ScanBatch)Pages()[number]);
 			page.DeleteSavedFile();
-			int num2 = ActiveCount();
-			ActiveCount(num2 - 1);
+			ActiveCount(ActiveCount() - 1);
 		}
 	}
 
@@ -630,8 +629,7 @@ public sealed class PresentationSession
 	{
 		// Counts towards ActiveCount, which RemovePage decrements again.
 		CurrentPage().SetIsSaved(true);
-		int num = ActiveCount();
-		ActiveCount(num + 1);
+		ActiveCount(ActiveCount() + 1);
 	}
 
 	internal void AddPage(PhotoPage page, PrintJob job)

@@ -552,7 +552,7 @@ namespace App.Printing
             }
         }
 
-        public void SetPreviewVisible(bool highlighted)
+        public void SetPreviewVisible(bool visible)
         {
         }
 

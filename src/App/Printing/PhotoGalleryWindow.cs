@@ -901,7 +901,7 @@ namespace App.Printing
             reloadButton.IsEnabled = true;
         }
 
-        public void SetPreviewVisible(bool busy)
+        public void SetPreviewVisible(bool visible)
         {
         }
 

@@ -89,9 +89,9 @@ namespace App.Printing
 		/// The window must match the mode: a PhotoGalleryWindow for instant printing and a
 		/// BatchWindow for batches, otherwise the cast throws.
 		/// </summary>
-		public SelectableItemControl(Window window, PrintMode modo)
+		public SelectableItemControl(Window window, PrintMode mode)
 		{
-			SetMode(modo);
+			SetMode(mode);
 			switch (GetMode())
 			{
 			case PrintMode.Instantanea:
@@ -114,7 +114,6 @@ namespace App.Printing
 		public void Toggle()
 		{
 			SetSelected(!GetSelected());
-			Window window = Window.GetWindow(this);
 			switch (GetMode())
 			{
 			case PrintMode.Instantanea:
@@ -159,9 +158,9 @@ namespace App.Printing
 		/// Only items whose key contains the given value reset their border and flip their selected
 		/// state; the gallery then keeps this item as its pending tile.
 		/// </summary>
-		public void OnOtherSelected(string value)
+		public void OnOtherSelected(string key)
 		{
-			if (!GetItemKey().Contains(value))
+			if (!GetItemKey().Contains(key))
 			{
 				return;
 			}
