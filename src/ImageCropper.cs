@@ -165,20 +165,19 @@ public sealed class ImageCropper
                 }
             }
 
-            // The w and h names are crossed here: h is fitted against x_src and is returned as the
-            // width.
-            double w = Math.Min(y_src, x_src * imageHeight / imageWidth);
-            double h = Math.Min(x_src, y_src * imageWidth / imageHeight);
+            // The largest width and height of the image's ratio that fit in x_src by y_src.
+            double cropHeight = Math.Min(y_src, x_src * imageHeight / imageWidth);
+            double cropWidth = Math.Min(x_src, y_src * imageWidth / imageHeight);
             System.Console.WriteLine("fonte w = " + x_src * imageHeight / imageWidth);
             System.Console.WriteLine("fonte h = " + y_src * imageWidth / imageHeight);
-            double offsetX = (x_src - h) / 2;
-            double offsetY = (y_src - w) / 2;
+            double offsetX = (x_src - cropWidth) / 2;
+            double offsetY = (y_src - cropHeight) / 2;
 
             return new double[]{ 
                 offsetX,
                 offsetY,
-                h,
-                w,
+                cropWidth,
+                cropHeight,
                 x_src,
                 y_src};
         }
