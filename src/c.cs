@@ -326,9 +326,9 @@ public sealed class PresentationSession
 	{
 		// Rebuilds the table keyed by each page's file path. Add throws if two pages share a path.
 		Resources(new System.Collections.Hashtable());
-		foreach (object value in Pages().Values)
+		foreach (ScanBatch page in Pages().Values)
 		{
-			Resources().Add(((ScanBatch)value).GetFilePath(), new LayoutItem(System.Linq.Enumerable.Last<string>(((ScanBatch)value).GetFilePath().Replace('\\', '/').Split(new char[1] { '/' })), ((ScanBatch)value).GetFilePath(), 1, job));
+			Resources().Add(page.GetFilePath(), new LayoutItem(System.Linq.Enumerable.Last<string>(page.GetFilePath().Replace('\\', '/').Split(new char[1] { '/' })), page.GetFilePath(), 1, job));
 		}
 	}
 
@@ -460,8 +460,8 @@ public sealed class PresentationSession
 			return filePath;
 		}
 		string result = null;
-		string[] array = filePath.Replace('\\', '/').Split(new char[1] { '/' });
-		string path = filePath.Replace(System.Linq.Enumerable.Last<string>(array), string.Empty);
+		string[] segments = filePath.Replace('\\', '/').Split(new char[1] { '/' });
+		string path = filePath.Replace(System.Linq.Enumerable.Last<string>(segments), string.Empty);
 		path = path.Replace(RelativeMarker, RootMarker);
 		System.IO.DirectoryInfo directoryInfo = new System.IO.DirectoryInfo(path);
 		// Scans the folder part of filePath, with the relative marker read as the root marker, and returns
@@ -530,9 +530,9 @@ public sealed class PresentationSession
 		{
 			return false;
 		}
-		foreach (object value in Resources().Values)
+		foreach (LayoutItem item in Resources().Values)
 		{
-			if (((LayoutItem)value).GetPath().Contains(System.Linq.Enumerable.Last<string>(path.Replace('\\', '/').Split(new char[1] { '/' }))))
+			if (item.GetPath().Contains(System.Linq.Enumerable.Last<string>(path.Replace('\\', '/').Split(new char[1] { '/' }))))
 			{
 				return true;
 			}
