@@ -1,14 +1,4 @@
 using IXRIVEX.Auxiliar.Controllers;
-using CellKind = ViewMode;
-using Dialogs = DialogService;
-using GridAxis = ListOrientation;
-using GridHelper = UiHelper;
-using GridLayout = NumericDefaults;
-using IFolderObserver = IMessageSink;
-using IGalleryView = IPreviewHost;
-using IPhotoObserver = ISelectableTile;
-using LanguageContext = LocalizationManager;
-using PhotoItem = LayoutItem;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -25,7 +15,7 @@ namespace App.Printing
     /// <summary>
     /// Lógica de interacción para PhotoGalleryWindow.xaml
     /// </summary>
-    public sealed partial class PhotoGalleryWindow : Window, IGalleryView
+    public sealed partial class PhotoGalleryWindow : Window, IPreviewHost
     {
         /// <summary>
         /// Folder whose JPEGs fill the thumbnail pane. Set only by SetFolderPath, which falls back
@@ -52,7 +42,7 @@ namespace App.Printing
         private Visibility loadBorderVisibility;
         /// <summary>
         /// Flipped by every SetVisibilities call, so the two borders swap only if calls come in
-        /// pairs; LoadImgHome makes one call before loading and one after, also when loading
+        /// pairs; LoadFolderThumbnails makes one call before loading and one after, also when loading
         /// throws.
         /// </summary>
         public bool isAlternate;
@@ -66,20 +56,20 @@ namespace App.Printing
         /// Photos queued by AddPhoto and drained by AppendPendingPhotos on a worker thread; added
         /// and removed under a lock on the list.
         /// </summary>
-        List<PhotoItem> imageList = new List<PhotoItem>();
+        List<LayoutItem> imageList = new List<LayoutItem>();
 
         LocalBBDDConnection localBBDD = new LocalBBDDConnection();
 
-        public List<IPhotoObserver> tileObservers = new List<IPhotoObserver>();
-        public List<IFolderObserver> folderObservers = new List<IFolderObserver>();
+        public List<ISelectableTile> tileObservers = new List<ISelectableTile>();
+        public List<IMessageSink> folderObservers = new List<IMessageSink>();
 
         /// <summary>
         /// Window size fields are still zero here, so the three pane widths come out as "0px"
         /// unless they are set before construction.
         /// </summary>
-        public PhotoGalleryWindow(MainWindow Home)
+        public PhotoGalleryWindow(MainWindow home)
         {
-            p_Home = Home;
+            p_Home = home;
             // A new repository replaces any earlier one, so stored photos from a previous gallery
             // are not carried into this window.
             AppHelper.Session = new PresentationSession(PrintMode.Instantanea);
@@ -103,8 +93,8 @@ namespace App.Printing
             LoadSavedFolder();
             // Lays out the empty tile grid; AddPhoto places each picked photo in its columns.
             StartLayoutThread();
-            GetWindow(this).Title = StringResources.Get(-108793792) + MainWindow.FullVersion + StringResources.Get(-108790640) + LanguageContext.GetInstance().Translate(StringResources.Get(-108794199));
-            SetLabelContentValue(statusLabel, string.Format(LanguageContext.GetInstance().Translate(StringResources.Get(-108794183)), string.Empty));
+            GetWindow(this).Title = StringResources.Get(-108793792) + MainWindow.FullVersion + StringResources.Get(-108790640) + LocalizationManager.GetInstance().Translate(StringResources.Get(-108794199));
+            SetLabelContentValue(statusLabel, string.Format(LocalizationManager.GetInstance().Translate(StringResources.Get(-108794183)), string.Empty));
             DisableReloadIfEmpty();
             AppHelper.LogInfo(StringResources.Get(-108794285), this);
         }
@@ -246,7 +236,7 @@ namespace App.Printing
             AppHelper.LogInfo(StringResources.Get(-108794324), this);
         }
 
-        private void advancedSettings_Click(object sender, RoutedEventArgs e)
+        private void viewButton_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -265,10 +255,10 @@ namespace App.Printing
                 editPicture.ShowDialog();
                 AppHelper.LogInfo(StringResources.Get(-108793897), this);
             }
-            catch (Exception eW)
+            catch (Exception ex)
             {
-                AppHelper.LogError(StringResources.Get(-108793971), this, eW);
-                Dialogs.ShowNumberedDialog(13);
+                AppHelper.LogError(StringResources.Get(-108793971), this, ex);
+                DialogService.ShowNumberedDialog(13);
             }
         }
         #endregion
@@ -276,7 +266,7 @@ namespace App.Printing
         public string ToDisplayPath(string key)
         {
             // A key with no stored item gives null, and the call on item then throws.
-            PhotoItem item = AppHelper.Session.FindResource(key);
+            LayoutItem item = AppHelper.Session.FindResource(key);
             string path = item.GetPath().Replace(PresentationSession.RelativeMarker, PresentationSession.RootMarker);
             // Drops the extra prefix in front of the key so the rest of the path stays the same.
             if (path.Contains(StringResources.Get(-108799141) + item.GetKey()))
@@ -305,17 +295,17 @@ namespace App.Printing
             }
             else
             {
-                Dialogs.ShowNumberedDialog(32);
+                DialogService.ShowNumberedDialog(32);
                 savedPath = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
             }
 
             // Each call starts a new loader thread; earlier loads are not stopped, so quick
             // repeated picks can run side by side.
-            Thread thread = new Thread(new ThreadStart(LoadImgHome));
+            Thread thread = new Thread(new ThreadStart(LoadFolderThumbnails));
             thread.Start();
         }
 
-        private void LoadImgHome()
+        private void LoadFolderThumbnails()
         {
             // A background thread does not keep the process alive after the last window closes.
             Thread.CurrentThread.IsBackground = true;
@@ -330,29 +320,29 @@ namespace App.Printing
                 // .jpeg in any case, so .jpeg files can pass only if the pattern also matched
                 // them.
                 IEnumerable<string> files = Directory.EnumerateFiles(savedPath, "*.jpg", System.IO.SearchOption.TopDirectoryOnly).Where(file => file.EndsWith(".jpg", StringComparison.CurrentCultureIgnoreCase) ||file.EndsWith(".jpeg", StringComparison.CurrentCultureIgnoreCase));
-                int columns = GridLayout.MaxRetries;
+                int columns = NumericDefaults.ThumbnailColumns;
                 int column = 0;
                 int row = 0;
                 List<SelectableItemControl> thumbnails = new List<SelectableItemControl>();
                 foreach (var file in files)
                 {
-                    BitmapImage currentImg = new BitmapImage();
-                    currentImg.BeginInit();
+                    BitmapImage image = new BitmapImage();
+                    image.BeginInit();
                     // OnLoad reads the whole file at EndInit, so the file is not held open
                     // afterwards.
-                    currentImg.CacheOption = BitmapCacheOption.OnLoad;
-                    currentImg.CreateOptions = BitmapCreateOptions.IgnoreImageCache;//Pay attention to this property. It is important.
+                    image.CacheOption = BitmapCacheOption.OnLoad;
+                    image.CreateOptions = BitmapCreateOptions.IgnoreImageCache;//Pay attention to this property. It is important.
                     // Decoding at 200 px wide keeps memory use low for large photos.
-                    currentImg.DecodePixelWidth = 200;
-                    currentImg.UriSource = new Uri(file);
-                    currentImg.EndInit();
+                    image.DecodePixelWidth = 200;
+                    image.UriSource = new Uri(file);
+                    image.EndInit();
                     // Frozen so the bitmap built on this thread can be used by UI elements on the
                     // dispatcher thread.
-                    currentImg.Freeze();
+                    image.Freeze();
 
                     // Invoke waits for the UI thread, so each tile is built before the row and
                     // column move on.
-                    Dispatcher.Invoke(new System.Windows.Forms.MethodInvoker(() => LoadOriginalPicInGrid(file, currentImg, row, column, thumbnails)));
+                    Dispatcher.Invoke(new System.Windows.Forms.MethodInvoker(() => BuildThumbnail(file, image, row, column, thumbnails)));
                     column++;
                     // Fills across first; with 6 columns the 7th file goes to row 1, column 0.
                     if (column == columns)
@@ -377,45 +367,45 @@ namespace App.Printing
         /// Builds the thumbnail for one file in its cell; the list is placed in the grid later by
         /// SetPicturesInGrid.
         /// </summary>
-        private void LoadOriginalPicInGrid(string file, BitmapImage img, int row, int col, List<SelectableItemControl> list)
+        private void BuildThumbnail(string file, BitmapImage image, int row, int column, List<SelectableItemControl> list)
         {
             SelectableItemControl picture = new SelectableItemControl(this, PrintMode.Instantanea)
             {
-                Thumbnail = img
+                Thumbnail = image
             };
             picture.SetItemKey(file);
             Grid.SetRow(picture, row);
-            Grid.SetColumn(picture, col);
+            Grid.SetColumn(picture, column);
             list.Add(picture);
         }
 
-        private void SetPicturesInGrid(Grid imageUI, List<SelectableItemControl> list)
+        private void SetPicturesInGrid(Grid grid, List<SelectableItemControl> list)
         {
-            imageUI.Children.Clear();
-            imageUI.RowDefinitions.Clear();
-            imageUI.ColumnDefinitions.Clear();
+            grid.Children.Clear();
+            grid.RowDefinitions.Clear();
+            grid.ColumnDefinitions.Clear();
 
-            int imageCellXRow = GridLayout.MaxRetries;
+            int columns = NumericDefaults.ThumbnailColumns;
             // Always one more row than full rows, with at least 4; 12 items in 6 columns give 3,
             // raised to 4.
-            int rows = (list.Count() / imageCellXRow) + 1;
+            int rows = (list.Count() / columns) + 1;
             rows = rows < 4 ? 4 : rows;
 
-            for (int i = 0; i < imageCellXRow; i++)// Columns definitions (vertical lines)
+            for (int i = 0; i < columns; i++)// Columns definitions (vertical lines)
             {
                 ColumnDefinition column = new ColumnDefinition();
-                imageUI.ColumnDefinitions.Add(column);
+                grid.ColumnDefinitions.Add(column);
             }
 
             for (int i = 0; i < rows; i++)// Rows definitions (horizontal lines)
             {
                 RowDefinition row = new RowDefinition();
-                imageUI.RowDefinitions.Add(row);
+                grid.RowDefinitions.Add(row);
             }
 
             foreach (UIElement element in list)
             {
-                imageUI.Children.Add(element);
+                grid.Children.Add(element);
             }
         }
 
@@ -463,23 +453,23 @@ namespace App.Printing
 
         internal void ResetTileBorders()
         {
-            foreach (SelectableItemControl UI in thumbnailGrid.Children)
+            foreach (SelectableItemControl thumbnail in thumbnailGrid.Children)
             {
-                UI.SetSelected(false);
-                UI.borderFrame.BorderBrush = AppHelper.DefaultBrush;
-                UI.borderFrame.BorderThickness = new Thickness(1);
+                thumbnail.SetSelected(false);
+                thumbnail.borderFrame.BorderBrush = AppHelper.DefaultBrush;
+                thumbnail.borderFrame.BorderThickness = new Thickness(1);
             }
         }
 
         public CropTile FindTile(string id)
         {
-            foreach (CropTile ui in tileGrid.Children)
+            foreach (CropTile tile in tileGrid.Children)
             {
                 // Compares the image source text with the prefix removed against id; the first
                 // match wins, and null means no tile matched.
-                if (ui.tileImage.Source.ToString().Replace(StringResources.Get(-108804552), string.Empty) == id)
+                if (tile.tileImage.Source.ToString().Replace(StringResources.Get(-108804552), string.Empty) == id)
                 {
-                    return ui;
+                    return tile;
                 }
             }
             return null;
@@ -487,13 +477,13 @@ namespace App.Printing
 
         private void reloadButton_Click(object sender, RoutedEventArgs e)
         {
-            if (Dialogs.ConfirmWithYesNo(GetWindow(this), LanguageContext.GetInstance().Translate(StringResources.Get(-108794008))))
+            if (DialogService.ConfirmWithYesNo(GetWindow(this), LocalizationManager.GetInstance().Translate(StringResources.Get(-108794008))))
             {
                 // The count shown afterwards uses tileGrid.Children.
                 RefreshTiles();
                 DisableReloadIfEmpty();
                 AppHelper.Session.ClearResources();
-                statusLabel.Content = string.Format(LanguageContext.GetInstance().Translate(StringResources.Get(-108794183)), tileGrid.Children.Count);
+                statusLabel.Content = string.Format(LocalizationManager.GetInstance().Translate(StringResources.Get(-108794183)), tileGrid.Children.Count);
             }
         }
 
@@ -512,21 +502,21 @@ namespace App.Printing
         {
             try
             {
-                UIElement orderedChildren = children[0];
-                if (typeof(CropTile).Equals(orderedChildren.GetType()))
+                UIElement firstChild = children[0];
+                if (typeof(CropTile).Equals(firstChild.GetType()))
                 {
                     // Notifies folder observers for the tile's key before the tile removes itself.
-                    loadImageOrder(((CropTile)orderedChildren).GetSnapshotItem().GetKey());
-                    ((CropTile)orderedChildren).RemoveTile();
+                    NotifyRemovedKey(((CropTile)firstChild).GetSnapshotItem().GetKey());
+                    ((CropTile)firstChild).RemoveTile();
                     if (children.Count > 0)
                     {
                         ClearTiles(children);
                     }
                 }
             }
-            catch (Exception exW)
+            catch (Exception ex)
             {
-                AppHelper.LogError(this, StringResources.Get(-108794109), exW);
+                AppHelper.LogError(this, StringResources.Get(-108794109), ex);
             }
         }
 
@@ -542,11 +532,11 @@ namespace App.Printing
                 Thread.CurrentThread.IsBackground = true;
                 Dispatcher.BeginInvoke(new SetSpinnerDelegate(ToggleSpinner), loadingPanel);
                 // A snapshot read once; photos added later are shown by AppendPendingPhotos.
-                Hashtable resources = AppHelper.Session.Resources2();
+                Hashtable resources = AppHelper.Session.Resources();
                 Dispatcher.BeginInvoke(new ClearGridDelegate(ClearGrid), grid);
                 // -1 means the column count comes from the item count: 20 items give 20/4+1 = 6
                 // columns.
-                int columns = GridLayout.TimeoutSeconds;
+                int columns = NumericDefaults.GalleryTileColumns;
                 int minRows = 4;
                 // A column count of 0 would make the row division below throw.
                 if (columns == -1)
@@ -558,24 +548,24 @@ namespace App.Printing
                 rows = rows < minRows ? minRows : rows;
                 for (int i = 0; i < columns; i++)
                 {
-                    Dispatcher.BeginInvoke(new AddDefinitionDelegate(AddDefinition), grid, GridAxis.Column);
+                    Dispatcher.BeginInvoke(new AddDefinitionDelegate(AddDefinition), grid, ListOrientation.Column);
                 }
                 // Queued work runs in order on the dispatcher, so the pause is not needed for the
                 // order of columns, rows and tiles.
                 Thread.Sleep(1000);
                 for (int i = 0; i < rows; i++)
                 {
-                    Dispatcher.BeginInvoke(new AddDefinitionDelegate(AddDefinition), grid, GridAxis.Row);
+                    Dispatcher.BeginInvoke(new AddDefinitionDelegate(AddDefinition), grid, ListOrientation.Row);
                 }
                 int column = 0;
                 int row = 0;
                 int index = -1;
-                foreach (PhotoItem item in resources.Values)
+                foreach (LayoutItem item in resources.Values)
                 {
                     index++;
                     // Index reaches count only if the two are equal, so no tile here is flagged as
                     // last; AppendPendingPhotos passes index equal to count.
-                    Dispatcher.BeginInvoke(new AddTileDelegate(AddTile), grid, CellKind.JobPicture, item, index, resources.Count, row, column);
+                    Dispatcher.BeginInvoke(new AddTileDelegate(AddTile), grid, ViewMode.JobPicture, item, index, resources.Count, row, column);
                     column++;
                     if (column == columns)
                     {
@@ -583,7 +573,7 @@ namespace App.Printing
                         row++;
                     }
                 }
-                Dispatcher.BeginInvoke(new SetLabelDelegate(SetLabelContentValue), statusLabel, string.Format(LanguageContext.GetInstance().Translate(StringResources.Get(-108794183)), resources.Count));
+                Dispatcher.BeginInvoke(new SetLabelDelegate(SetLabelContentValue), statusLabel, string.Format(LocalizationManager.GetInstance().Translate(StringResources.Get(-108794183)), resources.Count));
                 // Second toggle hides the spinner shown at the start; an exception skips it and
                 // the spinner stays visible.
                 Dispatcher.BeginInvoke(new SetSpinnerDelegate(ToggleSpinner), loadingPanel);
@@ -594,7 +584,7 @@ namespace App.Printing
             }
         }
 
-        public void AddPhoto(PhotoItem photo)
+        public void AddPhoto(LayoutItem photo)
         {
             // The session gives null when storing fails, and for a photo picked again the item it
             // already holds, whose tile is already in the grid.
@@ -611,7 +601,7 @@ namespace App.Printing
                 // that are not queued.
                 int rows = tileGrid.RowDefinitions.Count;
                 int columns = tileGrid.ColumnDefinitions.Count;
-                int shown = AppHelper.Session.Resources2().Count - imageList.Count;
+                int shown = AppHelper.Session.Resources().Count - imageList.Count;
                 if (!anyThreadFilling)
                 {
                     anyThreadFilling = true;
@@ -642,12 +632,12 @@ namespace App.Printing
         {
             Hashtable resources;
             int column, row;
-            PhotoItem pending = null;
+            LayoutItem pending = null;
             try
             {
                 Thread.CurrentThread.IsBackground = true;
                 Dispatcher.BeginInvoke(new SetSpinnerDelegate(ToggleSpinner), loadingPanel);
-                resources = AppHelper.Session.Resources2();
+                resources = AppHelper.Session.Resources();
                 while (AnyPendingPhotos())
                 {
                     pending = imageList.First();
@@ -662,7 +652,7 @@ namespace App.Printing
                     }
                     if (row >= lastRow)
                     {
-                        Dispatcher.BeginInvoke(new AddDefinitionDelegate(AddDefinition), grid, GridAxis.Row);
+                        Dispatcher.BeginInvoke(new AddDefinitionDelegate(AddDefinition), grid, ListOrientation.Row);
                         rowCount++;
                     }
                     column = count % columnCount;
@@ -675,8 +665,8 @@ namespace App.Printing
                     {
                         column--;
                     }
-                    Dispatcher.BeginInvoke(new AddTileDelegate(AddTile), grid, CellKind.JobPicture, pending, count, count, row, column);
-                    Dispatcher.BeginInvoke(new SetLabelDelegate(SetLabelContentValue), statusLabel, string.Format(LanguageContext.GetInstance().Translate(StringResources.Get(-108794183)), resources.Count));
+                    Dispatcher.BeginInvoke(new AddTileDelegate(AddTile), grid, ViewMode.JobPicture, pending, count, count, row, column);
+                    Dispatcher.BeginInvoke(new SetLabelDelegate(SetLabelContentValue), statusLabel, string.Format(LocalizationManager.GetInstance().Translate(StringResources.Get(-108794183)), resources.Count));
                     lock (imageList)
                     {
                         imageList.Remove(pending);
@@ -709,29 +699,29 @@ namespace App.Printing
 
         private void ClearGrid(Grid grid)
         {
-            GridHelper.ClearGrid(grid);
+            UiHelper.ClearGrid(grid);
         }
 
-        private void AddDefinition(Grid grid, GridAxis axis)
+        private void AddDefinition(Grid grid, ListOrientation axis)
         {
             switch (axis)
             {
-                case GridAxis.Column:
+                case ListOrientation.Column:
                     grid.ColumnDefinitions.Add(new ColumnDefinition());
                     return;
-                case GridAxis.Row:
+                case ListOrientation.Row:
                     grid.RowDefinitions.Add(new RowDefinition());
                     return;
             }
         }
 
-        private void AddTile(Grid grid, CellKind kind, PhotoItem item, int index, int count, int row, int column)
+        private void AddTile(Grid grid, ViewMode kind, LayoutItem item, int index, int count, int row, int column)
         {
             if (item == null)
             {
                 return;
             }
-            if (kind == CellKind.JobPicture)
+            if (kind == ViewMode.JobPicture)
             {
                 // Index equal to count marks the tile passed as last.
                 CropTile tile = new CropTile(index == count, item, null, this, column, row);
@@ -749,16 +739,16 @@ namespace App.Printing
 
         private void deleteImage_Click(object sender, RoutedEventArgs e)
         {
-            loadImageOrder(GetSelectedIDGUID());
+            NotifyRemovedKey(RemoveSelectedTile());
             StartLayoutThread();
-            statusLabel.Content = string.Format(LanguageContext.GetInstance().Translate(StringResources.Get(-108794183)), AppHelper.Session.Resources2().Count);
+            statusLabel.Content = string.Format(LocalizationManager.GetInstance().Translate(StringResources.Get(-108794183)), AppHelper.Session.Resources().Count);
         }
 
         /// <summary>
-        /// Despite its name, this removes the selected tile from the grid as a side effect and
-        /// returns its key; null when nothing is selected.
+        /// Removes the selected tile from the grid and returns its key; null when nothing is
+        /// selected.
         /// </summary>
-        private string GetSelectedIDGUID()
+        private string RemoveSelectedTile()
         {
             foreach (CropTile tile in tileGrid.Children)
             {
@@ -774,13 +764,13 @@ namespace App.Printing
             return null;
         }
 
-        private void loadImageOrder(string currentIDGUID)
+        private void NotifyRemovedKey(string key)
         {
-            if (currentIDGUID == null)
+            if (key == null)
             {
                 return;
             }
-            NotifyFolderObservers(currentIDGUID);
+            NotifyFolderObservers(key);
         }
 
         private void backButton_Click(object sender, RoutedEventArgs e)
@@ -801,35 +791,35 @@ namespace App.Printing
 
         private void exportImage_Click(object sender, RoutedEventArgs e)
         {
-            if (AppHelper.Session.Resources2().Count > 0)
+            if (AppHelper.Session.Resources().Count > 0)
             {
-                Dialogs.ShowDialogForMode(GetWindow(this), AppHelper.Session.Mode());
+                DialogService.ShowDialogForMode(GetWindow(this), AppHelper.Session.Mode());
                 AppHelper.LogInfo(StringResources.Get(-108797706), this);
                 return;
             }
-            Dialogs.ShowNumberedDialog(26);
+            DialogService.ShowNumberedDialog(26);
         }
 
-        private void LastTrip(object sender, RoutedEventArgs e)
+        private void startButton_Click(object sender, RoutedEventArgs e)
         {
             if (AppHelper.Session.Mode() == PrintMode.Instantanea)
             {
                 EnableReloadButton();
-                Thread thread = new Thread(new ThreadStart(() => receiveSelectedPicByID(this, thumbnailGrid)));
+                Thread thread = new Thread(new ThreadStart(() => ToggleVisibilityOnUiThread(this, thumbnailGrid)));
                 thread.Start();
             }
         }
 
-        private void receiveSelectedPicByID(PhotoGalleryWindow current, Grid imageGrid)
+        private void ToggleVisibilityOnUiThread(PhotoGalleryWindow window, Grid imageGrid)
         {
-            System.Action blockGrid = () => ChangeVisibilityModes(imageGrid);
-            this.Dispatcher.Invoke(blockGrid);
+            System.Action toggle = () => ToggleVisibility(imageGrid);
+            this.Dispatcher.Invoke(toggle);
         }
 
         /// <summary>
         /// Toggles the thumbnail grid between shown and hidden, like ToggleSpinner.
         /// </summary>
-        private void ChangeVisibilityModes(Grid imageGrid)
+        private void ToggleVisibility(Grid imageGrid)
         {
             if (imageGrid.Visibility == Visibility.Hidden)
             {
@@ -855,15 +845,15 @@ namespace App.Printing
             tileObservers.Remove(tile);
         }
 
-        public void SetColumnCount(int flag)
+        public void ShiftTilesFrom(int removedIndex)
         {
             if (tileObservers.Count > 0)
             {
                 // Any observer that changes tileObservers while this runs would stop the foreach
                 // with an exception.
-                foreach (IPhotoObserver l in tileObservers)
+                foreach (ISelectableTile observer in tileObservers)
                 {
-                    l.ShiftAfterRemoval(flag);
+                    observer.ShiftAfterRemoval(removedIndex);
                 }
             }
         }
@@ -872,20 +862,20 @@ namespace App.Printing
         {
             if (tileObservers.Count > 0)
             {
-                foreach (IPhotoObserver l in tileObservers)
+                foreach (ISelectableTile observer in tileObservers)
                 {
-                    l.UpdateImageForRequest(id, fileName);
+                    observer.UpdateImageForRequest(id, fileName);
                 }
             }
         }
 
-        public void NotifyFolderObservers(string GUID)
+        public void NotifyFolderObservers(string key)
         {
             if (folderObservers.Count > 0)
             {
-                foreach (IFolderObserver l in folderObservers)
+                foreach (IMessageSink observer in folderObservers)
                 {
-                    l.OnOtherSelected(GUID);
+                    observer.OnOtherSelected(key);
                 }
                 // The pending tile is removed only after the broadcast, so it is still notified
                 // this time.
@@ -911,12 +901,12 @@ namespace App.Printing
             reloadButton.IsEnabled = true;
         }
 
-        public void SetPreviewVisible(bool busy)
+        public void SetPreviewVisible(bool visible)
         {
         }
 
-        private delegate void AddTileDelegate(Grid grid, CellKind kind, PhotoItem item, int index, int count, int row, int column);
-        private delegate void AddDefinitionDelegate(Grid grid, GridAxis axis);
+        private delegate void AddTileDelegate(Grid grid, ViewMode kind, LayoutItem item, int index, int count, int row, int column);
+        private delegate void AddDefinitionDelegate(Grid grid, ListOrientation axis);
         private delegate void ClearGridDelegate(Grid grid);
         private delegate void SetSpinnerDelegate(EmptyPanel panel);
         private delegate void AddTilesDelegate(Grid grid, List<SelectableItemControl> tiles);
