@@ -3,7 +3,6 @@ using System.Drawing.Printing;
 
 /// <summary>
 /// The printers installed on this machine and their papers, read from System.Drawing.Printing.
-/// PrintDialogWindow calls it PrinterCatalog.
 /// </summary>
 public static class PaperCatalog
 {

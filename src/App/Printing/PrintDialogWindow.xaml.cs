@@ -5,14 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using IXRIVEX.Auxiliar.Controllers;
 using System.Drawing.Printing;
-using OutputTarget = DeviceKind;
-using PaperConfig = PaperSize2;
-using PaperKind = MeasureUnit;
-using PrinterCatalog = PaperCatalog;
-using PrinterInfo = PaperSizeInfo;
-using PrintJobSettings = PrintJob;
-using LanguageContext = LocalizationManager;
-using Dialogs = DialogService;
 
 namespace App.Printing {
     /// <summary>
@@ -26,7 +18,7 @@ namespace App.Printing {
         /// <summary>
         /// Clase que contiene la información de la tarea
         /// </summary>
-        private PrintJobSettings JobSettings;
+        private PrintJob JobSettings;
         //Modos de la ventana del diálogo
         private DialogMode DialogMode { get; set; }
         //Panel de impresoras que se refresca al guardar
@@ -39,7 +31,7 @@ namespace App.Printing {
         /// <summary>
         /// Constructor del Add Dialog
         /// </summary>
-        public PrintDialogWindow(PrinterPanel Panel, DialogMode DialogMode, PrintJobSettings JobSettings) {
+        public PrintDialogWindow(PrinterPanel Panel, DialogMode DialogMode, PrintJob JobSettings) {
             this.Panel = Panel;
             this.DialogMode = DialogMode;
             SetJobSettings(JobSettings);
@@ -80,11 +72,11 @@ namespace App.Printing {
             CurrentLabel = Label;
         }
 
-        public PrintJobSettings GetJobSettings() {
+        public PrintJob GetJobSettings() {
             return JobSettings;
         }
 
-        public void SetJobSettings(PrintJobSettings Settings) {
+        public void SetJobSettings(PrintJob Settings) {
             JobSettings = Settings;
         }
 
@@ -92,15 +84,15 @@ namespace App.Printing {
         /// Rellena los datos de la ventana con los proporcionados por la tarea
         /// </summary>
         public void LoadPrinters() {
-            PrinterInfo Data = null;
-            string FallbackPaperName = GetJobSettings().GetPaperName();
+            PaperSizeInfo SelectedPrinter = null;
+            string SavedPaperName = GetJobSettings().GetPaperName();
 
             //Rellenar el desplegable de las impresoras
-            foreach (PrinterInfo Printer in PrinterCatalog.GetInstalledPrinters()) {
+            foreach (PaperSizeInfo Printer in PaperCatalog.GetInstalledPrinters()) {
                 PrinterComboBox.Items.Add(Printer.GetPrinterName());
                 if (DialogMode == DialogMode.Edit && Printer.GetPrinterName().Equals(GetJobSettings().GetDestination())) {
-                    Data = Printer;
-                    PrinterComboBox.SelectedItem = Data.GetPrinterName();
+                    SelectedPrinter = Printer;
+                    PrinterComboBox.SelectedItem = SelectedPrinter.GetPrinterName();
                 }
             }
             if (DialogMode == DialogMode.Add) {
@@ -110,15 +102,15 @@ namespace App.Printing {
                 AcceptButton.IsEnabled = PrinterComboBox.SelectedItem != null;
             }
             //Intentar coger los datos de la impresora a la que se quiere añadir las instrucciones
-            Data = DialogMode == DialogMode.Add && PrinterComboBox.SelectedItem != null ? PrinterCatalog.GetPrinter(PrinterComboBox.SelectedItem.ToString()) : Data;
+            SelectedPrinter = DialogMode == DialogMode.Add && PrinterComboBox.SelectedItem != null ? PaperCatalog.GetPrinter(PrinterComboBox.SelectedItem.ToString()) : SelectedPrinter;
 
             // A new service starts on the printer's current paper. An edited one keeps the paper
             // it had saved.
-            string Fallback = DialogMode == DialogMode.Add ? Data?.GetPaperSize().PaperName : FallbackPaperName;
+            string Fallback = DialogMode == DialogMode.Add ? SelectedPrinter?.GetPaperSize().PaperName : SavedPaperName;
 
             if (PaperComboBox.Items.Count <= 0) {
-                if (Data != null) {
-                    foreach (PaperSize Size in Data.GetPaperSizes()) {
+                if (SelectedPrinter != null) {
+                    foreach (PaperSize Size in SelectedPrinter.GetPaperSizes()) {
                         PaperComboBox.Items.Add(Size.PaperName);
                         if (Size.PaperName.Equals(Fallback)) {
                             PaperComboBox.SelectedItem = Size.PaperName;
@@ -142,13 +134,13 @@ namespace App.Printing {
             SetSizeOption(GetJobSettings().GetOutputSize() != null && GetJobSettings().GetSourceSize().SizeText() == GetJobSettings().GetOutputSize().SizeText());
 
             // ComboBox de FitTo
-            PaperKindComboBox.Items.Add(LanguageContext.GetInstance().Translate("dialog_fit_page"));
-            PaperKindComboBox.Items.Add(LanguageContext.GetInstance().Translate("dialog_fit_multipage"));
-            PaperKindComboBox.Items.Add(LanguageContext.GetInstance().Translate("dialog_fit_custom"));
-            PaperKindComboBox.SelectedItem = GetFitToString(GetJobSettings().GetPaperKind());
+            FitToComboBox.Items.Add(LocalizationManager.GetInstance().Translate("dialog_fit_page"));
+            FitToComboBox.Items.Add(LocalizationManager.GetInstance().Translate("dialog_fit_multipage"));
+            FitToComboBox.Items.Add(LocalizationManager.GetInstance().Translate("dialog_fit_custom"));
+            FitToComboBox.SelectedItem = GetFitToString(GetJobSettings().GetPaperKind());
             // FitToBox_SelectionChanged is attached after the saved fit mode is selected, so
             // loading does not write it back.
-            PaperKindComboBox.SelectionChanged += FitToBox_SelectionChanged;
+            FitToComboBox.SelectionChanged += FitToBox_SelectionChanged;
         }
 
         /// <summary>
@@ -156,9 +148,9 @@ namespace App.Printing {
         /// </summary>
         private void SetSizeOption(bool IsSameSize) {
             if (IsSameSize) {
-                InstantRadioButton.IsChecked = true;
+                SameSizeRadioButton.IsChecked = true;
             } else {
-                BatchRadioButton.IsChecked = true;
+                OutputSizeRadioButton.IsChecked = true;
             }
             ChangeContentFromCustomOption(IsSameSize);
         }
@@ -167,7 +159,7 @@ namespace App.Printing {
         /// Rellena el desplegable de la carpeta con los tamaños guardados
         /// </summary>
         private void LoadFolderSizes() {
-            foreach (PaperConfig Size in ServicesController.Controller.GetSizes().Values) {
+            foreach (PaperSize2 Size in ServicesController.Controller.GetSizes().Values) {
                 FolderComboBox.Items.Add(Size.SizeText());
             }
             if (GetJobSettings() == null) { return; }
@@ -178,7 +170,7 @@ namespace App.Printing {
         /// Añade un tamaño al desplegable de tamaño y lo selecciona. A size already listed is only
         /// selected.
         /// </summary>
-        internal void AddSizeEntry(PaperConfig Size) {
+        internal void AddSizeEntry(PaperSize2 Size) {
             if (!SizeComboBox.Items.Contains(Size.SizeText())) {
                 SizeComboBox.Items.Add(Size.SizeText());
             }
@@ -214,7 +206,7 @@ namespace App.Printing {
             // Outside the custom mode the output size follows the selected saved size. In the
             // custom mode it is the source size.
             if (!IsFromCustomService) {
-                GetJobSettings().SetOutputSize(ServicesController.Controller.GetSize(GetPaperSize()));
+                GetJobSettings().SetOutputSize(ServicesController.Controller.GetSize(GetSelectedSize()));
                 return;
             }
             GetJobSettings().SetOutputSize(GetJobSettings().GetSourceSize());
@@ -226,46 +218,46 @@ namespace App.Printing {
             FolderName = GetJobSettings().GetDestination();
             //Rellenar el label de la carpeta de salida
             FolderLabel.Content = GetFolderName(FolderName);
-            OutputIsPrinter(GetJobSettings().GetOutputTarget());
+            ShowOutputTarget(GetJobSettings().GetOutputTarget());
         }
 
         /// <summary>
         /// Cambia las pestañas visibles de la interfaz según el modo de la instrucción
         /// </summary>
         /// <param name="Target"></param>
-        private void OutputIsPrinter(OutputTarget Target) {
+        private void ShowOutputTarget(DeviceKind Target) {
             switch (Target) {
-                case OutputTarget.Impresora:
+                case DeviceKind.Impresora:
                     PrinterComboBox.Visibility = Visibility.Visible;
                     PaperComboBox.Visibility = Visibility.Visible;
                     PrinterComboBox.SelectionChanged += PrinterBox_SelectionChanged;
-                    PaperComboBox.SelectionChanged += PaperSizeBox_SelectionChanged;
+                    PaperComboBox.SelectionChanged += PaperBox_SelectionChanged;
                     break;
-                case OutputTarget.Carpeta:
+                case DeviceKind.Carpeta:
                     PrinterComboBox.Visibility = Visibility.Hidden;
                     PaperComboBox.Visibility = Visibility.Hidden;
                     PrinterGrid.Visibility = Visibility.Visible;
                     FolderGrid.Visibility = Visibility.Visible;
-                    FolderComboBox.SelectionChanged += ChooseFolder;
+                    FolderComboBox.SelectionChanged += FolderBox_SelectionChanged;
                     break;
             }
             // Handlers are added here on top of any attached earlier. Calling this twice would
             // make each change run twice.
-            NameTextBox.TextChanged += OutputTextBox_Changed;
-            SizeComboBox.SelectionChanged += PaperBox_SelectionChanged;
+            NameTextBox.TextChanged += ServiceName_Changed;
+            SizeComboBox.SelectionChanged += SizeBox_SelectionChanged;
         }
 
-        private void OutputTextBox_Changed(object sender, TextChangedEventArgs e) {
+        private void ServiceName_Changed(object sender, TextChangedEventArgs e) {
             GetJobSettings().SetDatabaseName(NameTextBox.Text);
         }
 
         private void PrinterBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
-            PrinterSettings Data = new PrinterSettings();
-            Data.PrinterName = PrinterComboBox.SelectedItem.ToString();
+            PrinterSettings Settings = new PrinterSettings();
+            Settings.PrinterName = PrinterComboBox.SelectedItem.ToString();
             PaperComboBox.Items.Clear();
 
             bool first = true;
-            foreach (PaperSize Size in Data.PaperSizes) {
+            foreach (PaperSize Size in Settings.PaperSizes) {
                 PaperComboBox.Items.Add(Size.PaperName);
                 if (first) {
                     PaperComboBox.SelectedItem = Size.PaperName;
@@ -279,18 +271,18 @@ namespace App.Printing {
             }
         }
 
-        private void ChooseFolder(object sender, SelectionChangedEventArgs e) {
+        private void FolderBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
             GetJobSettings().SetPaperName(FolderComboBox.SelectedItem.ToString());
             GetJobSettings().SetSourceSize(ServicesController.Controller.GetSize(GetJobSettings().GetPaperName()));
             UpdateSizeBox();
         }
 
-        private void PaperSizeBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
+        private void PaperBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
             try {
                 GetJobSettings().SetPaperName(PaperComboBox.SelectedItem.ToString());
                 // The source size is measured in millimetres on the destination printer. If the
                 // lookup fails, the exception is swallowed and the earlier source size stays.
-                GetJobSettings().SetSourceSize(new PaperConfig(PrinterCatalog.GetPrinter(GetJobSettings().GetDestination()).GetPaperDimensionsMm(GetJobSettings().GetPaperName())));
+                GetJobSettings().SetSourceSize(new PaperSize2(PaperCatalog.GetPrinter(GetJobSettings().GetDestination()).GetPaperDimensionsMm(GetJobSettings().GetPaperName())));
 
                 if (IsFromCustomService) {
                     UpdateSizeBox();
@@ -298,20 +290,20 @@ namespace App.Printing {
             } catch (Exception) { }
         }
 
-        private void PaperBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
+        private void SizeBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
             try {
                 if (IsFromCustomService) {
                     GetJobSettings().SetPrinterRip(PaperComboBox.SelectedItem.ToString());
                     // A new service takes its output size from the saved sizes. An edited one
                     // measures the paper on its printer.
-                    GetJobSettings().SetOutputSize(DialogMode == DialogMode.Add ? ServicesController.Controller.GetSize(GetJobSettings().GetPrinterRip()) : new PaperConfig(PrinterCatalog.GetPrinter(GetJobSettings().GetDestination()).GetPaperDimensionsMm(GetJobSettings().GetPrinterRip())));
+                    GetJobSettings().SetOutputSize(DialogMode == DialogMode.Add ? ServicesController.Controller.GetSize(GetJobSettings().GetPrinterRip()) : new PaperSize2(PaperCatalog.GetPrinter(GetJobSettings().GetDestination()).GetPaperDimensionsMm(GetJobSettings().GetPrinterRip())));
                 }
             } catch (Exception) {
             }
         }
 
         private void FitToBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
-            GetJobSettings().SetMeasureUnit(GetPaperKind((string)PaperKindComboBox.SelectedItem));
+            GetJobSettings().SetMeasureUnit(GetFitTo((string)FitToComboBox.SelectedItem));
         }
 
         private void Cancel_Clicked(object sender, RoutedEventArgs e) {
@@ -334,22 +326,22 @@ namespace App.Printing {
             }
         }
 
-        private void FolderBrowserBtn_Clicked(object sender, RoutedEventArgs e) {
+        private void ManageSizes_Clicked(object sender, RoutedEventArgs e) {
             new SizeEditorWindow(this) { Owner = Window.GetWindow(this) }.ShowDialog();
         }
 
         //Escoge entre usar el tamaño original o el tamaño de salida
-        private void FType_Changed(object sender, RoutedEventArgs e) {
+        private void SizeOption_Changed(object sender, RoutedEventArgs e) {
             if (sender.GetType() != typeof(RadioButton)) {
                 return;
             }
-            RadioButton GoButton = (RadioButton)sender;
+            RadioButton Option = (RadioButton)sender;
             // Only the buttons with these names switch the mode. Any other sender is ignored.
-            switch (GoButton.Name) {
-                case "InstantRadioButton":
+            switch (Option.Name) {
+                case "SameSizeRadioButton":
                     ChangeContentFromCustomOption(true);
                     break;
-                case "BatchRadioButton":
+                case "OutputSizeRadioButton":
                     ChangeContentFromCustomOption(false);
                     break;
             }
@@ -360,27 +352,27 @@ namespace App.Printing {
             // Paths are shortened for the label. "C:\a\b\c" becomes "/ ... /b/c". If that is
             // longer than 31 characters, only the last folder is kept. A path with two parts or
             // fewer shows only its first part.
-            string[] Temp = folderPath.Replace('\\', '/').Split(new char[] { '/' });
-            string FolderText = Temp.Length > 2 ? "/ ... /" + Temp[Temp.Length - 2] + '/' + Temp[Temp.Length - 1] : Temp[0];
+            string[] Parts = folderPath.Replace('\\', '/').Split(new char[] { '/' });
+            string FolderText = Parts.Length > 2 ? "/ ... /" + Parts[Parts.Length - 2] + '/' + Parts[Parts.Length - 1] : Parts[0];
             if (FolderText.Length <= 31) {
                 return FolderText;
             }
-            return "/ ... /" + Temp[Temp.Length - 1];
+            return "/ ... /" + Parts[Parts.Length - 1];
         }
 
         //Genera una nueva tarea con los datos de la ventana
-        public PrintJobSettings BuildJobSettings() {
+        public PrintJob BuildJobSettings() {
             string Name = NameTextBox.Text;
-            string Printer = SaveInput(OutputTarget.Impresora);
-            string Paper = GetSelectedInSizeBox(OutputTarget.Impresora);
-            string Size = GetPaperSize();
-            PaperConfig SourceSize = new PaperConfig(PrinterCatalog.GetPrinter(Printer).GetPaperDimensionsMm(Paper));
+            string Printer = GetSelectedDestination(DeviceKind.Impresora);
+            string Paper = GetSelectedPaper(DeviceKind.Impresora);
+            string Size = GetSelectedSize();
+            PaperSize2 SourceSize = new PaperSize2(PaperCatalog.GetPrinter(Printer).GetPaperDimensionsMm(Paper));
             // With the same-size option the size box holds the paper's name, and the output size is
             // the source size, as TargetBox_Changed sets it.
-            PaperConfig OutputSize = IsFromCustomService ? SourceSize : ServicesController.Controller.GetSize(Size);
+            PaperSize2 OutputSize = IsFromCustomService ? SourceSize : ServicesController.Controller.GetSize(Size);
             // A new service always targets a printer, uses both cache modes and uses multipage
             // fit, whatever the fit box shows. The name is passed twice.
-            PrintJobSettings Settings = new PrintJobSettings(Name, Name, PrintMode.Ambos, OutputTarget.Impresora, Printer, Paper, Size, SourceSize, OutputSize, PaperKind.MultiPage);
+            PrintJob Settings = new PrintJob(Name, Name, PrintMode.Ambos, DeviceKind.Impresora, Printer, Paper, Size, SourceSize, OutputSize, MeasureUnit.MultiPage);
             Settings.SetInstantShots(TemplateLookup.LoadDefaultTemplates(PrintMode.Instantanea));
             Settings.SetBatchShots(TemplateLookup.LoadDefaultTemplates(PrintMode.Lote));
             return Settings;
@@ -389,13 +381,13 @@ namespace App.Printing {
         /// <summary>
         /// Devolvemos el seleccionado del desplegable de impresora si el modo es impresora, o la carpeta si el modo es carpeta
         /// </summary>
-        /// <param name="v"></param>
+        /// <param name="Target"></param>
         /// <returns></returns>
-        private string SaveInput(OutputTarget v) {
-            switch (v) {
-                case OutputTarget.Impresora:
+        private string GetSelectedDestination(DeviceKind Target) {
+            switch (Target) {
+                case DeviceKind.Impresora:
                     return PrinterComboBox.SelectedValue.ToString();
-                case OutputTarget.Carpeta:
+                case DeviceKind.Carpeta:
                     return FolderName;
             }
             return string.Empty;
@@ -406,19 +398,19 @@ namespace App.Printing {
         /// -Si el modo es impresora retornamos el seleccionado del desplegable de papel
         /// -Si es carpeta retornamos el seleccionado del desplegable de la carpeta
         /// </summary>
-        /// <param name="v"></param>
+        /// <param name="Target"></param>
         /// <returns></returns>
-        private string GetSelectedInSizeBox(OutputTarget v) {
-            switch (v) {
-                case OutputTarget.Impresora:
+        private string GetSelectedPaper(DeviceKind Target) {
+            switch (Target) {
+                case DeviceKind.Impresora:
                     return PaperComboBox.SelectedValue.ToString();
-                case OutputTarget.Carpeta:
+                case DeviceKind.Carpeta:
                     return FolderComboBox.SelectedValue.ToString();
             }
             return string.Empty;
         }
 
-        private string GetPaperSize() {
+        private string GetSelectedSize() {
             return SizeComboBox.SelectedValue.ToString();
         }
 
@@ -437,7 +429,7 @@ namespace App.Printing {
                         UpdateSizeBox();
                         ManageSizesButton.IsEnabled = false;
                         SizeComboBox.IsEnabled = false;
-                        PaperKindComboBox.IsEnabled = false;
+                        FitToComboBox.IsEnabled = false;
                     } else {
                         // The size list is cleared first because PopulateSizeBox only appends.
                         // Without the clear, every switch back from the custom mode would add the
@@ -446,7 +438,7 @@ namespace App.Printing {
                         PopulateSizeBox();
                         ManageSizesButton.IsEnabled = true;
                         SizeComboBox.IsEnabled = true;
-                        PaperKindComboBox.IsEnabled = true;
+                        FitToComboBox.IsEnabled = true;
                     }
                 }
             } catch (Exception exception) {
@@ -460,8 +452,8 @@ namespace App.Printing {
         private void UpdateSizeBox() {
             try {
                 SizeComboBox.Items.Clear();
-                OutputTarget Type = GetJobSettings() != null ? GetJobSettings().GetOutputTarget() : OutputTarget.Impresora;
-                string Fallback = GetSelectedInSizeBox(Type);
+                DeviceKind Type = GetJobSettings() != null ? GetJobSettings().GetOutputTarget() : DeviceKind.Impresora;
+                string Fallback = GetSelectedPaper(Type);
                 SizeComboBox.Items.Add(Fallback);
                 SizeComboBox.SelectedIndex = 0;
                 // Here the size box holds only the source paper, so its selection must not write
@@ -472,20 +464,20 @@ namespace App.Printing {
             }
         }
 
-        private void ChooseFolder_Clicked(object sender, RoutedEventArgs e) {
+        private void Accept_Clicked(object sender, RoutedEventArgs e) {
             // The fit check runs first, and it may switch the output to its turned form before the
             // service is saved.
             if (SizeExceedsPaper()) {
-                Dialogs.ShowNumberedDialog(21);
+                DialogService.ShowNumberedDialog(21);
                 return;
             }
             switch (DialogMode) {
                 //Si estamos añadiendo una nueva instrucción
                 case DialogMode.Add:
-                    PrintJobSettings newSettings = BuildJobSettings();
+                    PrintJob newSettings = BuildJobSettings();
                     //Si la instrucción ya estaba añadida anteriormente devolvemos un mensaje de error
                     if (ServicesController.Controller.GetService(newSettings.GetName()) != null) {
-                        Dialogs.ShowNumberedDialog(11);
+                        DialogService.ShowNumberedDialog(11);
                         return;
                     }
                     ServicesController.Controller.AddService(newSettings);
@@ -506,8 +498,8 @@ namespace App.Printing {
             }
             // For a default service a notice is shown, but deletion still goes on to the
             // confirmation.
-            if (DefaultPrintSize()) {
-                Dialogs.ShowNumberedDialog(12);
+            if (IsDefaultService()) {
+                DialogService.ShowNumberedDialog(12);
             }
             if (MessageBox.Show(StringResources.Get(-108792057) + GetJobSettings().GetName() + StringResources.Get(-108802824), StringResources.Get(-108792030), MessageBoxButton.YesNo)
                 == MessageBoxResult.Yes) {
@@ -521,8 +513,7 @@ namespace App.Printing {
         /// Indica si la tarea es uno de los servicios por defecto
         /// </summary>
         /// <returns></returns>
-        private bool DefaultPrintSize() {
-            LocalBBDDConnection c = new LocalBBDDConnection();
+        private bool IsDefaultService() {
             string DefaultSize = AppSettings.GetInstance().GetValue("DEFAULT_PRINT_SIZE_NAME");
             string DefaultService = AppSettings.GetInstance().GetValue("DEFAULT_SERVICE_NAME");
             // A service counts as default when its name equals either configured name, compared by
@@ -535,18 +526,18 @@ namespace App.Printing {
         /// </summary>
         /// <returns></returns>
         private bool SizeExceedsPaper() {
-            PaperConfig OutputSize, SourceSize;
+            PaperSize2 OutputSize, SourceSize;
             bool Exceeds = false;
-            PaperConfig RotatedSize;
-            string SourcePaper = GetSelectedInSizeBox(GetJobSettings() != null ? GetJobSettings().GetOutputTarget() : OutputTarget.Impresora);
-            string NewSize = GetPaperSize();
+            PaperSize2 RotatedSize;
+            string SourcePaper = GetSelectedPaper(GetJobSettings() != null ? GetJobSettings().GetOutputTarget() : DeviceKind.Impresora);
+            string NewSize = GetSelectedSize();
             // When the chosen size has the same text as the source paper, nothing is measured and
             // the size counts as fitting.
             if (SourcePaper == NewSize) {
                 return Exceeds;
             }
             // A folder's paper is one of the saved sizes; a printer's paper is measured on the printer.
-            SourceSize = GetJobSettings().GetOutputTarget() == OutputTarget.Carpeta ? ServicesController.Controller.GetSize(SourcePaper) : new PaperConfig(PrinterCatalog.GetPrinter(SaveInput(OutputTarget.Impresora)).GetPaperDimensionsInUnit(SourcePaper, GetJobSettings().GetPaperKind()));
+            SourceSize = GetJobSettings().GetOutputTarget() == DeviceKind.Carpeta ? ServicesController.Controller.GetSize(SourcePaper) : new PaperSize2(PaperCatalog.GetPrinter(GetSelectedDestination(DeviceKind.Impresora)).GetPaperDimensionsInUnit(SourcePaper, GetJobSettings().GetPaperKind()));
             OutputSize = ServicesController.Controller.GetSize(NewSize);
             // The output fits as is when both sides are within the paper. If not, it is tried
             // turned a quarter: its width against the paper height and its height against the
@@ -556,7 +547,7 @@ namespace App.Printing {
                     // The turned size swaps width and height and is named from them divided by 10.
                     // For a 100 by 150 output this gives the text "15 x 10", with width 150 and
                     // height 100.
-                    RotatedSize = new PaperConfig((OutputSize.Height() / 10d).ToString() + " x " + (OutputSize.Width() / 10d).ToString(), OutputSize.Height(), OutputSize.Width());
+                    RotatedSize = new PaperSize2((OutputSize.Height() / 10d).ToString() + " x " + (OutputSize.Width() / 10d).ToString(), OutputSize.Height(), OutputSize.Width());
                     // Names are compared by size text, so a turned size already saved is reused
                     // instead of being added twice. After an add, the saved sizes are re-sorted.
                     if (!Exists(RotatedSize)) {
@@ -576,37 +567,37 @@ namespace App.Printing {
         }
 
         //Retorna el texto para el tipo de ajuste
-        static string GetFitToString(PaperKind fitType) {
+        static string GetFitToString(MeasureUnit fitType) {
             switch (fitType) {
-                case PaperKind.False:
-                    return LanguageContext.GetInstance().Translate("dialog_fit_custom");
-                case PaperKind.Page:
-                    return LanguageContext.GetInstance().Translate("dialog_fit_page");
+                case MeasureUnit.False:
+                    return LocalizationManager.GetInstance().Translate("dialog_fit_custom");
+                case MeasureUnit.Page:
+                    return LocalizationManager.GetInstance().Translate("dialog_fit_page");
             }
-            return LanguageContext.GetInstance().Translate("dialog_fit_multipage");
+            return LocalizationManager.GetInstance().Translate("dialog_fit_multipage");
         }
 
         //Convierte una cadena en el tipo de ajuste
-        private PaperKind GetPaperKind(string src) {
-            if (src == LanguageContext.GetInstance().Translate("dialog_fit_custom")) {
-                return PaperKind.False;
+        private MeasureUnit GetFitTo(string src) {
+            if (src == LocalizationManager.GetInstance().Translate("dialog_fit_custom")) {
+                return MeasureUnit.False;
             }
-            if (src == LanguageContext.GetInstance().Translate("dialog_fit_page")) {
-                return PaperKind.Page;
+            if (src == LocalizationManager.GetInstance().Translate("dialog_fit_page")) {
+                return MeasureUnit.Page;
             }
-            return PaperKind.MultiPage;
+            return MeasureUnit.MultiPage;
         }
 
-        private void PaperKindComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
+        private void FitToComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
         }
 
         private void SizeComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
         }
 
-        internal bool Exists(PaperConfig Size) {
-            foreach (object iterator in ServicesController.Controller.GetSizes().Values) {
+        internal bool Exists(PaperSize2 Size) {
+            foreach (PaperSize2 SavedSize in ServicesController.Controller.GetSizes().Values) {
                 // Sizes are matched by their text alone. Width and height are not compared.
-                if (((PaperConfig)iterator).SizeText() == Size.SizeText()) {
+                if (SavedSize.SizeText() == Size.SizeText()) {
                     return true;
                 }
             }
@@ -616,7 +607,7 @@ namespace App.Printing {
         private void NameTextBox_TextChanged(object sender, TextChangedEventArgs e) {
         }
 
-        private void BatchRadioButton_Checked(object sender, RoutedEventArgs e) {
+        private void OutputSizeRadioButton_Checked(object sender, RoutedEventArgs e) {
         }
     }
 }
