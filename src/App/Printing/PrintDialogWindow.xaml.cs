@@ -480,7 +480,7 @@ namespace App.Printing {
                         DialogService.ShowNumberedDialog(11);
                         return;
                     }
-                    ServicesController.Controller.AddService(newSettings);
+                    ServicesController.Controller.SaveService(newSettings);
                     Panel.Reload();
                     break;
                 case DialogMode.Edit:

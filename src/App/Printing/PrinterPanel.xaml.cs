@@ -160,7 +160,7 @@ namespace App.Printing
 					// paper create distinct services.
 					string text = DateTime.Now.ToString(StringResources.Get(-108795795));
 					PrintJob printJob = new PrintJob(printerSettings.PrinterName + StringResources.Get(-108799485) + paperSize.PaperName + StringResources.Get(-108799485) + text, printerSettings.PrinterName + StringResources.Get(-108799485) + paperSize.PaperName, PrintMode.Instantanea, DeviceKind.Impresora, printerSettings.PrinterName, paperSize.PaperName, paperSize.PaperName, new PaperSize2(PaperCatalog.GetPrinter(printerSettings.PrinterName).GetPaperDimensionsMm(paperSize.PaperName)), new PaperSize2(PaperCatalog.GetPrinter(printerSettings.PrinterName).GetPaperDimensionsMm(paperSize.PaperName)));
-					ServicesController.Controller.AddService(printJob);
+					ServicesController.Controller.SaveService(printJob);
 					// Cells are numbered from 1 after the existing items. With 6 columns and 4
 					// existing items, the second new service is cell 6: row 6/6 = 1, minus 1
 					// because it divides evenly, so row 0.
@@ -247,7 +247,7 @@ namespace App.Printing
 		{
 			serviceGrid.Children.Remove(item);
 			serviceItems.Remove(item);
-			ServicesController.Controller.RemoveService(item.GetPrintJob().GetId());
+			ServicesController.Controller.RemoveServiceById(item.GetPrintJob().GetId());
 		}
 
 		/// <summary>

@@ -16,14 +16,14 @@ namespace IXRIVEX.Auxiliar.Controllers {
         private Hashtable _sizes;
         private List<string> _sizeOrder;
 
-        private LayoutStore _conItem = LayoutStore.GetInstance();        
-        private AppSettings _utils;
+        private LayoutStore _layoutStore = LayoutStore.GetInstance();        
+        private AppSettings _settings;
         
         private ServicesController() {
             _localbbdd = new LocalBBDDConnection();
-            _utils = AppSettings.GetInstance();
+            _settings = AppSettings.GetInstance();
             _allServices = GetAllServices();
-            _sizes = LoadSizeTable();
+            _sizes = GetSizes();
         }
 
         /// <summary>
@@ -56,11 +56,11 @@ namespace IXRIVEX.Auxiliar.Controllers {
         /// cached service.
         /// </summary>
         public Hashtable GetDefaultServices() {
-            Hashtable tit = new Hashtable {
-                {PrintMode.Instantanea, GetService(_utils.GetValue(StringResources.Get(-108799586)))},
-                {PrintMode.Lote, GetService(_utils.GetValue(StringResources.Get(-108799576)))},
+            Hashtable defaultServices = new Hashtable {
+                {PrintMode.Instantanea, GetService(_settings.GetValue(StringResources.Get(-108799586)))},
+                {PrintMode.Lote, GetService(_settings.GetValue(StringResources.Get(-108799576)))},
             };
-            return tit;
+            return defaultServices;
         }
 
         public Hashtable GetAllServices() {
@@ -68,7 +68,7 @@ namespace IXRIVEX.Auxiliar.Controllers {
             // If loading throws, the error is logged and the empty table created above is
             // returned.
             try {
-                hashtable = _conItem.LoadPagesCache();
+                hashtable = _layoutStore.LoadPagesCache();
                 return hashtable;
             } catch (Exception e) {
                 AppHelper.LogError(typeof(ServicesController), StringResources.Get(-108802518), e);
@@ -77,7 +77,7 @@ namespace IXRIVEX.Auxiliar.Controllers {
         }
 
         public Hashtable GetZoneServices(PrintMode type) {
-            return _conItem.GetPagesByMode(type);
+            return _layoutStore.GetPagesByMode(type);
         }
 
         /// <summary>
@@ -97,46 +97,40 @@ namespace IXRIVEX.Auxiliar.Controllers {
             return foundService;
         }
 
-        internal void SaveService(PrintJob f) {
-            _conItem.SavePage(f);
+        internal void SaveService(PrintJob service) {
+            _layoutStore.SavePage(service);
         }
 
-        internal void UpdateService(PrintJob f) {
-            _conItem.UpdatePage(f);
-            // Keeps the cache in step with the store, keyed by os().
-            _allServices[f.GetUserName()] = f;            
+        internal void UpdateService(PrintJob service) {
+            _layoutStore.UpdatePage(service);
+            // Keeps the cache in step with the store, keyed by GetUserName().
+            _allServices[service.GetUserName()] = service;            
         }
 
-        internal void DeleteService(PrintJob f) {
-            _conItem.RemovePageEntry(f);
+        internal void DeleteService(PrintJob service) {
+            _layoutStore.RemovePageEntry(service);
         }
 
-        internal void SaveSize(PaperSize2 f) {
-            _conItem.AddSize(f);
+        internal void SaveSize(PaperSize2 size) {
+            _layoutStore.AddSize(size);
         }
-        internal PaperSize2 GetSizeById(string f) {
-            return (PaperSize2) _sizes[f];
+        internal PaperSize2 GetSize(string sizeText) {
+            return (PaperSize2) _sizes[sizeText];
         }
-        internal Hashtable LoadSizeTable() {
-            return _conItem.GetSizes();
+        internal Hashtable GetSizes() {
+            return _layoutStore.GetSizes();
         }        
 
-        internal void RemoveServiceById(string f) {
-            _allServices.Remove(f);
+        internal void RemoveServiceById(string id) {
+            _allServices.Remove(id);
         }
-
-        // The same members under the names the windows call them.
-        internal Hashtable GetSizes() => LoadSizeTable();
-        internal PaperSize2 GetSize(string f) => GetSizeById(f);
-        internal void AddService(PrintJob f) => SaveService(f);
-        internal void RemoveService(string f) => RemoveServiceById(f);
 
         /// <summary>
         /// Removes the service from the store and from the cache.
         /// </summary>
-        internal void RemoveService(PrintJob f) {
-            DeleteService(f);
-            RemoveServiceById(f.GetUserName());
+        internal void RemoveService(PrintJob service) {
+            DeleteService(service);
+            RemoveServiceById(service.GetUserName());
         }
 
         /// <summary>
@@ -145,23 +139,23 @@ namespace IXRIVEX.Auxiliar.Controllers {
         /// 20, 28) gives {0.85, 0.5, 28, 20}. The rotated result is returned even if still
         /// negative.
         /// </summary>
-        internal static double[] NormalizeRange(double d, double d1, double d2, double d3) {
-            double width1 = Math.Round((d - d2) * 100) / 100 / 2;
-            double height1 = Math.Round((d1 - d3) * 100) / 100 / 2;
+        internal static double[] NormalizeRange(double outerWidth, double outerHeight, double innerWidth, double innerHeight) {
+            double marginWidth = Math.Round((outerWidth - innerWidth) * 100) / 100 / 2;
+            double marginHeight = Math.Round((outerHeight - innerHeight) * 100) / 100 / 2;
 
-            if(!(width1 == 0 || height1 == 0)) {
-                if (width1 < 0 || height1 < 0) {
-                    width1 = Math.Round((d - d3) * 100) / 100 / 2;
-                    height1 = Math.Round((d1 - d2) * 100) / 100 / 2;
-                    return new double[] { width1, height1, d3, d2 };
+            if(!(marginWidth == 0 || marginHeight == 0)) {
+                if (marginWidth < 0 || marginHeight < 0) {
+                    marginWidth = Math.Round((outerWidth - innerHeight) * 100) / 100 / 2;
+                    marginHeight = Math.Round((outerHeight - innerWidth) * 100) / 100 / 2;
+                    return new double[] { marginWidth, marginHeight, innerHeight, innerWidth };
                 }
             }
-            if (width1 > 0 && height1 > 0) {
-                return new double[] { width1, height1, d2, d3 };
+            if (marginWidth > 0 && marginHeight > 0) {
+                return new double[] { marginWidth, marginHeight, innerWidth, innerHeight };
             }
             // A zero difference, or one that is not positive, falls back to no margins and the
             // outer size.
-            return new double[] { 0, 0, d, d1 };
+            return new double[] { 0, 0, outerWidth, outerHeight };
         }
 
         public static string SearchSize(PrintJob job) {
@@ -190,9 +184,9 @@ namespace IXRIVEX.Auxiliar.Controllers {
         /// Rebuilds _sizeOrder from the store, ordered by width and then by height, both ascending.
         /// </summary>
         public void OrderSizes() {            
-            List<PaperSize2> imSizes = new List<PaperSize2>();
-            List<PaperSize2> fillerSizes = new List<PaperSize2>();
-            PaperSize2 temp = new PaperSize2(StringResources.Get(-108802062));
+            List<PaperSize2> pendingSizes = new List<PaperSize2>();
+            List<PaperSize2> sameWidthSizes = new List<PaperSize2>();
+            PaperSize2 smallest = new PaperSize2(StringResources.Get(-108802062));
 
             try {
                 // Clear throws on the first run while the list is still null, and the catch
@@ -202,38 +196,38 @@ namespace IXRIVEX.Auxiliar.Controllers {
                 _sizeOrder = new List<string>();
             }
 
-            foreach (PaperSize2 mediaSize in LoadSizeTable().Values) {                
-                imSizes.Add(mediaSize);
+            foreach (PaperSize2 mediaSize in GetSizes().Values) {                
+                pendingSizes.Add(mediaSize);
             }                        
 
-            while (imSizes.Count > 0) {                
+            while (pendingSizes.Count > 0) {                
                 // Every width must be below this start value. Otherwise nothing matches minWidth,
                 // nothing is removed, and the outer loop never ends.
                 double minWidth = 99999989999;              
-                foreach (PaperSize2 size in imSizes) {
+                foreach (PaperSize2 size in pendingSizes) {
                     if(minWidth > size.Width()) {
                         minWidth = size.Width();
                     }
                 }
-                fillerSizes.Clear();
-                foreach (PaperSize2 size in imSizes ) {
+                sameWidthSizes.Clear();
+                foreach (PaperSize2 size in pendingSizes ) {
                     if(minWidth == size.Width()) {
-                        fillerSizes.Add(size);
+                        sameWidthSizes.Add(size);
                     }
                 }
-                while (fillerSizes.Count > 0) {
-                    double minHig = 99999999999;
-                    foreach (PaperSize2 size in fillerSizes) {
+                while (sameWidthSizes.Count > 0) {
+                    double minHeight = 99999999999;
+                    foreach (PaperSize2 size in sameWidthSizes) {
                         // The strict comparison keeps the first of several equal heights. Exact
                         // duplicates are emitted one at a time, in enumeration order.
-                        if(minHig > size.Height()) {
-                            minHig = size.Height();
-                            temp = size;   
+                        if(minHeight > size.Height()) {
+                            minHeight = size.Height();
+                            smallest = size;   
                         }
                     }
-                    _sizeOrder.Add(temp.SizeText());
-                    imSizes.Remove(temp);
-                    fillerSizes.Remove(temp);
+                    _sizeOrder.Add(smallest.SizeText());
+                    pendingSizes.Remove(smallest);
+                    sameWidthSizes.Remove(smallest);
                 }
             }
         }        
