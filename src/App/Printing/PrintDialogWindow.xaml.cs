@@ -485,7 +485,7 @@ namespace App.Printing {
                     break;
                 case DialogMode.Edit:
                     ServicesController.Controller.UpdateService(GetJobSettings());
-                    Panel.NotifyStatus(GetJobSettings().GetId());
+                    Panel.NotifyServiceSaved(GetJobSettings().GetId());
                     break;
             }
             AppHelper.LogInfo(StringResources.Get(-108791965) + NameTextBox.Text, this);

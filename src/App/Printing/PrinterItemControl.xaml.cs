@@ -93,7 +93,7 @@ namespace App.Printing
             {
                 return;
             }
-            owner.NotifyProgress(owner.serviceGrid.Children.IndexOf(this));
+            owner.NotifyCardRemoved(owner.serviceGrid.Children.IndexOf(this));
             owner.NotifyServiceRemoved(printJob.GetId());
             owner.RemoveServiceItem(this);
         }
@@ -115,7 +115,7 @@ namespace App.Printing
         /// Cards after the removed index move back one cell, to the last column of the row above
         /// when they were in the first column.
         /// </summary>
-        public void OnProgress(int removedIndex)
+        public void OnCardRemoved(int removedIndex)
         {
             if (owner.serviceGrid.Children.IndexOf(this) <= removedIndex)
             {
@@ -134,7 +134,7 @@ namespace App.Printing
         /// <summary>
         /// The edit dialog reports the id of the service it saved; that card shows the new values.
         /// </summary>
-        public void OnStatus(string id)
+        public void OnServiceSaved(string id)
         {
             if (printJob.GetId().Equals(id))
             {

@@ -6,8 +6,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using IXRIVEX.Auxiliar.Controllers;
-using CellKind = ViewMode;
-using GridAxis = ListOrientation;
 
 namespace App.Printing
 {
@@ -37,29 +35,29 @@ namespace App.Printing
 			}
 			// Same layout rule as the selection window: the returned column count decides when a
 			// row wraps.
-			int num2 = UiHelper.BuildGridDefinitions(allServices.Count, serviceGrid, NumericDefaults.LevelStep, 2);
-			int num3 = 0;
-			int num4 = 0;
-			foreach (PrintJob value in allServices.Values)
+			int columnsPerRow = UiHelper.BuildGridDefinitions(allServices.Count, serviceGrid, NumericDefaults.LevelStep, 2);
+			int column = 0;
+			int row = 0;
+			foreach (PrintJob service in allServices.Values)
 			{
-				PrinterItemControl item = new PrinterItemControl(this, value, num3, num4);
-				Grid.SetRow(item, num4);
-				Grid.SetColumn(item, num3);
+				PrinterItemControl item = new PrinterItemControl(this, service, column, row);
+				Grid.SetRow(item, row);
+				Grid.SetColumn(item, column);
 				item.Margin = new Thickness(10.0);
 				serviceGrid.Children.Add(item);
 				serviceItems.Add(item);
-				num3++;
-				if (num3 == num2)
+				column++;
+				if (column == columnsPerRow)
 				{
-					num3 = 0;
-					num4++;
+					column = 0;
+					row++;
 				}
 			}
 		}
 
 		private void OnAddServiceClick(object sender, RoutedEventArgs e)
 		{
-			new PrintDialogWindow(this, DialogMode.New, new PrintJob())
+			new PrintDialogWindow(this, DialogMode.Add, new PrintJob())
 			{
 				Owner = Window.GetWindow(this)
 			}.ShowDialog();
@@ -110,19 +108,19 @@ namespace App.Printing
 		/// Once the worker has its copy of the ticked papers, the paper list of the same printer is
 		/// refilled unticked for the next run.
 		/// </summary>
-		private void OnPrintStarted()
+		private void OnServiceCreationStarted()
 		{
 			OnPrinterChanged(printerComboBox, null);
 		}
 
-		private void OnPrintClick(object sender, RoutedEventArgs e)
+		private void OnCreateServicesClick(object sender, RoutedEventArgs e)
 		{
 			// With no printer chosen there are no papers to create services for.
 			if (printerComboBox.SelectedItem == null)
 			{
 				return;
 			}
-			PrintContext context = new PrintContext();
+			ServiceCreationContext context = new ServiceCreationContext();
 			context.owner = this;
 			context.settings = new PrinterSettings();
 			context.settings.PrinterName = printerComboBox.SelectedItem.ToString();
@@ -131,11 +129,11 @@ namespace App.Printing
 			context.itemCount = serviceGrid.Children.Count;
 			context.rowCount = serviceGrid.RowDefinitions.Count;
 			context.columnCount = serviceGrid.ColumnDefinitions.Count;
-			context.names = GetSelectedPaperNames();
+			context.paperNames = GetSelectedPaperNames();
 			Thread thread = new Thread(new ThreadStart(context.Run));
 			thread.Start();
 			AppHelper.LogInfo(StringResources.Get(-108795819), this);
-			OnPrintStarted();
+			OnServiceCreationStarted();
 		}
 
 		private void CreatePrinterServices(Grid grid, PrinterSettings printerSettings, List<string> paperNames, int itemCount, int rowCount, int columnCount)
@@ -148,25 +146,25 @@ namespace App.Printing
 				// The overlay is toggled, not set, so the toggle at the end or in the catch must
 				// run exactly once to hide it again.
 				Dispatcher.BeginInvoke(new ToggleBusyHandler(ToggleOverlay), new object[1] { busyOverlay });
-				int value = 0;
+				int createdCount = 0;
 				foreach (System.Drawing.Printing.PaperSize paperSize in printerSettings.PaperSizes)
 				{
 					if (!paperNames.Contains(paperSize.PaperName))
 					{
 						continue;
 					}
-					value++;
+					createdCount++;
 					// A timestamp is added to the name so repeated runs for the same printer and
 					// paper create distinct services.
-					string text = DateTime.Now.ToString(StringResources.Get(-108795795));
-					PrintJob printJob = new PrintJob(printerSettings.PrinterName + StringResources.Get(-108799485) + paperSize.PaperName + StringResources.Get(-108799485) + text, printerSettings.PrinterName + StringResources.Get(-108799485) + paperSize.PaperName, PrintMode.Instantanea, DeviceKind.Impresora, printerSettings.PrinterName, paperSize.PaperName, paperSize.PaperName, new PaperSize2(PaperCatalog.GetPrinter(printerSettings.PrinterName).GetPaperDimensionsMm(paperSize.PaperName)), new PaperSize2(PaperCatalog.GetPrinter(printerSettings.PrinterName).GetPaperDimensionsMm(paperSize.PaperName)));
+					string timestamp = DateTime.Now.ToString(StringResources.Get(-108795795));
+					PrintJob printJob = new PrintJob(printerSettings.PrinterName + StringResources.Get(-108799485) + paperSize.PaperName + StringResources.Get(-108799485) + timestamp, printerSettings.PrinterName + StringResources.Get(-108799485) + paperSize.PaperName, PrintMode.Instantanea, DeviceKind.Impresora, printerSettings.PrinterName, paperSize.PaperName, paperSize.PaperName, new PaperSize2(PaperCatalog.GetPrinter(printerSettings.PrinterName).GetPaperDimensionsMm(paperSize.PaperName)), new PaperSize2(PaperCatalog.GetPrinter(printerSettings.PrinterName).GetPaperDimensionsMm(paperSize.PaperName)));
 					ServicesController.Controller.SaveService(printJob);
 					// Cells are numbered from 1 after the existing items. With 6 columns and 4
 					// existing items, the second new service is cell 6: row 6/6 = 1, minus 1
 					// because it divides evenly, so row 0.
-					int num = itemCount + value;
-					int row = num / columnCount;
-					if (num % columnCount == 0)
+					int cellNumber = itemCount + createdCount;
+					int row = cellNumber / columnCount;
+					if (cellNumber % columnCount == 0)
 					{
 						row--;
 					}
@@ -174,12 +172,12 @@ namespace App.Printing
 					// counted locally so later items see it.
 					if (row >= rowCount)
 					{
-						Dispatcher.BeginInvoke(new AddGridTrackHandler(AddGridTrack), new object[2] { grid, GridAxis.Row });
+						Dispatcher.BeginInvoke(new AddGridTrackHandler(AddGridTrack), new object[2] { grid, ListOrientation.Row });
 						rowCount++;
 					}
 					// The column is the cell number's position in its row, counted from 0; a
 					// remainder of 0 means the last column.
-					int column = num % columnCount;
+					int column = cellNumber % columnCount;
 					if (column == 0)
 					{
 						column = columnCount - 1;
@@ -190,7 +188,7 @@ namespace App.Printing
 					}
 					// All grid changes go through the Dispatcher because only the UI thread can
 					// touch the controls.
-					Dispatcher.BeginInvoke(new AddServiceCellHandler(AddServiceCell), new object[5] { grid, CellKind.ServiceDisplayer, printJob, row, column });
+					Dispatcher.BeginInvoke(new AddServiceCellHandler(AddServiceCell), new object[5] { grid, ViewMode.ServiceDisplayer, printJob, row, column });
 				}
 				Dispatcher.BeginInvoke(new ToggleBusyHandler(ToggleOverlay), new object[1] { busyOverlay });
 			}
@@ -213,9 +211,9 @@ namespace App.Printing
 			}
 		}
 
-		private void AddServiceCell(Grid grid, CellKind kind, PrintJob printJob, int row, int column)
+		private void AddServiceCell(Grid grid, ViewMode kind, PrintJob printJob, int row, int column)
 		{
-			if (kind == CellKind.ServiceDisplayer)
+			if (kind == ViewMode.ServiceDisplayer)
 			{
 				PrinterItemControl item = new PrinterItemControl(this, printJob, column, row);
 				Grid.SetRow(item, row);
@@ -226,14 +224,14 @@ namespace App.Printing
 			}
 		}
 
-		private void AddGridTrack(Grid grid, GridAxis axis)
+		private void AddGridTrack(Grid grid, ListOrientation axis)
 		{
 			switch (axis)
 			{
-			case GridAxis.Column:
+			case ListOrientation.Column:
 				grid.ColumnDefinitions.Add(new ColumnDefinition());
 				break;
-			case GridAxis.Row:
+			case ListOrientation.Row:
 				grid.RowDefinitions.Add(new RowDefinition());
 				break;
 			}
@@ -278,36 +276,36 @@ namespace App.Printing
 			}
 		}
 
-		internal void NotifyProgress(int progress)
+		internal void NotifyCardRemoved(int removedIndex)
 		{
 			if (serviceItems.Count > 0)
 			{
 				foreach (IServiceItem item in serviceItems)
 				{
-					item.OnProgress(progress);
+					item.OnCardRemoved(removedIndex);
 				}
 				AppHelper.LogInfo(StringResources.Get(-108795506), this);
 			}
 		}
 
-		internal void NotifyStatus(string status)
+		internal void NotifyServiceSaved(string id)
 		{
 			if (serviceItems.Count > 0)
 			{
 				foreach (IServiceItem item in serviceItems)
 				{
-					item.OnStatus(status);
+					item.OnServiceSaved(id);
 				}
 			}
 		}
 
-		private sealed partial class PrintContext
+		private sealed partial class ServiceCreationContext
 		{
 			public PrinterPanel owner;
 
 			public PrinterSettings settings;
 
-			public List<string> names;
+			public List<string> paperNames;
 
 			public int itemCount;
 
@@ -317,13 +315,13 @@ namespace App.Printing
 
 			public void Run()
 			{
-				owner.CreatePrinterServices(owner.serviceGrid, settings, names, itemCount, rowCount, columnCount);
+				owner.CreatePrinterServices(owner.serviceGrid, settings, paperNames, itemCount, rowCount, columnCount);
 			}
 		}
 
-		private delegate void AddServiceCellHandler(Grid grid, CellKind kind, PrintJob printJob, int row, int column);
+		private delegate void AddServiceCellHandler(Grid grid, ViewMode kind, PrintJob printJob, int row, int column);
 
-		private delegate void AddGridTrackHandler(Grid grid, GridAxis axis);
+		private delegate void AddGridTrackHandler(Grid grid, ListOrientation axis);
 
 		private delegate void ToggleBusyHandler(EmptyPanel overlay);
 	}
