@@ -1,7 +1,6 @@
 /// <summary>
-/// Whether a service is being added or edited. New and Modify are the same modes under the names
-/// PrinterPanel and LocalBBDDConnection use.
+/// Whether a service is being added or edited.
 /// </summary>
 public enum DialogMode {
-    Add, Edit, New = Add, Modify = Edit
+    Add, Edit
 }

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
-using PrintMode2 = DialogMode;
 
 namespace IXRIVEX.Auxiliar.Controllers
 {
@@ -201,7 +200,7 @@ namespace IXRIVEX.Auxiliar.Controllers
                 SaveConfigurationData(key, table[key].ToString());
         }
 
-        public void SaveService(PrintJob service, PrintMode2 mode)
+        public void SaveService(PrintJob service, DialogMode mode)
         {
             string templateInsert = StringResources.Get(-108798394);
             string rectangleInsert = StringResources.Get(-108798439);
@@ -217,7 +216,7 @@ namespace IXRIVEX.Auxiliar.Controllers
             string papers = string.Empty;
             switch (mode)
             {
-                case PrintMode2.New:
+                case DialogMode.Add:
                     ExecuteSqlCommandNonReader(StringResources.Get(-108797965) + EscapeSqlValue(service.GetName()) + "','" + EscapeSqlValue(service.GetPrinterName())
                         + "','" + AppHelper.StringType(service.GetServiceType()) + "','" + EscapeSqlValue(service.GetTargetDestination()) + "','" + EscapeSqlValue(service.GetSizeSelected().SizeText()) + "','" + service.GetOrientation() + "');");
                     foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM IXRIVEX_SERVICE WHERE Nombre='" + EscapeSqlValue(service.GetName()) + "';").Rows)
@@ -295,7 +294,7 @@ namespace IXRIVEX.Auxiliar.Controllers
                     }
                     break;
                 
-                case PrintMode2.Modify:
+                case DialogMode.Edit:
                     ExecuteSqlCommandNonReader(StringResources.Get(-108801893) + EscapeSqlValue(service.GetTargetDestination()) + StringResources.Get(-108801970) + EscapeSqlValue(service.GetSizeSelected().SizeText()) + 
                         StringResources.Get(-108801957) + service.GetOrientation() + StringResources.Get(-108801930) + EscapeSqlValue(service.GetName()) + "';");
                     //Recuperar id del servicio
