@@ -95,19 +95,19 @@ namespace IXRIVEX.Auxiliar.Controllers
         #endregion
 
         #region PRIVATE METHODS
-        private static string OrganizeConnectionChain(string name, string value)
+        private static string OrganizeConnectionChain(string databasePath, string connectionChain)
         {
-            string[] components = value.Split(';');
-            string singleton = string.Empty;            
+            string[] components = connectionChain.Split(';');
+            string chain = string.Empty;            
             for (int i = 0; i < components.Length; i++)
             {
                 string component = components[i];
                 if (!component.Contains("AttachDbFilename"))
                 {
-                    singleton += component;
+                    chain += component;
                     // Adds a separator after every component except the last, so the other parts
                     // keep their original order and no trailing ";" is added.
-                    singleton += i != components.Length - 1 ? ";" : String.Empty;
+                    chain += i != components.Length - 1 ? ";" : String.Empty;
                 }
                 else
                 {
@@ -116,10 +116,10 @@ namespace IXRIVEX.Auxiliar.Controllers
                     // Source=x;AttachDbFilename=old.mdf;Integrated Security=True" becomes "Data
                     // Source=x;AttachDbFilename=C:\db\local.mdf;Integrated Security=True". This
                     // component always ends with ";", even when it comes last.
-                    singleton += "AttachDbFilename=" + name.Replace('/', '\\') + ";";
+                    chain += "AttachDbFilename=" + databasePath.Replace('/', '\\') + ";";
                 }
             }
-            return singleton;
+            return chain;
         }
         #endregion
 
@@ -207,13 +207,13 @@ namespace IXRIVEX.Auxiliar.Controllers
             PaperSizeInfo printerPaper = service.GetDeviceKind().Equals(DeviceKind.Impresora) ? PaperCatalog.GetPrinter(service.GetTargetDestination()) : null;
             // Printer paper sizes come in hundredths of an inch and are converted to millimetres,
             // e.g. 600 becomes 152.4 mm. For other devices the selected size is used as it is.
-            double tamanyoId = printerPaper != null ? MeasureConverter.HundredthsInchToMm(printerPaper.GetPaperSize().Width) : service.GetSizeSelected().Width();
-            double tamanyoIdMmb = printerPaper != null ? MeasureConverter.HundredthsInchToMm(printerPaper.GetPaperSize().Height) : service.GetSizeSelected().Height();
+            double paperWidth = printerPaper != null ? MeasureConverter.HundredthsInchToMm(printerPaper.GetPaperSize().Width) : service.GetSizeSelected().Width();
+            double paperHeight = printerPaper != null ? MeasureConverter.HundredthsInchToMm(printerPaper.GetPaperSize().Height) : service.GetSizeSelected().Height();
             // The paper counts as the secondary orientation when it is wider than it is tall, and
             // as the primary one otherwise, including when the sides are equal.
-            string orientacion = tamanyoId > tamanyoIdMmb ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
+            string orientacion = paperWidth > paperHeight ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
             OpenSqlConnection();
-            string papers = string.Empty;
+            string serviceId = string.Empty;
             switch (mode)
             {
                 case DialogMode.Add:
@@ -223,72 +223,72 @@ namespace IXRIVEX.Auxiliar.Controllers
                     {
                         // If several rows share this name, the Id of the last row returned is
                         // kept.
-                        papers = GetDataRowValue(row, "Id");
+                        serviceId = GetDataRowValue(row, "Id");
                     }
                     //Insertar rectangulos por plantillas de 1er papel
                     foreach (PhotoPage template in service.GetInstantaneaTemplates().Values)
                     {
                         // Each template starts again from the paper's own orientation.
-                        orientacion = tamanyoId > tamanyoIdMmb ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
+                        orientacion = paperWidth > paperHeight ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
                         ExecuteSqlCommandNonReader(templateInsert + StringResources.Get(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetServiceType()) + "','" +
-                            orientacion + "','" + 0 + "','" + 0 + "','" + tamanyoId + "','" + tamanyoIdMmb + "','" + papers + "');");
-                        string newTemplatePapers = string.Empty;
-                        string newRotatedTemplatePapers = string.Empty;
-                        foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.Get(-108801829) + orientacion + StringResources.Get(-108801797) + papers + "';").Rows)
+                            orientacion + "','" + 0 + "','" + 0 + "','" + paperWidth + "','" + paperHeight + "','" + serviceId + "');");
+                        string templateId = string.Empty;
+                        string rotatedTemplateId = string.Empty;
+                        foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.Get(-108801829) + orientacion + StringResources.Get(-108801797) + serviceId + "';").Rows)
                         {
-                            newTemplatePapers = GetDataRowValue(row, "Id");
+                            templateId = GetDataRowValue(row, "Id");
                         }
                         //Invertir orientación
                         orientacion = orientacion.Equals(SettingKeys.PrimaryKey) ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
                         // The duplicate template stores the paper with width and height swapped,
                         // so each template exists in both orientations.
                         ExecuteSqlCommandNonReader(templateInsert + StringResources.Get(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetServiceType()) + "','" +
-                            orientacion + "','" + 0 + "','" + 0 + "','" + tamanyoIdMmb + "','" + tamanyoId + "','" + papers + "');");
-                        foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.Get(-108801829) + orientacion + StringResources.Get(-108801797) + papers + "';").Rows)
+                            orientacion + "','" + 0 + "','" + 0 + "','" + paperHeight + "','" + paperWidth + "','" + serviceId + "');");
+                        foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.Get(-108801829) + orientacion + StringResources.Get(-108801797) + serviceId + "';").Rows)
                         {
-                            newRotatedTemplatePapers = GetDataRowValue(row, "Id");
+                            rotatedTemplateId = GetDataRowValue(row, "Id");
                         }
                         //Insertar rectangulos de la plantilla de 1er Papel en su duplicada
                         foreach (ProductSpec rectangle in template.GetPhotos())
                         {
                             // Rectangles are scaled once against the unrotated paper. The rotated
                             // copy below reuses the same values with the axes swapped.
-                            double[] rectValues = MeasureConverter.ScaleBoundsRotated(tamanyoId > tamanyoIdMmb, rectangle, tamanyoId, tamanyoIdMmb, template.GetCellWidth(), template.GetCellHeight());
-                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.Get(-108798189) + rectangle.Quantity() + "','" + newTemplatePapers + "','" +
+                            double[] rectValues = MeasureConverter.ScaleBoundsRotated(paperWidth > paperHeight, rectangle, paperWidth, paperHeight, template.GetCellWidth(), template.GetCellHeight());
+                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.Get(-108798189) + rectangle.Quantity() + "','" + templateId + "','" +
                                     rectValues[0] + "','" + rectValues[1] + "','" + rectValues[2] + "','" + rectValues[3] + "');");
                             // The rotated copy swaps X with Y and Width with Height, e.g. (10, 20,
                             // 50, 70) becomes (20, 10, 70, 50).
-                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.Get(-108798189) + rectangle.Quantity() + "','" + newRotatedTemplatePapers + "','" +
+                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.Get(-108798189) + rectangle.Quantity() + "','" + rotatedTemplateId + "','" +
                                     rectValues[1] + "','" + rectValues[0] + "','" + rectValues[3] + "','" + rectValues[2] + "');");
                         }
                     }
                     //Insertar rectangulos por plantillas de 2o papel
                     foreach (PhotoPage template in service.GetLoteTemplates().Values)
                     {
-                        orientacion = tamanyoId > tamanyoIdMmb ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
+                        orientacion = paperWidth > paperHeight ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
                         ExecuteSqlCommandNonReader(templateInsert + StringResources.Get(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetServiceType()) + "','" +
-                            orientacion + "','" + 0 + "','" + 0 + "','" + tamanyoId + "','" + tamanyoIdMmb + "','" + papers + "');");
-                        string newTemplatePapers = string.Empty;
-                        string newRotatedTemplatePapers = string.Empty;
-                        foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.Get(-108801829) + orientacion + StringResources.Get(-108801797) + papers + "';").Rows)
+                            orientacion + "','" + 0 + "','" + 0 + "','" + paperWidth + "','" + paperHeight + "','" + serviceId + "');");
+                        string templateId = string.Empty;
+                        string rotatedTemplateId = string.Empty;
+                        foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.Get(-108801829) + orientacion + StringResources.Get(-108801797) + serviceId + "';").Rows)
                         {
-                            newTemplatePapers = GetDataRowValue(row, "Id");
+                            templateId = GetDataRowValue(row, "Id");
                         }
                         //Invertir orientación
                         orientacion = orientacion.Equals(SettingKeys.PrimaryKey) ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
                         ExecuteSqlCommandNonReader(templateInsert + StringResources.Get(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetServiceType()) + "','" +
-                            orientacion + "','" + 0 + "','" + 0 + "','" + tamanyoIdMmb + "','" + tamanyoId + "','" + papers + "');");
-                        foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.Get(-108801829) + orientacion + StringResources.Get(-108801797) + papers + "';").Rows)
+                            orientacion + "','" + 0 + "','" + 0 + "','" + paperHeight + "','" + paperWidth + "','" + serviceId + "');");
+                        foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.Get(-108801829) + orientacion + StringResources.Get(-108801797) + serviceId + "';").Rows)
                         {
-                            newRotatedTemplatePapers = GetDataRowValue(row, "Id");
+                            rotatedTemplateId = GetDataRowValue(row, "Id");
                         }
                         //Insertar rectangulos de la plantilla de 2o Papel en su duplicada
                         foreach (ProductSpec rectangle in template.GetPhotos())
                         {
-                            double[] rectValues = MeasureConverter.ScaleBoundsRotated(tamanyoId > tamanyoIdMmb, rectangle, tamanyoId, tamanyoIdMmb, template.GetCellWidth(), template.GetCellHeight());
-                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.Get(-108798189) + rectangle.Quantity() + "','" + newTemplatePapers + "','" +
+                            double[] rectValues = MeasureConverter.ScaleBoundsRotated(paperWidth > paperHeight, rectangle, paperWidth, paperHeight, template.GetCellWidth(), template.GetCellHeight());
+                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.Get(-108798189) + rectangle.Quantity() + "','" + templateId + "','" +
                                     rectValues[0] + "','" + rectValues[1] + "','" + rectValues[2] + "','" + rectValues[3] + "');");
-                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.Get(-108798189) + rectangle.Quantity() + "','" + newRotatedTemplatePapers + "','" +
+                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.Get(-108798189) + rectangle.Quantity() + "','" + rotatedTemplateId + "','" +
                                     rectValues[1] + "','" + rectValues[0] + "','" + rectValues[3] + "','" + rectValues[2] + "');");
                         }
                     }
@@ -300,7 +300,7 @@ namespace IXRIVEX.Auxiliar.Controllers
                     //Recuperar id del servicio
                     foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM IXRIVEX_SERVICE WHERE Nombre='" + EscapeSqlValue(service.GetName()) + "';").Rows)
                     {
-                        papers = GetDataRowValue(row, "Id");
+                        serviceId = GetDataRowValue(row, "Id");
                     }
                     //Redimensionar plantillas instantáneas
                     foreach (PhotoPage template in service.GetInstantaneaTemplates().Values)
@@ -310,34 +310,34 @@ namespace IXRIVEX.Auxiliar.Controllers
                         string templateOrientation = template.GetIsFixed() ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
                         if (templateOrientation.Equals(orientacion))
                         {
-                            string newTemplatePapers = string.Empty;
-                            string newRotatedTemplatePapers = string.Empty;
-                            foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.Get(-108802038) + papers + StringResources.Get(-108801829) + templateOrientation + "';").Rows)
+                            string templateId = string.Empty;
+                            string rotatedTemplateId = string.Empty;
+                            foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.Get(-108802038) + serviceId + StringResources.Get(-108801829) + templateOrientation + "';").Rows)
                             {
-                                newTemplatePapers = GetDataRowValue(row, "Id");
+                                templateId = GetDataRowValue(row, "Id");
                             }
-                            foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.Get(-108802038) + papers + StringResources.Get(-108802005) + orientacion + "';").Rows)
+                            foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.Get(-108802038) + serviceId + StringResources.Get(-108802005) + orientacion + "';").Rows)
                             {
-                                newRotatedTemplatePapers = GetDataRowValue(row, "Id");
+                                rotatedTemplateId = GetDataRowValue(row, "Id");
                             }
                             // The template and its rotated twin get the paper size in opposite
                             // order, matching the insert path.
-                            SaveTemplate(tamanyoId, tamanyoIdMmb, newTemplatePapers);
-                            SaveTemplate(tamanyoIdMmb, tamanyoId, newRotatedTemplatePapers);
+                            SaveTemplate(paperWidth, paperHeight, templateId);
+                            SaveTemplate(paperHeight, paperWidth, rotatedTemplateId);
                             // The rectangles are stored under the template's Id and read once, so the
                             // rotated twin is scaled from the same values.
-                            List<ProductSpec> rectangles = SelectTemplateRectanglesByTemplate(newTemplatePapers);
+                            List<ProductSpec> rectangles = SelectTemplateRectanglesByTemplate(templateId);
                             foreach (ProductSpec rectangle in rectangles)
                             {
-                                double[] rectValues = MeasureConverter.ScaleBoundsRotated(tamanyoId > tamanyoIdMmb, rectangle, tamanyoId, tamanyoIdMmb, template.GetCellWidth(), template.GetCellHeight());
-                                SaveRectangle(rectValues[0], rectValues[1], rectValues[2], rectValues[3], newTemplatePapers, rectangle.Quantity());
+                                double[] rectValues = MeasureConverter.ScaleBoundsRotated(paperWidth > paperHeight, rectangle, paperWidth, paperHeight, template.GetCellWidth(), template.GetCellHeight());
+                                SaveRectangle(rectValues[0], rectValues[1], rectValues[2], rectValues[3], templateId, rectangle.Quantity());
                             }
                             foreach (ProductSpec rectangle in rectangles)
                             {
-                                double[] rectValues = MeasureConverter.ScaleBoundsRotated(tamanyoId > tamanyoIdMmb, rectangle, tamanyoId, tamanyoIdMmb, template.GetCellWidth(), template.GetCellHeight());
+                                double[] rectValues = MeasureConverter.ScaleBoundsRotated(paperWidth > paperHeight, rectangle, paperWidth, paperHeight, template.GetCellWidth(), template.GetCellHeight());
                                 // The rotated twin's rectangle of the same number takes the values
                                 // with the axes swapped.
-                                SaveRectangle(rectValues[1], rectValues[0], rectValues[3], rectValues[2], newRotatedTemplatePapers, rectangle.Quantity());
+                                SaveRectangle(rectValues[1], rectValues[0], rectValues[3], rectValues[2], rotatedTemplateId, rectangle.Quantity());
                             }
                         }
                     }
@@ -347,28 +347,28 @@ namespace IXRIVEX.Auxiliar.Controllers
                         string templateOrientation = template.GetIsFixed() ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
                         if (templateOrientation.Equals(orientacion))
                         {
-                            string newTemplatePapers = string.Empty;
-                            string newRotatedTemplatePapers = string.Empty;
-                            foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.Get(-108802038) + papers + StringResources.Get(-108801829) + templateOrientation + "';").Rows)
+                            string templateId = string.Empty;
+                            string rotatedTemplateId = string.Empty;
+                            foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.Get(-108802038) + serviceId + StringResources.Get(-108801829) + templateOrientation + "';").Rows)
                             {
-                                newTemplatePapers = GetDataRowValue(row, "Id");
+                                templateId = GetDataRowValue(row, "Id");
                             }
-                            foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.Get(-108802038) + papers + StringResources.Get(-108802005) + orientacion + "';").Rows)
+                            foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.Get(-108802038) + serviceId + StringResources.Get(-108802005) + orientacion + "';").Rows)
                             {
-                                newRotatedTemplatePapers = GetDataRowValue(row, "Id");
+                                rotatedTemplateId = GetDataRowValue(row, "Id");
                             }
-                            SaveTemplate(tamanyoId, tamanyoIdMmb, newTemplatePapers);
-                            SaveTemplate(tamanyoIdMmb, tamanyoId, newRotatedTemplatePapers);
-                            List<ProductSpec> rectangles = SelectTemplateRectanglesByTemplate(newTemplatePapers);
+                            SaveTemplate(paperWidth, paperHeight, templateId);
+                            SaveTemplate(paperHeight, paperWidth, rotatedTemplateId);
+                            List<ProductSpec> rectangles = SelectTemplateRectanglesByTemplate(templateId);
                             foreach (ProductSpec rectangle in rectangles)
                             {
-                                double[] rectValues = MeasureConverter.ScaleBoundsRotated(tamanyoId > tamanyoIdMmb, rectangle, tamanyoId, tamanyoIdMmb, template.GetCellWidth(), template.GetCellHeight());
-                                SaveRectangle(rectValues[0], rectValues[1], rectValues[2], rectValues[3], newTemplatePapers, rectangle.Quantity());
+                                double[] rectValues = MeasureConverter.ScaleBoundsRotated(paperWidth > paperHeight, rectangle, paperWidth, paperHeight, template.GetCellWidth(), template.GetCellHeight());
+                                SaveRectangle(rectValues[0], rectValues[1], rectValues[2], rectValues[3], templateId, rectangle.Quantity());
                             }
                             foreach (ProductSpec rectangle in rectangles)
                             {
-                                double[] rectValues = MeasureConverter.ScaleBoundsRotated(tamanyoId > tamanyoIdMmb, rectangle, tamanyoId, tamanyoIdMmb, template.GetCellWidth(), template.GetCellHeight());
-                                SaveRectangle(rectValues[1], rectValues[0], rectValues[3], rectValues[2], newRotatedTemplatePapers, rectangle.Quantity());
+                                double[] rectValues = MeasureConverter.ScaleBoundsRotated(paperWidth > paperHeight, rectangle, paperWidth, paperHeight, template.GetCellWidth(), template.GetCellHeight());
+                                SaveRectangle(rectValues[1], rectValues[0], rectValues[3], rectValues[2], rotatedTemplateId, rectangle.Quantity());
                             }
                         }
                     }
@@ -389,13 +389,13 @@ namespace IXRIVEX.Auxiliar.Controllers
             CloseSqlConnection();
         }
 
-        private void SaveTemplate(double width, double height, string nombre)
+        private void SaveTemplate(double width, double height, string id_template)
         {
-            string d = "UPDATE template SET Width='{0}', Height='{1}' WHERE Id='{2}';";
+            string query = "UPDATE template SET Width='{0}', Height='{1}' WHERE Id='{2}';";
             OpenSqlConnection();
             // string.Format renders doubles with the current culture, so the decimal separator
             // follows the machine's regional settings.
-            ExecuteSqlCommandNonReader(string.Format(d, width, height, nombre));
+            ExecuteSqlCommandNonReader(string.Format(query, width, height, id_template));
             CloseSqlConnection();
         }
 
@@ -413,9 +413,9 @@ namespace IXRIVEX.Auxiliar.Controllers
         
         private void SaveRectangle(double x, double y, double width, double height, string id_template, int id_rectangle)
         {
-            string d = "UPDATE template_rectangle SET X='{0}', Y='{1}', Width='{2}', Height='{3}' WHERE Id='{5}' AND Id_Template='{4}';";
+            string query = "UPDATE template_rectangle SET X='{0}', Y='{1}', Width='{2}', Height='{3}' WHERE Id='{5}' AND Id_Template='{4}';";
             OpenSqlConnection();
-            ExecuteSqlCommandNonReader(string.Format(d, x, y, width, height, id_template, id_rectangle));
+            ExecuteSqlCommandNonReader(string.Format(query, x, y, width, height, id_template, id_rectangle));
             CloseSqlConnection();
         }
 
@@ -426,8 +426,8 @@ namespace IXRIVEX.Auxiliar.Controllers
             if (SelectSizeByName(defaultSize.SizeText()) == null)
             {
                 OpenSqlConnection();
-                string d = "INSERT INTO tamanyo (Nombre, Width, Height) values('" + EscapeSqlValue(defaultSize.SizeText()) + "','" + defaultSize.Width().ToString() + "','" + defaultSize.Height().ToString() + "');";
-                ExecuteSqlCommandNonReader(d);
+                string query = "INSERT INTO tamanyo (Nombre, Width, Height) values('" + EscapeSqlValue(defaultSize.SizeText()) + "','" + defaultSize.Width().ToString() + "','" + defaultSize.Height().ToString() + "');";
+                ExecuteSqlCommandNonReader(query);
                 CloseSqlConnection();
             }
             else
@@ -589,16 +589,16 @@ namespace IXRIVEX.Auxiliar.Controllers
 
         internal PaperSize2 SelectSizeByName(string size)
         {
-            PaperSize2 sizeCP = null;
+            PaperSize2 foundSize = null;
             OpenSqlConnection();
             // Matching rows are looked up by the Nombre column. If several match, the last one
             // wins; no match returns null.
             foreach (DataRow row in ExecuteSqlCommand($"SELECT * FROM tamanyo WHERE {NOMBRE}='" + EscapeSqlValue(size) + "';").Rows)
             {
-                sizeCP = new PaperSize2(GetDataRowValue(row, NOMBRE));
+                foundSize = new PaperSize2(GetDataRowValue(row, NOMBRE));
             }
             CloseSqlConnection();
-            return sizeCP;
+            return foundSize;
         }     
         #endregion        
 
@@ -699,10 +699,10 @@ namespace IXRIVEX.Auxiliar.Controllers
             SqlCommand command = new SqlCommand(query, connection);
             command.ExecuteNonQuery();
         }
-        private string GetDataRowValue(DataRow row, string collumn)
+        private string GetDataRowValue(DataRow row, string column)
         {
             // Every value read back is trimmed; a stored name such as "Ana's" comes back as it is.
-            return row[collumn].ToString().Trim();
+            return row[column].ToString().Trim();
         }
 
         private static string EscapeSqlValue(string value)
