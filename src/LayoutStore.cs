@@ -338,7 +338,7 @@ sealed class LayoutStore
             // One orientation value maps to the secondary key and every other value to the primary
             // key. LoadShots uses the same mapping for landscape.
             orientation = template.Attributes[StringResources.Get(-108805525)].Value.Equals(StringResources.Get(-108803269)) ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
-            connection.InsertTemplateRectangle(name, x, y, width, height, orientation, PrintMode.Instantanea);
+            connection.InsertTemplateIfMissing(name, x, y, width, height, orientation, PrintMode.Instantanea);
 
             foreach (XmlNode area in template.SelectNodes(StringResources.Get(-108805509)))
             {
@@ -365,7 +365,7 @@ sealed class LayoutStore
             width = template.Attributes[StringResources.Get(-108805550)].Value;
             height = template.Attributes[StringResources.Get(-108805530)].Value;
             orientation = template.Attributes[StringResources.Get(-108805525)].Value.Equals(StringResources.Get(-108803269)) ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
-            connection.InsertTemplateRectangle(name, x, y, width, height, orientation, PrintMode.Lote);
+            connection.InsertTemplateIfMissing(name, x, y, width, height, orientation, PrintMode.Lote);
 
             foreach (XmlNode area in template.SelectNodes(StringResources.Get(-108805509)))
             {

@@ -377,7 +377,7 @@ namespace IXRIVEX.Auxiliar.Controllers
             CloseSqlConnection();
         }
         
-        internal void InsertTemplateRectangle(string nombre, string width, string height, string tipo, string tamanyo, string orientacion, PrintMode type)
+        internal void InsertTemplateIfMissing(string nombre, string width, string height, string tipo, string tamanyo, string orientacion, PrintMode type)
         {
             OpenSqlConnection();
             // Inserts only when no template with this name exists yet. An existing template is not
