@@ -12,37 +12,37 @@ public sealed class MeasureConverter
     /// <returns>En Milímetros</returns>
     public static double HundredthsInchToMm(double hundredthsInch)
     {
-        var trasm1 = hundredthsInch * 0.01;          //Convierte en Pulgadas
-        var trasm2 = trasm1 * 2.54;                  //Convierte en Centímetros
-        var result = Math.Round((trasm2 * 10), 2);   //Convierte en Milímetros con dos decimales
+        var inches = hundredthsInch * 0.01;             //Convierte en Pulgadas
+        var centimeters = inches * 2.54;                //Convierte en Centímetros
+        var result = Math.Round((centimeters * 10), 2); //Convierte en Milímetros con dos decimales
 
         return result;
     }
     #endregion
 
     #region PercentOf: Obtiene el porcentaje de lo que selecciona el usuario - CHECK
-    public static int PercentOf(int Percentage, int Porcentaje)
+    public static int PercentOf(int percentage, int value)
     {
-        var result = (int)(((double)Percentage / 100) * Porcentaje);
+        var result = (int)(((double)percentage / 100) * value);
         return result;
     }
     #endregion
 
     #region ParseNumber: Lista un número en un string - CHECK
-    public static double ParseNumber(string Numeric)
+    public static double ParseNumber(string text)
     {
-        var nuevacadena = string.Empty;
+        var digits = string.Empty;
 
-        foreach (var item in Numeric)
+        foreach (var item in text)
         {
-            if (Char.IsDigit(item)) { nuevacadena += item.ToString(); }
+            if (Char.IsDigit(item)) { digits += item.ToString(); }
             else if (item.Equals('.') || item.Equals(','))
             {
-                nuevacadena += ".";
+                digits += ".";
             }
-            else if (nuevacadena != string.Empty) { break; }
+            else if (digits != string.Empty) { break; }
         }
-        return double.Parse(nuevacadena, CultureInfo.InvariantCulture);
+        return double.Parse(digits, CultureInfo.InvariantCulture);
     }
     #endregion
 

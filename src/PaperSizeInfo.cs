@@ -4,7 +4,7 @@ using System.Drawing.Printing;
 public sealed class PaperSizeInfo
 {
     #region Getters && Setters
-    private string _pdfpath;
+    private string _printerName;
     private PaperSize _paperSize;
     private PrinterSettings.PaperSizeCollection _paperSizes;
     #endregion
@@ -13,28 +13,28 @@ public sealed class PaperSizeInfo
     /// <summary>
     /// Constructor de la clase PaperSizeInfo
     /// </summary>
-    public PaperSizeInfo(string fileBrowse, PrinterSettings printer)
+    public PaperSizeInfo(string printerName, PrinterSettings printer)
     {
-        this.SetPrinterName(fileBrowse);
+        this.SetPrinterName(printerName);
         this.SetPaperSize(printer.DefaultPageSettings.PaperSize ?? new PaperSize());
         this.SetPaperSizes(printer.PaperSizes);
     }
     #endregion
 
     #region Auxiliares Getters && Setters
-    public string GetPrinterName() => _pdfpath;
-    public void SetPrinterName(string value) => _pdfpath = value;
+    public string GetPrinterName() => _printerName;
+    public void SetPrinterName(string value) => _printerName = value;
     /// Devolvemos la estructura del tamaño del papel seleccionado
     public PaperSize GetPaperSize() => _paperSize;
     internal void SetPaperSize(PaperSize value) => _paperSize = value;
     public PrinterSettings.PaperSizeCollection GetPaperSizes() => _paperSizes;
     public void SetPaperSizes(PrinterSettings.PaperSizeCollection value) => _paperSizes = value;
 
-    public PaperSize FindPaperSize(string tipo)
+    public PaperSize FindPaperSize(string paperName)
     {
         foreach(PaperSize item in GetPaperSizes())
         {
-            if (item.PaperName.Equals(tipo))
+            if (item.PaperName.Equals(paperName))
             {
                 return item;
             }
@@ -47,13 +47,13 @@ public sealed class PaperSizeInfo
     /// <summary>
     /// Buscar el paperSize en las estructuras
     /// </summary>
-    /// <param name="tipo">Separamos Ancho x Alto</param>
+    /// <param name="paperName">Separamos Ancho x Alto</param>
     /// <returns>Vuelve en string</returns>
-    internal string GetPaperDimensionsMm(string tipo)
+    internal string GetPaperDimensionsMm(string paperName)
     {
         foreach (PaperSize item in GetPaperSizes())
         {
-            if (item.PaperName.Equals(tipo))
+            if (item.PaperName.Equals(paperName))
             {
                 return Math.Round(MeasureConverter.HundredthsInchToMm((double)item.Width)).ToString() + " x " + Math.Round(MeasureConverter.HundredthsInchToMm((double)item.Height)).ToString() + " mm";
             }
@@ -61,13 +61,13 @@ public sealed class PaperSizeInfo
         return string.Empty;
     }
 
-    internal string GetPaperDimensionsInUnit(string tipo, MeasureUnit unidad)
+    internal string GetPaperDimensionsInUnit(string paperName, MeasureUnit unit)
     {
         foreach (PaperSize item in GetPaperSizes())
         {
-            if (item.PaperName.Equals(tipo))
+            if (item.PaperName.Equals(paperName))
             {
-                return Math.Round(MeasureConverter.ConvertUnitToCm((double)item.Width, unidad)).ToString() + " x " + Math.Round(MeasureConverter.ConvertUnitToCm((double)item.Height, unidad)).ToString() + " mm";
+                return Math.Round(MeasureConverter.ConvertUnitToCm((double)item.Width, unit)).ToString() + " x " + Math.Round(MeasureConverter.ConvertUnitToCm((double)item.Height, unit)).ToString() + " mm";
             }
         }
         return string.Empty;

@@ -49,26 +49,26 @@ namespace App.Printing
 			Hashtable allServices = ServicesController.Controller.GetAllServices();
 			// The returned value is the number of columns per row; cards fill a row left to right
 			// and wrap once the column counter reaches it.
-			int num2 = UiHelper.BuildGridDefinitions(allServices.Count, serviceGrid, 2, 2);
-			int num3 = 0;
-			int num4 = 0;
-			foreach (PrintJob value in allServices.Values)
+			int columnsPerRow = UiHelper.BuildGridDefinitions(allServices.Count, serviceGrid, 2, 2);
+			int column = 0;
+			int row = 0;
+			foreach (PrintJob service in allServices.Values)
 			{
 				// A service is listed if its kind contains a primary or secondary label, or
 				// whenever the filter differs from the stored value, so that value is the only
 				// filter that hides services.
-				if (ContainsAny(TextResources.SecondaryLabels, value.GetPrinterModel()) || ContainsAny(TextResources.PrimaryLabels, value.GetPrinterModel()) || filter != StringResources.Get(-108801165))
+				if (ContainsAny(TextResources.SecondaryLabels, service.GetPrinterModel()) || ContainsAny(TextResources.PrimaryLabels, service.GetPrinterModel()) || filter != StringResources.Get(-108801165))
 				{
 					ItemCard itemCard = new ItemCard(this);
-					itemCard.txt_nombre = value.GetName();
-					itemCard.txt_tipo = value.GetPrinterName();
-					itemCard.txt_tamanyo = value.GetPaperSize().SizeText();
-					itemCard.txt_destino = value.GetDestination();
+					itemCard.txt_nombre = service.GetName();
+					itemCard.txt_tipo = service.GetPrinterName();
+					itemCard.txt_tamanyo = service.GetPaperSize().SizeText();
+					itemCard.txt_destino = service.GetDestination();
 					string selectedId = ((tile == null) ? AppHelper.Session.CurrentPage().GetServiceInfo() : tile.GetSnapshotItem().GetPrintJob()).GetId();
-					itemCard.IsSelected(value.GetId().Equals(selectedId));
-					itemCard.ItemData(value);
-					Grid.SetRow(itemCard, num4);
-					Grid.SetColumn(itemCard, num3);
+					itemCard.IsSelected(service.GetId().Equals(selectedId));
+					itemCard.ItemData(service);
+					Grid.SetRow(itemCard, row);
+					Grid.SetColumn(itemCard, column);
 					itemCard.Margin = new Thickness(5.0);
 					serviceGrid.Children.Add(itemCard);
 					if (itemCard.IsSelected())
@@ -79,11 +79,11 @@ namespace App.Printing
 						// service.
 						itemCard.ApplySelection(true);
 					}
-					num3++;
-					if (num3 == num2)
+					column++;
+					if (column == columnsPerRow)
 					{
-						num3 = 0;
-						num4++;
+						column = 0;
+						row++;
 					}
 				}
 			}
