@@ -6,7 +6,7 @@ using System.Windows.Media;
 namespace App.Printing
 {
     /// <summary>
-    /// Lógica de interacción para ElementoBox.xaml
+    /// Lógica de interacción para ItemCard.xaml
     /// </summary>
 #pragma warning disable
     public partial class ItemCard : UserControl
