@@ -7,14 +7,14 @@ using System.Drawing.Printing;
 public static class PaperCatalog
 {
     /// <summary>Settings of the printer with this name.</summary>
-    public static PrinterSettings axe(string printerName)
+    public static PrinterSettings GetPrinterSettings(string printerName)
     {
         return new PrinterSettings { PrinterName = printerName };
     }
 
     public static PaperSizeInfo GetPrinter(string printerName)
     {
-        return new PaperSizeInfo(printerName, axe(printerName));
+        return new PaperSizeInfo(printerName, GetPrinterSettings(printerName));
     }
 
     public static IEnumerable<PaperSizeInfo> GetInstalledPrinters()

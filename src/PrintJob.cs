@@ -40,7 +40,7 @@ public sealed class PrintJob
         SetBatchShots(new Hashtable());//coiled_withoutpositioninformation
         // Paper info is only loaded when the output is a printer; for other device kinds it stays
         // null.
-        SetPaperInfo(receive_send.Equals(DeviceKind.Impresora) ? new PaperSizeInfo(printer_name, PaperCatalog.axe(printer_name)) : null);
+        SetPaperInfo(receive_send.Equals(DeviceKind.Impresora) ? new PaperSizeInfo(printer_name, PaperCatalog.GetPrinterSettings(printer_name)) : null);
         SetMeasureUnit(radiobutton);
     }
 
@@ -59,7 +59,7 @@ public sealed class PrintJob
         SetCuttingPhoto(full_photo_cutting);
         SetInstantShots(new Hashtable());//instantaneousform_andlocalization
         SetBatchShots(new Hashtable());//coiled_withoutpositioninformation
-        SetPaperInfo(receive_send.Equals(DeviceKind.Impresora) ? new PaperSizeInfo(printer_name, PaperCatalog.axe(printer_name)) : null);            
+        SetPaperInfo(receive_send.Equals(DeviceKind.Impresora) ? new PaperSizeInfo(printer_name, PaperCatalog.GetPrinterSettings(printer_name)) : null);            
         // This constructor infers the measure unit from the database name instead of taking it as
         // an argument.
         DetectMeasureUnit();
