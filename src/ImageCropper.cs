@@ -36,7 +36,7 @@ public sealed class ImageCropper
     /// onto the pixel space of the decoded BitmapImage c. If anything fails, the whole image is
     /// returned instead.
     /// </summary>
-    public static CroppedBitmap CropToPaper(PaperSize2 a, LayoutItem b, System.Windows.Media.Imaging.BitmapImage c)
+    public static CroppedBitmap CropToPaper(PrintSize a, LayoutItem b, System.Windows.Media.Imaging.BitmapImage c)
     {
         try
         {
@@ -112,7 +112,7 @@ public sealed class ImageCropper
     }
 
     // x,y,w1,h1
-    public static double[] ComputeCropRegion(PaperSize2 a, LayoutItem b)
+    public static double[] ComputeCropRegion(PrintSize a, LayoutItem b)
     {
         b.Load();
         double imageHeight = b.axg().Height;
@@ -193,7 +193,7 @@ public sealed class ImageCropper
     }
 
     // x,y,w1,h1
-    public static double[] ComputeFitRegion(PaperSize2 a, LayoutItem b)
+    public static double[] ComputeFitRegion(PrintSize a, LayoutItem b)
     {
         b.Load();
         double imageHeight = b.axg().Height;

@@ -384,7 +384,7 @@ sealed class LayoutStore
     public void SaveDefaultSizesToDatabase()
     {
         var local = new LocalBBDDConnection();
-        foreach (PaperSize2 size in GetSizes().Values)
+        foreach (PrintSize size in GetSizes().Values)
             local.SaveDefaultSize(size);
     }
 
@@ -658,7 +658,7 @@ sealed class LayoutStore
 
         foreach (XmlNode node in GetDocument().SelectNodes(StringResources.Get(-108805127)))
         {
-            PaperSize2 size = new(node.Attributes[StringResources.Get(-108805675)].Value, double.Parse(node.Attributes[StringResources.Get(-108805550)].Value), double.Parse(node.Attributes[StringResources.Get(-108805530)].Value));
+            PrintSize size = new(node.Attributes[StringResources.Get(-108805675)].Value, double.Parse(node.Attributes[StringResources.Get(-108805550)].Value), double.Parse(node.Attributes[StringResources.Get(-108805530)].Value));
             // A duplicate size text in the file makes Add throw, and the whole sizes load then
             // fails.
             sizes.Add(size.SizeText(), size);
@@ -667,7 +667,7 @@ sealed class LayoutStore
         return sizes;
     }
 
-    internal void AddSize(PaperSize2 size)
+    internal void AddSize(PrintSize size)
     {
         SetDocument(new XmlDocument());
         try { GetDocument().Load(GetSizesFilePath()); } catch (Exception e) { AppHelper.LogError(this, StringResources.Get(-108805767) + GetSizesFilePath(), e); }

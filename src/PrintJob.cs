@@ -13,8 +13,8 @@ public sealed class PrintJob
     private string printer;
     private string printerModel;
     private string printerRip;
-    private PaperSize2 fullPhoto;
-    private PaperSize2 cuttingPhoto;
+    private PrintSize fullPhoto;
+    private PrintSize cuttingPhoto;
     private System.Collections.Hashtable instantShots;
     private System.Collections.Hashtable batchShots;
     private PhotoPage instantPage;
@@ -25,7 +25,7 @@ public sealed class PrintJob
     private MeasureUnit measureUnit;
 
     public PrintJob(string user_name_, string server_database_, PrintMode send_receive, DeviceKind receive_send, string printer_name, string printer_model,
-        string printer_rip, PaperSize2 full_photo, PaperSize2 full_photo_cutting, MeasureUnit radiobutton)
+        string printer_rip, PrintSize full_photo, PrintSize full_photo_cutting, MeasureUnit radiobutton)
     {
         SetUserName(user_name_);
         SetDatabaseName(server_database_);
@@ -46,7 +46,7 @@ public sealed class PrintJob
 
     //called by UserControl_New_Place() and Place()
     public PrintJob(string user_name_, string server_database_, PrintMode send_receive, DeviceKind receive_send, string printer_name, string printer_model,
-        string printer_rip, PaperSize2 full_photo, PaperSize2 full_photo_cutting)
+        string printer_rip, PrintSize full_photo, PrintSize full_photo_cutting)
     {
         SetUserName(user_name_);
         SetDatabaseName(server_database_);
@@ -140,22 +140,22 @@ public sealed class PrintJob
         printerRip = value;
     }
 
-    public PaperSize2 GetFullPhoto()
+    public PrintSize GetFullPhoto()
     {
         return fullPhoto;
     }
 
-    public void SetFullPhoto(PaperSize2 value)
+    public void SetFullPhoto(PrintSize value)
     {
         fullPhoto = value;
     }
 
-    public PaperSize2 GetCuttingPhoto()
+    public PrintSize GetCuttingPhoto()
     {
         return cuttingPhoto;
     }
 
-    public void SetCuttingPhoto(PaperSize2 value)
+    public void SetCuttingPhoto(PrintSize value)
     {
         cuttingPhoto = value;
     }
@@ -253,12 +253,12 @@ public sealed class PrintJob
     public string GetOrientation() => GetPrinterModel();
     public PrintMode GetServiceType() => GetMode();
     public DeviceKind GetOutputTarget() => GetDeviceKind();
-    public PaperSize2 GetSourceSize() => GetFullPhoto();
-    public void SetSourceSize(PaperSize2 value) => SetFullPhoto(value);
-    public PaperSize2 GetSizeSelected() => GetFullPhoto();
-    public PaperSize2 GetPaperSize() => GetFullPhoto();
-    public PaperSize2 GetOutputSize() => GetCuttingPhoto();
-    public void SetOutputSize(PaperSize2 value) => SetCuttingPhoto(value);
+    public PrintSize GetSourceSize() => GetFullPhoto();
+    public void SetSourceSize(PrintSize value) => SetFullPhoto(value);
+    public PrintSize GetSizeSelected() => GetFullPhoto();
+    public PrintSize GetPaperSize() => GetFullPhoto();
+    public PrintSize GetOutputSize() => GetCuttingPhoto();
+    public void SetOutputSize(PrintSize value) => SetCuttingPhoto(value);
     public MeasureUnit GetPaperKind() => GetMeasureUnit();
     public Hashtable GetInstantaneaTemplates() => GetInstantShots();
     public void SetInstantaneaTemplates(Hashtable value) => SetInstantShots(value);

@@ -8,7 +8,7 @@ public class InstantPrintingTests
 {
     private static PrintJob FolderService(string destination)
     {
-        return new PrintJob("svc", "10x15", PrintMode.Instantanea, DeviceKind.Carpeta, destination, "10x15", "10x15", new PaperSize2("10x15"), new PaperSize2("10x15"));
+        return new PrintJob("svc", "10x15", PrintMode.Instantanea, DeviceKind.Carpeta, destination, "10x15", "10x15", new PrintSize("10x15"), new PrintSize("10x15"));
     }
 
     // The session constructor reaches the database (WPF), which cannot load under Mono; the
@@ -61,7 +61,7 @@ public class InstantPrintingTests
         using TestFiles files = new TestFiles();
         LayoutItem item = new LayoutItem("a.png", files.Image("a.png", 400, 300, Color.Red), 1, null);
 
-        double[] region = ImageCropper.ComputeFitRegion(new PaperSize2("10x15"), item);
+        double[] region = ImageCropper.ComputeFitRegion(new PrintSize("10x15"), item);
 
         Assert.Equal(1.5, region[2] / region[3], 2);
         Assert.Equal(400 - region[2], 2 * region[0], 3);
@@ -74,7 +74,7 @@ public class InstantPrintingTests
         using TestFiles files = new TestFiles();
         LayoutItem item = new LayoutItem("a.png", files.Image("a.png", 400, 300, Color.Red), 1, null);
 
-        double[] region = ImageCropper.ComputeCropRegion(new PaperSize2("10x15"), item);
+        double[] region = ImageCropper.ComputeCropRegion(new PrintSize("10x15"), item);
 
         Assert.Equal(1.5, region[4] / region[5], 2);
         Assert.Equal(400.0 / 300.0, region[2] / region[3], 2);
@@ -87,7 +87,7 @@ public class InstantPrintingTests
     {
         using TestFiles files = new TestFiles();
         LayoutItem item = new LayoutItem("a.png", files.Image("a.png", 200, 300, Color.Red), 1, null);
-        PaperSize2 paper = new PaperSize2("10x15");
+        PrintSize paper = new PrintSize("10x15");
 
         Assert.Equal(new double[] { 0, 0, 200, 300 }, ImageCropper.ComputeFitRegion(paper, item));
         Assert.Equal(new double[] { 0, 0, 200, 300, 200, 300 }, ImageCropper.ComputeCropRegion(paper, item));

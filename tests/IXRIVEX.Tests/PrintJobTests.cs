@@ -4,7 +4,7 @@ public class PrintJobTests
 {
     private static PrintJob FolderJob(string name)
     {
-        return new PrintJob("id", name, PrintMode.Instantanea, DeviceKind.Carpeta, "dest", "paper", "paper", new PaperSize2(name), new PaperSize2(name));
+        return new PrintJob("id", name, PrintMode.Instantanea, DeviceKind.Carpeta, "dest", "paper", "paper", new PrintSize(name), new PrintSize(name));
     }
 
     [Fact]

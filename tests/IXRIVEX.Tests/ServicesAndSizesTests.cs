@@ -4,7 +4,7 @@ public class ServicesAndSizesTests
 {
     private static MeasureUnit UnitOf(string name)
     {
-        return new PrintJob("id", name, PrintMode.Lote, DeviceKind.Carpeta, "dest", "paper", "paper", new PaperSize2(name), new PaperSize2(name)).GetMeasureUnit();
+        return new PrintJob("id", name, PrintMode.Lote, DeviceKind.Carpeta, "dest", "paper", "paper", new PrintSize(name), new PrintSize(name)).GetMeasureUnit();
     }
 
     [Fact]
@@ -22,15 +22,15 @@ public class ServicesAndSizesTests
     [Fact]
     public void PaperSizeParsesItsTextIntoSizePixelsAndRatio()
     {
-        PaperSize2 portrait = new PaperSize2("10x15");
+        PrintSize portrait = new PrintSize("10x15");
         Assert.Equal(10, portrait.Width());
         Assert.Equal(15, portrait.Height());
         Assert.Equal(378, portrait.WidthPixels());
         Assert.Equal(567, portrait.HeightPixels());
         Assert.Equal(1.5, portrait.Ratio());
-        Assert.Equal(1.5, new PaperSize2("15x10").Ratio());
+        Assert.Equal(1.5, new PrintSize("15x10").Ratio());
 
-        PaperSize2 none = new PaperSize2("sin medidas");
+        PrintSize none = new PrintSize("sin medidas");
         Assert.Equal(0, none.Width());
         Assert.Equal(0, none.Height());
     }

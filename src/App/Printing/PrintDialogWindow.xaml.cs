@@ -159,7 +159,7 @@ namespace App.Printing {
         /// Rellena el desplegable de la carpeta con los tamaños guardados
         /// </summary>
         private void LoadFolderSizes() {
-            foreach (PaperSize2 Size in ServicesController.Controller.GetSizes().Values) {
+            foreach (PrintSize Size in ServicesController.Controller.GetSizes().Values) {
                 FolderComboBox.Items.Add(Size.SizeText());
             }
             if (GetJobSettings() == null) { return; }
@@ -170,7 +170,7 @@ namespace App.Printing {
         /// Añade un tamaño al desplegable de tamaño y lo selecciona. A size already listed is only
         /// selected.
         /// </summary>
-        internal void AddSizeEntry(PaperSize2 Size) {
+        internal void AddSizeEntry(PrintSize Size) {
             if (!SizeComboBox.Items.Contains(Size.SizeText())) {
                 SizeComboBox.Items.Add(Size.SizeText());
             }
@@ -282,7 +282,7 @@ namespace App.Printing {
                 GetJobSettings().SetPaperName(PaperComboBox.SelectedItem.ToString());
                 // The source size is measured in millimetres on the destination printer. If the
                 // lookup fails, the exception is swallowed and the earlier source size stays.
-                GetJobSettings().SetSourceSize(new PaperSize2(PaperCatalog.GetPrinter(GetJobSettings().GetDestination()).GetPaperDimensionsMm(GetJobSettings().GetPaperName())));
+                GetJobSettings().SetSourceSize(new PrintSize(PaperCatalog.GetPrinter(GetJobSettings().GetDestination()).GetPaperDimensionsMm(GetJobSettings().GetPaperName())));
 
                 if (IsFromCustomService) {
                     UpdateSizeBox();
@@ -296,7 +296,7 @@ namespace App.Printing {
                     GetJobSettings().SetPrinterRip(PaperComboBox.SelectedItem.ToString());
                     // A new service takes its output size from the saved sizes. An edited one
                     // measures the paper on its printer.
-                    GetJobSettings().SetOutputSize(DialogMode == DialogMode.Add ? ServicesController.Controller.GetSize(GetJobSettings().GetPrinterRip()) : new PaperSize2(PaperCatalog.GetPrinter(GetJobSettings().GetDestination()).GetPaperDimensionsMm(GetJobSettings().GetPrinterRip())));
+                    GetJobSettings().SetOutputSize(DialogMode == DialogMode.Add ? ServicesController.Controller.GetSize(GetJobSettings().GetPrinterRip()) : new PrintSize(PaperCatalog.GetPrinter(GetJobSettings().GetDestination()).GetPaperDimensionsMm(GetJobSettings().GetPrinterRip())));
                 }
             } catch (Exception) {
             }
@@ -366,10 +366,10 @@ namespace App.Printing {
             string Printer = GetSelectedDestination(DeviceKind.Impresora);
             string Paper = GetSelectedPaper(DeviceKind.Impresora);
             string Size = GetSelectedSize();
-            PaperSize2 SourceSize = new PaperSize2(PaperCatalog.GetPrinter(Printer).GetPaperDimensionsMm(Paper));
+            PrintSize SourceSize = new PrintSize(PaperCatalog.GetPrinter(Printer).GetPaperDimensionsMm(Paper));
             // With the same-size option the size box holds the paper's name, and the output size is
             // the source size, as TargetBox_Changed sets it.
-            PaperSize2 OutputSize = IsFromCustomService ? SourceSize : ServicesController.Controller.GetSize(Size);
+            PrintSize OutputSize = IsFromCustomService ? SourceSize : ServicesController.Controller.GetSize(Size);
             // A new service always targets a printer, uses both cache modes and uses multipage
             // fit, whatever the fit box shows. The name is passed twice.
             PrintJob Settings = new PrintJob(Name, Name, PrintMode.Ambos, DeviceKind.Impresora, Printer, Paper, Size, SourceSize, OutputSize, MeasureUnit.MultiPage);
@@ -526,9 +526,9 @@ namespace App.Printing {
         /// </summary>
         /// <returns></returns>
         private bool SizeExceedsPaper() {
-            PaperSize2 OutputSize, SourceSize;
+            PrintSize OutputSize, SourceSize;
             bool Exceeds = false;
-            PaperSize2 RotatedSize;
+            PrintSize RotatedSize;
             string SourcePaper = GetSelectedPaper(GetJobSettings() != null ? GetJobSettings().GetOutputTarget() : DeviceKind.Impresora);
             string NewSize = GetSelectedSize();
             // When the chosen size has the same text as the source paper, nothing is measured and
@@ -537,7 +537,7 @@ namespace App.Printing {
                 return Exceeds;
             }
             // A folder's paper is one of the saved sizes; a printer's paper is measured on the printer.
-            SourceSize = GetJobSettings().GetOutputTarget() == DeviceKind.Carpeta ? ServicesController.Controller.GetSize(SourcePaper) : new PaperSize2(PaperCatalog.GetPrinter(GetSelectedDestination(DeviceKind.Impresora)).GetPaperDimensionsInUnit(SourcePaper, GetJobSettings().GetPaperKind()));
+            SourceSize = GetJobSettings().GetOutputTarget() == DeviceKind.Carpeta ? ServicesController.Controller.GetSize(SourcePaper) : new PrintSize(PaperCatalog.GetPrinter(GetSelectedDestination(DeviceKind.Impresora)).GetPaperDimensionsInUnit(SourcePaper, GetJobSettings().GetPaperKind()));
             OutputSize = ServicesController.Controller.GetSize(NewSize);
             // The output fits as is when both sides are within the paper. If not, it is tried
             // turned a quarter: its width against the paper height and its height against the
@@ -547,7 +547,7 @@ namespace App.Printing {
                     // The turned size swaps width and height and is named from them divided by 10.
                     // For a 100 by 150 output this gives the text "15 x 10", with width 150 and
                     // height 100.
-                    RotatedSize = new PaperSize2((OutputSize.Height() / 10d).ToString() + " x " + (OutputSize.Width() / 10d).ToString(), OutputSize.Height(), OutputSize.Width());
+                    RotatedSize = new PrintSize((OutputSize.Height() / 10d).ToString() + " x " + (OutputSize.Width() / 10d).ToString(), OutputSize.Height(), OutputSize.Width());
                     // Names are compared by size text, so a turned size already saved is reused
                     // instead of being added twice. After an add, the saved sizes are re-sorted.
                     if (!Exists(RotatedSize)) {
@@ -594,8 +594,8 @@ namespace App.Printing {
         private void SizeComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
         }
 
-        internal bool Exists(PaperSize2 Size) {
-            foreach (PaperSize2 SavedSize in ServicesController.Controller.GetSizes().Values) {
+        internal bool Exists(PrintSize Size) {
+            foreach (PrintSize SavedSize in ServicesController.Controller.GetSizes().Values) {
                 // Sizes are matched by their text alone. Width and height are not compared.
                 if (SavedSize.SizeText() == Size.SizeText()) {
                     return true;

@@ -157,7 +157,7 @@ namespace App.Printing
 					// A timestamp is added to the name so repeated runs for the same printer and
 					// paper create distinct services.
 					string timestamp = DateTime.Now.ToString(StringResources.Get(-108795795));
-					PrintJob printJob = new PrintJob(printerSettings.PrinterName + StringResources.Get(-108799485) + paperSize.PaperName + StringResources.Get(-108799485) + timestamp, printerSettings.PrinterName + StringResources.Get(-108799485) + paperSize.PaperName, PrintMode.Instantanea, DeviceKind.Impresora, printerSettings.PrinterName, paperSize.PaperName, paperSize.PaperName, new PaperSize2(PaperCatalog.GetPrinter(printerSettings.PrinterName).GetPaperDimensionsMm(paperSize.PaperName)), new PaperSize2(PaperCatalog.GetPrinter(printerSettings.PrinterName).GetPaperDimensionsMm(paperSize.PaperName)));
+					PrintJob printJob = new PrintJob(printerSettings.PrinterName + StringResources.Get(-108799485) + paperSize.PaperName + StringResources.Get(-108799485) + timestamp, printerSettings.PrinterName + StringResources.Get(-108799485) + paperSize.PaperName, PrintMode.Instantanea, DeviceKind.Impresora, printerSettings.PrinterName, paperSize.PaperName, paperSize.PaperName, new PrintSize(PaperCatalog.GetPrinter(printerSettings.PrinterName).GetPaperDimensionsMm(paperSize.PaperName)), new PrintSize(PaperCatalog.GetPrinter(printerSettings.PrinterName).GetPaperDimensionsMm(paperSize.PaperName)));
 					ServicesController.Controller.SaveService(printJob);
 					// Cells are numbered from 1 after the existing items. With 6 columns and 4
 					// existing items, the second new service is cell 6: row 6/6 = 1, minus 1

@@ -25,7 +25,7 @@ namespace App.Printing {
             if (NameTextBox.Text.Trim() == string.Empty || !double.TryParse(WidthTextBox.Text, out width) || !double.TryParse(HeightTextBox.Text, out height)) {
                 return;
             }
-            PaperSize2 size = new PaperSize2(NameTextBox.Text, width, height);
+            PrintSize size = new PrintSize(NameTextBox.Text, width, height);
             if (!owner.Exists(size)) {
                 ServicesController.Controller.SaveSize(size);
                 ServicesController.Controller.OrderSizes();

@@ -419,7 +419,7 @@ namespace IXRIVEX.Auxiliar.Controllers
             CloseSqlConnection();
         }
 
-        public void SaveDefaultSize(PaperSize2 defaultSize)
+        public void SaveDefaultSize(PrintSize defaultSize)
         {
             // A size whose text already exists is not overwritten. Numbered dialog 18 is shown
             // instead.
@@ -468,7 +468,7 @@ namespace IXRIVEX.Auxiliar.Controllers
                 DeviceKind zone = GetDataRowValue(row, ZONA).ToLower().Equals("registr") ? DeviceKind.Registrada : DeviceKind.Autoalimentador;
                 // Name is passed for both of the first two constructor arguments. Sizes are always
                 // treated as millimetres.
-                service = new PrintJob(GetDataRowValue(row, NOMBRE), GetDataRowValue(row, NOMBRE), type, zone, GetDataRowValue(row, DESTINO), GetDataRowValue(row, ORIENTACION), string.Empty, new PaperSize2(GetDataRowValue(row, TAMANYO)), null, MeasureUnit.Millimeters);
+                service = new PrintJob(GetDataRowValue(row, NOMBRE), GetDataRowValue(row, NOMBRE), type, zone, GetDataRowValue(row, DESTINO), GetDataRowValue(row, ORIENTACION), string.Empty, new PrintSize(GetDataRowValue(row, TAMANYO)), null, MeasureUnit.Millimeters);
                 service.SetInstantaneaTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Instantanea));
                 service.SetLoteTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Lote));
                 // Only this single-service path sorts the templates. The list methods below return
@@ -489,7 +489,7 @@ namespace IXRIVEX.Auxiliar.Controllers
             {
                 PrintMode servicetype = GetDataRowValue(row, TIPO).ToLower().Equals("lote") ? PrintMode.Lote : PrintMode.Instantanea;
                 DeviceKind zone = GetDataRowValue(row, ZONA).ToLower().Equals("registr") ? DeviceKind.Registrada : DeviceKind.Autoalimentador;
-                service = new PrintJob(GetDataRowValue(row, NOMBRE), GetDataRowValue(row, NOMBRE), servicetype, zone, GetDataRowValue(row, DESTINO), GetDataRowValue(row, ORIENTACION), string.Empty, new PaperSize2(GetDataRowValue(row, TAMANYO)), null, MeasureUnit.Millimeters);
+                service = new PrintJob(GetDataRowValue(row, NOMBRE), GetDataRowValue(row, NOMBRE), servicetype, zone, GetDataRowValue(row, DESTINO), GetDataRowValue(row, ORIENTACION), string.Empty, new PrintSize(GetDataRowValue(row, TAMANYO)), null, MeasureUnit.Millimeters);
                 service.SetInstantaneaTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Instantanea));
                 service.SetLoteTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Lote));
                 // Hashtable.Add throws when two services share a name.
@@ -508,7 +508,7 @@ namespace IXRIVEX.Auxiliar.Controllers
             {
                 PrintMode type = GetDataRowValue(row, TIPO).ToLower().Equals("lote") ? PrintMode.Lote : PrintMode.Instantanea;
                 DeviceKind zone = GetDataRowValue(row, ZONA).ToLower().Equals("registr") ? DeviceKind.Registrada : DeviceKind.Autoalimentador;
-                service = new PrintJob(GetDataRowValue(row, NOMBRE), GetDataRowValue(row, NOMBRE), type, zone, GetDataRowValue(row, DESTINO), GetDataRowValue(row, ORIENTACION), string.Empty, new PaperSize2(GetDataRowValue(row, TAMANYO)), null, MeasureUnit.Millimeters);
+                service = new PrintJob(GetDataRowValue(row, NOMBRE), GetDataRowValue(row, NOMBRE), type, zone, GetDataRowValue(row, DESTINO), GetDataRowValue(row, ORIENTACION), string.Empty, new PrintSize(GetDataRowValue(row, TAMANYO)), null, MeasureUnit.Millimeters);
                 service.SetInstantaneaTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Instantanea));
                 service.SetLoteTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Lote));
                 table.Add(service.GetName(), service);
@@ -575,27 +575,27 @@ namespace IXRIVEX.Auxiliar.Controllers
             return table;
         }
 
-        public List<PaperSize2> SelectSizes()
+        public List<PrintSize> SelectSizes()
         {
-            List<PaperSize2> sizes = new List<PaperSize2>();
+            List<PrintSize> sizes = new List<PrintSize>();
             OpenSqlConnection();
             foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM tamanyo;").Rows)
             {
-                sizes.Add(new PaperSize2(GetDataRowValue(row, NOMBRE)));
+                sizes.Add(new PrintSize(GetDataRowValue(row, NOMBRE)));
             }
             CloseSqlConnection();
             return sizes;
         }
 
-        internal PaperSize2 SelectSizeByName(string size)
+        internal PrintSize SelectSizeByName(string size)
         {
-            PaperSize2 foundSize = null;
+            PrintSize foundSize = null;
             OpenSqlConnection();
             // Matching rows are looked up by the Nombre column. If several match, the last one
             // wins; no match returns null.
             foreach (DataRow row in ExecuteSqlCommand($"SELECT * FROM tamanyo WHERE {NOMBRE}='" + EscapeSqlValue(size) + "';").Rows)
             {
-                foundSize = new PaperSize2(GetDataRowValue(row, NOMBRE));
+                foundSize = new PrintSize(GetDataRowValue(row, NOMBRE));
             }
             CloseSqlConnection();
             return foundSize;

@@ -111,11 +111,11 @@ namespace IXRIVEX.Auxiliar.Controllers {
             _layoutStore.RemovePageEntry(service);
         }
 
-        internal void SaveSize(PaperSize2 size) {
+        internal void SaveSize(PrintSize size) {
             _layoutStore.AddSize(size);
         }
-        internal PaperSize2 GetSize(string sizeText) {
-            return (PaperSize2) _sizes[sizeText];
+        internal PrintSize GetSize(string sizeText) {
+            return (PrintSize) _sizes[sizeText];
         }
         internal Hashtable GetSizes() {
             return _layoutStore.GetSizes();
@@ -184,9 +184,9 @@ namespace IXRIVEX.Auxiliar.Controllers {
         /// Rebuilds _sizeOrder from the store, ordered by width and then by height, both ascending.
         /// </summary>
         public void OrderSizes() {            
-            List<PaperSize2> pendingSizes = new List<PaperSize2>();
-            List<PaperSize2> sameWidthSizes = new List<PaperSize2>();
-            PaperSize2 smallest = new PaperSize2(StringResources.Get(-108802062));
+            List<PrintSize> pendingSizes = new List<PrintSize>();
+            List<PrintSize> sameWidthSizes = new List<PrintSize>();
+            PrintSize smallest = new PrintSize(StringResources.Get(-108802062));
 
             try {
                 // Clear throws on the first run while the list is still null, and the catch
@@ -196,7 +196,7 @@ namespace IXRIVEX.Auxiliar.Controllers {
                 _sizeOrder = new List<string>();
             }
 
-            foreach (PaperSize2 mediaSize in GetSizes().Values) {                
+            foreach (PrintSize mediaSize in GetSizes().Values) {                
                 pendingSizes.Add(mediaSize);
             }                        
 
@@ -204,20 +204,20 @@ namespace IXRIVEX.Auxiliar.Controllers {
                 // Every width must be below this start value. Otherwise nothing matches minWidth,
                 // nothing is removed, and the outer loop never ends.
                 double minWidth = 99999989999;              
-                foreach (PaperSize2 size in pendingSizes) {
+                foreach (PrintSize size in pendingSizes) {
                     if(minWidth > size.Width()) {
                         minWidth = size.Width();
                     }
                 }
                 sameWidthSizes.Clear();
-                foreach (PaperSize2 size in pendingSizes ) {
+                foreach (PrintSize size in pendingSizes ) {
                     if(minWidth == size.Width()) {
                         sameWidthSizes.Add(size);
                     }
                 }
                 while (sameWidthSizes.Count > 0) {
                     double minHeight = 99999999999;
-                    foreach (PaperSize2 size in sameWidthSizes) {
+                    foreach (PrintSize size in sameWidthSizes) {
                         // The strict comparison keeps the first of several equal heights. Exact
                         // duplicates are emitted one at a time, in enumeration order.
                         if(minHeight > size.Height()) {

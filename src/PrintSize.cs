@@ -5,7 +5,7 @@ using System.Linq;
 /// Paper size parsed from a text of the form "W x H" with a unit, plus pixel size, aspect ratio and
 /// display size derived from it.
 /// </summary>
-public sealed class PaperSize2
+public sealed class PrintSize
 {
     private string sizeText;
     private double width;
@@ -17,7 +17,7 @@ public sealed class PaperSize2
     private double displayHeight;
     private double displayWidth;
 
-    public PaperSize2(string text)
+    public PrintSize(string text)
     {
         SizeText(text);
         double[] dimensions = ParseDimensions(SizeText());
@@ -38,7 +38,7 @@ public sealed class PaperSize2
     /// This overload sets only text, width and height; unit, pixels, ratio and display size keep
     /// their default values.
     /// </summary>
-    public PaperSize2(string text, double width, double height)
+    public PrintSize(string text, double width, double height)
     {
         SizeText(text);
         Width(width);
