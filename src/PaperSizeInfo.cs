@@ -55,7 +55,7 @@ public sealed class PaperSizeInfo
         {
             if (item.PaperName.Equals(paperName))
             {
-                return Math.Round(MeasureConverter.HundredthsInchToMm((double)item.Width)).ToString() + " x " + Math.Round(MeasureConverter.HundredthsInchToMm((double)item.Height)).ToString() + " mm";
+                return Math.Round(MeasureConverter.HundredthsInchToMm(item.Width)).ToString() + " x " + Math.Round(MeasureConverter.HundredthsInchToMm(item.Height)).ToString() + " mm";
             }
         }
         return string.Empty;
@@ -67,7 +67,7 @@ public sealed class PaperSizeInfo
         {
             if (item.PaperName.Equals(paperName))
             {
-                return Math.Round(MeasureConverter.ConvertUnitToCm((double)item.Width, unit)).ToString() + " x " + Math.Round(MeasureConverter.ConvertUnitToCm((double)item.Height, unit)).ToString() + " mm";
+                return Math.Round(MeasureConverter.ConvertUnitToCm(item.Width, unit)).ToString() + " x " + Math.Round(MeasureConverter.ConvertUnitToCm(item.Height, unit)).ToString() + " mm";
             }
         }
         return string.Empty;

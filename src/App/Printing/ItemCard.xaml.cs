@@ -56,12 +56,12 @@ namespace App.Printing
             if (IsSelected())
             {
                 SelectionBorder.BorderThickness = new Thickness(3);
-                SelectionBorder.BorderBrush = (Brush)AppHelper.SelectedBrush;
+                SelectionBorder.BorderBrush = AppHelper.SelectedBrush;
             }
             else
             {
                 SelectionBorder.BorderThickness = new Thickness(2);
-                SelectionBorder.BorderBrush = (Brush)AppHelper.DefaultBrush;
+                SelectionBorder.BorderBrush = AppHelper.DefaultBrush;
             }
 
             // Called even on deselect, and with no null check, while OnSelectClick does check
