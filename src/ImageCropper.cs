@@ -36,7 +36,7 @@ public sealed class ImageCropper
     /// onto the pixel space of the decoded BitmapImage. If anything fails, the whole image is
     /// returned instead.
     /// </summary>
-    public static CroppedBitmap CropToPaper(PaperSize2 paper, LayoutItem item, System.Windows.Media.Imaging.BitmapImage decoded)
+    public static CroppedBitmap CropToPaper(PrintSize paper, LayoutItem item, System.Windows.Media.Imaging.BitmapImage decoded)
     {
         try
         {
@@ -112,7 +112,7 @@ public sealed class ImageCropper
     }
 
     // x,y,w1,h1
-    public static double[] ComputeCropRegion(PaperSize2 paper, LayoutItem item)
+    public static double[] ComputeCropRegion(PrintSize paper, LayoutItem item)
     {
         item.Load();
         double imageHeight = item.GetLoadedImage().Height;
@@ -192,7 +192,7 @@ public sealed class ImageCropper
     }
 
     // x,y,w1,h1
-    public static double[] ComputeFitRegion(PaperSize2 paper, LayoutItem item)
+    public static double[] ComputeFitRegion(PrintSize paper, LayoutItem item)
     {
         item.Load();
         double imageHeight = item.GetLoadedImage().Height;

@@ -338,7 +338,7 @@ sealed class LayoutStore
             // One orientation value maps to the secondary key and every other value to the primary
             // key. LoadShots uses the same mapping for landscape.
             orientation = template.Attributes[StringResources.Get(-108805525)].Value.Equals(StringResources.Get(-108803269)) ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
-            connection.InsertTemplateRectangle(name, x, y, width, height, orientation, PrintMode.Instantanea);
+            connection.InsertTemplateIfMissing(name, x, y, width, height, orientation, PrintMode.Instantanea);
 
             foreach (XmlNode area in template.SelectNodes(StringResources.Get(-108805509)))
             {
@@ -365,7 +365,7 @@ sealed class LayoutStore
             width = template.Attributes[StringResources.Get(-108805550)].Value;
             height = template.Attributes[StringResources.Get(-108805530)].Value;
             orientation = template.Attributes[StringResources.Get(-108805525)].Value.Equals(StringResources.Get(-108803269)) ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
-            connection.InsertTemplateRectangle(name, x, y, width, height, orientation, PrintMode.Lote);
+            connection.InsertTemplateIfMissing(name, x, y, width, height, orientation, PrintMode.Lote);
 
             foreach (XmlNode area in template.SelectNodes(StringResources.Get(-108805509)))
             {
@@ -384,7 +384,7 @@ sealed class LayoutStore
     public void SaveDefaultSizesToDatabase()
     {
         var local = new LocalBBDDConnection();
-        foreach (PaperSize2 size in GetSizes().Values)
+        foreach (PrintSize size in GetSizes().Values)
             local.SaveDefaultSize(size);
     }
 
@@ -658,7 +658,7 @@ sealed class LayoutStore
 
         foreach (XmlNode node in GetDocument().SelectNodes(StringResources.Get(-108805127)))
         {
-            PaperSize2 size = new(node.Attributes[StringResources.Get(-108805675)].Value, double.Parse(node.Attributes[StringResources.Get(-108805550)].Value), double.Parse(node.Attributes[StringResources.Get(-108805530)].Value));
+            PrintSize size = new(node.Attributes[StringResources.Get(-108805675)].Value, double.Parse(node.Attributes[StringResources.Get(-108805550)].Value), double.Parse(node.Attributes[StringResources.Get(-108805530)].Value));
             // A duplicate size text in the file makes Add throw, and the whole sizes load then
             // fails.
             sizes.Add(size.SizeText(), size);
@@ -667,7 +667,7 @@ sealed class LayoutStore
         return sizes;
     }
 
-    internal void AddSize(PaperSize2 size)
+    internal void AddSize(PrintSize size)
     {
         SetDocument(new XmlDocument());
         try { GetDocument().Load(GetSizesFilePath()); } catch (Exception e) { AppHelper.LogError(this, StringResources.Get(-108805767) + GetSizesFilePath(), e); }
