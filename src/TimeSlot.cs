@@ -10,14 +10,14 @@ internal sealed class TimeSlot
     private readonly System.DateTime expiry;
     private readonly string code;
 
-    public TimeSlot(string a, int c, System.DateTime d, System.DateTime e, System.DateTime f, string g)
+    public TimeSlot(string slotName, int slotKind, System.DateTime slotStart, System.DateTime slotEnd, System.DateTime slotExpiry, string slotCode)
     {
-        name = a;
-        kind = c;
-        start = d;
-        end = e;
-        expiry = f;
-        code = g;
+        name = slotName;
+        kind = slotKind;
+        start = slotStart;
+        end = slotEnd;
+        expiry = slotExpiry;
+        code = slotCode;
     }
 
     private string GetName() { return name; }
