@@ -15,101 +15,101 @@ internal sealed class UiHelper
     public static readonly string ImagesPath = "open.png", ConfigPath = "select.png";
 
     // Clean a dynamic Grid
-    public static void ClearGrid(System.Windows.Controls.Grid a)
+    public static void ClearGrid(System.Windows.Controls.Grid grid)
     {
-        a.Children.Clear();
-        a.RowDefinitions.Clear();
-        a.ColumnDefinitions.Clear();
+        grid.Children.Clear();
+        grid.RowDefinitions.Clear();
+        grid.ColumnDefinitions.Clear();
     }
 
     /// <returns> Number of Columns</returns>
     // Cria um grid para ser usado no preview
-    public static int BuildGridDefinitions(int a, System.Windows.Controls.Grid b, int e, int d)
+    public static int BuildGridDefinitions(int count, System.Windows.Controls.Grid grid, int columns, int minRows)
     {
-        // When e is -1, the column count is derived as a/d + 1, e.g. a=10, d=3 gives 4 columns. A
-        // d of 0 throws.
-        if (e == -1) e = a / d + 1;
+        // When columns is -1, the column count is derived as count/minRows + 1, e.g. count=10,
+        // minRows=3 gives 4 columns. A minRows of 0 throws.
+        if (columns == -1) columns = count / minRows + 1;
 
-        // Rows come to a/e + 1 but never fewer than d, e.g. a=10, e=4 gives 3 rows, raised to d if
-        // d is larger. The return value is the column count.
-        int c = a / e + 1;
-        c = c < d ? d : c;
+        // Rows come to count/columns + 1 but never fewer than minRows, e.g. count=10, columns=4
+        // gives 3 rows, raised to minRows if minRows is larger. The return value is the column count.
+        int rows = count / columns + 1;
+        rows = rows < minRows ? minRows : rows;
 
-        for (int v = 0; v < e; v++)
+        for (int i = 0; i < columns; i++)
         {
-            System.Windows.Controls.ColumnDefinition g = new System.Windows.Controls.ColumnDefinition();
-            b.ColumnDefinitions.Add(g);
+            System.Windows.Controls.ColumnDefinition column = new System.Windows.Controls.ColumnDefinition();
+            grid.ColumnDefinitions.Add(column);
         }
 
-        for (int g = 0; g < c; g++)
+        for (int i = 0; i < rows; i++)
         {
-            System.Windows.Controls.RowDefinition w = new System.Windows.Controls.RowDefinition();
-            b.RowDefinitions.Add(w);
+            System.Windows.Controls.RowDefinition row = new System.Windows.Controls.RowDefinition();
+            grid.RowDefinitions.Add(row);
         }
 
-        return e;
+        return columns;
     }
 
-    public static System.Windows.Media.Imaging.BitmapImage LoadBitmap(string a)
+    public static System.Windows.Media.Imaging.BitmapImage LoadBitmap(string path)
     {
         try
         {
-            System.Windows.Media.Imaging.BitmapImage b = new System.Windows.Media.Imaging.BitmapImage();
-            b.BeginInit();
+            System.Windows.Media.Imaging.BitmapImage bitmap = new System.Windows.Media.Imaging.BitmapImage();
+            bitmap.BeginInit();
             // OnLoad together with IgnoreImageCache reads the file fully at EndInit and skips the
             // WPF cache, so a changed file on disk is read again.
-            b.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
-            b.CreateOptions = System.Windows.Media.Imaging.BitmapCreateOptions.IgnoreImageCache;
-            b.UriSource = new System.Uri(a);
+            bitmap.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
+            bitmap.CreateOptions = System.Windows.Media.Imaging.BitmapCreateOptions.IgnoreImageCache;
+            bitmap.UriSource = new System.Uri(path);
             // Decoding is capped at 600 pixels wide, with the height scaled to match, to keep
             // preview memory low.
-            b.DecodePixelWidth = 600;
-            b.EndInit();
-            return b;
+            bitmap.DecodePixelWidth = 600;
+            bitmap.EndInit();
+            return bitmap;
         }
-        catch (System.Exception e)
+        catch (System.Exception ex)
         {
-            AppHelper.LogError(typeof(UiHelper), "Problema no Resize_Image ao tentar carregar imagem", e);
+            AppHelper.LogError(typeof(UiHelper), "Problema no Resize_Image ao tentar carregar imagem", ex);
             return null;
         }
     }
 
     /// <summary>
-    /// When b is true, the suffix c is added before the extension of the button's image URI, unless
-    /// it is already there. When b is false, c is removed wherever it appears.
+    /// When addSuffix is true, the suffix is added before the extension of the button's image URI,
+    /// unless it is already there. When addSuffix is false, the suffix is removed wherever it appears.
     /// </summary>
-    public static void SwapButtonImage(object a, bool b, string c)
+    public static void SwapButtonImage(object source, bool addSuffix, string suffix)
     {
         try
         {
-            System.Windows.Controls.Button d = a as System.Windows.Controls.Button;
+            System.Windows.Controls.Button button = source as System.Windows.Controls.Button;
 
-            if (d != null)
+            if (button != null)
             {
-                System.Windows.Media.ImageBrush e = d.Background as System.Windows.Media.ImageBrush;
+                System.Windows.Media.ImageBrush brush = button.Background as System.Windows.Media.ImageBrush;
 
-                if (e != null)
+                if (brush != null)
                 {
-                    string v = e.ImageSource.ToString();
+                    string uri = brush.ImageSource.ToString();
 
-                    if (!b)
+                    if (!addSuffix)
                     {
-                        v = v.Replace(c, string.Empty);
+                        uri = uri.Replace(suffix, string.Empty);
                     }
-                    else if (!v.Contains(c))
+                    else if (!uri.Contains(suffix))
                     {
                         // The suffix goes before the last dot, that of the extension.
-                        v = v.Insert(v.LastIndexOf('.'), c);
+                        uri = uri.Insert(uri.LastIndexOf('.'), suffix);
                     }
 
-                    d.Background = new System.Windows.Media.ImageBrush(new System.Windows.Media.Imaging.BitmapImage(new System.Uri(v)));
-                    e = null;
+                    button.Background = new System.Windows.Media.ImageBrush(new System.Windows.Media.Imaging.BitmapImage(new System.Uri(uri)));
+                    brush = null;
                 }
             }
         }
-        catch (System.Exception f)
+        catch (System.Exception ex)
         {
-            AppHelper.LogError(typeof(UiHelper), "Erro ao trocar a cor do botão", f);
+            AppHelper.LogError(typeof(UiHelper), "Erro ao trocar a cor do botão", ex);
         }
     }
 }
