@@ -12,7 +12,7 @@ internal sealed class UiHelper
     public static int ScreenWidth = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width;
     public static int ScreenHeight = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height;
 
-    public static readonly string ImagesPath = "open.png", ConfigPath = "select.png";
+    public static readonly string OpenImageSuffix = "open.png", SelectImageSuffix = "select.png";
 
     // Clean a dynamic Grid
     public static void ClearGrid(System.Windows.Controls.Grid grid)

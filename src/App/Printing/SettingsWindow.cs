@@ -185,7 +185,7 @@ namespace App.Printing
         private void HighlightPageButton(string pageName)
         {
             foreach (System.Windows.Controls.Button button in pageButtons)
-                UiHelper.SwapButtonImage(button, button.Name.Contains(pageName), UiHelper.ImagesPath);
+                UiHelper.SwapButtonImage(button, button.Name.Contains(pageName), UiHelper.OpenImageSuffix);
         }
         /// <summary>
         /// The main window is shown before this one is hidden and closed, so the station is never
