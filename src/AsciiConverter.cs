@@ -7,12 +7,12 @@ public sealed class AsciiConverter
         //Convertir cada uno de los caracteres en su código ASCII
         var arraybytes = Encoding.ASCII.GetBytes(sourceTexto);
 
-        var test = string.Empty;
+        var digits = string.Empty;
         foreach(var item in arraybytes)
         {
-            test += item.ToString();
+            digits += item.ToString();
         }
-        return test;
+        return digits;
     }
 
     public static string AsciiCharsFromBytes(string sourceTexto)
@@ -20,14 +20,11 @@ public sealed class AsciiConverter
         var arraybytes = Encoding.ASCII.GetBytes(sourceTexto);
         var text = string.Empty;
 
-        for (var a = 0; a < arraybytes.Length; a += 2)
+        for (var i = 0; i < arraybytes.Length; i += 2)
         {
-            var item = arraybytes[a].ToString();
-            var item2 = a + 1 < arraybytes.Length ? arraybytes[a + 1].ToString() : string.Empty;
+            var chars = Encoding.ASCII.GetChars(arraybytes, i, i + 1 < arraybytes.Length ? 2 : 1);
 
-            var array = Encoding.ASCII.GetChars(arraybytes, a, a + 1 < arraybytes.Length ? 2 : 1);
-
-            text += new string(array);
+            text += new string(chars);
         }
         return text;
     }
