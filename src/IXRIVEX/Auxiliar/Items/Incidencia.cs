@@ -87,21 +87,21 @@ namespace IXRIVEX.Auxiliar.Items {
         /// </summary>
         public bool Enviar() {
             try {
-                byte[] d2 = Encoding.UTF8.GetBytes(BuildRequestBody());
-                HttpWebRequest r = (HttpWebRequest)WebRequest.Create(_ticketAPI);
-                r.Method = StringResources.Get(-108805044);
-                r.ContentType = StringResources.Get(-108805037);
+                byte[] body = Encoding.UTF8.GetBytes(BuildRequestBody());
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(_ticketAPI);
+                request.Method = StringResources.Get(-108805044);
+                request.ContentType = StringResources.Get(-108805037);
                 // The length is the UTF-8 byte count, which is larger than the character count
                 // when non-ASCII text is present.
-                r.ContentLength = d2.Length;
+                request.ContentLength = body.Length;
 
                 // The body stream must be closed before GetResponse is called.
-                using (Stream stream = r.GetRequestStream()) {
-                    stream.Write(d2, 0, d2.Length);
+                using (Stream stream = request.GetRequestStream()) {
+                    stream.Write(body, 0, body.Length);
                 }
 
-                using (Stream httpRequestStream = ((HttpWebResponse)r.GetResponse()).GetResponseStream())
-                using (StreamReader reader = new StreamReader(httpRequestStream, Encoding.UTF8)) {
+                using (Stream responseStream = ((HttpWebResponse)request.GetResponse()).GetResponseStream())
+                using (StreamReader reader = new StreamReader(responseStream, Encoding.UTF8)) {
                     var resultado = reader.ReadToEnd();
                     // A reply containing this marker is shown to the user and counts as failure.
                     if (resultado.Contains(StringResources.Get(-108802882))) {
