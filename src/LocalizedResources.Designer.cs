@@ -47,21 +47,21 @@ internal sealed class LocalizedResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Icon.
     /// </summary>
-    internal static System.Drawing.Icon GetIconResource1() {
+    internal static System.Drawing.Icon GetAppIcon() {
         return ((System.Drawing.Icon)(GetResourceManager().GetObject("AppIcon", resourceCulture)));
     }
     
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Icon.
     /// </summary>
-    internal static System.Drawing.Icon GetIconResource2() {
+    internal static System.Drawing.Icon GetAppLogo() {
         return ((System.Drawing.Icon)(GetResourceManager().GetObject("AppLogo", resourceCulture)));
     }
     
     /// <summary>
     ///   Looks up a localized resource of type System.Byte[].
     /// </summary>
-    internal static byte[] GetBytesResource1() {
+    internal static byte[] GetErrorBytes() {
         return ((byte[])(GetResourceManager().GetObject("Error", resourceCulture)));
     }
     
@@ -75,7 +75,7 @@ internal sealed class LocalizedResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Byte[].
     /// </summary>
-    internal static byte[] GetBytesResource2() {
+    internal static byte[] GetClockBytes() {
         return ((byte[])(GetResourceManager().GetObject("Clock", resourceCulture)));
     }
     
