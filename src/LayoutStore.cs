@@ -51,18 +51,18 @@ sealed class LayoutStore
             if (!File.Exists(GetPagesFilePath()))
             {
                 AppHelper.LogInfo(StringResources.Get(-108806079) + GetPagesFilePath(), this);
-                File.WriteAllText(GetPagesFilePath(), LocalizedResources.GetStringResource8());
+                File.WriteAllText(GetPagesFilePath(), LocalizedResources.GetDefaultPages());
             }
             if (!File.Exists(GetTemplatesFilePath()))
             {
                 AppHelper.LogInfo(StringResources.Get(-108806079) + GetTemplatesFilePath(), this);
-                File.WriteAllText(GetTemplatesFilePath(), LocalizedResources.GetStringResource1());
+                File.WriteAllText(GetTemplatesFilePath(), LocalizedResources.GetErrorDefaultMessage());
             }
 
             if (!File.Exists(GetSizesFilePath()))
             {
                 AppHelper.LogInfo(StringResources.Get(-108806079) + GetSizesFilePath(), this);
-                File.WriteAllText(GetSizesFilePath(), LocalizedResources.GetStringResource9());
+                File.WriteAllText(GetSizesFilePath(), LocalizedResources.GetDefaultSizes());
             }
         }
         catch (Exception ex)
@@ -238,7 +238,7 @@ sealed class LayoutStore
                 // A corrupt pages file is overwritten with the default content. ReadPages still
                 // runs on the empty document that failed to load, so it returns an empty table for
                 // this call.
-                File.WriteAllText(GetPagesFilePath(), LocalizedResources.GetStringResource8());
+                File.WriteAllText(GetPagesFilePath(), LocalizedResources.GetDefaultPages());
             }
             pagesCache = ReadPages();
             return pagesCache;

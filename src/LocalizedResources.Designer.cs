@@ -68,7 +68,7 @@ internal sealed class LocalizedResources {
     /// <summary>
     ///   Looks up a localized string.
     /// </summary>
-    internal static string GetStringResource1() {
+    internal static string GetErrorDefaultMessage() {
         return GetResourceManager().GetString("ErrorDefaultMessage", resourceCulture);
     }
     
@@ -215,14 +215,14 @@ internal sealed class LocalizedResources {
     /// <summary>
     ///   Looks up a localized string.
     /// </summary>
-    internal static string GetStringResource8() {
+    internal static string GetDefaultPages() {
         return GetResourceManager().GetString(StringResources.Get(-108792989), resourceCulture);
     }
     
     /// <summary>
     ///   Looks up a localized string.
     /// </summary>
-    internal static string GetStringResource9() {
+    internal static string GetDefaultSizes() {
         return GetResourceManager().GetString(StringResources.Get(-108805239), resourceCulture);
     }
     
