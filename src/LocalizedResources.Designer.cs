@@ -103,7 +103,7 @@ internal sealed class LocalizedResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmapResource3() {
+    internal static System.Drawing.Bitmap GetMaskBitmap() {
         return ((System.Drawing.Bitmap)(GetResourceManager().GetObject(StringResources.Get(-108793116), resourceCulture)));
     }
     

@@ -397,7 +397,7 @@ public sealed class PhotoPage
 
         // The mask resource is scaled to fit the cell and then padded inside it before it is drawn
         // over the frame.
-        System.Drawing.Bitmap resizedMask = LocalizedResources.GetBitmapResource3();
+        System.Drawing.Bitmap resizedMask = LocalizedResources.GetMaskBitmap();
         System.Console.Write(b.X.ToString() + "," + b.Y.ToString() + "," + b.Width.ToString() + "," + b.Height.ToString() + ":");
         System.Drawing.Rectangle r;
         r = MeasureConverter.PadRectangle(b, MeasureConverter.ScaleRectangle(b, new System.Drawing.Rectangle(0, 0, resizedMask.Width, resizedMask.Height)));
