@@ -173,35 +173,35 @@ internal sealed class LocalizedResources {
     /// <summary>
     ///   Looks up a localized string.
     /// </summary>
-    internal static string GetStringResource3() {
+    internal static string GetInfoTextDeutsch() {
         return GetResourceManager().GetString(StringResources.Get(-108792835), resourceCulture);
     }
     
     /// <summary>
     ///   Looks up a localized string.
     /// </summary>
-    internal static string GetStringResource4() {
+    internal static string GetInfoTextEnglish() {
         return GetResourceManager().GetString(StringResources.Get(-108792947), resourceCulture);
     }
     
     /// <summary>
     ///   Looks up a localized string.
     /// </summary>
-    internal static string GetStringResource5() {
+    internal static string GetInfoTextNederlands() {
         return GetResourceManager().GetString(StringResources.Get(-108792931), resourceCulture);
     }
     
     /// <summary>
     ///   Looks up a localized string.
     /// </summary>
-    internal static string GetStringResource6() {
+    internal static string GetInfoText() {
         return GetResourceManager().GetString(StringResources.Get(-108792915), resourceCulture);
     }
     
     /// <summary>
     ///   Looks up a localized string.
     /// </summary>
-    internal static string GetStringResource7() {
+    internal static string GetInfoTextPolski() {
         return GetResourceManager().GetString(StringResources.Get(-108792899), resourceCulture);
     }
     

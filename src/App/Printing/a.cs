@@ -132,7 +132,7 @@ namespace App.Printing
         /// <summary>
         /// Default text kept when the configured language matches none of the cases below.
         /// </summary>
-        private string infoText = LocalizedResources.GetStringResource6();
+        private string infoText = LocalizedResources.GetInfoText();
 
         public InfoWindow()
         {
@@ -140,16 +140,16 @@ namespace App.Printing
             switch (AppHelper.ParseLanguage(AppSettings.GetInstance().GetValue(StringResources.Get(-108802496))))
             {
                 case global::Language.English:
-                    infoText = LocalizedResources.GetStringResource4();
+                    infoText = LocalizedResources.GetInfoTextEnglish();
                     break;
                 case global::Language.Deutsch:
-                    infoText = LocalizedResources.GetStringResource3();
+                    infoText = LocalizedResources.GetInfoTextDeutsch();
                     break;
                 case global::Language.Polski:
-                    infoText = LocalizedResources.GetStringResource7();
+                    infoText = LocalizedResources.GetInfoTextPolski();
                     break;
                 case global::Language.Nederlands:
-                    infoText = LocalizedResources.GetStringResource5();
+                    infoText = LocalizedResources.GetInfoTextNederlands();
                     break;
             }
             FillContent();
