@@ -36,8 +36,8 @@ public static class AppHelper
     public static string DatabasePath = AppFolder + "LocalBBDDs" + Path.DirectorySeparatorChar + "local_DB.mdf";
 
     /// <summary>
-    /// Page paths of the two support links, joined to WebBaseUrl. The source does not give them,
-    /// so they are empty and both links open the site's root.
+    /// Page paths of the two support links, joined to WebBaseUrl. They are empty, so both links
+    /// open the site's root.
     /// </summary>
     public static string PrimaryLinkPath = string.Empty;
 
