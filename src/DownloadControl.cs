@@ -43,7 +43,7 @@ internal sealed partial class DownloadControl : UserControl
         try
         {
             if (failed)
-                this.Dispatcher.Invoke(new Action(() => progressBar.Foreground = (Brush)AppHelper.ProgressBrush));
+                this.Dispatcher.Invoke(new Action(() => progressBar.Foreground = AppHelper.ProgressBrush));
 
             if (File.Exists(downloadPath))
                 File.Delete(downloadPath);
@@ -100,7 +100,7 @@ internal sealed partial class DownloadControl : UserControl
 
         failed = true;
         statusLabel.Content = LocalizationManager.GetInstance().Translate(StringResources.Get(-108802186));
-        progressBar.Foreground = (Brush)AppHelper.ErrorBrush;
+        progressBar.Foreground = AppHelper.ErrorBrush;
         retryButton.IsEnabled = true;
     }
 
