@@ -161,7 +161,7 @@ internal sealed class DialogService
         new RunChoiceWindow(owner, mode) { Owner = owner }.ShowDialog();
     }
 
-    internal static void ShowInputDialog(Window owner, string text)
+    internal static void ShowAlertDialog(Window owner, string text)
     {
         new MessageWindow(text) { Owner = owner }.ShowDialog();
     }

@@ -108,7 +108,7 @@ namespace App.Printing {
 			}
 			IXRIVEX.Auxiliar.Items.Incidencia incident = new IXRIVEX.Auxiliar.Items.Incidencia(this.summaryBox.Text, this.emailBox.Text, this.GetContactText(), this.descriptionBox.Text, AppHelper.GetEquipmentName(), AppSettings.GetInstance().GetValue(StringResources.Get(-108799530)), AppSettings.GetInstance().GetValue(StringResources.Get(-108799490)), flag);
 			if (incident.Enviar()) {
-				DialogService.ShowInputDialog(System.Windows.Window.GetWindow(this), string.Format(LocalizationManager.GetInstance().Translate(StringResources.Get(-108795245)), incident.Number));
+				DialogService.ShowAlertDialog(System.Windows.Window.GetWindow(this), string.Format(LocalizationManager.GetInstance().Translate(StringResources.Get(-108795245)), incident.Number));
 				AppHelper.LogInfo(StringResources.Get(-108795221), this);
 				// The summary and description are cleared only after a successful send; the e-mail
 				// and contact fields keep their text.
