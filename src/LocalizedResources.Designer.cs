@@ -47,35 +47,35 @@ internal sealed class LocalizedResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Icon.
     /// </summary>
-    internal static System.Drawing.Icon GetIconResource1() {
+    internal static System.Drawing.Icon GetAppIcon() {
         return ((System.Drawing.Icon)(GetResourceManager().GetObject("AppIcon", resourceCulture)));
     }
     
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Icon.
     /// </summary>
-    internal static System.Drawing.Icon GetIconResource2() {
+    internal static System.Drawing.Icon GetAppLogo() {
         return ((System.Drawing.Icon)(GetResourceManager().GetObject("AppLogo", resourceCulture)));
     }
     
     /// <summary>
     ///   Looks up a localized resource of type System.Byte[].
     /// </summary>
-    internal static byte[] GetBytesResource1() {
+    internal static byte[] GetErrorBytes() {
         return ((byte[])(GetResourceManager().GetObject("Error", resourceCulture)));
     }
     
     /// <summary>
     ///   Looks up a localized string.
     /// </summary>
-    internal static string GetStringResource1() {
+    internal static string GetErrorDefaultMessage() {
         return GetResourceManager().GetString("ErrorDefaultMessage", resourceCulture);
     }
     
     /// <summary>
     ///   Looks up a localized resource of type System.Byte[].
     /// </summary>
-    internal static byte[] GetBytesResource2() {
+    internal static byte[] GetClockBytes() {
         return ((byte[])(GetResourceManager().GetObject("Clock", resourceCulture)));
     }
     
@@ -103,7 +103,7 @@ internal sealed class LocalizedResources {
     /// <summary>
     ///   Looks up a localized resource of type System.Drawing.Bitmap.
     /// </summary>
-    internal static System.Drawing.Bitmap GetBitmapResource3() {
+    internal static System.Drawing.Bitmap GetMaskBitmap() {
         return ((System.Drawing.Bitmap)(GetResourceManager().GetObject(StringResources.Get(-108793116), resourceCulture)));
     }
     
@@ -173,35 +173,35 @@ internal sealed class LocalizedResources {
     /// <summary>
     ///   Looks up a localized string.
     /// </summary>
-    internal static string GetStringResource3() {
+    internal static string GetInfoTextDeutsch() {
         return GetResourceManager().GetString(StringResources.Get(-108792835), resourceCulture);
     }
     
     /// <summary>
     ///   Looks up a localized string.
     /// </summary>
-    internal static string GetStringResource4() {
+    internal static string GetInfoTextEnglish() {
         return GetResourceManager().GetString(StringResources.Get(-108792947), resourceCulture);
     }
     
     /// <summary>
     ///   Looks up a localized string.
     /// </summary>
-    internal static string GetStringResource5() {
+    internal static string GetInfoTextNederlands() {
         return GetResourceManager().GetString(StringResources.Get(-108792931), resourceCulture);
     }
     
     /// <summary>
     ///   Looks up a localized string.
     /// </summary>
-    internal static string GetStringResource6() {
+    internal static string GetInfoText() {
         return GetResourceManager().GetString(StringResources.Get(-108792915), resourceCulture);
     }
     
     /// <summary>
     ///   Looks up a localized string.
     /// </summary>
-    internal static string GetStringResource7() {
+    internal static string GetInfoTextPolski() {
         return GetResourceManager().GetString(StringResources.Get(-108792899), resourceCulture);
     }
     
@@ -215,14 +215,14 @@ internal sealed class LocalizedResources {
     /// <summary>
     ///   Looks up a localized string.
     /// </summary>
-    internal static string GetStringResource8() {
+    internal static string GetDefaultPages() {
         return GetResourceManager().GetString(StringResources.Get(-108792989), resourceCulture);
     }
     
     /// <summary>
     ///   Looks up a localized string.
     /// </summary>
-    internal static string GetStringResource9() {
+    internal static string GetDefaultSizes() {
         return GetResourceManager().GetString(StringResources.Get(-108805239), resourceCulture);
     }
     
