@@ -151,9 +151,9 @@ sealed class LayoutStore
                 {
                     entry = doc.CreateElement(StringResources.Get(-108805806));
                     entry.InnerText = item.GetPath();
-                    XmlAttribute indexAttribute = doc.CreateAttribute(StringResources.Get(-108805772));
-                    indexAttribute.Value = item.GetCopies().ToString();
-                    entry.Attributes.Append(indexAttribute);
+                    XmlAttribute copiesAttribute = doc.CreateAttribute(StringResources.Get(-108805772));
+                    copiesAttribute.Value = item.GetCopies().ToString();
+                    entry.Attributes.Append(copiesAttribute);
                     XmlAttribute itemServiceAttribute = doc.CreateAttribute(StringResources.Get(-108805821));
                     itemServiceAttribute.Value = item.GetPrintJob().GetDatabaseName();
                     entry.Attributes.Append(itemServiceAttribute);
@@ -273,7 +273,7 @@ sealed class LayoutStore
 
         XmlNode root = GetDocument().SelectSingleNode(StringResources.Get(-108805869)),
         page = GetDocument().CreateElement(StringResources.Get(-108805838));
-        XmlAttribute idAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805675)), nameAttribute, deviceAttribute, modeAttribute, codeAttribute, sizeAttribute, productAttribute, printSizeAttribute, optionsAttribute;
+        XmlAttribute idAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805675)), nameAttribute, deviceAttribute, modeAttribute, destinationAttribute, sizeAttribute, paperNameAttribute, printSizeAttribute, measureUnitAttribute;
         idAttribute.Value = job.GetUserName().ToString();
         page.Attributes.Append(idAttribute);
         nameAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805436));
@@ -285,24 +285,24 @@ sealed class LayoutStore
         modeAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805410));
         modeAttribute.Value = job.GetMode().ToString();
         page.Attributes.Append(modeAttribute);
-        codeAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805403));
-        codeAttribute.Value = job.GetPrinter().ToString();
-        page.Attributes.Append(codeAttribute);
+        destinationAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805403));
+        destinationAttribute.Value = job.GetPrinter().ToString();
+        page.Attributes.Append(destinationAttribute);
         sizeAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805400));
         sizeAttribute.Value = job.GetFullPhoto().ToString();
         page.Attributes.Append(sizeAttribute);
-        productAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805377));
-        productAttribute.Value = job.GetPrinterModel().ToString();
-        page.Attributes.Append(productAttribute);
+        paperNameAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805377));
+        paperNameAttribute.Value = job.GetPrinterModel().ToString();
+        page.Attributes.Append(paperNameAttribute);
         printSizeAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805501));
-        // When the print size text equals the paper size text, the product value is stored
-        // instead. On load, ResolveSize treats a print size equal to the product as "no override"
+        // When the print size text equals the paper size text, the paper name is stored
+        // instead. On load, ResolveSize treats a print size equal to the paper name as "no override"
         // and falls back to the size.
         printSizeAttribute.Value = job.GetCuttingPhoto().SizeText() == job.GetFullPhoto().SizeText() ? job.GetPrinterModel().ToString() : job.GetCuttingPhoto().SizeText();
         page.Attributes.Append(printSizeAttribute);
-        optionsAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805485));
-        optionsAttribute.Value = AppHelper.StringType(job.GetMeasureUnit());
-        page.Attributes.Append(optionsAttribute);
+        measureUnitAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805485));
+        measureUnitAttribute.Value = AppHelper.StringType(job.GetMeasureUnit());
+        page.Attributes.Append(measureUnitAttribute);
 
         AppendRectangles(job, page);
 
@@ -571,12 +571,12 @@ sealed class LayoutStore
         return pages;
     }
 
-    private string ResolveSize(string size, string product, string printSize)
+    private string ResolveSize(string size, string paperName, string printSize)
     {
         string result = size;
-        // A null, empty, or product-equal print size means the job prints at its own size. Only a
+        // A null, empty, or paper-name-equal print size means the job prints at its own size. Only a
         // different value replaces it.
-        if (printSize != null && printSize != string.Empty && printSize != product) result = printSize;
+        if (printSize != null && printSize != string.Empty && printSize != paperName) result = printSize;
         return result;
     }
 

@@ -389,21 +389,21 @@ public sealed class PhotoPage
         brush.Dispose();
     }
 
-    private void DrawCellFrame(System.Drawing.Graphics a, System.Drawing.Rectangle b)
+    private void DrawCellFrame(System.Drawing.Graphics graphics, System.Drawing.Rectangle cell)
     {
-        System.Drawing.Brush c = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(255, 232, 102, 255));
-        System.Drawing.Pen d = new System.Drawing.Pen(c, 3);
-        a.DrawRectangle(d, b);
+        System.Drawing.Brush brush = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(255, 232, 102, 255));
+        System.Drawing.Pen pen = new System.Drawing.Pen(brush, 3);
+        graphics.DrawRectangle(pen, cell);
 
         // The mask resource is scaled to fit the cell and then padded inside it before it is drawn
         // over the frame.
         System.Drawing.Bitmap resizedMask = LocalizedResources.GetBitmapResource3();
-        System.Console.Write(b.X.ToString() + "," + b.Y.ToString() + "," + b.Width.ToString() + "," + b.Height.ToString() + ":");
-        System.Drawing.Rectangle r;
-        r = MeasureConverter.PadRectangle(b, MeasureConverter.ScaleRectangle(b, new System.Drawing.Rectangle(0, 0, resizedMask.Width, resizedMask.Height)));
-        System.Console.WriteLine(r.X.ToString() + "," + r.Y.ToString() + "," + r.Width.ToString() + "," + r.Height.ToString());
-        a.DrawImage(resizedMask, r);
-        d.Dispose();
-        c.Dispose();
+        System.Console.Write(cell.X.ToString() + "," + cell.Y.ToString() + "," + cell.Width.ToString() + "," + cell.Height.ToString() + ":");
+        System.Drawing.Rectangle maskArea;
+        maskArea = MeasureConverter.PadRectangle(cell, MeasureConverter.ScaleRectangle(cell, new System.Drawing.Rectangle(0, 0, resizedMask.Width, resizedMask.Height)));
+        System.Console.WriteLine(maskArea.X.ToString() + "," + maskArea.Y.ToString() + "," + maskArea.Width.ToString() + "," + maskArea.Height.ToString());
+        graphics.DrawImage(resizedMask, maskArea);
+        pen.Dispose();
+        brush.Dispose();
     }
 }

@@ -105,7 +105,7 @@ public sealed class PrintDispatcher
                                     case DeviceKind.Impresora:
                                         // Runs only for printer targets, before the clone is
                                         // taken, so the clone reflects the saved state.
-                                        batch.SaveIfSinglePage();
+                                        batch.SaveIfFilled();
                                         if (printerGroups.ContainsKey(batch.GetServiceInfo().GetKey()))
                                             ((List<ScanBatch>)printerGroups[batch.GetServiceInfo().GetKey()]).Add(batch.Clone());
                                         else
@@ -182,10 +182,10 @@ public sealed class PrintDispatcher
                         // Landscape is set when the item's orientation differs from the paper's. A
                         // horizontal item on portrait paper (height greater than width) starts
                         // false, flips, and prints landscape. On landscape paper it stays false.
-                        bool flag1 = !currentItem.GetIsHorizontal();
+                        bool landscape = !currentItem.GetIsHorizontal();
                         if (printDocument.PrinterSettings.DefaultPageSettings.PaperSize.Height > printDocument.PrinterSettings.DefaultPageSettings.PaperSize.Width)
-                            flag1 = !flag1;
-                        printDocument.PrinterSettings.DefaultPageSettings.Landscape = flag1;
+                            landscape = !landscape;
+                        printDocument.PrinterSettings.DefaultPageSettings.Landscape = landscape;
                         StandardPrintController standardPrintController = new StandardPrintController();
                         printDocument.PrintController = standardPrintController;
                         printDocument.PrintPage += OnLayoutPrintPage;
@@ -325,9 +325,9 @@ public sealed class PrintDispatcher
         }
     }
 
-    private void CopyLayoutItemsToFolder(string key, PrintJob job, bool option)
+    private void CopyLayoutItemsToFolder(string destination, PrintJob job, bool option)
     {
-        printerName = key;
+        printerName = destination;
         // Every item goes into one folder per order under the destination. The folder is created
         // when missing.
         string folder = job.GetDestination() + StringResources.Get(-108802363) + AppHelper.CurrentOrder.GetName() + StringResources.Get(-108802345);
@@ -374,10 +374,10 @@ public sealed class PrintDispatcher
                         printDocument.PrinterSettings.DefaultPageSettings.PrinterResolution = PaperCatalog.GetPrinterResolution(printerSettings);
                         // Batches have no per-item orientation here. Landscape is true on
                         // landscape paper and false on portrait paper.
-                        bool flag = true;
+                        bool landscape = true;
                         if (printDocument.PrinterSettings.DefaultPageSettings.PaperSize.Height > printDocument.PrinterSettings.DefaultPageSettings.PaperSize.Width)
-                            flag = !flag;
-                        printDocument.PrinterSettings.DefaultPageSettings.Landscape = flag;
+                            landscape = !landscape;
+                        printDocument.PrinterSettings.DefaultPageSettings.Landscape = landscape;
                         StandardPrintController standardPrintController = new StandardPrintController();
                         printDocument.PrintController = standardPrintController;
                         printDocument.PrintPage += OnBatchPrintPage;
@@ -488,20 +488,20 @@ public sealed class PrintDispatcher
         }
     }
 
-    private void SaveBatchesToFolder(string key, PrintJob job, bool option)
+    private void SaveBatchesToFolder(string destination, PrintJob job, bool option)
     {
-        printerName = key;
+        printerName = destination;
         string folder = job.GetDestination() + StringResources.Get(-108802363) + AppHelper.CurrentOrder.GetName() + StringResources.Get(-108802345);
         if (!Directory.Exists(folder))
             Directory.CreateDirectory(folder);
         // Files are numbered from 0 within each folder call, in group order, so each page clone of
         // a batch gets its own number.
-        int index1 = 0;
+        int fileNumber = 0;
         foreach (ScanBatch batch in (List<ScanBatch>)folderGroups[job.GetKey()])
         {
             PhotoPage page = batch.GetDocument();
             Hashtable pages = batch.GetPages();
-            ImageExporter.RenderAndSave(page, pages, folder + StringResources.Get(-108802427) + (index1++).ToString() + StringResources.Get(-108802423), true);
+            ImageExporter.RenderAndSave(page, pages, folder + StringResources.Get(-108802427) + (fileNumber++).ToString() + StringResources.Get(-108802423), true);
         }
     }
 }

@@ -24,42 +24,42 @@ public sealed class PrintJob
     private PaperSizeInfo paperInfo;
     private MeasureUnit measureUnit;
 
-    public PrintJob(string user_name_, string server_database_, PrintMode send_receive, DeviceKind receive_send, string printer_name, string printer_model,
-        string printer_rip, PaperSize2 full_photo, PaperSize2 full_photo_cutting, MeasureUnit radiobutton)
+    public PrintJob(string id, string name, PrintMode mode, DeviceKind deviceKind, string destination, string paperName,
+        string printSizeName, PaperSize2 paperSize, PaperSize2 printSize, MeasureUnit measureUnit)
     {
-        SetUserName(user_name_);
-        SetDatabaseName(server_database_);
-        SetMode(send_receive);
-        SetDeviceKind(receive_send);
-        SetPrinter(printer_name);
-        SetPrinterModel(printer_model);
-        SetPrinterRip(printer_rip);
-        SetFullPhoto(full_photo);
-        SetCuttingPhoto(full_photo_cutting);
+        SetUserName(id);
+        SetDatabaseName(name);
+        SetMode(mode);
+        SetDeviceKind(deviceKind);
+        SetPrinter(destination);
+        SetPrinterModel(paperName);
+        SetPrinterRip(printSizeName);
+        SetFullPhoto(paperSize);
+        SetCuttingPhoto(printSize);
         SetInstantShots(new Hashtable());//instantaneousform_andlocalization
         SetBatchShots(new Hashtable());//coiled_withoutpositioninformation
         // Paper info is only loaded when the output is a printer; for other device kinds it stays
         // null.
-        SetPaperInfo(receive_send.Equals(DeviceKind.Impresora) ? new PaperSizeInfo(printer_name, PaperCatalog.axe(printer_name)) : null);
-        SetMeasureUnit(radiobutton);
+        SetPaperInfo(deviceKind.Equals(DeviceKind.Impresora) ? new PaperSizeInfo(destination, PaperCatalog.axe(destination)) : null);
+        SetMeasureUnit(measureUnit);
     }
 
     //called by UserControl_New_Place() and Place()
-    public PrintJob(string user_name_, string server_database_, PrintMode send_receive, DeviceKind receive_send, string printer_name, string printer_model,
-        string printer_rip, PaperSize2 full_photo, PaperSize2 full_photo_cutting)
+    public PrintJob(string id, string name, PrintMode mode, DeviceKind deviceKind, string destination, string paperName,
+        string printSizeName, PaperSize2 paperSize, PaperSize2 printSize)
     {
-        SetUserName(user_name_);
-        SetDatabaseName(server_database_);
-        SetMode(send_receive);
-        SetDeviceKind(receive_send);
-        SetPrinter(printer_name);
-        SetPrinterModel(printer_model);
-        SetPrinterRip(printer_rip);
-        SetFullPhoto(full_photo);
-        SetCuttingPhoto(full_photo_cutting);
+        SetUserName(id);
+        SetDatabaseName(name);
+        SetMode(mode);
+        SetDeviceKind(deviceKind);
+        SetPrinter(destination);
+        SetPrinterModel(paperName);
+        SetPrinterRip(printSizeName);
+        SetFullPhoto(paperSize);
+        SetCuttingPhoto(printSize);
         SetInstantShots(new Hashtable());//instantaneousform_andlocalization
         SetBatchShots(new Hashtable());//coiled_withoutpositioninformation
-        SetPaperInfo(receive_send.Equals(DeviceKind.Impresora) ? new PaperSizeInfo(printer_name, PaperCatalog.axe(printer_name)) : null);            
+        SetPaperInfo(deviceKind.Equals(DeviceKind.Impresora) ? new PaperSizeInfo(destination, PaperCatalog.axe(destination)) : null);            
         // This constructor infers the measure unit from the database name instead of taking it as
         // an argument.
         DetectMeasureUnit();
@@ -273,28 +273,28 @@ public sealed class PrintJob
     /// page per mode. A repeat key replaces the earlier page. Modes other than these two are
     /// ignored.
     /// </summary>
-    public void AddShot(PhotoPage op_)
+    public void AddShot(PhotoPage template)
     {
-        switch (op_.GetMode())
+        switch (template.GetMode())
         {
             case PrintMode.Instantanea:
-                if (!GetInstantShots().Contains(op_.GetCaption() + op_.GetIsFixed().ToString()))
+                if (!GetInstantShots().Contains(template.GetCaption() + template.GetIsFixed().ToString()))
                 {
-                    GetInstantShots().Add(op_.GetCaption() + op_.GetIsFixed().ToString(), op_);
+                    GetInstantShots().Add(template.GetCaption() + template.GetIsFixed().ToString(), template);
                 }
                 else
                 {
-                    GetInstantShots()[op_.GetCaption() + op_.GetIsFixed().ToString()] = op_;
+                    GetInstantShots()[template.GetCaption() + template.GetIsFixed().ToString()] = template;
                 }
                 break;
             case PrintMode.Lote:
-                if (!GetBatchShots().Contains(op_.GetCaption() + op_.GetIsFixed().ToString()))
+                if (!GetBatchShots().Contains(template.GetCaption() + template.GetIsFixed().ToString()))
                 {
-                    GetBatchShots().Add(op_.GetCaption() + op_.GetIsFixed().ToString(), op_);
+                    GetBatchShots().Add(template.GetCaption() + template.GetIsFixed().ToString(), template);
                 }
                 else
                 {
-                    GetBatchShots()[op_.GetCaption() + op_.GetIsFixed().ToString()] = op_;
+                    GetBatchShots()[template.GetCaption() + template.GetIsFixed().ToString()] = template;
                 }
                 break;
         }
@@ -310,15 +310,15 @@ public sealed class PrintJob
             return;
         }
 
-        foreach (PhotoPage nn in GetInstantShots().Values)
+        foreach (PhotoPage template in GetInstantShots().Values)
         {
-            if (nn.GetIsFixed())
+            if (template.GetIsFixed())
             {
-                SetInstantCutPage(nn);
+                SetInstantCutPage(template);
             }
             else
             {
-                SetInstantPage(nn);
+                SetInstantPage(template);
             }
         }
     }
@@ -330,15 +330,15 @@ public sealed class PrintJob
             return;
         }
 
-        foreach (PhotoPage nn in GetBatchShots().Values)
+        foreach (PhotoPage template in GetBatchShots().Values)
         {
-            if (nn.GetIsFixed())
+            if (template.GetIsFixed())
             {
-                SetBatchCutPage(nn);
+                SetBatchCutPage(template);
             }
             else
             {
-                SetBatchPage(nn);
+                SetBatchPage(template);
             }
         }
 
@@ -363,30 +363,30 @@ public sealed class PrintJob
     /// </summary>
     private void DetectMeasureUnit()
     {
-        int leftPart;
+        int position;
         // Scanning stops one short of the end, so every two-character substring stays in range.
         // Names shorter than 2 characters skip this loop.
-        for (leftPart = 0; leftPart < GetDatabaseName().Length - 1; leftPart++)
+        for (position = 0; position < GetDatabaseName().Length - 1; position++)
         {
-            string leftpart = GetDatabaseName().Substring(leftPart, 2);
+            string token = GetDatabaseName().Substring(position, 2);
 
-            switch(leftpart){
+            switch(token){
                 case "xx":
-                if (HasSeparators(leftPart))
+                if (HasSeparators(position))
                 {//has a valid quantity in left and right side
                     SetMeasureUnit(MeasureUnit.fr);
                     return;
                 }
                 break;
                 case "yy":
-                if (HasSeparators(leftPart))
+                if (HasSeparators(position))
                 {//has a valid quantity in left and right side
                     SetMeasureUnit(MeasureUnit.fq);
                     return;
                 }
                 break;
                 case "zz":
-                if (HasSeparators(leftPart))
+                if (HasSeparators(position))
                 {//has a valid quantity in left and right side
                     SetMeasureUnit(MeasureUnit.fp);
                     return;
@@ -420,11 +420,11 @@ public sealed class PrintJob
     /// The unit comes from the smaller digit run on either side of the 'x', e.g. "10x150" gives 2
     /// digits, which is fq. Runs of more than 3 digits fall back to fp.
     /// </summary>
-    private void ApplyQuantity(int a, int b)
+    private void ApplyQuantity(int xPosition, int gap)
     {
         int right = 0, left = 0;
 
-        for (int i = a + 1 + b; i < GetDatabaseName().Length; i++)
+        for (int i = xPosition + 1 + gap; i < GetDatabaseName().Length; i++)
         {
             if (!IsDigit(GetDatabaseName()[i]))
             {
@@ -434,7 +434,7 @@ public sealed class PrintJob
             right++;
         }
 
-        for (int ii = a - 1 - b; ii >= 0; ii--)
+        for (int ii = xPosition - 1 - gap; ii >= 0; ii--)
         {
             if (!IsDigit(GetDatabaseName()[ii]))
             {
@@ -493,18 +493,18 @@ public sealed class PrintJob
     /// <summary>
     /// Only ASCII 0-9 count as digits; char.IsDigit would also accept other Unicode digits.
     /// </summary>
-    private bool IsDigit(char character_)
+    private bool IsDigit(char character)
     {
-        if (character_ == '0' ||
-            character_ == '1' ||
-            character_ == '2' ||
-            character_ == '3' ||
-            character_ == '4' ||
-            character_ == '5' ||
-            character_ == '6' ||
-            character_ == '7' ||
-            character_ == '8' ||
-            character_ == '9')
+        if (character == '0' ||
+            character == '1' ||
+            character == '2' ||
+            character == '3' ||
+            character == '4' ||
+            character == '5' ||
+            character == '6' ||
+            character == '7' ||
+            character == '8' ||
+            character == '9')
             return true;
 
         return false;

@@ -13,7 +13,7 @@ public sealed class ScanBatch
     private int number;
     private string filePath;
     private string name;
-    private bool isSinglePage;
+    private bool isFilled;
     private int pageNumber;
     private bool isSaved;
 
@@ -54,8 +54,8 @@ public sealed class ScanBatch
     public string GetName() { return name; }
     public void SetName(string value) { name = value; }
 
-    public bool GetIsSinglePage() { return isSinglePage; }
-    public void SetIsSinglePage(bool value) { isSinglePage = value; }
+    public bool GetIsFilled() { return isFilled; }
+    public void SetIsFilled(bool value) { isFilled = value; }
 
     public int GetPageNumber() { return pageNumber; }
     public void SetPageNumber(int value) { pageNumber = value; }
@@ -65,7 +65,7 @@ public sealed class ScanBatch
 
     public void AddPage(ThumbnailItem thumbnail, LayoutItem item)
     {
-        if (!GetIsSinglePage())
+        if (!GetIsFilled())
         {
             int slot = FindFreeSlot();
             GetPages()[slot] = item;
@@ -82,7 +82,7 @@ public sealed class ScanBatch
             position++;
             object value = GetPages()[position];
             if (position == GetPages().Keys.Count)
-                SetIsSinglePage(true);
+                SetIsFilled(true);
             if (value == null)
                 return position;
         }
@@ -122,15 +122,15 @@ public sealed class ScanBatch
         Math.Round(GetDocument().GetCellHeight() / 10d * 0.393701 * 150d);
     }
 
-    public void SaveIfSinglePage()
+    public void SaveIfFilled()
     {
-        if (GetIsSinglePage())
-            ImageExporter.RenderAndSave(GetDocument(), GetPages(), GetFilePath(), GetIsSinglePage());
+        if (GetIsFilled())
+            ImageExporter.RenderAndSave(GetDocument(), GetPages(), GetFilePath(), GetIsFilled());
     }
 
     public void SaveAll()
     {
-        ImageExporter.RenderAndSave(GetDocument(), GetPages(), GetFilePath(), GetIsSinglePage());
+        ImageExporter.RenderAndSave(GetDocument(), GetPages(), GetFilePath(), GetIsFilled());
     }
 
     public void DeleteSavedFile()
@@ -148,7 +148,7 @@ public sealed class ScanBatch
     {
         foreach (object value in GetPages().Values)
         {
-            if ((LayoutItem)value == null)
+            if (value == null)
                 return false;
         }
         return true;

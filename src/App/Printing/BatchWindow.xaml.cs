@@ -105,7 +105,7 @@ namespace App.Printing
             {
                 return;
             }
-            ThumbnailItem slot = HasSelection() && page.GetIsSinglePage() ? selectedSlot : slotPanel.Children.OfType<ThumbnailItem>().FirstOrDefault(s => !s.HasImage());
+            ThumbnailItem slot = HasSelection() && page.GetIsFilled() ? selectedSlot : slotPanel.Children.OfType<ThumbnailItem>().FirstOrDefault(s => !s.HasImage());
             if (slot == null)
             {
                 return;
