@@ -129,7 +129,7 @@ sealed class LayoutStore
                         savedAttribute.Value = batch.GetIsSaved().ToString();
                         entry.Attributes.Append(savedAttribute);
                         serviceAttribute = doc.CreateAttribute(StringResources.Get(-108805821));
-                        serviceAttribute.Value = batch.GetServiceInfo().GetDatabaseName();
+                        serviceAttribute.Value = batch.GetServiceInfo().GetName();
                         entry.Attributes.Append(serviceAttribute);
 
                         foreach (LayoutItem item in batch.GetPages().Values)
@@ -155,7 +155,7 @@ sealed class LayoutStore
                     copiesAttribute.Value = item.GetCopies().ToString();
                     entry.Attributes.Append(copiesAttribute);
                     XmlAttribute itemServiceAttribute = doc.CreateAttribute(StringResources.Get(-108805821));
-                    itemServiceAttribute.Value = item.GetPrintJob().GetDatabaseName();
+                    itemServiceAttribute.Value = item.GetPrintJob().GetName();
                     entry.Attributes.Append(itemServiceAttribute);
                     container.AppendChild(entry);
                 }
@@ -211,7 +211,7 @@ sealed class LayoutStore
         XmlNode root = GetDocument().SelectSingleNode(StringResources.Get(-108805869));
         foreach (XmlNode node in GetDocument().SelectNodes(StringResources.Get(-108805854)))
         {
-            if (node.Attributes[StringResources.Get(-108805675)].Value.Equals(job.GetUserName().ToString()))
+            if (node.Attributes[StringResources.Get(-108805675)].Value.Equals(job.GetId().ToString()))
             {
                 // Break after the first match. Removing inside a foreach over the node list is
                 // safe only because iteration stops here.
@@ -252,7 +252,7 @@ sealed class LayoutStore
         Hashtable pages = LoadPagesCache();
         if (pages != null)
             foreach (PrintJob job in pages.Values)
-                if (job.GetMode() == mode) result.Add(job.GetDatabaseName(), job);
+                if (job.GetMode() == mode) result.Add(job.GetName(), job);
         return result;
     }
 
@@ -274,10 +274,10 @@ sealed class LayoutStore
         XmlNode root = GetDocument().SelectSingleNode(StringResources.Get(-108805869)),
         page = GetDocument().CreateElement(StringResources.Get(-108805838));
         XmlAttribute idAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805675)), nameAttribute, deviceAttribute, modeAttribute, destinationAttribute, sizeAttribute, paperNameAttribute, printSizeAttribute, measureUnitAttribute;
-        idAttribute.Value = job.GetUserName().ToString();
+        idAttribute.Value = job.GetId().ToString();
         page.Attributes.Append(idAttribute);
         nameAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805436));
-        nameAttribute.Value = job.GetDatabaseName().ToString();
+        nameAttribute.Value = job.GetName().ToString();
         page.Attributes.Append(nameAttribute);
         deviceAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805429));
         deviceAttribute.Value = job.GetDeviceKind().ToString();
@@ -286,19 +286,19 @@ sealed class LayoutStore
         modeAttribute.Value = job.GetMode().ToString();
         page.Attributes.Append(modeAttribute);
         destinationAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805403));
-        destinationAttribute.Value = job.GetPrinter().ToString();
+        destinationAttribute.Value = job.GetDestination().ToString();
         page.Attributes.Append(destinationAttribute);
         sizeAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805400));
-        sizeAttribute.Value = job.GetFullPhoto().ToString();
+        sizeAttribute.Value = job.GetPaperSize().ToString();
         page.Attributes.Append(sizeAttribute);
         paperNameAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805377));
-        paperNameAttribute.Value = job.GetPrinterModel().ToString();
+        paperNameAttribute.Value = job.GetPaperName().ToString();
         page.Attributes.Append(paperNameAttribute);
         printSizeAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805501));
         // When the print size text equals the paper size text, the paper name is stored
         // instead. On load, ResolveSize treats a print size equal to the paper name as "no override"
         // and falls back to the size.
-        printSizeAttribute.Value = job.GetCuttingPhoto().SizeText() == job.GetFullPhoto().SizeText() ? job.GetPrinterModel().ToString() : job.GetCuttingPhoto().SizeText();
+        printSizeAttribute.Value = job.GetPrintSize().SizeText() == job.GetPaperSize().SizeText() ? job.GetPaperName().ToString() : job.GetPrintSize().SizeText();
         page.Attributes.Append(printSizeAttribute);
         measureUnitAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805485));
         measureUnitAttribute.Value = AppHelper.StringType(job.GetMeasureUnit());
@@ -395,11 +395,11 @@ sealed class LayoutStore
 
         foreach (XmlNode template in templates.SelectSingleNode(StringResources.Get(-108805465)).SelectNodes(StringResources.Get(-108805453)))
         {
-            PaperSizeInfo paperInfo = job.GetDeviceKind().Equals(DeviceKind.Impresora) ? PaperCatalog.GetPrinter(job.GetPrinter()) : null;
-            string name = job.GetDatabaseName() + StringResources.Get(-108802337) + template.Attributes[StringResources.Get(-108805675)].Value;
+            PaperSizeInfo paperInfo = job.GetDeviceKind().Equals(DeviceKind.Impresora) ? PaperCatalog.GetPrinter(job.GetDestination()) : null;
+            string name = job.GetName() + StringResources.Get(-108802337) + template.Attributes[StringResources.Get(-108805675)].Value;
             int x = 0, y = 0;
-            double width = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.GetPrinterModel()).Width) : job.GetFullPhoto().Width();
-            double height = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.GetPrinterModel()).Height) : job.GetFullPhoto().Height();
+            double width = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.GetPaperName()).Width) : job.GetPaperSize().Width();
+            double height = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.GetPaperName()).Height) : job.GetPaperSize().Height();
             // Instant rectangles are forced to landscape (width ≥ height) before the area is
             // computed. The rotated copy below provides the portrait variant.
             if (width < height)
@@ -410,7 +410,7 @@ sealed class LayoutStore
             }
             // The print size overrides the paper size only when their size texts differ. Otherwise
             // the area is fitted to the full paper.
-            double printWidth = job.GetFullPhoto().SizeText() != job.GetCuttingPhoto().SizeText() ? job.GetCuttingPhoto().Width() : width, printHeight = job.GetFullPhoto().SizeText() != job.GetCuttingPhoto().SizeText() ? job.GetCuttingPhoto().Height() : height;
+            double printWidth = job.GetPaperSize().SizeText() != job.GetPrintSize().SizeText() ? job.GetPrintSize().Width() : width, printHeight = job.GetPaperSize().SizeText() != job.GetPrintSize().SizeText() ? job.GetPrintSize().Height() : height;
             double[] area = ServicesController.NormalizeRange(width, height, printWidth, printHeight);
             List<double[]> areas = new();
             areas.Add(area);
@@ -436,7 +436,7 @@ sealed class LayoutStore
         List<double[]> areas;
         int index;
 
-        PaperSizeInfo paperInfo = job.GetDeviceKind().Equals(DeviceKind.Impresora) ? PaperCatalog.GetPrinter(job.GetPrinter()) : null;
+        PaperSizeInfo paperInfo = job.GetDeviceKind().Equals(DeviceKind.Impresora) ? PaperCatalog.GetPrinter(job.GetDestination()) : null;
         foreach (XmlNode template in serviceNode.SelectNodes(StringResources.Get(-108805453)))
         {
             string name;
@@ -446,12 +446,12 @@ sealed class LayoutStore
             double templateWidth, templateHeight;
             double[] area;
 
-            name = job.GetDatabaseName() + StringResources.Get(-108802337) + template.Attributes[StringResources.Get(-108805675)].Value;
+            name = job.GetName() + StringResources.Get(-108802337) + template.Attributes[StringResources.Get(-108805675)].Value;
             // The template x and y must be integers; a decimal value makes int.Parse throw.
             x = int.Parse(template.Attributes[StringResources.Get(-108805566)].Value);
             y = int.Parse(template.Attributes[StringResources.Get(-108805558)].Value);
-            width = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.GetPrinterModel()).Width) : job.GetFullPhoto().Width();
-            height = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.GetPrinterModel()).Height) : job.GetFullPhoto().Height();
+            width = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.GetPaperName()).Width) : job.GetPaperSize().Width();
+            height = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.GetPaperName()).Height) : job.GetPaperSize().Height();
             // Batch rectangles are normalised to portrait (width ≤ height). Instant rectangles are
             // normalised to landscape instead. Both orientations are then written by the second
             // AppendRectangle call, so each template produces two rectangles.
@@ -565,7 +565,7 @@ sealed class LayoutStore
             job = LoadShots(job);
             // A duplicate id replaces the earlier entry, so the last matching node in the file
             // wins.
-            if (pages.ContainsKey(job.GetUserName())) pages[job.GetUserName()] = job; else pages.Add(job.GetUserName(), job);
+            if (pages.ContainsKey(job.GetId())) pages[job.GetId()] = job; else pages.Add(job.GetId(), job);
         }
 
         return pages;
@@ -587,7 +587,7 @@ sealed class LayoutStore
             // This reads from whatever document was last loaded into the shared field. SavePage
             // relies on AppendPageEntry having just loaded and saved the pages file.
             XmlNodeList rectangles = GetDocument()
-                .SelectSingleNode(StringResources.Get(-108805583) + job.GetUserName() + StringResources.Get(-108805592))
+                .SelectSingleNode(StringResources.Get(-108805583) + job.GetId() + StringResources.Get(-108805592))
                 .ChildNodes;
 
             PhotoPage shot = null;
@@ -622,7 +622,7 @@ sealed class LayoutStore
                 }
                 shot = new(name, width, height, landscape ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey, areas, mode);
 
-                job.AddShot(shot);
+                job.AddTemplate(shot);
             }
             job.SortInstant();
             job.SortBatch();
@@ -630,7 +630,7 @@ sealed class LayoutStore
             // This adds the job only once the cache exists and the job is not already in it. A job
             // saved before the cache is first built is picked up when the cache is built from the
             // file instead.
-            if (pagesCache != null && !pagesCache.Contains(job.GetUserName())) pagesCache.Add(job.GetUserName(), job);
+            if (pagesCache != null && !pagesCache.Contains(job.GetId())) pagesCache.Add(job.GetId(), job);
             return job;
         }
         catch (Exception e) { AppHelper.LogError(this, StringResources.Get(-108805173), e); }

@@ -58,23 +58,23 @@ public sealed class PrintDispatcher
                                 case DeviceKind.Impresora:
                                     // Groups are keyed by the job key, so items that share a key
                                     // end up in one print run whatever their order in the input.
-                                    if (printerGroups.ContainsKey(item.GetPrintJob().GetKey()))
-                                        ((List<LayoutItem>)printerGroups[item.GetPrintJob().GetKey()]).Add(item.Clone());
+                                    if (printerGroups.ContainsKey(item.GetPrintJob().GetId()))
+                                        ((List<LayoutItem>)printerGroups[item.GetPrintJob().GetId()]).Add(item.Clone());
                                     else
                                     {
                                         List<LayoutItem> itemList = new List<LayoutItem>();
                                         itemList.Add(item.Clone());
-                                        printerGroups.Add(item.GetPrintJob().GetKey(), itemList);
+                                        printerGroups.Add(item.GetPrintJob().GetId(), itemList);
                                     }
                                     break;
                                 case DeviceKind.Carpeta:
-                                    if (folderGroups.ContainsKey(item.GetPrintJob().GetKey()))
-                                        ((List<LayoutItem>)folderGroups[item.GetPrintJob().GetKey()]).Add(item.Clone());
+                                    if (folderGroups.ContainsKey(item.GetPrintJob().GetId()))
+                                        ((List<LayoutItem>)folderGroups[item.GetPrintJob().GetId()]).Add(item.Clone());
                                     else
                                     {
                                         List<LayoutItem> itemList = new List<LayoutItem>();
                                         itemList.Add(item.Clone());
-                                        folderGroups.Add(item.GetPrintJob().GetKey(), itemList);
+                                        folderGroups.Add(item.GetPrintJob().GetId(), itemList);
                                     }
                                     break;
                             }
@@ -106,23 +106,23 @@ public sealed class PrintDispatcher
                                         // Runs only for printer targets, before the clone is
                                         // taken, so the clone reflects the saved state.
                                         batch.SaveIfFilled();
-                                        if (printerGroups.ContainsKey(batch.GetServiceInfo().GetKey()))
-                                            ((List<ScanBatch>)printerGroups[batch.GetServiceInfo().GetKey()]).Add(batch.Clone());
+                                        if (printerGroups.ContainsKey(batch.GetServiceInfo().GetId()))
+                                            ((List<ScanBatch>)printerGroups[batch.GetServiceInfo().GetId()]).Add(batch.Clone());
                                         else
                                         {
                                             List<ScanBatch> batchList = new List<ScanBatch>();
                                             batchList.Add(batch.Clone());
-                                            printerGroups.Add(batch.GetServiceInfo().GetKey(), batchList);
+                                            printerGroups.Add(batch.GetServiceInfo().GetId(), batchList);
                                         }
                                         break;
                                     case DeviceKind.Carpeta:
-                                        if (folderGroups.ContainsKey(batch.GetServiceInfo().GetKey()))
-                                            ((List<ScanBatch>)folderGroups[batch.GetServiceInfo().GetKey()]).Add(batch.Clone());
+                                        if (folderGroups.ContainsKey(batch.GetServiceInfo().GetId()))
+                                            ((List<ScanBatch>)folderGroups[batch.GetServiceInfo().GetId()]).Add(batch.Clone());
                                         else
                                         {
                                             List<ScanBatch> batchList = new List<ScanBatch>();
                                             batchList.Add(batch.Clone());
-                                            folderGroups.Add(batch.GetServiceInfo().GetKey(), batchList);
+                                            folderGroups.Add(batch.GetServiceInfo().GetId(), batchList);
                                         }
                                         break;
                                 }
@@ -154,7 +154,7 @@ public sealed class PrintDispatcher
     {
         layoutItems.Clear();
         printJob = job;
-        layoutItems = (List<LayoutItem>)printerGroups[printJob.GetKey()];
+        layoutItems = (List<LayoutItem>)printerGroups[printJob.GetId()];
         printerName = destination;
         PrinterSettings printerSettings = new PrinterSettings();
         printerSettings.PrinterName = printerName;
@@ -333,7 +333,7 @@ public sealed class PrintDispatcher
         string folder = job.GetDestination() + StringResources.Get(-108802363) + AppHelper.CurrentOrder.GetName() + StringResources.Get(-108802345);
         if (!Directory.Exists(folder))
             Directory.CreateDirectory(folder);
-        foreach (LayoutItem item in (List<LayoutItem>)folderGroups[job.GetKey()])
+        foreach (LayoutItem item in (List<LayoutItem>)folderGroups[job.GetId()])
         {
             string path = folder + item.GetName();
             // An existing name is never overwritten. Candidates are tried as 0, 1, 2… plus the
@@ -354,7 +354,7 @@ public sealed class PrintDispatcher
         batches.Clear();
         printerName = job.GetDestination();
         printJob = job;
-        batches = (List<ScanBatch>)printerGroups[printJob.GetKey()];
+        batches = (List<ScanBatch>)printerGroups[printJob.GetId()];
         PrinterSettings printerSettings = new PrinterSettings();
         printerSettings.PrinterName = printerName;
         if (printerName.ToUpper().Contains(StringResources.Get(-108802606)) && printerName.ToUpper().Contains(StringResources.Get(-108802599)))
@@ -497,7 +497,7 @@ public sealed class PrintDispatcher
         // Files are numbered from 0 within each folder call, in group order, so each page clone of
         // a batch gets its own number.
         int fileNumber = 0;
-        foreach (ScanBatch batch in (List<ScanBatch>)folderGroups[job.GetKey()])
+        foreach (ScanBatch batch in (List<ScanBatch>)folderGroups[job.GetId()])
         {
             PhotoPage page = batch.GetDocument();
             Hashtable pages = batch.GetPages();

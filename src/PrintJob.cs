@@ -6,17 +6,17 @@ using System.Collections;
 /// </summary>
 public sealed class PrintJob
 {
-    private string userName;
-    private string databaseName;
+    private string id;
+    private string name;
     private PrintMode mode;
     private DeviceKind deviceKind;
-    private string printer;
-    private string printerModel;
-    private string printerRip;
-    private PaperSize2 fullPhoto;
-    private PaperSize2 cuttingPhoto;
-    private System.Collections.Hashtable instantShots;
-    private System.Collections.Hashtable batchShots;
+    private string destination;
+    private string paperName;
+    private string printSizeName;
+    private PaperSize2 paperSize;
+    private PaperSize2 printSize;
+    private System.Collections.Hashtable instantTemplates;
+    private System.Collections.Hashtable batchTemplates;
     private PhotoPage instantPage;
     private PhotoPage instantCutPage;
     private PhotoPage batchPage;
@@ -27,17 +27,17 @@ public sealed class PrintJob
     public PrintJob(string id, string name, PrintMode mode, DeviceKind deviceKind, string destination, string paperName,
         string printSizeName, PaperSize2 paperSize, PaperSize2 printSize, MeasureUnit measureUnit)
     {
-        SetUserName(id);
-        SetDatabaseName(name);
+        SetId(id);
+        SetName(name);
         SetMode(mode);
         SetDeviceKind(deviceKind);
-        SetPrinter(destination);
-        SetPrinterModel(paperName);
-        SetPrinterRip(printSizeName);
-        SetFullPhoto(paperSize);
-        SetCuttingPhoto(printSize);
-        SetInstantShots(new Hashtable());//instantaneousform_andlocalization
-        SetBatchShots(new Hashtable());//coiled_withoutpositioninformation
+        SetDestination(destination);
+        SetPaperName(paperName);
+        SetPrintSizeName(printSizeName);
+        SetPaperSize(paperSize);
+        SetPrintSize(printSize);
+        SetInstantTemplates(new Hashtable());//instantaneousform_andlocalization
+        SetBatchTemplates(new Hashtable());//coiled_withoutpositioninformation
         // Paper info is only loaded when the output is a printer; for other device kinds it stays
         // null.
         SetPaperInfo(deviceKind.Equals(DeviceKind.Impresora) ? new PaperSizeInfo(destination, PaperCatalog.axe(destination)) : null);
@@ -48,19 +48,19 @@ public sealed class PrintJob
     public PrintJob(string id, string name, PrintMode mode, DeviceKind deviceKind, string destination, string paperName,
         string printSizeName, PaperSize2 paperSize, PaperSize2 printSize)
     {
-        SetUserName(id);
-        SetDatabaseName(name);
+        SetId(id);
+        SetName(name);
         SetMode(mode);
         SetDeviceKind(deviceKind);
-        SetPrinter(destination);
-        SetPrinterModel(paperName);
-        SetPrinterRip(printSizeName);
-        SetFullPhoto(paperSize);
-        SetCuttingPhoto(printSize);
-        SetInstantShots(new Hashtable());//instantaneousform_andlocalization
-        SetBatchShots(new Hashtable());//coiled_withoutpositioninformation
+        SetDestination(destination);
+        SetPaperName(paperName);
+        SetPrintSizeName(printSizeName);
+        SetPaperSize(paperSize);
+        SetPrintSize(printSize);
+        SetInstantTemplates(new Hashtable());//instantaneousform_andlocalization
+        SetBatchTemplates(new Hashtable());//coiled_withoutpositioninformation
         SetPaperInfo(deviceKind.Equals(DeviceKind.Impresora) ? new PaperSizeInfo(destination, PaperCatalog.axe(destination)) : null);            
-        // This constructor infers the measure unit from the database name instead of taking it as
+        // This constructor infers the measure unit from the name instead of taking it as
         // an argument.
         DetectMeasureUnit();
     }
@@ -69,24 +69,24 @@ public sealed class PrintJob
     {
     }
 
-    public string GetUserName()
+    public string GetId()
     {
-        return userName;
+        return id;
     }
 
-    public void SetUserName(string value)
+    public void SetId(string value)
     {
-        userName = value;
+        id = value;
     }
 
-    public string GetDatabaseName()
+    public string GetName()
     {
-        return databaseName;
+        return name;
     }
 
-    public void SetDatabaseName(string value)
+    public void SetName(string value)
     {
-        databaseName = value;
+        name = value;
     }
 
     public PrintMode GetMode()
@@ -110,74 +110,74 @@ public sealed class PrintJob
         deviceKind = value;
     }
 
-    public string GetPrinter()
+    public string GetDestination()
     {
-        return printer;
+        return destination;
     }
 
-    public void SetPrinter(string value)
+    public void SetDestination(string value)
     {
-        printer = value;
+        destination = value;
     }
 
-    public string GetPrinterModel()
+    public string GetPaperName()
     {
-        return printerModel;
+        return paperName;
     }
 
-    public void SetPrinterModel(string value)
+    public void SetPaperName(string value)
     {
-        printerModel = value;
+        paperName = value;
     }
 
-    public string GetPrinterRip()
+    public string GetPrintSizeName()
     {
-        return printerRip;
+        return printSizeName;
     }
 
-    public void SetPrinterRip(string value)
+    public void SetPrintSizeName(string value)
     {
-        printerRip = value;
+        printSizeName = value;
     }
 
-    public PaperSize2 GetFullPhoto()
+    public PaperSize2 GetPaperSize()
     {
-        return fullPhoto;
+        return paperSize;
     }
 
-    public void SetFullPhoto(PaperSize2 value)
+    public void SetPaperSize(PaperSize2 value)
     {
-        fullPhoto = value;
+        paperSize = value;
     }
 
-    public PaperSize2 GetCuttingPhoto()
+    public PaperSize2 GetPrintSize()
     {
-        return cuttingPhoto;
+        return printSize;
     }
 
-    public void SetCuttingPhoto(PaperSize2 value)
+    public void SetPrintSize(PaperSize2 value)
     {
-        cuttingPhoto = value;
+        printSize = value;
     }
 
-    public Hashtable GetInstantShots()
+    public Hashtable GetInstantTemplates()
     {
-        return instantShots;
+        return instantTemplates;
     }
 
-    public void SetInstantShots(Hashtable value)
+    public void SetInstantTemplates(Hashtable value)
     {
-        instantShots = value;
+        instantTemplates = value;
     }
 
-    public Hashtable GetBatchShots()
+    public Hashtable GetBatchTemplates()
     {
-        return batchShots;
+        return batchTemplates;
     }
 
-    public void SetBatchShots(Hashtable value)
+    public void SetBatchTemplates(Hashtable value)
     {
-        batchShots = value;
+        batchTemplates = value;
     }
 
     public PhotoPage GetInstantPage()
@@ -240,61 +240,36 @@ public sealed class PrintJob
         measureUnit = value;
     }
 
-    // The same members under the names other files call them.
-    public string GetKey() => GetUserName();
-    public string GetId() => GetUserName();
-    public string GetName() => GetDatabaseName();
-    public string GetDisplayName() => GetDatabaseName();
-    public string GetDestination() => GetPrinter();
-    public void SetDestination(string value) => SetPrinter(value);
-    public string GetTargetDestination() => GetPrinter();
-    public string GetPaperName() => GetPrinterModel();
-    public void SetPaperName(string value) => SetPrinterModel(value);
-    public string GetOrientation() => GetPrinterModel();
-    public PrintMode GetServiceType() => GetMode();
-    public DeviceKind GetOutputTarget() => GetDeviceKind();
-    public PaperSize2 GetSourceSize() => GetFullPhoto();
-    public void SetSourceSize(PaperSize2 value) => SetFullPhoto(value);
-    public PaperSize2 GetSizeSelected() => GetFullPhoto();
-    public PaperSize2 GetPaperSize() => GetFullPhoto();
-    public PaperSize2 GetOutputSize() => GetCuttingPhoto();
-    public void SetOutputSize(PaperSize2 value) => SetCuttingPhoto(value);
-    public MeasureUnit GetPaperKind() => GetMeasureUnit();
-    public Hashtable GetInstantaneaTemplates() => GetInstantShots();
-    public void SetInstantaneaTemplates(Hashtable value) => SetInstantShots(value);
-    public Hashtable GetLoteTemplates() => GetBatchShots();
-    public void SetLoteTemplates(Hashtable value) => SetBatchShots(value);
-
     /// <summary>Report text of the service: its destination and paper size.</summary>
-    public string GetDescription() => GetPrinter() + " " + GetFullPhoto().SizeText();
+    public string GetDescription() => GetDestination() + " " + GetPaperSize().SizeText();
 
     /// <summary>
     /// The key is caption plus the fixed flag, so a caption can have one fixed and one non-fixed
     /// page per mode. A repeat key replaces the earlier page. Modes other than these two are
     /// ignored.
     /// </summary>
-    public void AddShot(PhotoPage template)
+    public void AddTemplate(PhotoPage template)
     {
         switch (template.GetMode())
         {
             case PrintMode.Instantanea:
-                if (!GetInstantShots().Contains(template.GetCaption() + template.GetIsFixed().ToString()))
+                if (!GetInstantTemplates().Contains(template.GetCaption() + template.GetIsFixed().ToString()))
                 {
-                    GetInstantShots().Add(template.GetCaption() + template.GetIsFixed().ToString(), template);
+                    GetInstantTemplates().Add(template.GetCaption() + template.GetIsFixed().ToString(), template);
                 }
                 else
                 {
-                    GetInstantShots()[template.GetCaption() + template.GetIsFixed().ToString()] = template;
+                    GetInstantTemplates()[template.GetCaption() + template.GetIsFixed().ToString()] = template;
                 }
                 break;
             case PrintMode.Lote:
-                if (!GetBatchShots().Contains(template.GetCaption() + template.GetIsFixed().ToString()))
+                if (!GetBatchTemplates().Contains(template.GetCaption() + template.GetIsFixed().ToString()))
                 {
-                    GetBatchShots().Add(template.GetCaption() + template.GetIsFixed().ToString(), template);
+                    GetBatchTemplates().Add(template.GetCaption() + template.GetIsFixed().ToString(), template);
                 }
                 else
                 {
-                    GetBatchShots()[template.GetCaption() + template.GetIsFixed().ToString()] = template;
+                    GetBatchTemplates()[template.GetCaption() + template.GetIsFixed().ToString()] = template;
                 }
                 break;
         }
@@ -305,12 +280,12 @@ public sealed class PrintJob
     /// </summary>
     public void SortInstant()
     {
-        if (GetInstantShots() == null || GetInstantShots().Count <= 0)
+        if (GetInstantTemplates() == null || GetInstantTemplates().Count <= 0)
         {
             return;
         }
 
-        foreach (PhotoPage template in GetInstantShots().Values)
+        foreach (PhotoPage template in GetInstantTemplates().Values)
         {
             if (template.GetIsFixed())
             {
@@ -325,12 +300,12 @@ public sealed class PrintJob
 
     public void SortBatch()
     {
-        if (GetBatchShots() == null || GetBatchShots().Count <= 0)
+        if (GetBatchTemplates() == null || GetBatchTemplates().Count <= 0)
         {
             return;
         }
 
-        foreach (PhotoPage template in GetBatchShots().Values)
+        foreach (PhotoPage template in GetBatchTemplates().Values)
         {
             if (template.GetIsFixed())
             {
@@ -366,9 +341,9 @@ public sealed class PrintJob
         int position;
         // Scanning stops one short of the end, so every two-character substring stays in range.
         // Names shorter than 2 characters skip this loop.
-        for (position = 0; position < GetDatabaseName().Length - 1; position++)
+        for (position = 0; position < GetName().Length - 1; position++)
         {
-            string token = GetDatabaseName().Substring(position, 2);
+            string token = GetName().Substring(position, 2);
 
             switch(token){
                 case "xx":
@@ -395,17 +370,17 @@ public sealed class PrintJob
             }
          }
 
-        for (int i = 1; i < GetDatabaseName().Length - 1; i++)
+        for (int i = 1; i < GetName().Length - 1; i++)
         {
-            if (GetDatabaseName()[i] == 'x')
+            if (GetName()[i] == 'x')
             {
-                if (GetDatabaseName()[i - 1] == ' ' && GetDatabaseName()[i + 1] == ' ')
+                if (GetName()[i - 1] == ' ' && GetName()[i + 1] == ' ')
                 {
                     // Checking i-2 and i+2 can go out of range at the edges; the empty catch turns
                     // that into "no match" and scanning continues.
-                    try { if (IsDigit(GetDatabaseName()[i - 2]) && IsDigit(GetDatabaseName()[i + 2])) { ApplyQuantity(i, 1); return; } } catch { }
+                    try { if (IsDigit(GetName()[i - 2]) && IsDigit(GetName()[i + 2])) { ApplyQuantity(i, 1); return; } } catch { }
                 }
-                else if (IsDigit(GetDatabaseName()[i - 1]) && IsDigit(GetDatabaseName()[i + 1]))
+                else if (IsDigit(GetName()[i - 1]) && IsDigit(GetName()[i + 1]))
                 {
                     ApplyQuantity(i, 0);
                     return;
@@ -424,9 +399,9 @@ public sealed class PrintJob
     {
         int right = 0, left = 0;
 
-        for (int i = xPosition + 1 + gap; i < GetDatabaseName().Length; i++)
+        for (int i = xPosition + 1 + gap; i < GetName().Length; i++)
         {
-            if (!IsDigit(GetDatabaseName()[i]))
+            if (!IsDigit(GetName()[i]))
             {
                 break;
             }
@@ -436,7 +411,7 @@ public sealed class PrintJob
 
         for (int ii = xPosition - 1 - gap; ii >= 0; ii--)
         {
-            if (!IsDigit(GetDatabaseName()[ii]))
+            if (!IsDigit(GetName()[ii]))
             {
                 break;
             }
@@ -473,15 +448,15 @@ public sealed class PrintJob
     {
         if (position != 0)
         {
-            if (GetDatabaseName()[position - 1] != ' ' && GetDatabaseName()[position - 1] != ')')
+            if (GetName()[position - 1] != ' ' && GetName()[position - 1] != ')')
             {
                 return false;
             }
         }
 
-        if (position != GetDatabaseName().Length - 2)
+        if (position != GetName().Length - 2)
         {
-            if (GetDatabaseName()[position + 2] != ' ')
+            if (GetName()[position + 2] != ' ')
             {
                 return false;
             }

@@ -1167,9 +1167,9 @@ internal sealed class TemplateLookup
 		switch (f.GetMode())
 		{
 		case PrintMode.Instantanea:
-			return (PhotoPage)g.GetInstantShots()[f.GetCaption() + f.GetIsFixed()];
+			return (PhotoPage)g.GetInstantTemplates()[f.GetCaption() + f.GetIsFixed()];
 		case PrintMode.Lote:
-			return (PhotoPage)g.GetBatchShots()[g.GetDatabaseName() + StringResources.Get(-108802337) + f.GetSubtitle() + f.GetIsFixed()];
+			return (PhotoPage)g.GetBatchTemplates()[g.GetName() + StringResources.Get(-108802337) + f.GetSubtitle() + f.GetIsFixed()];
 		default:
 			return null;
 		}

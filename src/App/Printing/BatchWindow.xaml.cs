@@ -59,7 +59,7 @@ namespace App.Printing
         private void LoadTemplates()
         {
             templatePanel.Children.Clear();
-            foreach (PhotoPage template in AppHelper.Session.Template().GetLoteTemplates().Values)
+            foreach (PhotoPage template in AppHelper.Session.Template().GetBatchTemplates().Values)
             {
                 templatePanel.Children.Add(new ImageCard(this, template) { Margin = new Thickness(5) });
             }

@@ -31,12 +31,12 @@ namespace App.Printing
             if (GetSnapshotItem() != null)
             {
                 SetImageFile(GetSnapshotItem().GetPath());
-                ImageUri = GetSnapshotItem().GetPrintJob().GetDisplayName();
+                ImageUri = GetSnapshotItem().GetPrintJob().GetName();
             }
             if (GetBatchItem() != null)
             {
                 SetImageFile(GetBatchItem().GetFilePath());
-                ImageUri = GetBatchItem().GetServiceInfo().GetDisplayName();
+                ImageUri = GetBatchItem().GetServiceInfo().GetName();
             }
             if (ImageUri == null)
             {
@@ -311,7 +311,7 @@ namespace App.Printing
             {
                 GetBatchItem().SetServiceInfo(job);
             }
-            SetCaption(job.GetDisplayName());
+            SetCaption(job.GetName());
         }
 
         public void RefreshImage()

@@ -139,13 +139,13 @@ namespace App.Printing {
             // The same-size option is chosen when the source and output size texts match. This
             // also fills the size box for that option. A new service has no sizes yet and starts
             // on the saved sizes.
-            SetSizeOption(GetJobSettings().GetOutputSize() != null && GetJobSettings().GetSourceSize().SizeText() == GetJobSettings().GetOutputSize().SizeText());
+            SetSizeOption(GetJobSettings().GetPrintSize() != null && GetJobSettings().GetPaperSize().SizeText() == GetJobSettings().GetPrintSize().SizeText());
 
             // ComboBox de FitTo
             PaperKindComboBox.Items.Add(LanguageContext.GetInstance().Translate("dialog_fit_page"));
             PaperKindComboBox.Items.Add(LanguageContext.GetInstance().Translate("dialog_fit_multipage"));
             PaperKindComboBox.Items.Add(LanguageContext.GetInstance().Translate("dialog_fit_custom"));
-            PaperKindComboBox.SelectedItem = GetFitToString(GetJobSettings().GetPaperKind());
+            PaperKindComboBox.SelectedItem = GetFitToString(GetJobSettings().GetMeasureUnit());
             // FitToBox_SelectionChanged is attached after the saved fit mode is selected, so
             // loading does not write it back.
             PaperKindComboBox.SelectionChanged += FitToBox_SelectionChanged;
@@ -171,7 +171,7 @@ namespace App.Printing {
                 FolderComboBox.Items.Add(Size.SizeText());
             }
             if (GetJobSettings() == null) { return; }
-            FolderComboBox.SelectedItem = GetJobSettings().GetOutputSize()?.SizeText();
+            FolderComboBox.SelectedItem = GetJobSettings().GetPrintSize()?.SizeText();
         }
 
         /// <summary>
@@ -195,8 +195,8 @@ namespace App.Printing {
             SizeComboBox.SelectedIndex = 0;
 
             if (GetJobSettings() == null) { return; }
-            if (GetJobSettings().GetOutputSize() != null && ServicesController.Controller.GetSizes().Contains(GetJobSettings().GetOutputSize().SizeText())) {
-                SizeComboBox.SelectedItem = GetJobSettings().GetOutputSize().SizeText();
+            if (GetJobSettings().GetPrintSize() != null && ServicesController.Controller.GetSizes().Contains(GetJobSettings().GetPrintSize().SizeText())) {
+                SizeComboBox.SelectedItem = GetJobSettings().GetPrintSize().SizeText();
             }
 
             // TargetBox_Changed is attached only after the preset selection, so filling the list
@@ -214,10 +214,10 @@ namespace App.Printing {
             // Outside the custom mode the output size follows the selected saved size. In the
             // custom mode it is the source size.
             if (!IsFromCustomService) {
-                GetJobSettings().SetOutputSize(ServicesController.Controller.GetSize(GetPaperSize()));
+                GetJobSettings().SetPrintSize(ServicesController.Controller.GetSize(GetPaperSize()));
                 return;
             }
-            GetJobSettings().SetOutputSize(GetJobSettings().GetSourceSize());
+            GetJobSettings().SetPrintSize(GetJobSettings().GetPaperSize());
         }
 
         public void RefreshFromSettings() {
@@ -226,7 +226,7 @@ namespace App.Printing {
             FolderName = GetJobSettings().GetDestination();
             //Rellenar el label de la carpeta de salida
             FolderLabel.Content = GetFolderName(FolderName);
-            OutputIsPrinter(GetJobSettings().GetOutputTarget());
+            OutputIsPrinter(GetJobSettings().GetDeviceKind());
         }
 
         /// <summary>
@@ -256,7 +256,7 @@ namespace App.Printing {
         }
 
         private void OutputTextBox_Changed(object sender, TextChangedEventArgs e) {
-            GetJobSettings().SetDatabaseName(NameTextBox.Text);
+            GetJobSettings().SetName(NameTextBox.Text);
         }
 
         private void PrinterBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
@@ -281,7 +281,7 @@ namespace App.Printing {
 
         private void ChooseFolder(object sender, SelectionChangedEventArgs e) {
             GetJobSettings().SetPaperName(FolderComboBox.SelectedItem.ToString());
-            GetJobSettings().SetSourceSize(ServicesController.Controller.GetSize(GetJobSettings().GetPaperName()));
+            GetJobSettings().SetPaperSize(ServicesController.Controller.GetSize(GetJobSettings().GetPaperName()));
             UpdateSizeBox();
         }
 
@@ -290,7 +290,7 @@ namespace App.Printing {
                 GetJobSettings().SetPaperName(PaperComboBox.SelectedItem.ToString());
                 // The source size is measured in millimetres on the destination printer. If the
                 // lookup fails, the exception is swallowed and the earlier source size stays.
-                GetJobSettings().SetSourceSize(new PaperConfig(PrinterCatalog.GetPrinter(GetJobSettings().GetDestination()).GetPaperDimensionsMm(GetJobSettings().GetPaperName())));
+                GetJobSettings().SetPaperSize(new PaperConfig(PrinterCatalog.GetPrinter(GetJobSettings().GetDestination()).GetPaperDimensionsMm(GetJobSettings().GetPaperName())));
 
                 if (IsFromCustomService) {
                     UpdateSizeBox();
@@ -301,10 +301,10 @@ namespace App.Printing {
         private void PaperBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
             try {
                 if (IsFromCustomService) {
-                    GetJobSettings().SetPrinterRip(PaperComboBox.SelectedItem.ToString());
+                    GetJobSettings().SetPrintSizeName(PaperComboBox.SelectedItem.ToString());
                     // A new service takes its output size from the saved sizes. An edited one
                     // measures the paper on its printer.
-                    GetJobSettings().SetOutputSize(DialogMode == DialogMode.Add ? ServicesController.Controller.GetSize(GetJobSettings().GetPrinterRip()) : new PaperConfig(PrinterCatalog.GetPrinter(GetJobSettings().GetDestination()).GetPaperDimensionsMm(GetJobSettings().GetPrinterRip())));
+                    GetJobSettings().SetPrintSize(DialogMode == DialogMode.Add ? ServicesController.Controller.GetSize(GetJobSettings().GetPrintSizeName()) : new PaperConfig(PrinterCatalog.GetPrinter(GetJobSettings().GetDestination()).GetPaperDimensionsMm(GetJobSettings().GetPrintSizeName())));
                 }
             } catch (Exception) {
             }
@@ -381,8 +381,8 @@ namespace App.Printing {
             // A new service always targets a printer, uses both cache modes and uses multipage
             // fit, whatever the fit box shows. The name is passed twice.
             PrintJobSettings Settings = new PrintJobSettings(Name, Name, PrintMode.Ambos, OutputTarget.Impresora, Printer, Paper, Size, SourceSize, OutputSize, PaperKind.MultiPage);
-            Settings.SetInstantShots(TemplateLookup.LoadDefaultTemplates(PrintMode.Instantanea));
-            Settings.SetBatchShots(TemplateLookup.LoadDefaultTemplates(PrintMode.Lote));
+            Settings.SetInstantTemplates(TemplateLookup.LoadDefaultTemplates(PrintMode.Instantanea));
+            Settings.SetBatchTemplates(TemplateLookup.LoadDefaultTemplates(PrintMode.Lote));
             return Settings;
         }
 
@@ -460,7 +460,7 @@ namespace App.Printing {
         private void UpdateSizeBox() {
             try {
                 SizeComboBox.Items.Clear();
-                OutputTarget Type = GetJobSettings() != null ? GetJobSettings().GetOutputTarget() : OutputTarget.Impresora;
+                OutputTarget Type = GetJobSettings() != null ? GetJobSettings().GetDeviceKind() : OutputTarget.Impresora;
                 string Fallback = GetSelectedInSizeBox(Type);
                 SizeComboBox.Items.Add(Fallback);
                 SizeComboBox.SelectedIndex = 0;
@@ -538,7 +538,7 @@ namespace App.Printing {
             PaperConfig OutputSize, SourceSize;
             bool Exceeds = false;
             PaperConfig RotatedSize;
-            string SourcePaper = GetSelectedInSizeBox(GetJobSettings() != null ? GetJobSettings().GetOutputTarget() : OutputTarget.Impresora);
+            string SourcePaper = GetSelectedInSizeBox(GetJobSettings() != null ? GetJobSettings().GetDeviceKind() : OutputTarget.Impresora);
             string NewSize = GetPaperSize();
             // When the chosen size has the same text as the source paper, nothing is measured and
             // the size counts as fitting.
@@ -546,7 +546,7 @@ namespace App.Printing {
                 return Exceeds;
             }
             // A folder's paper is one of the saved sizes; a printer's paper is measured on the printer.
-            SourceSize = GetJobSettings().GetOutputTarget() == OutputTarget.Carpeta ? ServicesController.Controller.GetSize(SourcePaper) : new PaperConfig(PrinterCatalog.GetPrinter(SaveInput(OutputTarget.Impresora)).GetPaperDimensionsInUnit(SourcePaper, GetJobSettings().GetPaperKind()));
+            SourceSize = GetJobSettings().GetDeviceKind() == OutputTarget.Carpeta ? ServicesController.Controller.GetSize(SourcePaper) : new PaperConfig(PrinterCatalog.GetPrinter(SaveInput(OutputTarget.Impresora)).GetPaperDimensionsInUnit(SourcePaper, GetJobSettings().GetMeasureUnit()));
             OutputSize = ServicesController.Controller.GetSize(NewSize);
             // The output fits as is when both sides are within the paper. If not, it is tried
             // turned a quarter: its width against the paper height and its height against the
@@ -565,7 +565,7 @@ namespace App.Printing {
                     }
                     // Here the check writes to the settings: the turned size replaces the output
                     // size before saving.
-                    GetJobSettings().SetOutputSize(RotatedSize);
+                    GetJobSettings().SetPrintSize(RotatedSize);
                     // Listed and selected too, so that a new service, built from the list, keeps it.
                     AddSizeEntry(RotatedSize);
                 } else {

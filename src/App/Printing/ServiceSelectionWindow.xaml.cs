@@ -57,7 +57,7 @@ namespace App.Printing
 				// A service is listed if its kind contains a primary or secondary label, or
 				// whenever the filter differs from the stored value, so that value is the only
 				// filter that hides services.
-				if (ContainsAny(TextResources.SecondaryLabels, value.GetPrinterModel()) || ContainsAny(TextResources.PrimaryLabels, value.GetPrinterModel()) || filter != StringResources.Get(-108801165))
+				if (ContainsAny(TextResources.SecondaryLabels, value.GetPaperName()) || ContainsAny(TextResources.PrimaryLabels, value.GetPaperName()) || filter != StringResources.Get(-108801165))
 				{
 					ItemCard itemCard = new ItemCard(this);
 					itemCard.txt_nombre = value.GetName();

@@ -205,11 +205,11 @@ namespace IXRIVEX.Auxiliar.Controllers
         {
             string templateInsert = StringResources.Get(-108798394);
             string rectangleInsert = StringResources.Get(-108798439);
-            PaperSizeInfo printerPaper = service.GetDeviceKind().Equals(DeviceKind.Impresora) ? PaperCatalog.GetPrinter(service.GetTargetDestination()) : null;
+            PaperSizeInfo printerPaper = service.GetDeviceKind().Equals(DeviceKind.Impresora) ? PaperCatalog.GetPrinter(service.GetDestination()) : null;
             // Printer paper sizes come in hundredths of an inch and are converted to millimetres,
             // e.g. 600 becomes 152.4 mm. For other devices the selected size is used as it is.
-            double tamanyoId = printerPaper != null ? MeasureConverter.HundredthsInchToMm(printerPaper.GetPaperSize().Width) : service.GetSizeSelected().Width();
-            double tamanyoIdMmb = printerPaper != null ? MeasureConverter.HundredthsInchToMm(printerPaper.GetPaperSize().Height) : service.GetSizeSelected().Height();
+            double tamanyoId = printerPaper != null ? MeasureConverter.HundredthsInchToMm(printerPaper.GetPaperSize().Width) : service.GetPaperSize().Width();
+            double tamanyoIdMmb = printerPaper != null ? MeasureConverter.HundredthsInchToMm(printerPaper.GetPaperSize().Height) : service.GetPaperSize().Height();
             // The paper counts as the secondary orientation when it is wider than it is tall, and
             // as the primary one otherwise, including when the sides are equal.
             string orientacion = tamanyoId > tamanyoIdMmb ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
@@ -219,7 +219,7 @@ namespace IXRIVEX.Auxiliar.Controllers
             {
                 case PrintMode2.New:
                     ExecuteSqlCommandNonReader(StringResources.Get(-108797965) + EscapeSqlValue(service.GetName()) + "','" + EscapeSqlValue(service.GetPrinterName())
-                        + "','" + AppHelper.StringType(service.GetServiceType()) + "','" + EscapeSqlValue(service.GetTargetDestination()) + "','" + EscapeSqlValue(service.GetSizeSelected().SizeText()) + "','" + service.GetOrientation() + "');");
+                        + "','" + AppHelper.StringType(service.GetMode()) + "','" + EscapeSqlValue(service.GetDestination()) + "','" + EscapeSqlValue(service.GetPaperSize().SizeText()) + "','" + service.GetPaperName() + "');");
                     foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM IXRIVEX_SERVICE WHERE Nombre='" + EscapeSqlValue(service.GetName()) + "';").Rows)
                     {
                         // If several rows share this name, the Id of the last row returned is
@@ -227,11 +227,11 @@ namespace IXRIVEX.Auxiliar.Controllers
                         papers = GetDataRowValue(row, "Id");
                     }
                     //Insertar rectangulos por plantillas de 1er papel
-                    foreach (PhotoPage template in service.GetInstantaneaTemplates().Values)
+                    foreach (PhotoPage template in service.GetInstantTemplates().Values)
                     {
                         // Each template starts again from the paper's own orientation.
                         orientacion = tamanyoId > tamanyoIdMmb ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
-                        ExecuteSqlCommandNonReader(templateInsert + StringResources.Get(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetServiceType()) + "','" +
+                        ExecuteSqlCommandNonReader(templateInsert + StringResources.Get(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetMode()) + "','" +
                             orientacion + "','" + 0 + "','" + 0 + "','" + tamanyoId + "','" + tamanyoIdMmb + "','" + papers + "');");
                         string newTemplatePapers = string.Empty;
                         string newRotatedTemplatePapers = string.Empty;
@@ -243,7 +243,7 @@ namespace IXRIVEX.Auxiliar.Controllers
                         orientacion = orientacion.Equals(SettingKeys.PrimaryKey) ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
                         // The duplicate template stores the paper with width and height swapped,
                         // so each template exists in both orientations.
-                        ExecuteSqlCommandNonReader(templateInsert + StringResources.Get(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetServiceType()) + "','" +
+                        ExecuteSqlCommandNonReader(templateInsert + StringResources.Get(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetMode()) + "','" +
                             orientacion + "','" + 0 + "','" + 0 + "','" + tamanyoIdMmb + "','" + tamanyoId + "','" + papers + "');");
                         foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.Get(-108801829) + orientacion + StringResources.Get(-108801797) + papers + "';").Rows)
                         {
@@ -264,10 +264,10 @@ namespace IXRIVEX.Auxiliar.Controllers
                         }
                     }
                     //Insertar rectangulos por plantillas de 2o papel
-                    foreach (PhotoPage template in service.GetLoteTemplates().Values)
+                    foreach (PhotoPage template in service.GetBatchTemplates().Values)
                     {
                         orientacion = tamanyoId > tamanyoIdMmb ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
-                        ExecuteSqlCommandNonReader(templateInsert + StringResources.Get(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetServiceType()) + "','" +
+                        ExecuteSqlCommandNonReader(templateInsert + StringResources.Get(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetMode()) + "','" +
                             orientacion + "','" + 0 + "','" + 0 + "','" + tamanyoId + "','" + tamanyoIdMmb + "','" + papers + "');");
                         string newTemplatePapers = string.Empty;
                         string newRotatedTemplatePapers = string.Empty;
@@ -277,7 +277,7 @@ namespace IXRIVEX.Auxiliar.Controllers
                         }
                         //Invertir orientación
                         orientacion = orientacion.Equals(SettingKeys.PrimaryKey) ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
-                        ExecuteSqlCommandNonReader(templateInsert + StringResources.Get(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetServiceType()) + "','" +
+                        ExecuteSqlCommandNonReader(templateInsert + StringResources.Get(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetMode()) + "','" +
                             orientacion + "','" + 0 + "','" + 0 + "','" + tamanyoIdMmb + "','" + tamanyoId + "','" + papers + "');");
                         foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.Get(-108801829) + orientacion + StringResources.Get(-108801797) + papers + "';").Rows)
                         {
@@ -296,15 +296,15 @@ namespace IXRIVEX.Auxiliar.Controllers
                     break;
                 
                 case PrintMode2.Modify:
-                    ExecuteSqlCommandNonReader(StringResources.Get(-108801893) + EscapeSqlValue(service.GetTargetDestination()) + StringResources.Get(-108801970) + EscapeSqlValue(service.GetSizeSelected().SizeText()) + 
-                        StringResources.Get(-108801957) + service.GetOrientation() + StringResources.Get(-108801930) + EscapeSqlValue(service.GetName()) + "';");
+                    ExecuteSqlCommandNonReader(StringResources.Get(-108801893) + EscapeSqlValue(service.GetDestination()) + StringResources.Get(-108801970) + EscapeSqlValue(service.GetPaperSize().SizeText()) + 
+                        StringResources.Get(-108801957) + service.GetPaperName() + StringResources.Get(-108801930) + EscapeSqlValue(service.GetName()) + "';");
                     //Recuperar id del servicio
                     foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM IXRIVEX_SERVICE WHERE Nombre='" + EscapeSqlValue(service.GetName()) + "';").Rows)
                     {
                         papers = GetDataRowValue(row, "Id");
                     }
                     //Redimensionar plantillas instantáneas
-                    foreach (PhotoPage template in service.GetInstantaneaTemplates().Values)
+                    foreach (PhotoPage template in service.GetInstantTemplates().Values)
                     {
                         // Only templates whose fixed flag maps to the paper's current orientation
                         // are resized. The others are left as stored.
@@ -343,7 +343,7 @@ namespace IXRIVEX.Auxiliar.Controllers
                         }
                     }
                     //Redimensionar plantillas por lote 
-                    foreach (PhotoPage template in service.GetLoteTemplates().Values)
+                    foreach (PhotoPage template in service.GetBatchTemplates().Values)
                     {
                         string templateOrientation = template.GetIsFixed() ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
                         if (templateOrientation.Equals(orientacion))
@@ -470,8 +470,8 @@ namespace IXRIVEX.Auxiliar.Controllers
                 // Name is passed for both of the first two constructor arguments. Sizes are always
                 // treated as millimetres.
                 service = new PrintJob(GetDataRowValue(row, NOMBRE), GetDataRowValue(row, NOMBRE), type, zone, GetDataRowValue(row, DESTINO), GetDataRowValue(row, ORIENTACION), string.Empty, new PaperSize2(GetDataRowValue(row, TAMANYO)), null, MeasureUnit.Millimeters);
-                service.SetInstantaneaTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Instantanea));
-                service.SetLoteTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Lote));
+                service.SetInstantTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Instantanea));
+                service.SetBatchTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Lote));
                 // Only this single-service path sorts the templates. The list methods below return
                 // them unsorted.
                 service.SortInstant();
@@ -491,8 +491,8 @@ namespace IXRIVEX.Auxiliar.Controllers
                 PrintMode servicetype = GetDataRowValue(row, TIPO).ToLower().Equals("lote") ? PrintMode.Lote : PrintMode.Instantanea;
                 DeviceKind zone = GetDataRowValue(row, ZONA).ToLower().Equals("registr") ? DeviceKind.Registrada : DeviceKind.Autoalimentador;
                 service = new PrintJob(GetDataRowValue(row, NOMBRE), GetDataRowValue(row, NOMBRE), servicetype, zone, GetDataRowValue(row, DESTINO), GetDataRowValue(row, ORIENTACION), string.Empty, new PaperSize2(GetDataRowValue(row, TAMANYO)), null, MeasureUnit.Millimeters);
-                service.SetInstantaneaTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Instantanea));
-                service.SetLoteTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Lote));
+                service.SetInstantTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Instantanea));
+                service.SetBatchTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Lote));
                 // Hashtable.Add throws when two services share a name.
                 table.Add(service.GetName(), service);
             }
@@ -510,8 +510,8 @@ namespace IXRIVEX.Auxiliar.Controllers
                 PrintMode type = GetDataRowValue(row, TIPO).ToLower().Equals("lote") ? PrintMode.Lote : PrintMode.Instantanea;
                 DeviceKind zone = GetDataRowValue(row, ZONA).ToLower().Equals("registr") ? DeviceKind.Registrada : DeviceKind.Autoalimentador;
                 service = new PrintJob(GetDataRowValue(row, NOMBRE), GetDataRowValue(row, NOMBRE), type, zone, GetDataRowValue(row, DESTINO), GetDataRowValue(row, ORIENTACION), string.Empty, new PaperSize2(GetDataRowValue(row, TAMANYO)), null, MeasureUnit.Millimeters);
-                service.SetInstantaneaTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Instantanea));
-                service.SetLoteTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Lote));
+                service.SetInstantTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Instantanea));
+                service.SetBatchTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Lote));
                 table.Add(service.GetName(), service);
             }
             CloseSqlConnection();

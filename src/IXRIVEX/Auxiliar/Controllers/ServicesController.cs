@@ -90,7 +90,7 @@ namespace IXRIVEX.Auxiliar.Controllers {
             // defined.
             foreach(PrintJob service in this.GetAllServices().Values) {
                 if (service.GetMode().Equals(PrintMode.Instantanea) &&
-                    service.GetPrinter().Equals(destination.GetPrinter())) {
+                    service.GetDestination().Equals(destination.GetDestination())) {
                     foundService = service;
                 }
             }
@@ -104,7 +104,7 @@ namespace IXRIVEX.Auxiliar.Controllers {
         internal void UpdateService(PrintJob f) {
             _conItem.UpdatePage(f);
             // Keeps the cache in step with the store, keyed by os().
-            _allServices[f.GetUserName()] = f;            
+            _allServices[f.GetId()] = f;            
         }
 
         internal void DeleteService(PrintJob f) {
@@ -136,7 +136,7 @@ namespace IXRIVEX.Auxiliar.Controllers {
         /// </summary>
         internal void RemoveService(PrintJob f) {
             DeleteService(f);
-            RemoveServiceById(f.GetUserName());
+            RemoveServiceById(f.GetId());
         }
 
         /// <summary>
@@ -167,9 +167,9 @@ namespace IXRIVEX.Auxiliar.Controllers {
         public static string SearchSize(PrintJob job) {
             // Secondary labels are checked first, so a name found in both lists gets the secondary
             // result.
-            if (IsInArray(TextResources.SecondaryLabels, job.GetPrinterModel())) {
+            if (IsInArray(TextResources.SecondaryLabels, job.GetPaperName())) {
                 return StringResources.Get(-108802086);
-            } else if (IsInArray(TextResources.PrimaryLabels, job.GetPrinterModel())) {
+            } else if (IsInArray(TextResources.PrimaryLabels, job.GetPaperName())) {
                 return StringResources.Get(-108802066);
             }
             return null;
