@@ -337,7 +337,7 @@ sealed class LayoutStore
             height = template.Attributes[StringResources.Get(-108805530)].Value;
             // One orientation value maps to the secondary key and every other value to the primary
             // key. LoadShots uses the same mapping for landscape.
-            orientation = template.Attributes[StringResources.Get(-108805525)].Value.Equals(StringResources.Get(-108803269)) ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
+            orientation = template.Attributes[StringResources.Get(-108805525)].Value.Equals(StringResources.Get(-108803269)) ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey;
             connection.InsertTemplateRectangle(name, x, y, width, height, orientation, PrintMode.Instantanea);
 
             foreach (XmlNode area in template.SelectNodes(StringResources.Get(-108805509)))
@@ -364,7 +364,7 @@ sealed class LayoutStore
             y = template.Attributes[StringResources.Get(-108805558)].Value;
             width = template.Attributes[StringResources.Get(-108805550)].Value;
             height = template.Attributes[StringResources.Get(-108805530)].Value;
-            orientation = template.Attributes[StringResources.Get(-108805525)].Value.Equals(StringResources.Get(-108803269)) ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
+            orientation = template.Attributes[StringResources.Get(-108805525)].Value.Equals(StringResources.Get(-108803269)) ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey;
             connection.InsertTemplateRectangle(name, x, y, width, height, orientation, PrintMode.Lote);
 
             foreach (XmlNode area in template.SelectNodes(StringResources.Get(-108805509)))
@@ -620,7 +620,7 @@ sealed class LayoutStore
                     ProductSpec spec = new(number, label, false, number, areaHeight, areaWidth, x, y);
                     areas.Add(spec);
                 }
-                shot = new(name, width, height, landscape ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey, areas, mode);
+                shot = new(name, width, height, landscape ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey, areas, mode);
 
                 job.AddTemplate(shot);
             }

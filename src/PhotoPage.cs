@@ -29,12 +29,12 @@ public sealed class PhotoPage
     private List<ProductSpec> photos;
     private List<ProductSpec> thumbnails;
     private List<ProductSpec> selected;
-    private bool isFixed;
+    private bool isLandscape;
 
     private PrintMode mode;
 
     //construct banco single
-    public PhotoPage(string caption, string subtitle, string footer, string reference, double cellWidth, double cellHeight, bool isLocked, List<ProductSpec> photos, long timestamp, bool isFixed, PrintMode mode)
+    public PhotoPage(string caption, string subtitle, string footer, string reference, double cellWidth, double cellHeight, bool isLocked, List<ProductSpec> photos, long timestamp, bool isLandscape, PrintMode mode)
     {
         SetCaption(caption);
         SetSubtitle(subtitle);
@@ -48,7 +48,7 @@ public sealed class PhotoPage
         // update it.
         this.photoCount = GetPhotos().Count;
         SetTimestamp(timestamp);
-        SetIsFixed(isFixed);
+        SetIsLandscape(isLandscape);
         SetMode(mode);
         // Scale ends as the largest Quantity() among the photos, never below its starting value of
         // 1; an empty list leaves it at 1.
@@ -60,7 +60,7 @@ public sealed class PhotoPage
     }
 
     //construct marketplace
-    public PhotoPage(string caption, double cellWidth, double cellHeight, string cutting, List<ProductSpec> photos, PrintMode mode)
+    public PhotoPage(string caption, double cellWidth, double cellHeight, string orientation, List<ProductSpec> photos, PrintMode mode)
     {
         SetCaption(caption);
         // Subtitle is the text after the last '_' in the caption, e.g. "promo_10x15" gives
@@ -74,9 +74,9 @@ public sealed class PhotoPage
         SetPhotos(photos);
         this.photoCount = GetPhotos().Count;
         SetTimestamp(0);
-        // Only the cutting value equal to SettingKeys.SecondaryKey marks the page as fixed; a null
-        // cutting throws.
-        SetIsFixed(cutting.Equals(SettingKeys.SecondaryKey));
+        // Only the orientation equal to SettingKeys.LandscapeKey marks the page as landscape; a null
+        // orientation throws.
+        SetIsLandscape(orientation.Equals(SettingKeys.LandscapeKey));
         SetMode(mode);
         foreach (ProductSpec spec in GetPhotos())
         {
@@ -204,14 +204,14 @@ public sealed class PhotoPage
         selected = value;
     }
 
-    public bool GetIsFixed()
+    public bool GetIsLandscape()
     {
-        return isFixed;
+        return isLandscape;
     }
 
-    public void SetIsFixed(bool value)
+    public void SetIsLandscape(bool value)
     {
-        isFixed = value;
+        isLandscape = value;
     }
 
     public PrintMode GetMode()

@@ -244,7 +244,7 @@ public sealed class PrintDispatcher
     {
         try
         {
-            currentPage = currentItem.GetIsHorizontal() ? printJob.GetInstantCutPage() : printJob.GetInstantPage();
+            currentPage = currentItem.GetIsHorizontal() ? printJob.GetInstantLandscapePage() : printJob.GetInstantPortraitPage();
             int width = e.PageBounds.Width;
             int height = e.PageBounds.Height;
             int dpiX = e.PageSettings.PrinterResolution.X;
@@ -420,8 +420,8 @@ public sealed class PrintDispatcher
     {
         currentBatch = batches[0];
         currentPage = currentBatch.GetDocument();
-        // The batch page turns landscape when its fixed flag differs from the paper's orientation.
-        e.PageSettings.Landscape = currentPage.GetIsFixed() != isLandscapePaper;
+        // The batch page turns landscape when its landscape flag differs from the paper's orientation.
+        e.PageSettings.Landscape = currentPage.GetIsLandscape() != isLandscapePaper;
     }
 
     private void OnBatchPrintPage(object sender, PrintPageEventArgs e)

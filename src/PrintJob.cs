@@ -17,10 +17,10 @@ public sealed class PrintJob
     private PaperSize2 printSize;
     private System.Collections.Hashtable instantTemplates;
     private System.Collections.Hashtable batchTemplates;
-    private PhotoPage instantPage;
-    private PhotoPage instantCutPage;
-    private PhotoPage batchPage;
-    private PhotoPage batchCutPage;
+    private PhotoPage instantPortraitPage;
+    private PhotoPage instantLandscapePage;
+    private PhotoPage batchPortraitPage;
+    private PhotoPage batchLandscapePage;
     private PaperSizeInfo paperInfo;
     private MeasureUnit measureUnit;
 
@@ -180,44 +180,44 @@ public sealed class PrintJob
         batchTemplates = value;
     }
 
-    public PhotoPage GetInstantPage()
+    public PhotoPage GetInstantPortraitPage()
     {
-        return instantPage;
+        return instantPortraitPage;
     }
 
-    public void SetInstantPage(PhotoPage value)
+    public void SetInstantPortraitPage(PhotoPage value)
     {
-        instantPage = value;
+        instantPortraitPage = value;
     }
 
-    public PhotoPage GetInstantCutPage()
+    public PhotoPage GetInstantLandscapePage()
     {
-        return instantCutPage;
+        return instantLandscapePage;
     }
 
-    public void SetInstantCutPage(PhotoPage value)
+    public void SetInstantLandscapePage(PhotoPage value)
     {
-        instantCutPage = value;
+        instantLandscapePage = value;
     }
 
-    public PhotoPage GetBatchPage()
+    public PhotoPage GetBatchPortraitPage()
     {
-        return batchPage;
+        return batchPortraitPage;
     }
 
-    public void SetBatchPage(PhotoPage value)
+    public void SetBatchPortraitPage(PhotoPage value)
     {
-        batchPage = value;
+        batchPortraitPage = value;
     }
 
-    public PhotoPage GetBatchCutPage()
+    public PhotoPage GetBatchLandscapePage()
     {
-        return batchCutPage;
+        return batchLandscapePage;
     }
 
-    public void SetBatchCutPage(PhotoPage value)
+    public void SetBatchLandscapePage(PhotoPage value)
     {
-        batchCutPage = value;
+        batchLandscapePage = value;
     }
 
     public PaperSizeInfo GetPaperInfo()
@@ -244,7 +244,7 @@ public sealed class PrintJob
     public string GetDescription() => GetDestination() + " " + GetPaperSize().SizeText();
 
     /// <summary>
-    /// The key is caption plus the fixed flag, so a caption can have one fixed and one non-fixed
+    /// The key is caption plus the landscape flag, so a caption can have one landscape and one portrait
     /// page per mode. A repeat key replaces the earlier page. Modes other than these two are
     /// ignored.
     /// </summary>
@@ -253,30 +253,30 @@ public sealed class PrintJob
         switch (template.GetMode())
         {
             case PrintMode.Instantanea:
-                if (!GetInstantTemplates().Contains(template.GetCaption() + template.GetIsFixed().ToString()))
+                if (!GetInstantTemplates().Contains(template.GetCaption() + template.GetIsLandscape().ToString()))
                 {
-                    GetInstantTemplates().Add(template.GetCaption() + template.GetIsFixed().ToString(), template);
+                    GetInstantTemplates().Add(template.GetCaption() + template.GetIsLandscape().ToString(), template);
                 }
                 else
                 {
-                    GetInstantTemplates()[template.GetCaption() + template.GetIsFixed().ToString()] = template;
+                    GetInstantTemplates()[template.GetCaption() + template.GetIsLandscape().ToString()] = template;
                 }
                 break;
             case PrintMode.Lote:
-                if (!GetBatchTemplates().Contains(template.GetCaption() + template.GetIsFixed().ToString()))
+                if (!GetBatchTemplates().Contains(template.GetCaption() + template.GetIsLandscape().ToString()))
                 {
-                    GetBatchTemplates().Add(template.GetCaption() + template.GetIsFixed().ToString(), template);
+                    GetBatchTemplates().Add(template.GetCaption() + template.GetIsLandscape().ToString(), template);
                 }
                 else
                 {
-                    GetBatchTemplates()[template.GetCaption() + template.GetIsFixed().ToString()] = template;
+                    GetBatchTemplates()[template.GetCaption() + template.GetIsLandscape().ToString()] = template;
                 }
                 break;
         }
     }
 
     /// <summary>
-    /// When several pages share a fixed flag, the last one in hashtable enumeration order wins.
+    /// When several pages share a landscape flag, the last one in hashtable enumeration order wins.
     /// </summary>
     public void SortInstant()
     {
@@ -287,13 +287,13 @@ public sealed class PrintJob
 
         foreach (PhotoPage template in GetInstantTemplates().Values)
         {
-            if (template.GetIsFixed())
+            if (template.GetIsLandscape())
             {
-                SetInstantCutPage(template);
+                SetInstantLandscapePage(template);
             }
             else
             {
-                SetInstantPage(template);
+                SetInstantPortraitPage(template);
             }
         }
     }
@@ -307,13 +307,13 @@ public sealed class PrintJob
 
         foreach (PhotoPage template in GetBatchTemplates().Values)
         {
-            if (template.GetIsFixed())
+            if (template.GetIsLandscape())
             {
-                SetBatchCutPage(template);
+                SetBatchLandscapePage(template);
             }
             else
             {
-                SetBatchPage(template);
+                SetBatchPortraitPage(template);
             }
         }
 

@@ -4,6 +4,6 @@ public sealed class SettingKeys
     {
     }
 
-    public static string PrimaryKey = StringResources.Get(-108791466);
-    public static string SecondaryKey = StringResources.Get(-108791463);
+    public static string PortraitKey = StringResources.Get(-108791466);
+    public static string LandscapeKey = StringResources.Get(-108791463);
 }

@@ -304,7 +304,7 @@ public sealed class PresentationSession
 		PhotoPage bh2 = TemplateLookup.FindTemplateBackup(CurrentPage().GetDocument(), f);
 		if (bh2 == null)
 		{
-			bh2 = f.GetBatchPage();
+			bh2 = f.GetBatchPortraitPage();
 		}
 		CurrentPage().SetServiceInfo(f);
 		CurrentPage().SetDocument(bh2);
@@ -1167,9 +1167,9 @@ internal sealed class TemplateLookup
 		switch (f.GetMode())
 		{
 		case PrintMode.Instantanea:
-			return (PhotoPage)g.GetInstantTemplates()[f.GetCaption() + f.GetIsFixed()];
+			return (PhotoPage)g.GetInstantTemplates()[f.GetCaption() + f.GetIsLandscape()];
 		case PrintMode.Lote:
-			return (PhotoPage)g.GetBatchTemplates()[g.GetName() + StringResources.Get(-108802337) + f.GetSubtitle() + f.GetIsFixed()];
+			return (PhotoPage)g.GetBatchTemplates()[g.GetName() + StringResources.Get(-108802337) + f.GetSubtitle() + f.GetIsLandscape()];
 		default:
 			return null;
 		}

@@ -212,7 +212,7 @@ namespace IXRIVEX.Auxiliar.Controllers
             double tamanyoIdMmb = printerPaper != null ? MeasureConverter.HundredthsInchToMm(printerPaper.GetPaperSize().Height) : service.GetPaperSize().Height();
             // The paper counts as the secondary orientation when it is wider than it is tall, and
             // as the primary one otherwise, including when the sides are equal.
-            string orientacion = tamanyoId > tamanyoIdMmb ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
+            string orientacion = tamanyoId > tamanyoIdMmb ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey;
             OpenSqlConnection();
             string papers = string.Empty;
             switch (mode)
@@ -230,7 +230,7 @@ namespace IXRIVEX.Auxiliar.Controllers
                     foreach (PhotoPage template in service.GetInstantTemplates().Values)
                     {
                         // Each template starts again from the paper's own orientation.
-                        orientacion = tamanyoId > tamanyoIdMmb ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
+                        orientacion = tamanyoId > tamanyoIdMmb ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey;
                         ExecuteSqlCommandNonReader(templateInsert + StringResources.Get(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetMode()) + "','" +
                             orientacion + "','" + 0 + "','" + 0 + "','" + tamanyoId + "','" + tamanyoIdMmb + "','" + papers + "');");
                         string newTemplatePapers = string.Empty;
@@ -240,7 +240,7 @@ namespace IXRIVEX.Auxiliar.Controllers
                             newTemplatePapers = GetDataRowValue(row, "Id");
                         }
                         //Invertir orientación
-                        orientacion = orientacion.Equals(SettingKeys.PrimaryKey) ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
+                        orientacion = orientacion.Equals(SettingKeys.PortraitKey) ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey;
                         // The duplicate template stores the paper with width and height swapped,
                         // so each template exists in both orientations.
                         ExecuteSqlCommandNonReader(templateInsert + StringResources.Get(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetMode()) + "','" +
@@ -266,7 +266,7 @@ namespace IXRIVEX.Auxiliar.Controllers
                     //Insertar rectangulos por plantillas de 2o papel
                     foreach (PhotoPage template in service.GetBatchTemplates().Values)
                     {
-                        orientacion = tamanyoId > tamanyoIdMmb ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
+                        orientacion = tamanyoId > tamanyoIdMmb ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey;
                         ExecuteSqlCommandNonReader(templateInsert + StringResources.Get(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetMode()) + "','" +
                             orientacion + "','" + 0 + "','" + 0 + "','" + tamanyoId + "','" + tamanyoIdMmb + "','" + papers + "');");
                         string newTemplatePapers = string.Empty;
@@ -276,7 +276,7 @@ namespace IXRIVEX.Auxiliar.Controllers
                             newTemplatePapers = GetDataRowValue(row, "Id");
                         }
                         //Invertir orientación
-                        orientacion = orientacion.Equals(SettingKeys.PrimaryKey) ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
+                        orientacion = orientacion.Equals(SettingKeys.PortraitKey) ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey;
                         ExecuteSqlCommandNonReader(templateInsert + StringResources.Get(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetMode()) + "','" +
                             orientacion + "','" + 0 + "','" + 0 + "','" + tamanyoIdMmb + "','" + tamanyoId + "','" + papers + "');");
                         foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.Get(-108801829) + orientacion + StringResources.Get(-108801797) + papers + "';").Rows)
@@ -308,7 +308,7 @@ namespace IXRIVEX.Auxiliar.Controllers
                     {
                         // Only templates whose fixed flag maps to the paper's current orientation
                         // are resized. The others are left as stored.
-                        string templateOrientation = template.GetIsFixed() ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
+                        string templateOrientation = template.GetIsLandscape() ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey;
                         if (templateOrientation.Equals(orientacion))
                         {
                             string newTemplatePapers = string.Empty;
@@ -345,7 +345,7 @@ namespace IXRIVEX.Auxiliar.Controllers
                     //Redimensionar plantillas por lote 
                     foreach (PhotoPage template in service.GetBatchTemplates().Values)
                     {
-                        string templateOrientation = template.GetIsFixed() ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
+                        string templateOrientation = template.GetIsLandscape() ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey;
                         if (templateOrientation.Equals(orientacion))
                         {
                             string newTemplatePapers = string.Empty;
@@ -526,11 +526,11 @@ namespace IXRIVEX.Auxiliar.Controllers
             foreach (DataRow templateRow in ExecuteSqlCommand("SELECT * FROM template WHERE Nombre_Servicio='" + EscapeSqlValue(nombre) + "';").Rows)
             {
                 // Any stored orientation other than the secondary key is read as the primary one.
-                string orientacion = GetDataRowValue(templateRow, ORIENTACION).Equals(SettingKeys.SecondaryKey) ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
+                string orientacion = GetDataRowValue(templateRow, ORIENTACION).Equals(SettingKeys.LandscapeKey) ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey;
                 template = new PhotoPage(GetDataRowValue(templateRow, NOMBRE), Double.Parse(GetDataRowValue(templateRow, WIDTH)), Double.Parse(GetDataRowValue(templateRow, HEIGHT)), orientacion, SelectTemplateRectanglesByTemplate(GetDataRowValue(templateRow, "Id")), type);                
                 // Templates are keyed by caption plus fixed flag, e.g. "10x15True". This lets the
                 // same caption appear once in each orientation; a third duplicate throws.
-                table.Add(template.GetCaption() + template.GetIsFixed().ToString(), template);
+                table.Add(template.GetCaption() + template.GetIsLandscape().ToString(), template);
             }
             CloseSqlConnection();
             return table;
@@ -566,11 +566,11 @@ namespace IXRIVEX.Auxiliar.Controllers
             OpenSqlConnection();
             foreach (DataRow templateRow in ExecuteSqlCommand("SELECT * FROM template WHERE Tipo='" + type.ToString() + "';").Rows)
             {
-                string orientacion = GetDataRowValue(templateRow, ORIENTACION).Equals(SettingKeys.SecondaryKey) ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
+                string orientacion = GetDataRowValue(templateRow, ORIENTACION).Equals(SettingKeys.LandscapeKey) ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey;
                 // Rectangles are looked up here by the template's name, while the service path
                 // above looks them up by its Id.
                 template = new PhotoPage(GetDataRowValue(templateRow, NOMBRE), Double.Parse(GetDataRowValue(templateRow, WIDTH)), Double.Parse(GetDataRowValue(templateRow, HEIGHT)), orientacion, SelectTemplateRectanglesByTemplate(GetDataRowValue(templateRow, NOMBRE)), type);
-                table.Add(template.GetCaption() + template.GetIsFixed().ToString(), template);
+                table.Add(template.GetCaption() + template.GetIsLandscape().ToString(), template);
             }
             CloseSqlConnection();
             return table;
