@@ -72,15 +72,15 @@ public sealed class MeasureConverter
 
     public static Rectangle ComputeScaledRectangle(PhotoPage page, ProductSpec spec, Rectangle bounds)
     {
-        return new Rectangle((int)(bounds.Width / page.GetCellWidth() * spec.Depth()),
-            (int)(bounds.Height / page.GetCellHeight() * spec.Weight()),
+        return new Rectangle((int)(bounds.Width / page.GetCellWidth() * spec.X()),
+            (int)(bounds.Height / page.GetCellHeight() * spec.Y()),
             (int)(bounds.Width / page.GetCellWidth() * spec.Height()),
             (int)(bounds.Height / page.GetCellHeight() * spec.Width()));
     }
 
     public static double[] ScaleBounds(ProductSpec spec, double targetWidth, double targetHeight, double sourceWidth, double sourceHeight)
     {
-        double[] values = new double[] { spec.Depth(), spec.Weight(), spec.Height(), spec.Width() };
+        double[] values = new double[] { spec.X(), spec.Y(), spec.Height(), spec.Width() };
         if (sourceWidth != targetWidth && sourceHeight != targetHeight)
         {
             values = new double[]
@@ -99,7 +99,7 @@ public sealed class MeasureConverter
         double[] values = null;
         if (rotated)
         {
-            values = new double[] { spec.Depth(), spec.Weight(), spec.Height(), spec.Width() };
+            values = new double[] { spec.X(), spec.Y(), spec.Height(), spec.Width() };
             if (sourceWidth != targetWidth && sourceHeight != targetHeight)
             {
                 values = new double[]
@@ -113,7 +113,7 @@ public sealed class MeasureConverter
         }
         else
         {
-            values = new double[] { spec.Depth(), spec.Weight(), spec.Height(), spec.Width() };
+            values = new double[] { spec.X(), spec.Y(), spec.Height(), spec.Width() };
             if (sourceWidth != targetWidth && sourceHeight != targetHeight)
             {
                 values = new double[]

@@ -50,12 +50,12 @@ public sealed class PhotoPage
         SetTimestamp(timestamp);
         SetIsLandscape(isLandscape);
         SetMode(mode);
-        // Scale ends as the largest Quantity() among the photos, never below its starting value of
+        // Scale ends as the largest Number() among the photos, never below its starting value of
         // 1; an empty list leaves it at 1.
         foreach (ProductSpec spec in GetPhotos())
         {
-            if (spec.Quantity() > GetScale())
-                SetScale(spec.Quantity());
+            if (spec.Number() > GetScale())
+                SetScale(spec.Number());
         }
     }
 
@@ -80,8 +80,8 @@ public sealed class PhotoPage
         SetMode(mode);
         foreach (ProductSpec spec in GetPhotos())
         {
-            if (spec.Quantity() > GetScale())
-                SetScale(spec.Quantity());
+            if (spec.Number() > GetScale())
+                SetScale(spec.Number());
         }
     }
 

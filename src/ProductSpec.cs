@@ -1,33 +1,33 @@
 /// <summary>
-/// Plain data holder for one product: a position index, a name, an enabled flag, a quantity, three
-/// dimensions and a weight. No setter checks its range, so negative or zero values are stored as
-/// given.
+/// Plain data holder for one template area: a position index, a name, an enabled flag, a number,
+/// two sizes and an x and y position. No setter checks its range, so negative or zero values are
+/// stored as given.
 /// </summary>
 public sealed class ProductSpec
 {
     private string name;
     private bool enabled;
-    private int quantity;
+    private int number;
     private int index;
     private double width;
     private double height;
-    private double depth;
-    private double weight;
+    private double x;
+    private double y;
 
     /// <summary>
     /// Index is taken as the first argument but assigned after the other fields; the order has no
     /// effect, as the setters are independent.
     /// </summary>
-    public ProductSpec(int index, string name, bool enabled, int quantity, double width, double height, double depth, double weight)
+    public ProductSpec(int index, string name, bool enabled, int number, double width, double height, double x, double y)
     {
         Name(name);
         Enabled(enabled);
-        Quantity(quantity);
+        Number(number);
         Index(index);
         Width(width);
         Height(height);
-        Depth(depth);
-        Weight(weight);
+        X(x);
+        Y(y);
     }
 
     public string Name()
@@ -50,14 +50,14 @@ public sealed class ProductSpec
         enabled = value;
     }
 
-    public int Quantity()
+    public int Number()
     {
-        return quantity;
+        return number;
     }
 
-    public void Quantity(int value)
+    public void Number(int value)
     {
-        quantity = value;
+        number = value;
     }
 
     public int Index()
@@ -90,23 +90,23 @@ public sealed class ProductSpec
         height = value;
     }
 
-    public double Depth()
+    public double X()
     {
-        return depth;
+        return x;
     }
 
-    public void Depth(double value)
+    public void X(double value)
     {
-        depth = value;
+        x = value;
     }
 
-    public double Weight()
+    public double Y()
     {
-        return weight;
+        return y;
     }
 
-    public void Weight(double value)
+    public void Y(double value)
     {
-        weight = value;
+        y = value;
     }
 }

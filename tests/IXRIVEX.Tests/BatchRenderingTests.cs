@@ -9,7 +9,7 @@ using Xunit;
 public class BatchRenderingTests
 {
     // Two portrait cells on a 100 x 150 mm page, indexed 1 and 2 as LayoutStore numbers the
-    // areas; a cell is placed at (Depth, Weight) with size Height x Width.
+    // areas; a cell is placed at (X, Y) with size Height x Width.
     private static PhotoPage TwoSlotPage()
     {
         return new PhotoPage("b_10x15", 100, 150, "cut", new List<ProductSpec>

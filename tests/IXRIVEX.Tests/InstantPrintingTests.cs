@@ -99,7 +99,7 @@ public class InstantPrintingTests
         using TestFiles files = new TestFiles();
         PrintJob service = FolderService(files.Folder);
         LayoutItem item = new LayoutItem("a.png", files.Image("a.png", 30, 40, Color.Red), 1, service);
-        // A cell is placed at (Depth, Weight) with size Height x Width.
+        // A cell is placed at (X, Y) with size Height x Width.
         PhotoPage page = new PhotoPage("p_10x15", 100, 150, "cut", new System.Collections.Generic.List<ProductSpec>
         {
             new ProductSpec(0, "c0", true, 1, 40, 30, 10, 10),

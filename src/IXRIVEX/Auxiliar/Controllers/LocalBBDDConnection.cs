@@ -255,11 +255,11 @@ namespace IXRIVEX.Auxiliar.Controllers
                             // Rectangles are scaled once against the unrotated paper. The rotated
                             // copy below reuses the same values with the axes swapped.
                             double[] rectValues = MeasureConverter.ScaleBoundsRotated(tamanyoId > tamanyoIdMmb, rectangle, tamanyoId, tamanyoIdMmb, template.GetCellWidth(), template.GetCellHeight());
-                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.Get(-108798189) + rectangle.Quantity() + "','" + newTemplatePapers + "','" +
+                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.Get(-108798189) + rectangle.Number() + "','" + newTemplatePapers + "','" +
                                     rectValues[0] + "','" + rectValues[1] + "','" + rectValues[2] + "','" + rectValues[3] + "');");
                             // The rotated copy swaps X with Y and Width with Height, e.g. (10, 20,
                             // 50, 70) becomes (20, 10, 70, 50).
-                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.Get(-108798189) + rectangle.Quantity() + "','" + newRotatedTemplatePapers + "','" +
+                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.Get(-108798189) + rectangle.Number() + "','" + newRotatedTemplatePapers + "','" +
                                     rectValues[1] + "','" + rectValues[0] + "','" + rectValues[3] + "','" + rectValues[2] + "');");
                         }
                     }
@@ -287,9 +287,9 @@ namespace IXRIVEX.Auxiliar.Controllers
                         foreach (ProductSpec rectangle in template.GetPhotos())
                         {
                             double[] rectValues = MeasureConverter.ScaleBoundsRotated(tamanyoId > tamanyoIdMmb, rectangle, tamanyoId, tamanyoIdMmb, template.GetCellWidth(), template.GetCellHeight());
-                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.Get(-108798189) + rectangle.Quantity() + "','" + newTemplatePapers + "','" +
+                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.Get(-108798189) + rectangle.Number() + "','" + newTemplatePapers + "','" +
                                     rectValues[0] + "','" + rectValues[1] + "','" + rectValues[2] + "','" + rectValues[3] + "');");
-                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.Get(-108798189) + rectangle.Quantity() + "','" + newRotatedTemplatePapers + "','" +
+                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.Get(-108798189) + rectangle.Number() + "','" + newRotatedTemplatePapers + "','" +
                                     rectValues[1] + "','" + rectValues[0] + "','" + rectValues[3] + "','" + rectValues[2] + "');");
                         }
                     }
@@ -331,14 +331,14 @@ namespace IXRIVEX.Auxiliar.Controllers
                             foreach (ProductSpec rectangle in rectangles)
                             {
                                 double[] rectValues = MeasureConverter.ScaleBoundsRotated(tamanyoId > tamanyoIdMmb, rectangle, tamanyoId, tamanyoIdMmb, template.GetCellWidth(), template.GetCellHeight());
-                                SaveRectangle(rectValues[0], rectValues[1], rectValues[2], rectValues[3], newTemplatePapers, rectangle.Quantity());
+                                SaveRectangle(rectValues[0], rectValues[1], rectValues[2], rectValues[3], newTemplatePapers, rectangle.Number());
                             }
                             foreach (ProductSpec rectangle in rectangles)
                             {
                                 double[] rectValues = MeasureConverter.ScaleBoundsRotated(tamanyoId > tamanyoIdMmb, rectangle, tamanyoId, tamanyoIdMmb, template.GetCellWidth(), template.GetCellHeight());
                                 // The rotated twin's rectangle of the same number takes the values
                                 // with the axes swapped.
-                                SaveRectangle(rectValues[1], rectValues[0], rectValues[3], rectValues[2], newRotatedTemplatePapers, rectangle.Quantity());
+                                SaveRectangle(rectValues[1], rectValues[0], rectValues[3], rectValues[2], newRotatedTemplatePapers, rectangle.Number());
                             }
                         }
                     }
@@ -364,12 +364,12 @@ namespace IXRIVEX.Auxiliar.Controllers
                             foreach (ProductSpec rectangle in rectangles)
                             {
                                 double[] rectValues = MeasureConverter.ScaleBoundsRotated(tamanyoId > tamanyoIdMmb, rectangle, tamanyoId, tamanyoIdMmb, template.GetCellWidth(), template.GetCellHeight());
-                                SaveRectangle(rectValues[0], rectValues[1], rectValues[2], rectValues[3], newTemplatePapers, rectangle.Quantity());
+                                SaveRectangle(rectValues[0], rectValues[1], rectValues[2], rectValues[3], newTemplatePapers, rectangle.Number());
                             }
                             foreach (ProductSpec rectangle in rectangles)
                             {
                                 double[] rectValues = MeasureConverter.ScaleBoundsRotated(tamanyoId > tamanyoIdMmb, rectangle, tamanyoId, tamanyoIdMmb, template.GetCellWidth(), template.GetCellHeight());
-                                SaveRectangle(rectValues[1], rectValues[0], rectValues[3], rectValues[2], newRotatedTemplatePapers, rectangle.Quantity());
+                                SaveRectangle(rectValues[1], rectValues[0], rectValues[3], rectValues[2], newRotatedTemplatePapers, rectangle.Number());
                             }
                         }
                     }
