@@ -17,7 +17,7 @@ namespace App.Printing
     /// </summary>
     public sealed partial class BatchWindow : Window
     {
-        private MainWindow p_Home;
+        private MainWindow home;
         /// <summary>
         /// Folder whose JPEGs fill the thumbnail pane; falls back to My Pictures like the gallery.
         /// </summary>
@@ -26,7 +26,7 @@ namespace App.Printing
 
         public BatchWindow(MainWindow home)
         {
-            p_Home = home;
+            this.home = home;
             // A new session replaces any earlier one; its template is the default Lote service.
             AppHelper.Session = new PresentationSession(PrintMode.Lote);
             InitializeComponent();
@@ -371,7 +371,7 @@ namespace App.Printing
         public void ReturnToMenu()
         {
             AppHelper.EndSession();
-            p_Home.Show();
+            home.Show();
             Hide();
             Close();
         }
