@@ -94,11 +94,11 @@ namespace App.Printing
         }
 
         /// <summary>
-        /// Puts the photo at key into a slot of the current page. Until the page has been filled
+        /// Puts the photo at path into a slot of the current page. Until the page has been filled
         /// once, ScanBatch fills the first free cell, so the first empty slot is used; after that
         /// the selected slot is replaced.
         /// </summary>
-        public void SelectFolder(string key)
+        public void PlacePhoto(string path)
         {
             ScanBatch page = AppHelper.Session.CurrentPage();
             if (page == null)
@@ -111,8 +111,8 @@ namespace App.Printing
                 return;
             }
             // The session takes the resource path from the slot's image source.
-            slot.ThumbnailImage.Source = UiHelper.LoadBitmap(key);
-            slot.SetLabel(Path.GetFileName(key));
+            slot.ThumbnailImage.Source = UiHelper.LoadBitmap(path);
+            slot.SetLabel(Path.GetFileName(path));
             AppHelper.Session.AttachResource(slot);
             ClearSelection();
         }

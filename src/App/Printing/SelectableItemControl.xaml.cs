@@ -152,7 +152,7 @@ namespace App.Printing
 			{
 				GetBatch().ClearSelection();
 			}
-			GetBatch().SelectFolder(GetItemKey());
+			GetBatch().PlacePhoto(GetItemKey());
 		}
 
 		/// <summary>
