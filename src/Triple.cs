@@ -43,9 +43,9 @@ internal sealed class Triple<T0, T1, T2>
         // Null members are passed as null, and string.Format shows them as empty, e.g. "(a, , 3)".
         object[] args = new object[]
         {
-            (object)this.first != null ? this.first.ToString() : null,
-            (object)this.second != null ? this.second.ToString() : null,
-            (object)this.third != null ? this.third.ToString() : null
+            this.first != null ? this.first.ToString() : null,
+            this.second != null ? this.second.ToString() : null,
+            this.third != null ? this.third.ToString() : null
         };
         return string.Format((IFormatProvider)null, "({0}, {1}, {2})", args);
     }
