@@ -129,7 +129,7 @@ sealed class LayoutStore
                         savedAttribute.Value = batch.GetIsSaved().ToString();
                         entry.Attributes.Append(savedAttribute);
                         serviceAttribute = doc.CreateAttribute(StringResources.Get(-108805821));
-                        serviceAttribute.Value = batch.GetServiceInfo().GetDatabaseName();
+                        serviceAttribute.Value = batch.GetServiceInfo().GetName();
                         entry.Attributes.Append(serviceAttribute);
 
                         foreach (LayoutItem item in batch.GetPages().Values)
@@ -151,11 +151,11 @@ sealed class LayoutStore
                 {
                     entry = doc.CreateElement(StringResources.Get(-108805806));
                     entry.InnerText = item.GetPath();
-                    XmlAttribute indexAttribute = doc.CreateAttribute(StringResources.Get(-108805772));
-                    indexAttribute.Value = item.GetCopies().ToString();
-                    entry.Attributes.Append(indexAttribute);
+                    XmlAttribute copiesAttribute = doc.CreateAttribute(StringResources.Get(-108805772));
+                    copiesAttribute.Value = item.GetCopies().ToString();
+                    entry.Attributes.Append(copiesAttribute);
                     XmlAttribute itemServiceAttribute = doc.CreateAttribute(StringResources.Get(-108805821));
-                    itemServiceAttribute.Value = item.GetPrintJob().GetDatabaseName();
+                    itemServiceAttribute.Value = item.GetPrintJob().GetName();
                     entry.Attributes.Append(itemServiceAttribute);
                     container.AppendChild(entry);
                 }
@@ -211,7 +211,7 @@ sealed class LayoutStore
         XmlNode root = GetDocument().SelectSingleNode(StringResources.Get(-108805869));
         foreach (XmlNode node in GetDocument().SelectNodes(StringResources.Get(-108805854)))
         {
-            if (node.Attributes[StringResources.Get(-108805675)].Value.Equals(job.GetUserName().ToString()))
+            if (node.Attributes[StringResources.Get(-108805675)].Value.Equals(job.GetId().ToString()))
             {
                 // Break after the first match. Removing inside a foreach over the node list is
                 // safe only because iteration stops here.
@@ -252,7 +252,7 @@ sealed class LayoutStore
         Hashtable pages = LoadPagesCache();
         if (pages != null)
             foreach (PrintJob job in pages.Values)
-                if (job.GetMode() == mode) result.Add(job.GetDatabaseName(), job);
+                if (job.GetMode() == mode) result.Add(job.GetName(), job);
         return result;
     }
 
@@ -273,11 +273,11 @@ sealed class LayoutStore
 
         XmlNode root = GetDocument().SelectSingleNode(StringResources.Get(-108805869)),
         page = GetDocument().CreateElement(StringResources.Get(-108805838));
-        XmlAttribute idAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805675)), nameAttribute, deviceAttribute, modeAttribute, codeAttribute, sizeAttribute, productAttribute, printSizeAttribute, optionsAttribute;
-        idAttribute.Value = job.GetUserName().ToString();
+        XmlAttribute idAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805675)), nameAttribute, deviceAttribute, modeAttribute, destinationAttribute, sizeAttribute, paperNameAttribute, printSizeAttribute, measureUnitAttribute;
+        idAttribute.Value = job.GetId().ToString();
         page.Attributes.Append(idAttribute);
         nameAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805436));
-        nameAttribute.Value = job.GetDatabaseName().ToString();
+        nameAttribute.Value = job.GetName().ToString();
         page.Attributes.Append(nameAttribute);
         deviceAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805429));
         deviceAttribute.Value = job.GetDeviceKind().ToString();
@@ -285,24 +285,24 @@ sealed class LayoutStore
         modeAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805410));
         modeAttribute.Value = job.GetMode().ToString();
         page.Attributes.Append(modeAttribute);
-        codeAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805403));
-        codeAttribute.Value = job.GetPrinter().ToString();
-        page.Attributes.Append(codeAttribute);
+        destinationAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805403));
+        destinationAttribute.Value = job.GetDestination().ToString();
+        page.Attributes.Append(destinationAttribute);
         sizeAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805400));
-        sizeAttribute.Value = job.GetFullPhoto().ToString();
+        sizeAttribute.Value = job.GetPaperSize().ToString();
         page.Attributes.Append(sizeAttribute);
-        productAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805377));
-        productAttribute.Value = job.GetPrinterModel().ToString();
-        page.Attributes.Append(productAttribute);
+        paperNameAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805377));
+        paperNameAttribute.Value = job.GetPaperName().ToString();
+        page.Attributes.Append(paperNameAttribute);
         printSizeAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805501));
-        // When the print size text equals the paper size text, the product value is stored
-        // instead. On load, ResolveSize treats a print size equal to the product as "no override"
+        // When the print size text equals the paper size text, the paper name is stored
+        // instead. On load, ResolveSize treats a print size equal to the paper name as "no override"
         // and falls back to the size.
-        printSizeAttribute.Value = job.GetCuttingPhoto().SizeText() == job.GetFullPhoto().SizeText() ? job.GetPrinterModel().ToString() : job.GetCuttingPhoto().SizeText();
+        printSizeAttribute.Value = job.GetPrintSize().SizeText() == job.GetPaperSize().SizeText() ? job.GetPaperName().ToString() : job.GetPrintSize().SizeText();
         page.Attributes.Append(printSizeAttribute);
-        optionsAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805485));
-        optionsAttribute.Value = AppHelper.StringType(job.GetMeasureUnit());
-        page.Attributes.Append(optionsAttribute);
+        measureUnitAttribute = GetDocument().CreateAttribute(StringResources.Get(-108805485));
+        measureUnitAttribute.Value = AppHelper.StringType(job.GetMeasureUnit());
+        page.Attributes.Append(measureUnitAttribute);
 
         AppendRectangles(job, page);
 
@@ -337,7 +337,7 @@ sealed class LayoutStore
             height = template.Attributes[StringResources.Get(-108805530)].Value;
             // One orientation value maps to the secondary key and every other value to the primary
             // key. LoadShots uses the same mapping for landscape.
-            orientation = template.Attributes[StringResources.Get(-108805525)].Value.Equals(StringResources.Get(-108803269)) ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
+            orientation = template.Attributes[StringResources.Get(-108805525)].Value.Equals(StringResources.Get(-108803269)) ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey;
             connection.InsertTemplateIfMissing(name, x, y, width, height, orientation, PrintMode.Instantanea);
 
             foreach (XmlNode area in template.SelectNodes(StringResources.Get(-108805509)))
@@ -364,7 +364,7 @@ sealed class LayoutStore
             y = template.Attributes[StringResources.Get(-108805558)].Value;
             width = template.Attributes[StringResources.Get(-108805550)].Value;
             height = template.Attributes[StringResources.Get(-108805530)].Value;
-            orientation = template.Attributes[StringResources.Get(-108805525)].Value.Equals(StringResources.Get(-108803269)) ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
+            orientation = template.Attributes[StringResources.Get(-108805525)].Value.Equals(StringResources.Get(-108803269)) ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey;
             connection.InsertTemplateIfMissing(name, x, y, width, height, orientation, PrintMode.Lote);
 
             foreach (XmlNode area in template.SelectNodes(StringResources.Get(-108805509)))
@@ -395,11 +395,11 @@ sealed class LayoutStore
 
         foreach (XmlNode template in templates.SelectSingleNode(StringResources.Get(-108805465)).SelectNodes(StringResources.Get(-108805453)))
         {
-            PaperSizeInfo paperInfo = job.GetDeviceKind().Equals(DeviceKind.Impresora) ? PaperCatalog.GetPrinter(job.GetPrinter()) : null;
-            string name = job.GetDatabaseName() + StringResources.Get(-108802337) + template.Attributes[StringResources.Get(-108805675)].Value;
+            PaperSizeInfo paperInfo = job.GetDeviceKind().Equals(DeviceKind.Impresora) ? PaperCatalog.GetPrinter(job.GetDestination()) : null;
+            string name = job.GetName() + StringResources.Get(-108802337) + template.Attributes[StringResources.Get(-108805675)].Value;
             int x = 0, y = 0;
-            double width = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.GetPrinterModel()).Width) : job.GetFullPhoto().Width();
-            double height = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.GetPrinterModel()).Height) : job.GetFullPhoto().Height();
+            double width = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.GetPaperName()).Width) : job.GetPaperSize().Width();
+            double height = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.GetPaperName()).Height) : job.GetPaperSize().Height();
             // Instant rectangles are forced to landscape (width ≥ height) before the area is
             // computed. The rotated copy below provides the portrait variant.
             if (width < height)
@@ -410,7 +410,7 @@ sealed class LayoutStore
             }
             // The print size overrides the paper size only when their size texts differ. Otherwise
             // the area is fitted to the full paper.
-            double printWidth = job.GetFullPhoto().SizeText() != job.GetCuttingPhoto().SizeText() ? job.GetCuttingPhoto().Width() : width, printHeight = job.GetFullPhoto().SizeText() != job.GetCuttingPhoto().SizeText() ? job.GetCuttingPhoto().Height() : height;
+            double printWidth = job.GetPaperSize().SizeText() != job.GetPrintSize().SizeText() ? job.GetPrintSize().Width() : width, printHeight = job.GetPaperSize().SizeText() != job.GetPrintSize().SizeText() ? job.GetPrintSize().Height() : height;
             double[] area = ServicesController.NormalizeRange(width, height, printWidth, printHeight);
             List<double[]> areas = new();
             areas.Add(area);
@@ -436,7 +436,7 @@ sealed class LayoutStore
         List<double[]> areas;
         int index;
 
-        PaperSizeInfo paperInfo = job.GetDeviceKind().Equals(DeviceKind.Impresora) ? PaperCatalog.GetPrinter(job.GetPrinter()) : null;
+        PaperSizeInfo paperInfo = job.GetDeviceKind().Equals(DeviceKind.Impresora) ? PaperCatalog.GetPrinter(job.GetDestination()) : null;
         foreach (XmlNode template in serviceNode.SelectNodes(StringResources.Get(-108805453)))
         {
             string name;
@@ -446,12 +446,12 @@ sealed class LayoutStore
             double templateWidth, templateHeight;
             double[] area;
 
-            name = job.GetDatabaseName() + StringResources.Get(-108802337) + template.Attributes[StringResources.Get(-108805675)].Value;
+            name = job.GetName() + StringResources.Get(-108802337) + template.Attributes[StringResources.Get(-108805675)].Value;
             // The template x and y must be integers; a decimal value makes int.Parse throw.
             x = int.Parse(template.Attributes[StringResources.Get(-108805566)].Value);
             y = int.Parse(template.Attributes[StringResources.Get(-108805558)].Value);
-            width = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.GetPrinterModel()).Width) : job.GetFullPhoto().Width();
-            height = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.GetPrinterModel()).Height) : job.GetFullPhoto().Height();
+            width = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.GetPaperName()).Width) : job.GetPaperSize().Width();
+            height = paperInfo != null ? ToMillimeters(paperInfo.FindPaperSize(job.GetPaperName()).Height) : job.GetPaperSize().Height();
             // Batch rectangles are normalised to portrait (width ≤ height). Instant rectangles are
             // normalised to landscape instead. Both orientations are then written by the second
             // AppendRectangle call, so each template produces two rectangles.
@@ -565,18 +565,18 @@ sealed class LayoutStore
             job = LoadShots(job);
             // A duplicate id replaces the earlier entry, so the last matching node in the file
             // wins.
-            if (pages.ContainsKey(job.GetUserName())) pages[job.GetUserName()] = job; else pages.Add(job.GetUserName(), job);
+            if (pages.ContainsKey(job.GetId())) pages[job.GetId()] = job; else pages.Add(job.GetId(), job);
         }
 
         return pages;
     }
 
-    private string ResolveSize(string size, string product, string printSize)
+    private string ResolveSize(string size, string paperName, string printSize)
     {
         string result = size;
-        // A null, empty, or product-equal print size means the job prints at its own size. Only a
+        // A null, empty, or paper-name-equal print size means the job prints at its own size. Only a
         // different value replaces it.
-        if (printSize != null && printSize != string.Empty && printSize != product) result = printSize;
+        if (printSize != null && printSize != string.Empty && printSize != paperName) result = printSize;
         return result;
     }
 
@@ -587,7 +587,7 @@ sealed class LayoutStore
             // This reads from whatever document was last loaded into the shared field. SavePage
             // relies on AppendPageEntry having just loaded and saved the pages file.
             XmlNodeList rectangles = GetDocument()
-                .SelectSingleNode(StringResources.Get(-108805583) + job.GetUserName() + StringResources.Get(-108805592))
+                .SelectSingleNode(StringResources.Get(-108805583) + job.GetId() + StringResources.Get(-108805592))
                 .ChildNodes;
 
             PhotoPage shot = null;
@@ -620,9 +620,9 @@ sealed class LayoutStore
                     ProductSpec spec = new(number, label, false, number, areaHeight, areaWidth, x, y);
                     areas.Add(spec);
                 }
-                shot = new(name, width, height, landscape ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey, areas, mode);
+                shot = new(name, width, height, landscape ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey, areas, mode);
 
-                job.AddShot(shot);
+                job.AddTemplate(shot);
             }
             job.SortInstant();
             job.SortBatch();
@@ -630,7 +630,7 @@ sealed class LayoutStore
             // This adds the job only once the cache exists and the job is not already in it. A job
             // saved before the cache is first built is picked up when the cache is built from the
             // file instead.
-            if (pagesCache != null && !pagesCache.Contains(job.GetUserName())) pagesCache.Add(job.GetUserName(), job);
+            if (pagesCache != null && !pagesCache.Contains(job.GetId())) pagesCache.Add(job.GetId(), job);
             return job;
         }
         catch (Exception e) { AppHelper.LogError(this, StringResources.Get(-108805173), e); }

@@ -29,12 +29,12 @@ public sealed class PhotoPage
     private List<ProductSpec> photos;
     private List<ProductSpec> thumbnails;
     private List<ProductSpec> selected;
-    private bool isFixed;
+    private bool isLandscape;
 
     private PrintMode mode;
 
     //construct banco single
-    public PhotoPage(string caption, string subtitle, string footer, string reference, double cellWidth, double cellHeight, bool isLocked, List<ProductSpec> photos, long timestamp, bool isFixed, PrintMode mode)
+    public PhotoPage(string caption, string subtitle, string footer, string reference, double cellWidth, double cellHeight, bool isLocked, List<ProductSpec> photos, long timestamp, bool isLandscape, PrintMode mode)
     {
         SetCaption(caption);
         SetSubtitle(subtitle);
@@ -48,19 +48,19 @@ public sealed class PhotoPage
         // update it.
         this.photoCount = GetPhotos().Count;
         SetTimestamp(timestamp);
-        SetIsFixed(isFixed);
+        SetIsLandscape(isLandscape);
         SetMode(mode);
-        // Scale ends as the largest Quantity() among the photos, never below its starting value of
+        // Scale ends as the largest Number() among the photos, never below its starting value of
         // 1; an empty list leaves it at 1.
         foreach (ProductSpec spec in GetPhotos())
         {
-            if (spec.Quantity() > GetScale())
-                SetScale(spec.Quantity());
+            if (spec.Number() > GetScale())
+                SetScale(spec.Number());
         }
     }
 
     //construct marketplace
-    public PhotoPage(string caption, double cellWidth, double cellHeight, string cutting, List<ProductSpec> photos, PrintMode mode)
+    public PhotoPage(string caption, double cellWidth, double cellHeight, string orientation, List<ProductSpec> photos, PrintMode mode)
     {
         SetCaption(caption);
         // Subtitle is the text after the last '_' in the caption, e.g. "promo_10x15" gives
@@ -74,14 +74,14 @@ public sealed class PhotoPage
         SetPhotos(photos);
         this.photoCount = GetPhotos().Count;
         SetTimestamp(0);
-        // Only the cutting value equal to SettingKeys.SecondaryKey marks the page as fixed; a null
-        // cutting throws.
-        SetIsFixed(cutting.Equals(SettingKeys.SecondaryKey));
+        // Only the orientation equal to SettingKeys.LandscapeKey marks the page as landscape; a null
+        // orientation throws.
+        SetIsLandscape(orientation.Equals(SettingKeys.LandscapeKey));
         SetMode(mode);
         foreach (ProductSpec spec in GetPhotos())
         {
-            if (spec.Quantity() > GetScale())
-                SetScale(spec.Quantity());
+            if (spec.Number() > GetScale())
+                SetScale(spec.Number());
         }
     }
 
@@ -204,14 +204,14 @@ public sealed class PhotoPage
         selected = value;
     }
 
-    public bool GetIsFixed()
+    public bool GetIsLandscape()
     {
-        return isFixed;
+        return isLandscape;
     }
 
-    public void SetIsFixed(bool value)
+    public void SetIsLandscape(bool value)
     {
-        isFixed = value;
+        isLandscape = value;
     }
 
     public PrintMode GetMode()
@@ -389,21 +389,21 @@ public sealed class PhotoPage
         brush.Dispose();
     }
 
-    private void DrawCellFrame(System.Drawing.Graphics a, System.Drawing.Rectangle b)
+    private void DrawCellFrame(System.Drawing.Graphics graphics, System.Drawing.Rectangle cell)
     {
-        System.Drawing.Brush c = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(255, 232, 102, 255));
-        System.Drawing.Pen d = new System.Drawing.Pen(c, 3);
-        a.DrawRectangle(d, b);
+        System.Drawing.Brush brush = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(255, 232, 102, 255));
+        System.Drawing.Pen pen = new System.Drawing.Pen(brush, 3);
+        graphics.DrawRectangle(pen, cell);
 
         // The mask resource is scaled to fit the cell and then padded inside it before it is drawn
         // over the frame.
         System.Drawing.Bitmap resizedMask = LocalizedResources.GetMaskBitmap();
-        System.Console.Write(b.X.ToString() + "," + b.Y.ToString() + "," + b.Width.ToString() + "," + b.Height.ToString() + ":");
-        System.Drawing.Rectangle r;
-        r = MeasureConverter.PadRectangle(b, MeasureConverter.ScaleRectangle(b, new System.Drawing.Rectangle(0, 0, resizedMask.Width, resizedMask.Height)));
-        System.Console.WriteLine(r.X.ToString() + "," + r.Y.ToString() + "," + r.Width.ToString() + "," + r.Height.ToString());
-        a.DrawImage(resizedMask, r);
-        d.Dispose();
-        c.Dispose();
+        System.Console.Write(cell.X.ToString() + "," + cell.Y.ToString() + "," + cell.Width.ToString() + "," + cell.Height.ToString() + ":");
+        System.Drawing.Rectangle maskArea;
+        maskArea = MeasureConverter.PadRectangle(cell, MeasureConverter.ScaleRectangle(cell, new System.Drawing.Rectangle(0, 0, resizedMask.Width, resizedMask.Height)));
+        System.Console.WriteLine(maskArea.X.ToString() + "," + maskArea.Y.ToString() + "," + maskArea.Width.ToString() + "," + maskArea.Height.ToString());
+        graphics.DrawImage(resizedMask, maskArea);
+        pen.Dispose();
+        brush.Dispose();
     }
 }

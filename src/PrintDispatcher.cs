@@ -58,23 +58,23 @@ public sealed class PrintDispatcher
                                 case DeviceKind.Impresora:
                                     // Groups are keyed by the job key, so items that share a key
                                     // end up in one print run whatever their order in the input.
-                                    if (printerGroups.ContainsKey(item.GetPrintJob().GetKey()))
-                                        ((List<LayoutItem>)printerGroups[item.GetPrintJob().GetKey()]).Add(item.Clone());
+                                    if (printerGroups.ContainsKey(item.GetPrintJob().GetId()))
+                                        ((List<LayoutItem>)printerGroups[item.GetPrintJob().GetId()]).Add(item.Clone());
                                     else
                                     {
                                         List<LayoutItem> itemList = new List<LayoutItem>();
                                         itemList.Add(item.Clone());
-                                        printerGroups.Add(item.GetPrintJob().GetKey(), itemList);
+                                        printerGroups.Add(item.GetPrintJob().GetId(), itemList);
                                     }
                                     break;
                                 case DeviceKind.Carpeta:
-                                    if (folderGroups.ContainsKey(item.GetPrintJob().GetKey()))
-                                        ((List<LayoutItem>)folderGroups[item.GetPrintJob().GetKey()]).Add(item.Clone());
+                                    if (folderGroups.ContainsKey(item.GetPrintJob().GetId()))
+                                        ((List<LayoutItem>)folderGroups[item.GetPrintJob().GetId()]).Add(item.Clone());
                                     else
                                     {
                                         List<LayoutItem> itemList = new List<LayoutItem>();
                                         itemList.Add(item.Clone());
-                                        folderGroups.Add(item.GetPrintJob().GetKey(), itemList);
+                                        folderGroups.Add(item.GetPrintJob().GetId(), itemList);
                                     }
                                     break;
                             }
@@ -105,24 +105,24 @@ public sealed class PrintDispatcher
                                     case DeviceKind.Impresora:
                                         // Runs only for printer targets, before the clone is
                                         // taken, so the clone reflects the saved state.
-                                        batch.SaveIfSinglePage();
-                                        if (printerGroups.ContainsKey(batch.GetServiceInfo().GetKey()))
-                                            ((List<ScanBatch>)printerGroups[batch.GetServiceInfo().GetKey()]).Add(batch.Clone());
+                                        batch.SaveIfFilled();
+                                        if (printerGroups.ContainsKey(batch.GetServiceInfo().GetId()))
+                                            ((List<ScanBatch>)printerGroups[batch.GetServiceInfo().GetId()]).Add(batch.Clone());
                                         else
                                         {
                                             List<ScanBatch> batchList = new List<ScanBatch>();
                                             batchList.Add(batch.Clone());
-                                            printerGroups.Add(batch.GetServiceInfo().GetKey(), batchList);
+                                            printerGroups.Add(batch.GetServiceInfo().GetId(), batchList);
                                         }
                                         break;
                                     case DeviceKind.Carpeta:
-                                        if (folderGroups.ContainsKey(batch.GetServiceInfo().GetKey()))
-                                            ((List<ScanBatch>)folderGroups[batch.GetServiceInfo().GetKey()]).Add(batch.Clone());
+                                        if (folderGroups.ContainsKey(batch.GetServiceInfo().GetId()))
+                                            ((List<ScanBatch>)folderGroups[batch.GetServiceInfo().GetId()]).Add(batch.Clone());
                                         else
                                         {
                                             List<ScanBatch> batchList = new List<ScanBatch>();
                                             batchList.Add(batch.Clone());
-                                            folderGroups.Add(batch.GetServiceInfo().GetKey(), batchList);
+                                            folderGroups.Add(batch.GetServiceInfo().GetId(), batchList);
                                         }
                                         break;
                                 }
@@ -154,7 +154,7 @@ public sealed class PrintDispatcher
     {
         layoutItems.Clear();
         printJob = job;
-        layoutItems = (List<LayoutItem>)printerGroups[printJob.GetKey()];
+        layoutItems = (List<LayoutItem>)printerGroups[printJob.GetId()];
         printerName = destination;
         PrinterSettings printerSettings = new PrinterSettings();
         printerSettings.PrinterName = printerName;
@@ -182,10 +182,10 @@ public sealed class PrintDispatcher
                         // Landscape is set when the item's orientation differs from the paper's. A
                         // horizontal item on portrait paper (height greater than width) starts
                         // false, flips, and prints landscape. On landscape paper it stays false.
-                        bool flag1 = !currentItem.GetIsHorizontal();
+                        bool landscape = !currentItem.GetIsHorizontal();
                         if (printDocument.PrinterSettings.DefaultPageSettings.PaperSize.Height > printDocument.PrinterSettings.DefaultPageSettings.PaperSize.Width)
-                            flag1 = !flag1;
-                        printDocument.PrinterSettings.DefaultPageSettings.Landscape = flag1;
+                            landscape = !landscape;
+                        printDocument.PrinterSettings.DefaultPageSettings.Landscape = landscape;
                         StandardPrintController standardPrintController = new StandardPrintController();
                         printDocument.PrintController = standardPrintController;
                         printDocument.PrintPage += OnLayoutPrintPage;
@@ -244,7 +244,7 @@ public sealed class PrintDispatcher
     {
         try
         {
-            currentPage = currentItem.GetIsHorizontal() ? printJob.GetInstantCutPage() : printJob.GetInstantPage();
+            currentPage = currentItem.GetIsHorizontal() ? printJob.GetInstantLandscapePage() : printJob.GetInstantPortraitPage();
             int width = e.PageBounds.Width;
             int height = e.PageBounds.Height;
             int dpiX = e.PageSettings.PrinterResolution.X;
@@ -325,15 +325,15 @@ public sealed class PrintDispatcher
         }
     }
 
-    private void CopyLayoutItemsToFolder(string key, PrintJob job, bool option)
+    private void CopyLayoutItemsToFolder(string destination, PrintJob job, bool option)
     {
-        printerName = key;
+        printerName = destination;
         // Every item goes into one folder per order under the destination. The folder is created
         // when missing.
         string folder = job.GetDestination() + StringResources.Get(-108802363) + AppHelper.CurrentOrder.GetName() + StringResources.Get(-108802345);
         if (!Directory.Exists(folder))
             Directory.CreateDirectory(folder);
-        foreach (LayoutItem item in (List<LayoutItem>)folderGroups[job.GetKey()])
+        foreach (LayoutItem item in (List<LayoutItem>)folderGroups[job.GetId()])
         {
             string path = folder + item.GetName();
             // An existing name is never overwritten. Candidates are tried as 0, 1, 2… plus the
@@ -354,7 +354,7 @@ public sealed class PrintDispatcher
         batches.Clear();
         printerName = job.GetDestination();
         printJob = job;
-        batches = (List<ScanBatch>)printerGroups[printJob.GetKey()];
+        batches = (List<ScanBatch>)printerGroups[printJob.GetId()];
         PrinterSettings printerSettings = new PrinterSettings();
         printerSettings.PrinterName = printerName;
         if (printerName.ToUpper().Contains(StringResources.Get(-108802606)) && printerName.ToUpper().Contains(StringResources.Get(-108802599)))
@@ -374,10 +374,10 @@ public sealed class PrintDispatcher
                         printDocument.PrinterSettings.DefaultPageSettings.PrinterResolution = PaperCatalog.GetPrinterResolution(printerSettings);
                         // Batches have no per-item orientation here. Landscape is true on
                         // landscape paper and false on portrait paper.
-                        bool flag = true;
+                        bool landscape = true;
                         if (printDocument.PrinterSettings.DefaultPageSettings.PaperSize.Height > printDocument.PrinterSettings.DefaultPageSettings.PaperSize.Width)
-                            flag = !flag;
-                        printDocument.PrinterSettings.DefaultPageSettings.Landscape = flag;
+                            landscape = !landscape;
+                        printDocument.PrinterSettings.DefaultPageSettings.Landscape = landscape;
                         StandardPrintController standardPrintController = new StandardPrintController();
                         printDocument.PrintController = standardPrintController;
                         printDocument.PrintPage += OnBatchPrintPage;
@@ -420,8 +420,8 @@ public sealed class PrintDispatcher
     {
         currentBatch = batches[0];
         currentPage = currentBatch.GetDocument();
-        // The batch page turns landscape when its fixed flag differs from the paper's orientation.
-        e.PageSettings.Landscape = currentPage.GetIsFixed() != isLandscapePaper;
+        // The batch page turns landscape when its landscape flag differs from the paper's orientation.
+        e.PageSettings.Landscape = currentPage.GetIsLandscape() != isLandscapePaper;
     }
 
     private void OnBatchPrintPage(object sender, PrintPageEventArgs e)
@@ -488,20 +488,20 @@ public sealed class PrintDispatcher
         }
     }
 
-    private void SaveBatchesToFolder(string key, PrintJob job, bool option)
+    private void SaveBatchesToFolder(string destination, PrintJob job, bool option)
     {
-        printerName = key;
+        printerName = destination;
         string folder = job.GetDestination() + StringResources.Get(-108802363) + AppHelper.CurrentOrder.GetName() + StringResources.Get(-108802345);
         if (!Directory.Exists(folder))
             Directory.CreateDirectory(folder);
         // Files are numbered from 0 within each folder call, in group order, so each page clone of
         // a batch gets its own number.
-        int index1 = 0;
-        foreach (ScanBatch batch in (List<ScanBatch>)folderGroups[job.GetKey()])
+        int fileNumber = 0;
+        foreach (ScanBatch batch in (List<ScanBatch>)folderGroups[job.GetId()])
         {
             PhotoPage page = batch.GetDocument();
             Hashtable pages = batch.GetPages();
-            ImageExporter.RenderAndSave(page, pages, folder + StringResources.Get(-108802427) + (index1++).ToString() + StringResources.Get(-108802423), true);
+            ImageExporter.RenderAndSave(page, pages, folder + StringResources.Get(-108802427) + (fileNumber++).ToString() + StringResources.Get(-108802423), true);
         }
     }
 }

@@ -6,61 +6,61 @@ using System.Collections;
 /// </summary>
 public sealed class PrintJob
 {
-    private string userName;
-    private string databaseName;
+    private string id;
+    private string name;
     private PrintMode mode;
     private DeviceKind deviceKind;
-    private string printer;
-    private string printerModel;
-    private string printerRip;
-    private PrintSize fullPhoto;
-    private PrintSize cuttingPhoto;
-    private System.Collections.Hashtable instantShots;
-    private System.Collections.Hashtable batchShots;
-    private PhotoPage instantPage;
-    private PhotoPage instantCutPage;
-    private PhotoPage batchPage;
-    private PhotoPage batchCutPage;
+    private string destination;
+    private string paperName;
+    private string printSizeName;
+    private PrintSize paperSize;
+    private PrintSize printSize;
+    private System.Collections.Hashtable instantTemplates;
+    private System.Collections.Hashtable batchTemplates;
+    private PhotoPage instantPortraitPage;
+    private PhotoPage instantLandscapePage;
+    private PhotoPage batchPortraitPage;
+    private PhotoPage batchLandscapePage;
     private PaperSizeInfo paperInfo;
     private MeasureUnit measureUnit;
 
-    public PrintJob(string user_name_, string server_database_, PrintMode send_receive, DeviceKind receive_send, string printer_name, string printer_model,
-        string printer_rip, PrintSize full_photo, PrintSize full_photo_cutting, MeasureUnit radiobutton)
+    public PrintJob(string id, string name, PrintMode mode, DeviceKind deviceKind, string destination, string paperName,
+        string printSizeName, PrintSize paperSize, PrintSize printSize, MeasureUnit measureUnit)
     {
-        SetUserName(user_name_);
-        SetDatabaseName(server_database_);
-        SetMode(send_receive);
-        SetDeviceKind(receive_send);
-        SetPrinter(printer_name);
-        SetPrinterModel(printer_model);
-        SetPrinterRip(printer_rip);
-        SetFullPhoto(full_photo);
-        SetCuttingPhoto(full_photo_cutting);
-        SetInstantShots(new Hashtable());//instantaneousform_andlocalization
-        SetBatchShots(new Hashtable());//coiled_withoutpositioninformation
+        SetId(id);
+        SetName(name);
+        SetMode(mode);
+        SetDeviceKind(deviceKind);
+        SetDestination(destination);
+        SetPaperName(paperName);
+        SetPrintSizeName(printSizeName);
+        SetPaperSize(paperSize);
+        SetPrintSize(printSize);
+        SetInstantTemplates(new Hashtable());//instantaneousform_andlocalization
+        SetBatchTemplates(new Hashtable());//coiled_withoutpositioninformation
         // Paper info is only loaded when the output is a printer; for other device kinds it stays
         // null.
-        SetPaperInfo(receive_send.Equals(DeviceKind.Impresora) ? new PaperSizeInfo(printer_name, PaperCatalog.GetPrinterSettings(printer_name)) : null);
-        SetMeasureUnit(radiobutton);
+        SetPaperInfo(deviceKind.Equals(DeviceKind.Impresora) ? new PaperSizeInfo(destination, PaperCatalog.GetPrinterSettings(destination)) : null);
+        SetMeasureUnit(measureUnit);
     }
 
     //called by UserControl_New_Place() and Place()
-    public PrintJob(string user_name_, string server_database_, PrintMode send_receive, DeviceKind receive_send, string printer_name, string printer_model,
-        string printer_rip, PrintSize full_photo, PrintSize full_photo_cutting)
+    public PrintJob(string id, string name, PrintMode mode, DeviceKind deviceKind, string destination, string paperName,
+        string printSizeName, PrintSize paperSize, PrintSize printSize)
     {
-        SetUserName(user_name_);
-        SetDatabaseName(server_database_);
-        SetMode(send_receive);
-        SetDeviceKind(receive_send);
-        SetPrinter(printer_name);
-        SetPrinterModel(printer_model);
-        SetPrinterRip(printer_rip);
-        SetFullPhoto(full_photo);
-        SetCuttingPhoto(full_photo_cutting);
-        SetInstantShots(new Hashtable());//instantaneousform_andlocalization
-        SetBatchShots(new Hashtable());//coiled_withoutpositioninformation
-        SetPaperInfo(receive_send.Equals(DeviceKind.Impresora) ? new PaperSizeInfo(printer_name, PaperCatalog.GetPrinterSettings(printer_name)) : null);            
-        // This constructor infers the measure unit from the database name instead of taking it as
+        SetId(id);
+        SetName(name);
+        SetMode(mode);
+        SetDeviceKind(deviceKind);
+        SetDestination(destination);
+        SetPaperName(paperName);
+        SetPrintSizeName(printSizeName);
+        SetPaperSize(paperSize);
+        SetPrintSize(printSize);
+        SetInstantTemplates(new Hashtable());//instantaneousform_andlocalization
+        SetBatchTemplates(new Hashtable());//coiled_withoutpositioninformation
+        SetPaperInfo(deviceKind.Equals(DeviceKind.Impresora) ? new PaperSizeInfo(destination, PaperCatalog.GetPrinterSettings(destination)) : null);            
+        // This constructor infers the measure unit from the name instead of taking it as
         // an argument.
         DetectMeasureUnit();
     }
@@ -69,24 +69,24 @@ public sealed class PrintJob
     {
     }
 
-    public string GetUserName()
+    public string GetId()
     {
-        return userName;
+        return id;
     }
 
-    public void SetUserName(string value)
+    public void SetId(string value)
     {
-        userName = value;
+        id = value;
     }
 
-    public string GetDatabaseName()
+    public string GetName()
     {
-        return databaseName;
+        return name;
     }
 
-    public void SetDatabaseName(string value)
+    public void SetName(string value)
     {
-        databaseName = value;
+        name = value;
     }
 
     public PrintMode GetMode()
@@ -110,114 +110,114 @@ public sealed class PrintJob
         deviceKind = value;
     }
 
-    public string GetPrinter()
+    public string GetDestination()
     {
-        return printer;
+        return destination;
     }
 
-    public void SetPrinter(string value)
+    public void SetDestination(string value)
     {
-        printer = value;
+        destination = value;
     }
 
-    public string GetPrinterModel()
+    public string GetPaperName()
     {
-        return printerModel;
+        return paperName;
     }
 
-    public void SetPrinterModel(string value)
+    public void SetPaperName(string value)
     {
-        printerModel = value;
+        paperName = value;
     }
 
-    public string GetPrinterRip()
+    public string GetPrintSizeName()
     {
-        return printerRip;
+        return printSizeName;
     }
 
-    public void SetPrinterRip(string value)
+    public void SetPrintSizeName(string value)
     {
-        printerRip = value;
+        printSizeName = value;
     }
 
-    public PrintSize GetFullPhoto()
+    public PrintSize GetPaperSize()
     {
-        return fullPhoto;
+        return paperSize;
     }
 
-    public void SetFullPhoto(PrintSize value)
+    public void SetPaperSize(PrintSize value)
     {
-        fullPhoto = value;
+        paperSize = value;
     }
 
-    public PrintSize GetCuttingPhoto()
+    public PrintSize GetPrintSize()
     {
-        return cuttingPhoto;
+        return printSize;
     }
 
-    public void SetCuttingPhoto(PrintSize value)
+    public void SetPrintSize(PrintSize value)
     {
-        cuttingPhoto = value;
+        printSize = value;
     }
 
-    public Hashtable GetInstantShots()
+    public Hashtable GetInstantTemplates()
     {
-        return instantShots;
+        return instantTemplates;
     }
 
-    public void SetInstantShots(Hashtable value)
+    public void SetInstantTemplates(Hashtable value)
     {
-        instantShots = value;
+        instantTemplates = value;
     }
 
-    public Hashtable GetBatchShots()
+    public Hashtable GetBatchTemplates()
     {
-        return batchShots;
+        return batchTemplates;
     }
 
-    public void SetBatchShots(Hashtable value)
+    public void SetBatchTemplates(Hashtable value)
     {
-        batchShots = value;
+        batchTemplates = value;
     }
 
-    public PhotoPage GetInstantPage()
+    public PhotoPage GetInstantPortraitPage()
     {
-        return instantPage;
+        return instantPortraitPage;
     }
 
-    public void SetInstantPage(PhotoPage value)
+    public void SetInstantPortraitPage(PhotoPage value)
     {
-        instantPage = value;
+        instantPortraitPage = value;
     }
 
-    public PhotoPage GetInstantCutPage()
+    public PhotoPage GetInstantLandscapePage()
     {
-        return instantCutPage;
+        return instantLandscapePage;
     }
 
-    public void SetInstantCutPage(PhotoPage value)
+    public void SetInstantLandscapePage(PhotoPage value)
     {
-        instantCutPage = value;
+        instantLandscapePage = value;
     }
 
-    public PhotoPage GetBatchPage()
+    public PhotoPage GetBatchPortraitPage()
     {
-        return batchPage;
+        return batchPortraitPage;
     }
 
-    public void SetBatchPage(PhotoPage value)
+    public void SetBatchPortraitPage(PhotoPage value)
     {
-        batchPage = value;
+        batchPortraitPage = value;
     }
 
-    public PhotoPage GetBatchCutPage()
+    public PhotoPage GetBatchLandscapePage()
     {
-        return batchCutPage;
+        return batchLandscapePage;
     }
 
-    public void SetBatchCutPage(PhotoPage value)
+    public void SetBatchLandscapePage(PhotoPage value)
     {
-        batchCutPage = value;
+        batchLandscapePage = value;
     }
 
     public PaperSizeInfo GetPaperInfo()
@@ -240,105 +240,80 @@ public sealed class PrintJob
         measureUnit = value;
     }
 
-    // The same members under the names other files call them.
-    public string GetKey() => GetUserName();
-    public string GetId() => GetUserName();
-    public string GetName() => GetDatabaseName();
-    public string GetDisplayName() => GetDatabaseName();
-    public string GetDestination() => GetPrinter();
-    public void SetDestination(string value) => SetPrinter(value);
-    public string GetTargetDestination() => GetPrinter();
-    public string GetPaperName() => GetPrinterModel();
-    public void SetPaperName(string value) => SetPrinterModel(value);
-    public string GetOrientation() => GetPrinterModel();
-    public PrintMode GetServiceType() => GetMode();
-    public DeviceKind GetOutputTarget() => GetDeviceKind();
-    public PrintSize GetSourceSize() => GetFullPhoto();
-    public void SetSourceSize(PrintSize value) => SetFullPhoto(value);
-    public PrintSize GetSizeSelected() => GetFullPhoto();
-    public PrintSize GetPaperSize() => GetFullPhoto();
-    public PrintSize GetOutputSize() => GetCuttingPhoto();
-    public void SetOutputSize(PrintSize value) => SetCuttingPhoto(value);
-    public MeasureUnit GetPaperKind() => GetMeasureUnit();
-    public Hashtable GetInstantaneaTemplates() => GetInstantShots();
-    public void SetInstantaneaTemplates(Hashtable value) => SetInstantShots(value);
-    public Hashtable GetLoteTemplates() => GetBatchShots();
-    public void SetLoteTemplates(Hashtable value) => SetBatchShots(value);
-
     /// <summary>Report text of the service: its destination and paper size.</summary>
-    public string GetDescription() => GetPrinter() + " " + GetFullPhoto().SizeText();
+    public string GetDescription() => GetDestination() + " " + GetPaperSize().SizeText();
 
     /// <summary>
-    /// The key is caption plus the fixed flag, so a caption can have one fixed and one non-fixed
+    /// The key is caption plus the landscape flag, so a caption can have one landscape and one portrait
     /// page per mode. A repeat key replaces the earlier page. Modes other than these two are
     /// ignored.
     /// </summary>
-    public void AddShot(PhotoPage op_)
+    public void AddTemplate(PhotoPage template)
     {
-        switch (op_.GetMode())
+        switch (template.GetMode())
         {
             case PrintMode.Instantanea:
-                if (!GetInstantShots().Contains(op_.GetCaption() + op_.GetIsFixed().ToString()))
+                if (!GetInstantTemplates().Contains(template.GetCaption() + template.GetIsLandscape().ToString()))
                 {
-                    GetInstantShots().Add(op_.GetCaption() + op_.GetIsFixed().ToString(), op_);
+                    GetInstantTemplates().Add(template.GetCaption() + template.GetIsLandscape().ToString(), template);
                 }
                 else
                 {
-                    GetInstantShots()[op_.GetCaption() + op_.GetIsFixed().ToString()] = op_;
+                    GetInstantTemplates()[template.GetCaption() + template.GetIsLandscape().ToString()] = template;
                 }
                 break;
             case PrintMode.Lote:
-                if (!GetBatchShots().Contains(op_.GetCaption() + op_.GetIsFixed().ToString()))
+                if (!GetBatchTemplates().Contains(template.GetCaption() + template.GetIsLandscape().ToString()))
                 {
-                    GetBatchShots().Add(op_.GetCaption() + op_.GetIsFixed().ToString(), op_);
+                    GetBatchTemplates().Add(template.GetCaption() + template.GetIsLandscape().ToString(), template);
                 }
                 else
                 {
-                    GetBatchShots()[op_.GetCaption() + op_.GetIsFixed().ToString()] = op_;
+                    GetBatchTemplates()[template.GetCaption() + template.GetIsLandscape().ToString()] = template;
                 }
                 break;
         }
     }
 
     /// <summary>
-    /// When several pages share a fixed flag, the last one in hashtable enumeration order wins.
+    /// When several pages share a landscape flag, the last one in hashtable enumeration order wins.
     /// </summary>
     public void SortInstant()
     {
-        if (GetInstantShots() == null || GetInstantShots().Count <= 0)
+        if (GetInstantTemplates() == null || GetInstantTemplates().Count <= 0)
         {
             return;
         }
 
-        foreach (PhotoPage nn in GetInstantShots().Values)
+        foreach (PhotoPage template in GetInstantTemplates().Values)
         {
-            if (nn.GetIsFixed())
+            if (template.GetIsLandscape())
             {
-                SetInstantCutPage(nn);
+                SetInstantLandscapePage(template);
             }
             else
             {
-                SetInstantPage(nn);
+                SetInstantPortraitPage(template);
             }
         }
     }
 
     public void SortBatch()
     {
-        if (GetBatchShots() == null || GetBatchShots().Count <= 0)
+        if (GetBatchTemplates() == null || GetBatchTemplates().Count <= 0)
         {
             return;
         }
 
-        foreach (PhotoPage nn in GetBatchShots().Values)
+        foreach (PhotoPage template in GetBatchTemplates().Values)
         {
-            if (nn.GetIsFixed())
+            if (template.GetIsLandscape())
             {
-                SetBatchCutPage(nn);
+                SetBatchLandscapePage(template);
             }
             else
             {
-                SetBatchPage(nn);
+                SetBatchPortraitPage(template);
             }
         }
 
@@ -363,30 +338,30 @@ public sealed class PrintJob
     /// </summary>
     private void DetectMeasureUnit()
     {
-        int leftPart;
+        int position;
         // Scanning stops one short of the end, so every two-character substring stays in range.
         // Names shorter than 2 characters skip this loop.
-        for (leftPart = 0; leftPart < GetDatabaseName().Length - 1; leftPart++)
+        for (position = 0; position < GetName().Length - 1; position++)
         {
-            string leftpart = GetDatabaseName().Substring(leftPart, 2);
+            string token = GetName().Substring(position, 2);
 
-            switch(leftpart){
+            switch(token){
                 case "xx":
-                if (HasSeparators(leftPart))
+                if (HasSeparators(position))
                 {//has a valid quantity in left and right side
                     SetMeasureUnit(MeasureUnit.fr);
                     return;
                 }
                 break;
                 case "yy":
-                if (HasSeparators(leftPart))
+                if (HasSeparators(position))
                 {//has a valid quantity in left and right side
                     SetMeasureUnit(MeasureUnit.fq);
                     return;
                 }
                 break;
                 case "zz":
-                if (HasSeparators(leftPart))
+                if (HasSeparators(position))
                 {//has a valid quantity in left and right side
                     SetMeasureUnit(MeasureUnit.fp);
                     return;
@@ -395,17 +370,17 @@ public sealed class PrintJob
             }
          }
 
-        for (int i = 1; i < GetDatabaseName().Length - 1; i++)
+        for (int i = 1; i < GetName().Length - 1; i++)
         {
-            if (GetDatabaseName()[i] == 'x')
+            if (GetName()[i] == 'x')
             {
-                if (GetDatabaseName()[i - 1] == ' ' && GetDatabaseName()[i + 1] == ' ')
+                if (GetName()[i - 1] == ' ' && GetName()[i + 1] == ' ')
                 {
                     // Checking i-2 and i+2 can go out of range at the edges; the empty catch turns
                     // that into "no match" and scanning continues.
-                    try { if (IsDigit(GetDatabaseName()[i - 2]) && IsDigit(GetDatabaseName()[i + 2])) { ApplyQuantity(i, 1); return; } } catch { }
+                    try { if (IsDigit(GetName()[i - 2]) && IsDigit(GetName()[i + 2])) { ApplyQuantity(i, 1); return; } } catch { }
                 }
-                else if (IsDigit(GetDatabaseName()[i - 1]) && IsDigit(GetDatabaseName()[i + 1]))
+                else if (IsDigit(GetName()[i - 1]) && IsDigit(GetName()[i + 1]))
                 {
                     ApplyQuantity(i, 0);
                     return;
@@ -420,13 +395,13 @@ public sealed class PrintJob
     /// The unit comes from the smaller digit run on either side of the 'x', e.g. "10x150" gives 2
     /// digits, which is fq. Runs of more than 3 digits fall back to fp.
     /// </summary>
-    private void ApplyQuantity(int a, int b)
+    private void ApplyQuantity(int xPosition, int gap)
     {
         int right = 0, left = 0;
 
-        for (int i = a + 1 + b; i < GetDatabaseName().Length; i++)
+        for (int i = xPosition + 1 + gap; i < GetName().Length; i++)
         {
-            if (!IsDigit(GetDatabaseName()[i]))
+            if (!IsDigit(GetName()[i]))
             {
                 break;
             }
@@ -434,9 +409,9 @@ public sealed class PrintJob
             right++;
         }
 
-        for (int ii = a - 1 - b; ii >= 0; ii--)
+        for (int ii = xPosition - 1 - gap; ii >= 0; ii--)
         {
-            if (!IsDigit(GetDatabaseName()[ii]))
+            if (!IsDigit(GetName()[ii]))
             {
                 break;
             }
@@ -473,15 +448,15 @@ public sealed class PrintJob
     {
         if (position != 0)
         {
-            if (GetDatabaseName()[position - 1] != ' ' && GetDatabaseName()[position - 1] != ')')
+            if (GetName()[position - 1] != ' ' && GetName()[position - 1] != ')')
             {
                 return false;
             }
         }
 
-        if (position != GetDatabaseName().Length - 2)
+        if (position != GetName().Length - 2)
         {
-            if (GetDatabaseName()[position + 2] != ' ')
+            if (GetName()[position + 2] != ' ')
             {
                 return false;
             }
@@ -493,18 +468,18 @@ public sealed class PrintJob
     /// <summary>
     /// Only ASCII 0-9 count as digits; char.IsDigit would also accept other Unicode digits.
     /// </summary>
-    private bool IsDigit(char character_)
+    private bool IsDigit(char character)
     {
-        if (character_ == '0' ||
-            character_ == '1' ||
-            character_ == '2' ||
-            character_ == '3' ||
-            character_ == '4' ||
-            character_ == '5' ||
-            character_ == '6' ||
-            character_ == '7' ||
-            character_ == '8' ||
-            character_ == '9')
+        if (character == '0' ||
+            character == '1' ||
+            character == '2' ||
+            character == '3' ||
+            character == '4' ||
+            character == '5' ||
+            character == '6' ||
+            character == '7' ||
+            character == '8' ||
+            character == '9')
             return true;
 
         return false;

@@ -304,7 +304,7 @@ public sealed class PresentationSession
 		PhotoPage page = TemplateLookup.FindTemplateBackup(CurrentPage().GetDocument(), job);
 		if (page == null)
 		{
-			page = job.GetBatchPage();
+			page = job.GetBatchPortraitPage();
 		}
 		CurrentPage().SetServiceInfo(job);
 		CurrentPage().SetDocument(page);
@@ -1165,9 +1165,9 @@ internal sealed class TemplateLookup
 		switch (page.GetMode())
 		{
 		case PrintMode.Instantanea:
-			return (PhotoPage)job.GetInstantShots()[page.GetCaption() + page.GetIsFixed()];
+			return (PhotoPage)job.GetInstantTemplates()[page.GetCaption() + page.GetIsLandscape()];
 		case PrintMode.Lote:
-			return (PhotoPage)job.GetBatchShots()[job.GetDatabaseName() + StringResources.Get(-108802337) + page.GetSubtitle() + page.GetIsFixed()];
+			return (PhotoPage)job.GetBatchTemplates()[job.GetName() + StringResources.Get(-108802337) + page.GetSubtitle() + page.GetIsLandscape()];
 		default:
 			return null;
 		}

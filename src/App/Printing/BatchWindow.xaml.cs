@@ -17,7 +17,7 @@ namespace App.Printing
     /// </summary>
     public sealed partial class BatchWindow : Window
     {
-        private MainWindow p_Home;
+        private MainWindow home;
         /// <summary>
         /// Folder whose JPEGs fill the thumbnail pane; falls back to My Pictures like the gallery.
         /// </summary>
@@ -26,7 +26,7 @@ namespace App.Printing
 
         public BatchWindow(MainWindow home)
         {
-            p_Home = home;
+            this.home = home;
             // A new session replaces any earlier one; its template is the default Lote service.
             AppHelper.Session = new PresentationSession(PrintMode.Lote);
             InitializeComponent();
@@ -59,7 +59,7 @@ namespace App.Printing
         private void LoadTemplates()
         {
             templatePanel.Children.Clear();
-            foreach (PhotoPage template in AppHelper.Session.Template().GetLoteTemplates().Values)
+            foreach (PhotoPage template in AppHelper.Session.Template().GetBatchTemplates().Values)
             {
                 templatePanel.Children.Add(new ImageCard(this, template) { Margin = new Thickness(5) });
             }
@@ -94,25 +94,25 @@ namespace App.Printing
         }
 
         /// <summary>
-        /// Puts the photo at key into a slot of the current page. Until the page has been filled
+        /// Puts the photo at path into a slot of the current page. Until the page has been filled
         /// once, ScanBatch fills the first free cell, so the first empty slot is used; after that
         /// the selected slot is replaced.
         /// </summary>
-        public void SelectFolder(string key)
+        public void PlacePhoto(string path)
         {
             ScanBatch page = AppHelper.Session.CurrentPage();
             if (page == null)
             {
                 return;
             }
-            ThumbnailItem slot = HasSelection() && page.GetIsSinglePage() ? selectedSlot : slotPanel.Children.OfType<ThumbnailItem>().FirstOrDefault(s => !s.HasImage());
+            ThumbnailItem slot = HasSelection() && page.GetIsFilled() ? selectedSlot : slotPanel.Children.OfType<ThumbnailItem>().FirstOrDefault(s => !s.HasImage());
             if (slot == null)
             {
                 return;
             }
             // The session takes the resource path from the slot's image source.
-            slot.ThumbnailImage.Source = UiHelper.LoadBitmap(key);
-            slot.SetLabel(Path.GetFileName(key));
+            slot.ThumbnailImage.Source = UiHelper.LoadBitmap(path);
+            slot.SetLabel(Path.GetFileName(path));
             AppHelper.Session.AttachResource(slot);
             ClearSelection();
         }
@@ -371,7 +371,7 @@ namespace App.Printing
         public void ReturnToMenu()
         {
             AppHelper.EndSession();
-            p_Home.Show();
+            home.Show();
             Hide();
             Close();
         }

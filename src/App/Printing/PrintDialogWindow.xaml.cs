@@ -131,13 +131,13 @@ namespace App.Printing {
             // The same-size option is chosen when the source and output size texts match. This
             // also fills the size box for that option. A new service has no sizes yet and starts
             // on the saved sizes.
-            SetSizeOption(GetJobSettings().GetOutputSize() != null && GetJobSettings().GetSourceSize().SizeText() == GetJobSettings().GetOutputSize().SizeText());
+            SetSizeOption(GetJobSettings().GetPrintSize() != null && GetJobSettings().GetPaperSize().SizeText() == GetJobSettings().GetPrintSize().SizeText());
 
             // ComboBox de FitTo
             FitToComboBox.Items.Add(LocalizationManager.GetInstance().Translate("dialog_fit_page"));
             FitToComboBox.Items.Add(LocalizationManager.GetInstance().Translate("dialog_fit_multipage"));
             FitToComboBox.Items.Add(LocalizationManager.GetInstance().Translate("dialog_fit_custom"));
-            FitToComboBox.SelectedItem = GetFitToString(GetJobSettings().GetPaperKind());
+            FitToComboBox.SelectedItem = GetFitToString(GetJobSettings().GetMeasureUnit());
             // FitToBox_SelectionChanged is attached after the saved fit mode is selected, so
             // loading does not write it back.
             FitToComboBox.SelectionChanged += FitToBox_SelectionChanged;
@@ -163,7 +163,7 @@ namespace App.Printing {
                 FolderComboBox.Items.Add(Size.SizeText());
             }
             if (GetJobSettings() == null) { return; }
-            FolderComboBox.SelectedItem = GetJobSettings().GetOutputSize()?.SizeText();
+            FolderComboBox.SelectedItem = GetJobSettings().GetPrintSize()?.SizeText();
         }
 
         /// <summary>
@@ -187,8 +187,8 @@ namespace App.Printing {
             SizeComboBox.SelectedIndex = 0;
 
             if (GetJobSettings() == null) { return; }
-            if (GetJobSettings().GetOutputSize() != null && ServicesController.Controller.GetSizes().Contains(GetJobSettings().GetOutputSize().SizeText())) {
-                SizeComboBox.SelectedItem = GetJobSettings().GetOutputSize().SizeText();
+            if (GetJobSettings().GetPrintSize() != null && ServicesController.Controller.GetSizes().Contains(GetJobSettings().GetPrintSize().SizeText())) {
+                SizeComboBox.SelectedItem = GetJobSettings().GetPrintSize().SizeText();
             }
 
             // TargetBox_Changed is attached only after the preset selection, so filling the list
@@ -206,10 +206,10 @@ namespace App.Printing {
             // Outside the custom mode the output size follows the selected saved size. In the
             // custom mode it is the source size.
             if (!IsFromCustomService) {
-                GetJobSettings().SetOutputSize(ServicesController.Controller.GetSize(GetSelectedSize()));
+                GetJobSettings().SetPrintSize(ServicesController.Controller.GetSize(GetSelectedSize()));
                 return;
             }
-            GetJobSettings().SetOutputSize(GetJobSettings().GetSourceSize());
+            GetJobSettings().SetPrintSize(GetJobSettings().GetPaperSize());
         }
 
         public void RefreshFromSettings() {
@@ -218,7 +218,7 @@ namespace App.Printing {
             FolderName = GetJobSettings().GetDestination();
             //Rellenar el label de la carpeta de salida
             FolderLabel.Content = GetFolderName(FolderName);
-            ShowOutputTarget(GetJobSettings().GetOutputTarget());
+            ShowOutputTarget(GetJobSettings().GetDeviceKind());
         }
 
         /// <summary>
@@ -248,7 +248,7 @@ namespace App.Printing {
         }
 
         private void ServiceName_Changed(object sender, TextChangedEventArgs e) {
-            GetJobSettings().SetDatabaseName(NameTextBox.Text);
+            GetJobSettings().SetName(NameTextBox.Text);
         }
 
         private void PrinterBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
@@ -273,7 +273,7 @@ namespace App.Printing {
 
         private void FolderBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
             GetJobSettings().SetPaperName(FolderComboBox.SelectedItem.ToString());
-            GetJobSettings().SetSourceSize(ServicesController.Controller.GetSize(GetJobSettings().GetPaperName()));
+            GetJobSettings().SetPaperSize(ServicesController.Controller.GetSize(GetJobSettings().GetPaperName()));
             UpdateSizeBox();
         }
 
@@ -282,7 +282,7 @@ namespace App.Printing {
                 GetJobSettings().SetPaperName(PaperComboBox.SelectedItem.ToString());
                 // The source size is measured in millimetres on the destination printer. If the
                 // lookup fails, the exception is swallowed and the earlier source size stays.
-                GetJobSettings().SetSourceSize(new PrintSize(PaperCatalog.GetPrinter(GetJobSettings().GetDestination()).GetPaperDimensionsMm(GetJobSettings().GetPaperName())));
+                GetJobSettings().SetPaperSize(new PrintSize(PaperCatalog.GetPrinter(GetJobSettings().GetDestination()).GetPaperDimensionsMm(GetJobSettings().GetPaperName())));
 
                 if (IsFromCustomService) {
                     UpdateSizeBox();
@@ -293,10 +293,10 @@ namespace App.Printing {
         private void SizeBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
             try {
                 if (IsFromCustomService) {
-                    GetJobSettings().SetPrinterRip(PaperComboBox.SelectedItem.ToString());
+                    GetJobSettings().SetPrintSizeName(PaperComboBox.SelectedItem.ToString());
                     // A new service takes its output size from the saved sizes. An edited one
                     // measures the paper on its printer.
-                    GetJobSettings().SetOutputSize(DialogMode == DialogMode.Add ? ServicesController.Controller.GetSize(GetJobSettings().GetPrinterRip()) : new PrintSize(PaperCatalog.GetPrinter(GetJobSettings().GetDestination()).GetPaperDimensionsMm(GetJobSettings().GetPrinterRip())));
+                    GetJobSettings().SetPrintSize(DialogMode == DialogMode.Add ? ServicesController.Controller.GetSize(GetJobSettings().GetPrintSizeName()) : new PrintSize(PaperCatalog.GetPrinter(GetJobSettings().GetDestination()).GetPaperDimensionsMm(GetJobSettings().GetPrintSizeName())));
                 }
             } catch (Exception) {
             }
@@ -373,8 +373,8 @@ namespace App.Printing {
             // A new service always targets a printer, uses both cache modes and uses multipage
             // fit, whatever the fit box shows. The name is passed twice.
             PrintJob Settings = new PrintJob(Name, Name, PrintMode.Ambos, DeviceKind.Impresora, Printer, Paper, Size, SourceSize, OutputSize, MeasureUnit.MultiPage);
-            Settings.SetInstantShots(TemplateLookup.LoadDefaultTemplates(PrintMode.Instantanea));
-            Settings.SetBatchShots(TemplateLookup.LoadDefaultTemplates(PrintMode.Lote));
+            Settings.SetInstantTemplates(TemplateLookup.LoadDefaultTemplates(PrintMode.Instantanea));
+            Settings.SetBatchTemplates(TemplateLookup.LoadDefaultTemplates(PrintMode.Lote));
             return Settings;
         }
 
@@ -452,7 +452,7 @@ namespace App.Printing {
         private void UpdateSizeBox() {
             try {
                 SizeComboBox.Items.Clear();
-                DeviceKind Type = GetJobSettings() != null ? GetJobSettings().GetOutputTarget() : DeviceKind.Impresora;
+                DeviceKind Type = GetJobSettings() != null ? GetJobSettings().GetDeviceKind() : DeviceKind.Impresora;
                 string Fallback = GetSelectedPaper(Type);
                 SizeComboBox.Items.Add(Fallback);
                 SizeComboBox.SelectedIndex = 0;
@@ -529,7 +529,7 @@ namespace App.Printing {
             PrintSize OutputSize, SourceSize;
             bool Exceeds = false;
             PrintSize RotatedSize;
-            string SourcePaper = GetSelectedPaper(GetJobSettings() != null ? GetJobSettings().GetOutputTarget() : DeviceKind.Impresora);
+            string SourcePaper = GetSelectedPaper(GetJobSettings() != null ? GetJobSettings().GetDeviceKind() : DeviceKind.Impresora);
             string NewSize = GetSelectedSize();
             // When the chosen size has the same text as the source paper, nothing is measured and
             // the size counts as fitting.
@@ -537,7 +537,7 @@ namespace App.Printing {
                 return Exceeds;
             }
             // A folder's paper is one of the saved sizes; a printer's paper is measured on the printer.
-            SourceSize = GetJobSettings().GetOutputTarget() == DeviceKind.Carpeta ? ServicesController.Controller.GetSize(SourcePaper) : new PrintSize(PaperCatalog.GetPrinter(GetSelectedDestination(DeviceKind.Impresora)).GetPaperDimensionsInUnit(SourcePaper, GetJobSettings().GetPaperKind()));
+            SourceSize = GetJobSettings().GetDeviceKind() == DeviceKind.Carpeta ? ServicesController.Controller.GetSize(SourcePaper) : new PrintSize(PaperCatalog.GetPrinter(GetSelectedDestination(DeviceKind.Impresora)).GetPaperDimensionsInUnit(SourcePaper, GetJobSettings().GetMeasureUnit()));
             OutputSize = ServicesController.Controller.GetSize(NewSize);
             // The output fits as is when both sides are within the paper. If not, it is tried
             // turned a quarter: its width against the paper height and its height against the
@@ -556,7 +556,7 @@ namespace App.Printing {
                     }
                     // Here the check writes to the settings: the turned size replaces the output
                     // size before saving.
-                    GetJobSettings().SetOutputSize(RotatedSize);
+                    GetJobSettings().SetPrintSize(RotatedSize);
                     // Listed and selected too, so that a new service, built from the list, keeps it.
                     AddSizeEntry(RotatedSize);
                 } else {

@@ -151,7 +151,7 @@ namespace App.Printing
 			{
 				GetBatch().ClearSelection();
 			}
-			GetBatch().SelectFolder(GetItemKey());
+			GetBatch().PlacePhoto(GetItemKey());
 		}
 
 		/// <summary>

@@ -57,7 +57,7 @@ namespace App.Printing
 				// A service is listed if its kind contains a primary or secondary label, or
 				// whenever the filter differs from the stored value, so that value is the only
 				// filter that hides services.
-				if (ContainsAny(TextResources.SecondaryLabels, service.GetPrinterModel()) || ContainsAny(TextResources.PrimaryLabels, service.GetPrinterModel()) || filter != StringResources.Get(-108801165))
+				if (ContainsAny(TextResources.SecondaryLabels, service.GetPaperName()) || ContainsAny(TextResources.PrimaryLabels, service.GetPaperName()) || filter != StringResources.Get(-108801165))
 				{
 					ItemCard itemCard = new ItemCard(this);
 					itemCard.txt_nombre = service.GetName();

@@ -204,21 +204,21 @@ namespace IXRIVEX.Auxiliar.Controllers
         {
             string templateInsert = StringResources.Get(-108798394);
             string rectangleInsert = StringResources.Get(-108798439);
-            PaperSizeInfo printerPaper = service.GetDeviceKind().Equals(DeviceKind.Impresora) ? PaperCatalog.GetPrinter(service.GetTargetDestination()) : null;
+            PaperSizeInfo printerPaper = service.GetDeviceKind().Equals(DeviceKind.Impresora) ? PaperCatalog.GetPrinter(service.GetDestination()) : null;
             // Printer paper sizes come in hundredths of an inch and are converted to millimetres,
             // e.g. 600 becomes 152.4 mm. For other devices the selected size is used as it is.
-            double paperWidth = printerPaper != null ? MeasureConverter.HundredthsInchToMm(printerPaper.GetPaperSize().Width) : service.GetSizeSelected().Width();
-            double paperHeight = printerPaper != null ? MeasureConverter.HundredthsInchToMm(printerPaper.GetPaperSize().Height) : service.GetSizeSelected().Height();
+            double paperWidth = printerPaper != null ? MeasureConverter.HundredthsInchToMm(printerPaper.GetPaperSize().Width) : service.GetPaperSize().Width();
+            double paperHeight = printerPaper != null ? MeasureConverter.HundredthsInchToMm(printerPaper.GetPaperSize().Height) : service.GetPaperSize().Height();
             // The paper counts as the secondary orientation when it is wider than it is tall, and
             // as the primary one otherwise, including when the sides are equal.
-            string orientacion = paperWidth > paperHeight ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
+            string orientacion = paperWidth > paperHeight ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey;
             OpenSqlConnection();
             string serviceId = string.Empty;
             switch (mode)
             {
                 case DialogMode.Add:
                     ExecuteSqlCommandNonReader(StringResources.Get(-108797965) + EscapeSqlValue(service.GetName()) + "','" + EscapeSqlValue(service.GetPrinterName())
-                        + "','" + AppHelper.StringType(service.GetServiceType()) + "','" + EscapeSqlValue(service.GetTargetDestination()) + "','" + EscapeSqlValue(service.GetSizeSelected().SizeText()) + "','" + service.GetOrientation() + "');");
+                        + "','" + AppHelper.StringType(service.GetMode()) + "','" + EscapeSqlValue(service.GetDestination()) + "','" + EscapeSqlValue(service.GetPaperSize().SizeText()) + "','" + service.GetPaperName() + "');");
                     foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM IXRIVEX_SERVICE WHERE Nombre='" + EscapeSqlValue(service.GetName()) + "';").Rows)
                     {
                         // If several rows share this name, the Id of the last row returned is
@@ -226,11 +226,11 @@ namespace IXRIVEX.Auxiliar.Controllers
                         serviceId = GetDataRowValue(row, "Id");
                     }
                     //Insertar rectangulos por plantillas de 1er papel
-                    foreach (PhotoPage template in service.GetInstantaneaTemplates().Values)
+                    foreach (PhotoPage template in service.GetInstantTemplates().Values)
                     {
                         // Each template starts again from the paper's own orientation.
-                        orientacion = paperWidth > paperHeight ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
-                        ExecuteSqlCommandNonReader(templateInsert + StringResources.Get(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetServiceType()) + "','" +
+                        orientacion = paperWidth > paperHeight ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey;
+                        ExecuteSqlCommandNonReader(templateInsert + StringResources.Get(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetMode()) + "','" +
                             orientacion + "','" + 0 + "','" + 0 + "','" + paperWidth + "','" + paperHeight + "','" + serviceId + "');");
                         string templateId = string.Empty;
                         string rotatedTemplateId = string.Empty;
@@ -239,10 +239,10 @@ namespace IXRIVEX.Auxiliar.Controllers
                             templateId = GetDataRowValue(row, "Id");
                         }
                         //Invertir orientación
-                        orientacion = orientacion.Equals(SettingKeys.PrimaryKey) ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
+                        orientacion = orientacion.Equals(SettingKeys.PortraitKey) ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey;
                         // The duplicate template stores the paper with width and height swapped,
                         // so each template exists in both orientations.
-                        ExecuteSqlCommandNonReader(templateInsert + StringResources.Get(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetServiceType()) + "','" +
+                        ExecuteSqlCommandNonReader(templateInsert + StringResources.Get(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetMode()) + "','" +
                             orientacion + "','" + 0 + "','" + 0 + "','" + paperHeight + "','" + paperWidth + "','" + serviceId + "');");
                         foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.Get(-108801829) + orientacion + StringResources.Get(-108801797) + serviceId + "';").Rows)
                         {
@@ -254,19 +254,19 @@ namespace IXRIVEX.Auxiliar.Controllers
                             // Rectangles are scaled once against the unrotated paper. The rotated
                             // copy below reuses the same values with the axes swapped.
                             double[] rectValues = MeasureConverter.ScaleBoundsRotated(paperWidth > paperHeight, rectangle, paperWidth, paperHeight, template.GetCellWidth(), template.GetCellHeight());
-                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.Get(-108798189) + rectangle.Quantity() + "','" + templateId + "','" +
+                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.Get(-108798189) + rectangle.Number() + "','" + templateId + "','" +
                                     rectValues[0] + "','" + rectValues[1] + "','" + rectValues[2] + "','" + rectValues[3] + "');");
                             // The rotated copy swaps X with Y and Width with Height, e.g. (10, 20,
                             // 50, 70) becomes (20, 10, 70, 50).
-                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.Get(-108798189) + rectangle.Quantity() + "','" + rotatedTemplateId + "','" +
+                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.Get(-108798189) + rectangle.Number() + "','" + rotatedTemplateId + "','" +
                                     rectValues[1] + "','" + rectValues[0] + "','" + rectValues[3] + "','" + rectValues[2] + "');");
                         }
                     }
                     //Insertar rectangulos por plantillas de 2o papel
-                    foreach (PhotoPage template in service.GetLoteTemplates().Values)
+                    foreach (PhotoPage template in service.GetBatchTemplates().Values)
                     {
-                        orientacion = paperWidth > paperHeight ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
-                        ExecuteSqlCommandNonReader(templateInsert + StringResources.Get(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetServiceType()) + "','" +
+                        orientacion = paperWidth > paperHeight ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey;
+                        ExecuteSqlCommandNonReader(templateInsert + StringResources.Get(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetMode()) + "','" +
                             orientacion + "','" + 0 + "','" + 0 + "','" + paperWidth + "','" + paperHeight + "','" + serviceId + "');");
                         string templateId = string.Empty;
                         string rotatedTemplateId = string.Empty;
@@ -275,8 +275,8 @@ namespace IXRIVEX.Auxiliar.Controllers
                             templateId = GetDataRowValue(row, "Id");
                         }
                         //Invertir orientación
-                        orientacion = orientacion.Equals(SettingKeys.PrimaryKey) ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
-                        ExecuteSqlCommandNonReader(templateInsert + StringResources.Get(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetServiceType()) + "','" +
+                        orientacion = orientacion.Equals(SettingKeys.PortraitKey) ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey;
+                        ExecuteSqlCommandNonReader(templateInsert + StringResources.Get(-108798189) + EscapeSqlValue(template.GetSubtitle()) + "','" + AppHelper.StringType(service.GetMode()) + "','" +
                             orientacion + "','" + 0 + "','" + 0 + "','" + paperHeight + "','" + paperWidth + "','" + serviceId + "');");
                         foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM template WHERE name='" + EscapeSqlValue(template.GetSubtitle()) + StringResources.Get(-108801829) + orientacion + StringResources.Get(-108801797) + serviceId + "';").Rows)
                         {
@@ -286,28 +286,28 @@ namespace IXRIVEX.Auxiliar.Controllers
                         foreach (ProductSpec rectangle in template.GetPhotos())
                         {
                             double[] rectValues = MeasureConverter.ScaleBoundsRotated(paperWidth > paperHeight, rectangle, paperWidth, paperHeight, template.GetCellWidth(), template.GetCellHeight());
-                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.Get(-108798189) + rectangle.Quantity() + "','" + templateId + "','" +
+                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.Get(-108798189) + rectangle.Number() + "','" + templateId + "','" +
                                     rectValues[0] + "','" + rectValues[1] + "','" + rectValues[2] + "','" + rectValues[3] + "');");
-                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.Get(-108798189) + rectangle.Quantity() + "','" + rotatedTemplateId + "','" +
+                            ExecuteSqlCommandNonReader(rectangleInsert + StringResources.Get(-108798189) + rectangle.Number() + "','" + rotatedTemplateId + "','" +
                                     rectValues[1] + "','" + rectValues[0] + "','" + rectValues[3] + "','" + rectValues[2] + "');");
                         }
                     }
                     break;
                 
                 case DialogMode.Edit:
-                    ExecuteSqlCommandNonReader(StringResources.Get(-108801893) + EscapeSqlValue(service.GetTargetDestination()) + StringResources.Get(-108801970) + EscapeSqlValue(service.GetSizeSelected().SizeText()) + 
-                        StringResources.Get(-108801957) + service.GetOrientation() + StringResources.Get(-108801930) + EscapeSqlValue(service.GetName()) + "';");
+                    ExecuteSqlCommandNonReader(StringResources.Get(-108801893) + EscapeSqlValue(service.GetDestination()) + StringResources.Get(-108801970) + EscapeSqlValue(service.GetPaperSize().SizeText()) + 
+                        StringResources.Get(-108801957) + service.GetPaperName() + StringResources.Get(-108801930) + EscapeSqlValue(service.GetName()) + "';");
                     //Recuperar id del servicio
                     foreach (DataRow row in ExecuteSqlCommand("SELECT * FROM IXRIVEX_SERVICE WHERE Nombre='" + EscapeSqlValue(service.GetName()) + "';").Rows)
                     {
                         serviceId = GetDataRowValue(row, "Id");
                     }
                     //Redimensionar plantillas instantáneas
-                    foreach (PhotoPage template in service.GetInstantaneaTemplates().Values)
+                    foreach (PhotoPage template in service.GetInstantTemplates().Values)
                     {
                         // Only templates whose fixed flag maps to the paper's current orientation
                         // are resized. The others are left as stored.
-                        string templateOrientation = template.GetIsFixed() ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
+                        string templateOrientation = template.GetIsLandscape() ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey;
                         if (templateOrientation.Equals(orientacion))
                         {
                             string templateId = string.Empty;
@@ -330,21 +330,21 @@ namespace IXRIVEX.Auxiliar.Controllers
                             foreach (ProductSpec rectangle in rectangles)
                             {
                                 double[] rectValues = MeasureConverter.ScaleBoundsRotated(paperWidth > paperHeight, rectangle, paperWidth, paperHeight, template.GetCellWidth(), template.GetCellHeight());
-                                SaveRectangle(rectValues[0], rectValues[1], rectValues[2], rectValues[3], templateId, rectangle.Quantity());
+                                SaveRectangle(rectValues[0], rectValues[1], rectValues[2], rectValues[3], templateId, rectangle.Number());
                             }
                             foreach (ProductSpec rectangle in rectangles)
                             {
                                 double[] rectValues = MeasureConverter.ScaleBoundsRotated(paperWidth > paperHeight, rectangle, paperWidth, paperHeight, template.GetCellWidth(), template.GetCellHeight());
                                 // The rotated twin's rectangle of the same number takes the values
                                 // with the axes swapped.
-                                SaveRectangle(rectValues[1], rectValues[0], rectValues[3], rectValues[2], rotatedTemplateId, rectangle.Quantity());
+                                SaveRectangle(rectValues[1], rectValues[0], rectValues[3], rectValues[2], rotatedTemplateId, rectangle.Number());
                             }
                         }
                     }
                     //Redimensionar plantillas por lote 
-                    foreach (PhotoPage template in service.GetLoteTemplates().Values)
+                    foreach (PhotoPage template in service.GetBatchTemplates().Values)
                     {
-                        string templateOrientation = template.GetIsFixed() ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
+                        string templateOrientation = template.GetIsLandscape() ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey;
                         if (templateOrientation.Equals(orientacion))
                         {
                             string templateId = string.Empty;
@@ -363,12 +363,12 @@ namespace IXRIVEX.Auxiliar.Controllers
                             foreach (ProductSpec rectangle in rectangles)
                             {
                                 double[] rectValues = MeasureConverter.ScaleBoundsRotated(paperWidth > paperHeight, rectangle, paperWidth, paperHeight, template.GetCellWidth(), template.GetCellHeight());
-                                SaveRectangle(rectValues[0], rectValues[1], rectValues[2], rectValues[3], templateId, rectangle.Quantity());
+                                SaveRectangle(rectValues[0], rectValues[1], rectValues[2], rectValues[3], templateId, rectangle.Number());
                             }
                             foreach (ProductSpec rectangle in rectangles)
                             {
                                 double[] rectValues = MeasureConverter.ScaleBoundsRotated(paperWidth > paperHeight, rectangle, paperWidth, paperHeight, template.GetCellWidth(), template.GetCellHeight());
-                                SaveRectangle(rectValues[1], rectValues[0], rectValues[3], rectValues[2], rotatedTemplateId, rectangle.Quantity());
+                                SaveRectangle(rectValues[1], rectValues[0], rectValues[3], rectValues[2], rotatedTemplateId, rectangle.Number());
                             }
                         }
                     }
@@ -469,8 +469,8 @@ namespace IXRIVEX.Auxiliar.Controllers
                 // Name is passed for both of the first two constructor arguments. Sizes are always
                 // treated as millimetres.
                 service = new PrintJob(GetDataRowValue(row, NOMBRE), GetDataRowValue(row, NOMBRE), type, zone, GetDataRowValue(row, DESTINO), GetDataRowValue(row, ORIENTACION), string.Empty, new PrintSize(GetDataRowValue(row, TAMANYO)), null, MeasureUnit.Millimeters);
-                service.SetInstantaneaTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Instantanea));
-                service.SetLoteTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Lote));
+                service.SetInstantTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Instantanea));
+                service.SetBatchTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Lote));
                 // Only this single-service path sorts the templates. The list methods below return
                 // them unsorted.
                 service.SortInstant();
@@ -490,8 +490,8 @@ namespace IXRIVEX.Auxiliar.Controllers
                 PrintMode servicetype = GetDataRowValue(row, TIPO).ToLower().Equals("lote") ? PrintMode.Lote : PrintMode.Instantanea;
                 DeviceKind zone = GetDataRowValue(row, ZONA).ToLower().Equals("registr") ? DeviceKind.Registrada : DeviceKind.Autoalimentador;
                 service = new PrintJob(GetDataRowValue(row, NOMBRE), GetDataRowValue(row, NOMBRE), servicetype, zone, GetDataRowValue(row, DESTINO), GetDataRowValue(row, ORIENTACION), string.Empty, new PrintSize(GetDataRowValue(row, TAMANYO)), null, MeasureUnit.Millimeters);
-                service.SetInstantaneaTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Instantanea));
-                service.SetLoteTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Lote));
+                service.SetInstantTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Instantanea));
+                service.SetBatchTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Lote));
                 // Hashtable.Add throws when two services share a name.
                 table.Add(service.GetName(), service);
             }
@@ -509,8 +509,8 @@ namespace IXRIVEX.Auxiliar.Controllers
                 PrintMode type = GetDataRowValue(row, TIPO).ToLower().Equals("lote") ? PrintMode.Lote : PrintMode.Instantanea;
                 DeviceKind zone = GetDataRowValue(row, ZONA).ToLower().Equals("registr") ? DeviceKind.Registrada : DeviceKind.Autoalimentador;
                 service = new PrintJob(GetDataRowValue(row, NOMBRE), GetDataRowValue(row, NOMBRE), type, zone, GetDataRowValue(row, DESTINO), GetDataRowValue(row, ORIENTACION), string.Empty, new PrintSize(GetDataRowValue(row, TAMANYO)), null, MeasureUnit.Millimeters);
-                service.SetInstantaneaTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Instantanea));
-                service.SetLoteTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Lote));
+                service.SetInstantTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Instantanea));
+                service.SetBatchTemplates(SelectTemplateByService(GetDataRowValue(row, "Id"), PrintMode.Lote));
                 table.Add(service.GetName(), service);
             }
             CloseSqlConnection();
@@ -525,11 +525,11 @@ namespace IXRIVEX.Auxiliar.Controllers
             foreach (DataRow templateRow in ExecuteSqlCommand("SELECT * FROM template WHERE Nombre_Servicio='" + EscapeSqlValue(nombre) + "';").Rows)
             {
                 // Any stored orientation other than the secondary key is read as the primary one.
-                string orientacion = GetDataRowValue(templateRow, ORIENTACION).Equals(SettingKeys.SecondaryKey) ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
+                string orientacion = GetDataRowValue(templateRow, ORIENTACION).Equals(SettingKeys.LandscapeKey) ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey;
                 template = new PhotoPage(GetDataRowValue(templateRow, NOMBRE), Double.Parse(GetDataRowValue(templateRow, WIDTH)), Double.Parse(GetDataRowValue(templateRow, HEIGHT)), orientacion, SelectTemplateRectanglesByTemplate(GetDataRowValue(templateRow, "Id")), type);                
                 // Templates are keyed by caption plus fixed flag, e.g. "10x15True". This lets the
                 // same caption appear once in each orientation; a third duplicate throws.
-                table.Add(template.GetCaption() + template.GetIsFixed().ToString(), template);
+                table.Add(template.GetCaption() + template.GetIsLandscape().ToString(), template);
             }
             CloseSqlConnection();
             return table;
@@ -565,11 +565,11 @@ namespace IXRIVEX.Auxiliar.Controllers
             OpenSqlConnection();
             foreach (DataRow templateRow in ExecuteSqlCommand("SELECT * FROM template WHERE Tipo='" + type.ToString() + "';").Rows)
             {
-                string orientacion = GetDataRowValue(templateRow, ORIENTACION).Equals(SettingKeys.SecondaryKey) ? SettingKeys.SecondaryKey : SettingKeys.PrimaryKey;
+                string orientacion = GetDataRowValue(templateRow, ORIENTACION).Equals(SettingKeys.LandscapeKey) ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey;
                 // Rectangles are looked up here by the template's name, while the service path
                 // above looks them up by its Id.
                 template = new PhotoPage(GetDataRowValue(templateRow, NOMBRE), Double.Parse(GetDataRowValue(templateRow, WIDTH)), Double.Parse(GetDataRowValue(templateRow, HEIGHT)), orientacion, SelectTemplateRectanglesByTemplate(GetDataRowValue(templateRow, NOMBRE)), type);
-                table.Add(template.GetCaption() + template.GetIsFixed().ToString(), template);
+                table.Add(template.GetCaption() + template.GetIsLandscape().ToString(), template);
             }
             CloseSqlConnection();
             return table;

@@ -90,7 +90,7 @@ namespace IXRIVEX.Auxiliar.Controllers {
             // defined.
             foreach(PrintJob service in this.GetAllServices().Values) {
                 if (service.GetMode().Equals(PrintMode.Instantanea) &&
-                    service.GetPrinter().Equals(destination.GetPrinter())) {
+                    service.GetDestination().Equals(destination.GetDestination())) {
                     foundService = service;
                 }
             }
@@ -103,8 +103,8 @@ namespace IXRIVEX.Auxiliar.Controllers {
 
         internal void UpdateService(PrintJob service) {
             _layoutStore.UpdatePage(service);
-            // Keeps the cache in step with the store, keyed by GetUserName().
-            _allServices[service.GetUserName()] = service;            
+            // Keeps the cache in step with the store, keyed by GetId().
+            _allServices[service.GetId()] = service;            
         }
 
         internal void DeleteService(PrintJob service) {
@@ -130,7 +130,7 @@ namespace IXRIVEX.Auxiliar.Controllers {
         /// </summary>
         internal void RemoveService(PrintJob service) {
             DeleteService(service);
-            RemoveServiceById(service.GetUserName());
+            RemoveServiceById(service.GetId());
         }
 
         /// <summary>
@@ -161,9 +161,9 @@ namespace IXRIVEX.Auxiliar.Controllers {
         public static string SearchSize(PrintJob job) {
             // Secondary labels are checked first, so a name found in both lists gets the secondary
             // result.
-            if (IsInArray(TextResources.SecondaryLabels, job.GetPrinterModel())) {
+            if (IsInArray(TextResources.SecondaryLabels, job.GetPaperName())) {
                 return StringResources.Get(-108802086);
-            } else if (IsInArray(TextResources.PrimaryLabels, job.GetPrinterModel())) {
+            } else if (IsInArray(TextResources.PrimaryLabels, job.GetPaperName())) {
                 return StringResources.Get(-108802066);
             }
             return null;
