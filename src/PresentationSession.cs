@@ -727,91 +727,6 @@ public sealed class PresentationSession
 		return inputPath;
 	}
 }
-public sealed class TitledImage
-{
-	private string key;
-
-	private string image;
-
-	private string title;
-
-	private string description;
-
-	public string Key()
-	{
-		return key;
-	}
-
-	public void Key(string value)
-	{
-		key = value;
-	}
-
-	public string IMG
-	{
-		get
-		{
-			return image;
-		}
-		set
-		{
-			image = value;
-		}
-	}
-
-	public string TITULO
-	{
-		get
-		{
-			return title;
-		}
-		set
-		{
-			title = value;
-		}
-	}
-
-	public string Description()
-	{
-		return description;
-	}
-
-	public void Description(string value)
-	{
-		description = value;
-	}
-
-	public TitledImage(string key, string image, string title, string description)
-	{
-		Key(key);
-		IMG = image;
-		TITULO = title;
-		Description(description);
-	}
-}
-public sealed class ConnectionChecker
-{
-	public ConnectionChecker()
-	{
-	}
-
-	public static bool IsOnline()
-	{
-		bool result = false;
-		System.Net.NetworkInformation.Ping ping = new System.Net.NetworkInformation.Ping();
-		try
-		{
-			// Waits at most 3000 ms. Any exception, such as no network stack or an unresolvable
-			// host, counts as offline.
-			System.Net.NetworkInformation.PingReply pingReply = ping.Send(StringResources.Get(-108790277), 3000);
-			result = pingReply.Status == System.Net.NetworkInformation.IPStatus.Success;
-		}
-		catch
-		{
-		}
-		return result;
-	}
-}
 public sealed class ImageAdjuster
 {
 	public float redScale;
@@ -1131,46 +1046,6 @@ public sealed class ImageAdjuster
 	{
 		// True only when neither sepia nor greyscale is set.
 		return !IsSepia() && !IsGrayscale();
-	}
-}
-internal sealed class TemplateLookup
-{
-	public TemplateLookup()
-	{
-	}
-
-	public static void ResetContext()
-	{
-		LayoutStore.GetInstance().ImportSettingsToDatabase();
-	}
-
-	public static void SaveContext()
-	{
-		LayoutStore.GetInstance().SaveDefaultSizesToDatabase();
-	}
-
-	internal static System.Collections.Hashtable LoadDefaultTemplates(PrintMode mode)
-	{
-		return new IXRIVEX.Auxiliar.Controllers.LocalBBDDConnection().SelectDefaultTemplates(mode);
-	}
-
-	internal static PhotoPage FindTemplateBackup(PhotoPage page, PrintJob job)
-	{
-		// Null inputs return the page unchanged. The mode selects which table the job is searched
-		// by, and each table uses its own key shape. Unknown modes give null.
-		if (page == null || job == null)
-		{
-			return page;
-		}
-		switch (page.GetMode())
-		{
-		case PrintMode.Instantanea:
-			return (PhotoPage)job.GetInstantTemplates()[page.GetCaption() + page.GetIsLandscape()];
-		case PrintMode.Lote:
-			return (PhotoPage)job.GetBatchTemplates()[job.GetName() + StringResources.Get(-108802337) + page.GetSubtitle() + page.GetIsLandscape()];
-		default:
-			return null;
-		}
 	}
 }
 internal sealed class FileLogger
