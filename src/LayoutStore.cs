@@ -188,11 +188,11 @@ sealed class LayoutStore
 
     internal PrintJob SavePage(PrintJob job)
     {
-        // The order matters: the file must exist before AppendPageEntry loads it, and LoadShots
+        // The order matters: the file must exist before AppendPageEntry loads it, and LoadTemplates
         // reads the document that the append left in memory.
         CreatePagesFileIfMissing();
         AppendPageEntry(job);
-        return LoadShots(job);
+        return LoadTemplates(job);
     }
 
     internal PrintJob UpdatePage(PrintJob job)
@@ -335,8 +335,8 @@ sealed class LayoutStore
             y = template.Attributes[StringResources.Get(-108805558)].Value;
             width = template.Attributes[StringResources.Get(-108805550)].Value;
             height = template.Attributes[StringResources.Get(-108805530)].Value;
-            // One orientation value maps to the secondary key and every other value to the primary
-            // key. LoadShots uses the same mapping for landscape.
+            // One orientation value maps to the landscape key and every other value to the portrait
+            // key. LoadTemplates uses the same mapping for landscape.
             orientation = template.Attributes[StringResources.Get(-108805525)].Value.Equals(StringResources.Get(-108803269)) ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey;
             connection.InsertTemplateIfMissing(name, x, y, width, height, orientation, PrintMode.Instantanea);
 
@@ -562,7 +562,7 @@ sealed class LayoutStore
             DeviceKind device = node.Attributes[StringResources.Get(-108805429)].Value.ToLower().Equals(StringResources.Get(-108801267)) ? DeviceKind.Plantilla : DeviceKind.Impresora;
             string printSize = ResolveSize(node.Attributes[StringResources.Get(-108805400)].Value, node.Attributes[StringResources.Get(-108805377)].Value, node.Attributes[StringResources.Get(-108805501)] != null ? node.Attributes[StringResources.Get(-108805501)].Value : null);
             job = new(node.Attributes[StringResources.Get(-108805675)].Value, node.Attributes[StringResources.Get(-108805436)].Value, mode, device, node.Attributes[StringResources.Get(-108805403)].Value, node.Attributes[StringResources.Get(-108805377)].Value, printSize, new(node.Attributes[StringResources.Get(-108805400)].Value), new(printSize), AppHelper.ParseMeasureUnit(node.Attributes[StringResources.Get(-108805485)].Value));
-            job = LoadShots(job);
+            job = LoadTemplates(job);
             // A duplicate id replaces the earlier entry, so the last matching node in the file
             // wins.
             if (pages.ContainsKey(job.GetId())) pages[job.GetId()] = job; else pages.Add(job.GetId(), job);
@@ -580,7 +580,7 @@ sealed class LayoutStore
         return result;
     }
 
-    private PrintJob LoadShots(PrintJob job)
+    private PrintJob LoadTemplates(PrintJob job)
     {
         try
         {
@@ -590,7 +590,7 @@ sealed class LayoutStore
                 .SelectSingleNode(StringResources.Get(-108805583) + job.GetId() + StringResources.Get(-108805592))
                 .ChildNodes;
 
-            PhotoPage shot = null;
+            PhotoPage template = null;
             foreach (XmlNode rectangle in rectangles)
             {
                 List<ProductSpec> areas;
@@ -620,9 +620,9 @@ sealed class LayoutStore
                     ProductSpec spec = new(number, label, false, number, areaHeight, areaWidth, x, y);
                     areas.Add(spec);
                 }
-                shot = new(name, width, height, landscape ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey, areas, mode);
+                template = new(name, width, height, landscape ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey, areas, mode);
 
-                job.AddTemplate(shot);
+                job.AddTemplate(template);
             }
             job.SortInstant();
             job.SortBatch();
@@ -634,7 +634,7 @@ sealed class LayoutStore
             return job;
         }
         catch (Exception e) { AppHelper.LogError(this, StringResources.Get(-108805173), e); }
-        // Any failure while reading shots, including a page node that is not found, is logged and
+        // Any failure while reading templates, including a page node that is not found, is logged and
         // yields null. Callers of SavePage and UpdatePage can therefore receive null.
         return null;
     }
@@ -711,16 +711,16 @@ sealed class LayoutStore
                     // This setting key is written as a marker element encoding the key name
                     // itself, not the stored value. LoadSettings maps the marker back to a fixed
                     // value and never restores the original.
-                    xmlNode.InnerText = UrlEncoder.gf(StringResources.Get(-108799977), StringResources.Get(-108805296));
+                    xmlNode.InnerText = UrlEncoder.Encode(StringResources.Get(-108799977), StringResources.Get(-108805296));
                     root.AppendChild(xmlNode);
                 }
                 else
                 {
                     XmlNode xmlNode = doc.CreateElement(key);
-                    // These three settings are encoded with UrlEncoder.gf and decoded with gg on
+                    // These three settings are encoded with UrlEncoder.Encode and decoded with Decode on
                     // load. The same key list must stay in step between SaveSettings and
                     // LoadSettings.
-                    if (StringResources.Get(-108799520).Equals(key) || StringResources.Get(-108799490).Equals(key) || StringResources.Get(-108799282).Equals(key)) xmlNode.InnerText = UrlEncoder.gf(settings[key].ToString(), StringResources.Get(-108805296));
+                    if (StringResources.Get(-108799520).Equals(key) || StringResources.Get(-108799490).Equals(key) || StringResources.Get(-108799282).Equals(key)) xmlNode.InnerText = UrlEncoder.Encode(settings[key].ToString(), StringResources.Get(-108805296));
                     else
                     {
                         try
@@ -751,7 +751,7 @@ sealed class LayoutStore
                 || node.Name.Equals(StringResources.Get(-108799520))
                 || node.Name.Equals(StringResources.Get(-108799282))
                 )
-                    settings.Add(node.Name, UrlEncoder.gg(node.InnerText, StringResources.Get(-108805296)));
+                    settings.Add(node.Name, UrlEncoder.Decode(node.InnerText, StringResources.Get(-108805296)));
                 else if (node.Name.Equals(StringResources.Get(-108805301)))
                     settings.Add(StringResources.Get(-108799977), StringResources.Get(-108799968));
                 else

@@ -389,20 +389,20 @@ public sealed class ServiceClient
 
         if (action == ActionValidate || action == ActionActive)
         {
-            url = url + UrlAction + UrlEncoder.gh(action, encodingKey) + UrlValue + UrlEncoder.gh(data[0], encodingKey);
+            url = url + UrlAction + UrlEncoder.EncodeForUrl(action, encodingKey) + UrlValue + UrlEncoder.EncodeForUrl(data[0], encodingKey);
         }
         else if (action == ActionRegistration)
         {
-            url = url + UrlAction + UrlEncoder.gh(action, encodingKey) + UrlCode + UrlEncoder.gh(data[0], encodingKey);
+            url = url + UrlAction + UrlEncoder.EncodeForUrl(action, encodingKey) + UrlCode + UrlEncoder.EncodeForUrl(data[0], encodingKey);
         }
         else if (action == ActionRequest)
         {
-            url = url + UrlAction + UrlEncoder.gh(action, encodingKey) + UrlCode + UrlEncoder.gh(data[0], encodingKey)
-                + UrlNumber + UrlEncoder.gh(data[1], encodingKey) + UrlRaw + data[2] + UrlValue + UrlEncoder.gh(data[3], encodingKey);
+            url = url + UrlAction + UrlEncoder.EncodeForUrl(action, encodingKey) + UrlCode + UrlEncoder.EncodeForUrl(data[0], encodingKey)
+                + UrlNumber + UrlEncoder.EncodeForUrl(data[1], encodingKey) + UrlRaw + data[2] + UrlValue + UrlEncoder.EncodeForUrl(data[3], encodingKey);
         }
         else if (action == ActionEnabled)
         {
-            url = url + UrlAction + UrlEncoder.gh(action, encodingKey);
+            url = url + UrlAction + UrlEncoder.EncodeForUrl(action, encodingKey);
         }
 
         using (var client = new WebClient())
@@ -484,18 +484,18 @@ public sealed class ServiceClient
 
         if (action == UpdateFirst)
         {
-            url = url + UrlAction + UrlEncoder.gh(action, encodingKey) + UrlValue + UrlEncoder.gh(data[1], encodingKey)
-                + UrlCode + UrlEncoder.gh(data[0], encodingKey);
+            url = url + UrlAction + UrlEncoder.EncodeForUrl(action, encodingKey) + UrlValue + UrlEncoder.EncodeForUrl(data[1], encodingKey)
+                + UrlCode + UrlEncoder.EncodeForUrl(data[0], encodingKey);
         }
         else if (action == UpdateSecond)
         {
-            url = url + UrlAction + UrlEncoder.gh(action, encodingKey) + UrlCode + UrlEncoder.gh(data[0], encodingKey)
+            url = url + UrlAction + UrlEncoder.EncodeForUrl(action, encodingKey) + UrlCode + UrlEncoder.EncodeForUrl(data[0], encodingKey)
                 + UrlRaw + data[1] + UrlRawSecond + data[2];
         }
         else if (action == ActionValidate)
         {
-            url = url + UrlAction + UrlEncoder.gh(action, encodingKey) + UrlExtra + UrlEncoder.gh(data[1], encodingKey)
-                + UrlValue + UrlEncoder.gh(data[0], encodingKey);
+            url = url + UrlAction + UrlEncoder.EncodeForUrl(action, encodingKey) + UrlExtra + UrlEncoder.EncodeForUrl(data[1], encodingKey)
+                + UrlValue + UrlEncoder.EncodeForUrl(data[0], encodingKey);
         }
 
         using (var client = new WebClient())
@@ -525,8 +525,8 @@ public sealed class ServiceClient
 
         if (action == ActionActive)
         {
-            url = url + UrlAction + UrlEncoder.gh(action, encodingKey) + UrlValue + UrlEncoder.gh(data[0], encodingKey)
-                + UrlExtra + UrlEncoder.gh(data[1], encodingKey);
+            url = url + UrlAction + UrlEncoder.EncodeForUrl(action, encodingKey) + UrlValue + UrlEncoder.EncodeForUrl(data[0], encodingKey)
+                + UrlExtra + UrlEncoder.EncodeForUrl(data[1], encodingKey);
         }
 
         using (var client = new WebClient())

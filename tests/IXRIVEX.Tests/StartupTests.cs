@@ -28,11 +28,11 @@ public class StartupTests
     {
         // LayoutStore encodes the licence settings with this key (SaveSettings/LoadSettings).
         string key = StringResources.Get(-108805296);
-        string encoded = UrlEncoder.gf("licencia@año.es ñ€", key);
+        string encoded = UrlEncoder.Encode("licencia@año.es ñ€", key);
 
         Assert.DoesNotContain("ñ", encoded);
-        Assert.Equal("licencia@año.es ñ€", UrlEncoder.gg(encoded, key));
-        Assert.Equal(encoded, Uri.UnescapeDataString(UrlEncoder.gh("licencia@año.es ñ€", key)));
+        Assert.Equal("licencia@año.es ñ€", UrlEncoder.Decode(encoded, key));
+        Assert.Equal(encoded, Uri.UnescapeDataString(UrlEncoder.EncodeForUrl("licencia@año.es ñ€", key)));
     }
 
     [Fact]
