@@ -6,7 +6,6 @@ using System.Net;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Media;
 using App.Printing;
 
 internal sealed partial class DownloadControl : UserControl

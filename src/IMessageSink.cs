@@ -1,8 +1,8 @@
 using IXRIVEX.Auxiliar.Controllers;
 
 /// <summary>
-/// Told, with its key, that another item was selected.
+/// Told the key of a tile removed from the gallery.
 /// </summary>
 public interface IMessageSink {
-    void OnOtherSelected(string key);
+    void OnTileRemoved(string key);
 }

@@ -27,7 +27,7 @@ internal sealed class ImageExporter
         return Dest;
     }
 
-    public static string RenderAndSave(PhotoPage page, Hashtable photos, string Dest, bool isSinglePage)
+    public static string RenderAndSave(PhotoPage page, Hashtable photos, string Dest, bool isFilled)
     {
         try
         {

@@ -265,8 +265,8 @@ public sealed class PhotoPage
                                                                 (int)(target.Y + y), (int)w, (int)h)
                         , new System.Drawing.Rectangle(0, 0, image.Width, image.Height), System.Drawing.GraphicsUnit.Pixel);
                 }
-                // The image from GetLoadedImage() is disposed after each cell, so GetLoadedImage() has to give a fresh
-                // image on every call.
+                // The image from GetLoadedImage() is disposed after each cell, so Load() reads a
+                // fresh image for every cell.
                 image.Dispose();
             }
             catch (System.Exception e)

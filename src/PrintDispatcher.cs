@@ -56,7 +56,7 @@ public sealed class PrintDispatcher
                             switch (deviceKind)
                             {
                                 case DeviceKind.Impresora:
-                                    // Groups are keyed by the job key, so items that share a key
+                                    // Groups are keyed by the job id, so items that share an id
                                     // end up in one print run whatever their order in the input.
                                     if (printerGroups.ContainsKey(item.GetPrintJob().GetId()))
                                         ((List<LayoutItem>)printerGroups[item.GetPrintJob().GetId()]).Add(item.Clone());
@@ -147,7 +147,7 @@ public sealed class PrintDispatcher
     }
 
     /// <summary>
-    /// Prints every item in the group stored under this job's key. The working list is the group
+    /// Prints every item in the group stored under this job's id. The working list is the group
     /// list itself, so the items consumed while printing are removed from that group.
     /// </summary>
     private void PrintLayoutItems(string destination, PrintJob job, bool option)

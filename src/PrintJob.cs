@@ -36,15 +36,14 @@ public sealed class PrintJob
         SetPrintSizeName(printSizeName);
         SetPaperSize(paperSize);
         SetPrintSize(printSize);
-        SetInstantTemplates(new Hashtable());//instantaneousform_andlocalization
-        SetBatchTemplates(new Hashtable());//coiled_withoutpositioninformation
+        SetInstantTemplates(new Hashtable());
+        SetBatchTemplates(new Hashtable());
         // Paper info is only loaded when the output is a printer; for other device kinds it stays
         // null.
         SetPaperInfo(deviceKind.Equals(DeviceKind.Impresora) ? new PaperSizeInfo(destination, PaperCatalog.GetPrinterSettings(destination)) : null);
         SetMeasureUnit(measureUnit);
     }
 
-    //called by UserControl_New_Place() and Place()
     public PrintJob(string id, string name, PrintMode mode, DeviceKind deviceKind, string destination, string paperName,
         string printSizeName, PrintSize paperSize, PrintSize printSize)
     {
@@ -57,8 +56,8 @@ public sealed class PrintJob
         SetPrintSizeName(printSizeName);
         SetPaperSize(paperSize);
         SetPrintSize(printSize);
-        SetInstantTemplates(new Hashtable());//instantaneousform_andlocalization
-        SetBatchTemplates(new Hashtable());//coiled_withoutpositioninformation
+        SetInstantTemplates(new Hashtable());
+        SetBatchTemplates(new Hashtable());
         SetPaperInfo(deviceKind.Equals(DeviceKind.Impresora) ? new PaperSizeInfo(destination, PaperCatalog.GetPrinterSettings(destination)) : null);            
         // This constructor infers the measure unit from the name instead of taking it as
         // an argument.

@@ -15,7 +15,7 @@ public sealed class ProductSpec
     private double y;
 
     /// <summary>
-    /// Index is taken as the first argument but assigned after the other fields; the order has no
+    /// Index is taken as the first argument but assigned fourth; the order has no
     /// effect, as the setters are independent.
     /// </summary>
     public ProductSpec(int index, string name, bool enabled, int number, double width, double height, double x, double y)

@@ -5,7 +5,7 @@ namespace App.Printing
 #pragma warning disable
 
     /// <summary>
-    /// Lógica de interacción para AlertDialog.xaml
+    /// Lógica de interacción para AlertScreen.xaml
     /// </summary>
     public partial class MessageWindow : Window
     {

@@ -48,7 +48,7 @@ namespace App.Printing
         public bool isAlternate;
         /// <summary>
         /// Removed from folderObservers and cleared after the next NotifyFolderObservers broadcast,
-        /// so it receives exactly one OnOtherSelected call.
+        /// so it receives exactly one OnTileRemoved call.
         /// </summary>
         public SelectableItemControl pendingTile;
 
@@ -69,7 +69,7 @@ namespace App.Printing
         /// </summary>
         public PhotoGalleryWindow(MainWindow home)
         {
-            p_Home = home;
+            this.home = home;
             // A new repository replaces any earlier one, so stored photos from a previous gallery
             // are not carried into this window.
             AppHelper.Session = new PresentationSession(PrintMode.Instantanea);
@@ -221,7 +221,7 @@ namespace App.Printing
         }
 
         #region TopBar Events
-        private MainWindow p_Home;
+        private MainWindow home;
         private void selectFolder_Click(object sender, RoutedEventArgs e)
         {
             System.Windows.Forms.FolderBrowserDialog folderDlg = new System.Windows.Forms.FolderBrowserDialog();
@@ -784,7 +784,7 @@ namespace App.Printing
         public void ReturnToMenu()
         {
             AppHelper.EndSession();
-            p_Home.Show();
+            home.Show();
             GetWindow(this).Hide();
             GetWindow(this).Close();
         }
@@ -858,13 +858,13 @@ namespace App.Printing
             }
         }
 
-        public void NotifyTileUpdated(Guid id, string fileName)
+        public void NotifyTileUpdated(Guid id, string path)
         {
             if (tileObservers.Count > 0)
             {
                 foreach (ISelectableTile observer in tileObservers)
                 {
-                    observer.UpdateImageForRequest(id, fileName);
+                    observer.UpdateImageForRequest(id, path);
                 }
             }
         }
@@ -875,7 +875,7 @@ namespace App.Printing
             {
                 foreach (IMessageSink observer in folderObservers)
                 {
-                    observer.OnOtherSelected(key);
+                    observer.OnTileRemoved(key);
                 }
                 // The pending tile is removed only after the broadcast, so it is still notified
                 // this time.

@@ -191,10 +191,10 @@ namespace App.Printing {
                 SizeComboBox.SelectedItem = GetJobSettings().GetPrintSize().SizeText();
             }
 
-            // TargetBox_Changed is attached only after the preset selection, so filling the list
+            // PrintSize_Changed is attached only after the preset selection, so filling the list
             // does not overwrite the output size. Each call adds it once more, and UpdateSizeBox
             // removes one copy.
-            SizeComboBox.SelectionChanged += TargetBox_Changed;
+            SizeComboBox.SelectionChanged += PrintSize_Changed;
         }
 
         /// <summary>
@@ -202,7 +202,7 @@ namespace App.Printing {
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void TargetBox_Changed(object sender, SelectionChangedEventArgs e) {
+        private void PrintSize_Changed(object sender, SelectionChangedEventArgs e) {
             // Outside the custom mode the output size follows the selected saved size. In the
             // custom mode it is the source size.
             if (!IsFromCustomService) {
@@ -368,7 +368,7 @@ namespace App.Printing {
             string Size = GetSelectedSize();
             PrintSize SourceSize = new PrintSize(PaperCatalog.GetPrinter(Printer).GetPaperDimensionsMm(Paper));
             // With the same-size option the size box holds the paper's name, and the output size is
-            // the source size, as TargetBox_Changed sets it.
+            // the source size, as PrintSize_Changed sets it.
             PrintSize OutputSize = IsFromCustomService ? SourceSize : ServicesController.Controller.GetSize(Size);
             // A new service always targets a printer, uses both cache modes and uses multipage
             // fit, whatever the fit box shows. The name is passed twice.
@@ -458,7 +458,7 @@ namespace App.Printing {
                 SizeComboBox.SelectedIndex = 0;
                 // Here the size box holds only the source paper, so its selection must not write
                 // an output size from the saved sizes.
-                SizeComboBox.SelectionChanged -= TargetBox_Changed;
+                SizeComboBox.SelectionChanged -= PrintSize_Changed;
             } catch (Exception exception) {
                 AppHelper.LogError(typeof(PrintDialogWindow), string.Empty, exception);
             }

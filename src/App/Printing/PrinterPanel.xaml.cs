@@ -245,7 +245,7 @@ namespace App.Printing
 		{
 			serviceGrid.Children.Remove(item);
 			serviceItems.Remove(item);
-			ServicesController.Controller.RemoveServiceById(item.GetPrintJob().GetId());
+			ServicesController.Controller.RemoveCachedService(item.GetPrintJob().GetId());
 		}
 
 		/// <summary>

@@ -139,7 +139,7 @@ namespace App.Printing
 				GetGallery().AddPhoto(AppHelper.Session.FindResource(key) ?? AppHelper.Session.UpdateResource(key, 1));
 				borderFrame.BorderBrush = AppHelper.SelectedBrush;
 				borderFrame.BorderThickness = new Thickness(3.0);
-				// Registering as an observer lets the gallery call OnOtherSelected on this item
+				// Registering as an observer lets the gallery call OnTileRemoved on this item
 				// later.
 				GetGallery().folderObservers.Add(this);
 			}
@@ -158,7 +158,7 @@ namespace App.Printing
 		/// Only items whose key contains the given value reset their border and flip their selected
 		/// state; the gallery then keeps this item as its pending tile.
 		/// </summary>
-		public void OnOtherSelected(string key)
+		public void OnTileRemoved(string key)
 		{
 			if (!GetItemKey().Contains(key))
 			{

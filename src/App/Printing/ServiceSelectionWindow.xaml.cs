@@ -54,7 +54,7 @@ namespace App.Printing
 			int row = 0;
 			foreach (PrintJob service in allServices.Values)
 			{
-				// A service is listed if its kind contains a primary or secondary label, or
+				// A service is listed if its paper name contains a primary or secondary label, or
 				// whenever the filter differs from the stored value, so that value is the only
 				// filter that hides services.
 				if (ContainsAny(TextResources.SecondaryLabels, service.GetPaperName()) || ContainsAny(TextResources.PrimaryLabels, service.GetPaperName()) || filter != StringResources.Get(-108801165))

@@ -209,8 +209,8 @@ namespace IXRIVEX.Auxiliar.Controllers
             // e.g. 600 becomes 152.4 mm. For other devices the selected size is used as it is.
             double paperWidth = printerPaper != null ? MeasureConverter.HundredthsInchToMm(printerPaper.GetPaperSize().Width) : service.GetPaperSize().Width();
             double paperHeight = printerPaper != null ? MeasureConverter.HundredthsInchToMm(printerPaper.GetPaperSize().Height) : service.GetPaperSize().Height();
-            // The paper counts as the secondary orientation when it is wider than it is tall, and
-            // as the primary one otherwise, including when the sides are equal.
+            // The paper counts as landscape when it is wider than it is tall, and as portrait
+            // otherwise, including when the sides are equal.
             string orientacion = paperWidth > paperHeight ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey;
             OpenSqlConnection();
             string serviceId = string.Empty;
@@ -305,7 +305,7 @@ namespace IXRIVEX.Auxiliar.Controllers
                     //Redimensionar plantillas instantáneas
                     foreach (PhotoPage template in service.GetInstantTemplates().Values)
                     {
-                        // Only templates whose fixed flag maps to the paper's current orientation
+                        // Only templates whose landscape flag maps to the paper's current orientation
                         // are resized. The others are left as stored.
                         string templateOrientation = template.GetIsLandscape() ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey;
                         if (templateOrientation.Equals(orientacion))
@@ -524,10 +524,10 @@ namespace IXRIVEX.Auxiliar.Controllers
             OpenSqlConnection();
             foreach (DataRow templateRow in ExecuteSqlCommand("SELECT * FROM template WHERE Nombre_Servicio='" + EscapeSqlValue(nombre) + "';").Rows)
             {
-                // Any stored orientation other than the secondary key is read as the primary one.
+                // Any stored orientation other than the landscape key is read as portrait.
                 string orientacion = GetDataRowValue(templateRow, ORIENTACION).Equals(SettingKeys.LandscapeKey) ? SettingKeys.LandscapeKey : SettingKeys.PortraitKey;
                 template = new PhotoPage(GetDataRowValue(templateRow, NOMBRE), Double.Parse(GetDataRowValue(templateRow, WIDTH)), Double.Parse(GetDataRowValue(templateRow, HEIGHT)), orientacion, SelectTemplateRectanglesByTemplate(GetDataRowValue(templateRow, "Id")), type);                
-                // Templates are keyed by caption plus fixed flag, e.g. "10x15True". This lets the
+                // Templates are keyed by caption plus landscape flag, e.g. "10x15True". This lets the
                 // same caption appear once in each orientation; a third duplicate throws.
                 table.Add(template.GetCaption() + template.GetIsLandscape().ToString(), template);
             }

@@ -83,14 +83,14 @@ namespace IXRIVEX.Auxiliar.Controllers {
         /// <summary>
         /// Search for a Instantanea job that shares the specified destination
         /// </summary>
-        public PrintJob GetFullServiceBy(PrintJob destination) {
+        public PrintJob GetFullServiceBy(PrintJob job) {
             PrintJob foundService = null;            
             // Reads from the store on every call, not from _allServices. When several services
             // match, the last one in Hashtable enumeration order wins, and that order is not
             // defined.
             foreach(PrintJob service in this.GetAllServices().Values) {
                 if (service.GetMode().Equals(PrintMode.Instantanea) &&
-                    service.GetDestination().Equals(destination.GetDestination())) {
+                    service.GetDestination().Equals(job.GetDestination())) {
                     foundService = service;
                 }
             }
@@ -121,7 +121,7 @@ namespace IXRIVEX.Auxiliar.Controllers {
             return _layoutStore.GetSizes();
         }        
 
-        internal void RemoveServiceById(string id) {
+        internal void RemoveCachedService(string id) {
             _allServices.Remove(id);
         }
 
@@ -130,7 +130,7 @@ namespace IXRIVEX.Auxiliar.Controllers {
         /// </summary>
         internal void RemoveService(PrintJob service) {
             DeleteService(service);
-            RemoveServiceById(service.GetId());
+            RemoveCachedService(service.GetId());
         }
 
         /// <summary>
